@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class BackdropHelper : MonoBehaviour
+{
+
+   void Start()
+   {
+
+   }
+
+   void Update()
+   {
+
+   }
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Besides the base explosion, this knocks back every active enemy from the impact point.
+/// </summary>
+public class BulletBomb : Bullet
+{
+	public float explosionPower;
+	public float explosionDamage;
+
+	public override void explode(GameObject hitObject)
+	{
+		SendMessage("bulletDidExplode", SendMessageOptions.DontRequireReceiver);
+		isExploded = true;
+
+		if (myCollider == null)
+		{
+			myCollider = GetComponent(typeof(Collider)) as Collider;
+		}
+		myCollider.enabled = true;
+		
+		if (bullet != null)
+		{
+			bullet.SetActive(false);
+		}
+		
+		// hit particles
+		if (explosionParticles != null && explosionParticles.Length > 0)
+		{
+			int index = UnityEngine.Random.Range(0, explosionParticles.Length);
+			
+			explosionParticles[index].gameObject.SetActive(true);
+			var mainModule = explosionParticles[index].emission;
+			mainModule.enabled = true;
+			explosionParticles[index].Play();
+		}
+		
+		Invoke("cleanUp", explostionTimeToLive);	
+
+		EnemyInfoController.instance.knockbackAllActiveEnemies(transform.position, explosionPower, explosionDamage);
+		SoundController.playSoundEvent(bulletHitSoundEvent);
+	}
+}

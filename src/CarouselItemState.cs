@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public enum CarouselItemState
+{
+    unknown,
+    unlocked,
+    secret,
+    info,
+    defaultUnlocked,
+    locked
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Carries no behaviour of its own.
+/// </summary>
+public class CheckContext : UnityEngine.MonoBehaviour {
+}

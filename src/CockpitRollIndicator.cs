@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds no behaviour of its own.
+/// </summary>
+public class CockpitRollIndicator : MonoBehaviour
+{
+	
+}

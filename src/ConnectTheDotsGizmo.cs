@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class ConnectTheDotsGizmo : MonoBehaviour {
+	public Transform[] dots;
+	public Color gizmoColor = Color.red;
+	
+	void OnDrawGizmos(){
+		if(dots == null)
+			return;
+		if(dots.Length == 0)
+			return;
+		Gizmos.color = gizmoColor;
+		// Draws an open chain where the last dot is not joined to the first. A single dot draws
+		// nothing.
+		for(int i = 1; i < dots.Length; i++) {
+			Gizmos.DrawLine(dots[i-1].position, dots[i].position);
+		}
+	}
+}
