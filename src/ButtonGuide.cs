@@ -76,7 +76,7 @@ public class ButtonGuide : SingletonMono<ButtonGuide>
 	{
 		// Mouse input keeps the icons of the last non-mouse type, so moving the mouse doesn't swap
 		// the hints.
-		if (inputType == ControllerSupportManager.InputType.Mouse)
+		if (inputType == ControllerSupportManager.InputType.MouseOrTouch)
 		{
 			inputType = lastNonMouseInputType;
 		}

@@ -10,5 +10,7 @@ public enum ButtonGuideLabel
 	SwapPilot,
 	Navigate,
 	Change,
-	Scroll
+	Scroll,
+	RightThumbstick,
+	MouseScroll
 }

@@ -48,7 +48,7 @@ public class DailyMissionDetailPanel : SingletonMono<DailyMissionDetailPanel>
 		// testHeadDisplayIndex starts at -1; it must be set to a valid index before this is
 		// called, otherwise the array access throws.
 		Vector3? mount = oversizePilotMountPoints[testHeadDisplayIndex];
-		headRenderer.loadupHead(oversizePilotKeys[testHeadDisplayIndex], useOversize: true, mount: mount);
+		headRenderer.loadupHead(oversizePilotKeys[testHeadDisplayIndex], mountPosition: mount);
 	}
 
 	/// <summary>
@@ -122,7 +122,7 @@ public class DailyMissionDetailPanel : SingletonMono<DailyMissionDetailPanel>
 			headRenderer = FindObjectOfType<HeadDisplayRenderer> ();
 		}
 		headRenderer.activateHead (true);					
-		headRenderer.loadupHead (mission.pilot, useOversize: true, mount: HeadDisplayMountPointForPilot (mission.pilot));
+		headRenderer.loadupHead (mission.pilot, mountPosition: HeadDisplayMountPointForPilot (mission.pilot));
 		pilotIcon.texture = headRenderer.headSpinTexture;
 	}
 

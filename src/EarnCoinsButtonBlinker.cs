@@ -28,7 +28,7 @@ public class EarnCoinsButtonBlinker : MonoBehaviour
 		while (true)
 		{
 			// For non-controller input the index is held at 0, so the first sprite stays shown.
-			if (index >= sprites.Length || SingletonMono<ControllerSupportManager>.instance.LastInputType != InputType.Controller)
+			if (index >= sprites.Length || SingletonMono<ControllerSupportManager>.instance.LastInputType != ControllerSupportManager.InputType.Controller)
 			{
 				index = 0;
 			}

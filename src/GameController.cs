@@ -1574,7 +1574,7 @@ public class GameController : MonoBehaviour
         showPanelWithName(name, time);
     }
     
-    public void showPanelWithName(string name, float time)
+    public void showPanelWithName(string name, float time = 0)
     {
         interfacePanels.moveInPanelWithName(name, time);
     }

@@ -74,7 +74,7 @@ public class LocalizedUIText:MonoBehaviour
                     }
                 }
 
-                if (inputType == ControllerSupportManager.InputType.Touch)
+                if (inputType == ControllerSupportManager.InputType.MouseOrTouch)
                 {
                     replacementCharacter = "ﬂ";
                 }                              

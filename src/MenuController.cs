@@ -1303,12 +1303,12 @@ public class MenuController : MonoBehaviour {
 		GameController.instance.shareSuppliedPolaroid(thePolaroid);
 	}
 
-	public void showShareFailPanel(float delay){
+	public void showShareFailPanel(float delay = 0){
 		showPanelWithName("darkDrop", delay);
 		showPanelWithName("ShareErrorPanel", delay);
 	}
 
-	public void showNoSpaceFailPanel(float delay){
+	public void showNoSpaceFailPanel(float delay = 0){
 		showPanelWithName("darkDrop", delay);
 		showPanelWithName("ShareSpaceErrorPanel", delay);
 	}
@@ -1318,17 +1318,17 @@ public class MenuController : MonoBehaviour {
 		showPanelWithName("SaveSpaceErrorPanel", delay);
 	}
 
-	public void showRedeemErrorPanel(float delay){
+	public void showRedeemErrorPanel(float delay = 0){
 		showPanelWithName("darkDrop", delay);
 		showPanelWithName("RedeemErrorPanel", delay);
 	}
 	
-	public void showRedeemAlreadyClaimedPanel(float delay){
+	public void showRedeemAlreadyClaimedPanel(float delay = 0){
 		showPanelWithName("darkDrop", delay);
 		showPanelWithName("RedeemAlreadyClaimed", delay);
 	}
     
-	public void showRedeemSuccessPanel(float delay){
+	public void showRedeemSuccessPanel(float delay = 0){
 		showPanelWithName("darkDrop", delay);
 		showPanelWithName("RedeemSuccessPanel", delay);
 	}

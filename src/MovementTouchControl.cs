@@ -475,7 +475,7 @@ public class MovementTouchControl : Movement
                 adjustedInputVector = (keyboardCurrVelocity = nextVelocity) * Time.deltaTime;
             }
             // Direct touch already sets the destination, so stick and keyboard motion is left out.
-            if (ControllerSupportManager.instance.LastInputType != ControllerSupportManager.InputType.Direct_Touch) {
+            if (ControllerSupportManager.instance.LastInputType != ControllerSupportManager.InputType.MouseOrTouch) {
                 var directionalVector = destinationPosition + new Vector3(adjustedInputVector.x, 0f, adjustedInputVector.y);
                 directionalVector = filterPlayerPosition(directionalVector);           // clamp final position
                 // Second candidate moves the input in camera space at the playfield distance;

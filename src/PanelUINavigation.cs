@@ -254,8 +254,8 @@ public class PanelUINavigation : MonoBehaviour {
 		var currentSelection = EventSystem.current.currentSelectedGameObject;
 		var s = currentSelection ? currentSelection.GetComponent<Selectable>() : null;
 
-		// On mobile, or after keyboard input, modal dialogs leave the selection alone.
-		if (Application.isMobilePlatform || SingletonMono<ControllerSupportManager>.instance.LastInputType == InController.RewardedDriving_MonoController.Type.Keyboard) {
+		// On mobile, or after mouse or touch input, modal dialogs leave the selection alone.
+		if (Application.isMobilePlatform || SingletonMono<ControllerSupportManager>.instance.LastInputType == ControllerSupportManager.InputType.MouseOrTouch) {
 			return; 
 		}
 
@@ -324,7 +324,7 @@ public class PanelUINavigation : MonoBehaviour {
 		}
 
 
-		if (!Application.isMobilePlatform && SingletonMono<ControllerSupportManager>.instance.LastInputType != InController.RewardedDriving_MonoController.Type.Keyboard) {
+		if (!Application.isMobilePlatform && SingletonMono<ControllerSupportManager>.instance.LastInputType != ControllerSupportManager.InputType.MouseOrTouch) {
 			var direction = SingletonMono<ControllerSupportManager>.instance.currentNavDirection;
 			if (!change) {
 				change = currentSelection ? currentSelection.GetComponent<Selectable>() : null;
@@ -388,7 +388,7 @@ public class PanelUINavigation : MonoBehaviour {
 				change.Select();
 			}
 		} else {
-			// Keyboard or mobile input clears the controller highlight entirely.
+			// Mouse, touch or mobile input clears the controller highlight entirely.
 			if (currentSelection) EventSystem.current.SetSelectedGameObject(null);
 		}
 		// A submit on an item with a redirect also clicks the redirect target, or an active member

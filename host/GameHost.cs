@@ -1,0 +1,126 @@
+// The host's typed commands: the player's input and the screen (the renderer's stand-in).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public class GameHost
+    {
+        public bool Finished { get; private set; }
+        Vector2 touchPosition;
+
+        // Flags: -Flag value (build-time flags, as BuildTimeConfig reads them), --data DIR, --language NAME,
+        // --desktop (the desktop player), and a file of commands as the last plain argument.
+        public GameHost(string[] args, out string scriptPath)
+        {
+            scriptPath = null;
+            string dataPath = "userdata";
+            var flags = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string a = args[i];
+                if (a == "--data") dataPath = args[++i];
+                else if (a == "--language") Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
+                else if (a == "--desktop") { Application.platform = RuntimePlatform.LinuxPlayer; Application.isMobilePlatform = false; }
+                else if (a.StartsWith("-") && i + 1 < args.Length) flags.Add(new KeyValuePair<string, string>(a, args[++i]));
+                else scriptPath = a;
+            }
+            Directory.CreateDirectory(dataPath);
+            Application.persistentDataPath = Path.GetFullPath(dataPath);
+            Scenes.Register(flags);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        }
+
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n && !Finished; i++)
+            {
+                EngineLoop.Step();
+                if (EngineLoop.QuitRequested) Finished = true;
+            }
+        }
+
+        public string Run(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return "";
+            string arg = parts.Length > 1 ? string.Join(" ", parts.Skip(1)) : "";
+            switch (parts[0])
+            {
+                case "frames": Frames(int.Parse(arg)); break;
+                case "wait": Frames((int)Math.Round(float.Parse(arg, CultureInfo.InvariantCulture) * 60)); break;
+                case "click": return Click(arg);
+                case "key": Input.SetKey(ParseKey(arg), true); Frames(1); Input.SetKey(ParseKey(arg), false); Frames(1); break;
+                case "hold": Input.SetKey(ParseKey(arg), true); Frames(1); break;
+                case "release": Input.SetKey(ParseKey(arg), false); Frames(1); break;
+                case "touch":
+                case "drag":
+                    touchPosition = new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture) * Screen.width, float.Parse(parts[2], CultureInfo.InvariantCulture) * Screen.height);
+                    Input.SetTouches(touchPosition);
+                    Input.SetMousePosition(touchPosition);
+                    Input.SetMouseButton(0, true);
+                    Frames(1);
+                    break;
+                case "lift": Input.SetTouches(); Input.SetMouseButton(0, false); Frames(1); break;
+                case "pause": EngineLoop.SendApplicationFocus(false); EngineLoop.SendApplicationPause(true); Frames(1); break;
+                case "resume": EngineLoop.SendApplicationPause(false); EngineLoop.SendApplicationFocus(true); Frames(1); break;
+                case "screen": return ShowScreen();
+                case "prefs": return Prefs();
+                case "quit": Finished = true; break;
+                default: return "unknown command: " + parts[0] + "\n";
+            }
+            return "";
+        }
+
+        static KeyCode ParseKey(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+        // A pointer click on the active object of that name: down, up and click go through ExecuteEvents.
+        string Click(string name)
+        {
+            var target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .Where(g => g.name == name && g.activeInHierarchy)
+                .OrderByDescending(g => g.GetComponent<Selectable>() != null).FirstOrDefault();
+            if (target == null) return "no active object named " + name + "\n";
+            var data = new PointerEventData(EventSystem.current) { position = touchPosition };
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            Frames(1);
+            return "";
+        }
+
+        // The panels shown (active panel roots, by their PanelMover), with their visible texts and buttons.
+        public string ShowScreen()
+        {
+            var sb = new StringBuilder();
+            foreach (var panel in Object.FindObjectsOfType<PanelMover>().OrderBy(p => p.name))
+            {
+                sb.Append("[").Append(panel.name).Append("]\n");
+                foreach (var text in panel.GetComponentsInChildren<Text>())
+                    if (text.enabled && !string.IsNullOrEmpty(text.text) && text.GetComponentInParent<PanelMover>() == panel)
+                        sb.Append("  text: ").Append(text.text.Replace("\n", " / ")).Append('\n');
+                foreach (var button in panel.GetComponentsInChildren<Button>())
+                    if (button.GetComponentInParent<PanelMover>() == panel)
+                        sb.Append("  button: ").Append(button.name).Append(button.interactable ? "" : " (off)").Append('\n');
+            }
+            return sb.ToString();
+        }
+
+        // The saved player data: the PlayerPrefs and the game's own save files under persistentDataPath.
+        public string Prefs()
+        {
+            var sb = new StringBuilder();
+            foreach (var file in Directory.GetFiles(Application.persistentDataPath).OrderBy(f => f))
+                sb.Append("== ").Append(Path.GetFileName(file)).Append('\n').Append(File.ReadAllText(file)).Append('\n');
+            return sb.ToString();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Which round counter the game-speed curve is read against (GameController.timeScaleCountType).
+public enum DifficultyCountType
+{
+    questCount,
+    waveCount,
+    missionCount,
+    roundSeconds
+}

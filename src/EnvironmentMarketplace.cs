@@ -1,0 +1,9 @@
+public enum EnvironmentMarketplace {
+	unknown,
+	apple,
+	ios,
+	googlePlay,
+	amazon,
+	steam,
+	itchio
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The colour an object's floating texts use.
+public class FloatyUITextConfig : MonoBehaviour
+{
+    public Color floatyTextColour = Color.white;
+}

@@ -1,0 +1,6 @@
+// A platform clipboard.
+public interface IBoard
+{
+    void SetText(string str);
+    string GetText();
+}

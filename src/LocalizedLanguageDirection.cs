@@ -1,0 +1,6 @@
+// Reading direction of a language.
+public enum LocalizedLanguageDirection
+{
+    LeftToRight,
+    RightToLeft
+}

@@ -1,0 +1,11 @@
+public enum PlayerSegment {
+    buyer,
+    doublerBuyer,
+    goldenTicketBuyer,
+    boostRenterCoins,
+    boostAdsWatcher,
+    continueAdWatcher,
+    dailyMissionsContinueAdWatcher,
+    dailyMissionsPlayer,
+    earnCoinsAdWatcher
+}

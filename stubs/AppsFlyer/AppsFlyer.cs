@@ -1,0 +1,25 @@
+// Stand-in for the AppsFlyer attribution SDK: logs the calls and keeps the tracked events in a list.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class AppsFlyer
+{
+    public static readonly List<KeyValuePair<string, Dictionary<string, string>>> TrackedEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
+
+    public static void setAppsFlyerKey(string key) { Debug.Log("[AppsFlyer stand-in] key set"); }
+    public static void setIsDebug(bool shouldEnable) { }
+    public static void setAppID(string appID) { Debug.Log("[AppsFlyer stand-in] app id " + appID); }
+    public static void init(string devKey, string callbackObject) { Debug.Log("[AppsFlyer stand-in] init, callbacks to " + callbackObject); }
+    public static void createValidateInAppListener(string callbackObject, string validationCallbackMethod, string validationFailedMethod) { Debug.Log("[AppsFlyer stand-in] validation listener on " + callbackObject); }
+
+    public static void validateReceipt(string publicKey, string purchaseData, string signature, string price, string currency, Dictionary<string, string> extraParams)
+    {
+        Debug.Log("[AppsFlyer stand-in] validateReceipt " + price + " " + currency);
+    }
+
+    public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+    {
+        TrackedEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, new Dictionary<string, string>(eventValues ?? new Dictionary<string, string>())));
+        Debug.Log("[AppsFlyer stand-in] event " + eventName + " " + string.Join(", ", eventValues ?? new Dictionary<string, string>()));
+    }
+}

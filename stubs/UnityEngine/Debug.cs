@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine's Debug: logs go to stderr and to Application's log events; drawing is a no-op.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        [ThreadStatic] static bool s_InHandler;
+
+        public static void Log(object message) => Write(LogType.Log, message, null);
+        public static void Log(object message, Object context) => Write(LogType.Log, message, null);
+        public static void LogWarning(object message) => Write(LogType.Warning, message, null);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, null);
+        public static void LogError(object message) => Write(LogType.Error, message, null);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message, null);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+        public static void LogException(Exception exception, Object context) => LogException(exception);
+
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+
+        static void Write(LogType type, object message, string stack)
+        {
+            string text = message == null ? "Null" : message is Object o && !o ? "null" : message.ToString();
+            string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
+            Console.Error.WriteLine(prefix + text + (stack != null ? Environment.NewLine + stack : ""));
+            if (s_InHandler) return;
+            s_InHandler = true;
+            try { Application.RaiseLog(text, stack ?? "", type); }
+            catch (Exception e) { Console.Error.WriteLine("Error in log handler: " + e); }
+            finally { s_InHandler = false; }
+        }
+    }
+}

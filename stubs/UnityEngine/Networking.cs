@@ -1,0 +1,169 @@
+// Stand-in for the Unity engine's web requests (UnityEngine.Networking's UnityWebRequest and handlers, WWW, WWWForm): real HTTP through one shared HttpClient, off the frame thread.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class UploadHandler : IDisposable
+    {
+        internal byte[] payload;
+        public byte[] data => payload;
+        public string contentType { get; set; }
+        public void Dispose() { }
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { payload = data; }
+    }
+
+    public class DownloadHandler : IDisposable
+    {
+        internal byte[] received;
+        public byte[] data => received;
+        public string text => received == null ? null : Encoding.UTF8.GetString(received);
+        public void Dispose() { }
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler { }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+        public override bool isDone { get { if (webRequest.isDone) Finish(); return base.isDone; } }
+        public override float progress => isDone ? 1f : 0f;
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        internal static readonly HttpClient client = new HttpClient();
+
+        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+        volatile bool done;
+        UnityWebRequestAsyncOperation operation;
+
+        public string method { get; set; } = "GET";
+        public string url { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public long responseCode { get; private set; }
+        public string error { get; private set; }
+        public bool isNetworkError { get; private set; }
+        public bool isHttpError => done && !isNetworkError && responseCode >= 400;
+        public bool isDone => done;
+
+        public UnityWebRequest() { }
+        public UnityWebRequest(string url) { this.url = url; }
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
+
+        public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (operation != null) return operation;
+            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            Task.Run(Run);
+            return operation;
+        }
+
+        async Task Run()
+        {
+            try
+            {
+                var msg = new HttpRequestMessage(new HttpMethod(method), url);
+                if (uploadHandler != null && uploadHandler.payload != null)
+                {
+                    msg.Content = new ByteArrayContent(uploadHandler.payload);
+                    msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
+                }
+                foreach (var h in headers)
+                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
+                    { msg.Content.Headers.Remove(h.Key); msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
+                using (HttpResponseMessage resp = await client.SendAsync(msg).ConfigureAwait(false))
+                {
+                    responseCode = (long)resp.StatusCode;
+                    byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (downloadHandler != null) downloadHandler.received = body;
+                    if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                isNetworkError = true;
+                error = e is TaskCanceledException ? "Request timeout" : (e.InnerException ?? e).Message;
+            }
+            done = true;
+        }
+
+        public void Abort() { }
+        public void Dispose() { }
+    }
+}
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        readonly StringBuilder fields = new StringBuilder();
+
+        public void AddField(string fieldName, string value)
+        {
+            if (fields.Length > 0) fields.Append('&');
+            fields.Append(System.Net.WebUtility.UrlEncode(fieldName)).Append('=').Append(System.Net.WebUtility.UrlEncode(value ?? ""));
+        }
+
+        public byte[] data => Encoding.UTF8.GetBytes(fields.ToString());
+        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
+    }
+
+    public class WWW : IDisposable
+    {
+        readonly Networking.UnityWebRequest request;
+        byte[] fileBytes;
+        string fileError;
+
+        public WWW(string url) : this(url, (WWWForm)null) { }
+
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                try { fileBytes = File.ReadAllBytes(new Uri(url).LocalPath); }
+                catch (Exception e) { fileError = e.Message; }
+                return;
+            }
+            request = new Networking.UnityWebRequest(url, form == null ? "GET" : "POST", new Networking.DownloadHandlerBuffer(), null);
+            if (form != null)
+                request.uploadHandler = new Networking.UploadHandlerRaw(form.data) { contentType = "application/x-www-form-urlencoded" };
+            request.SendWebRequest();
+        }
+
+        public string url { get; }
+        public bool isDone => request == null || request.isDone;
+        public string error => request == null ? fileError : (request.isDone ? request.error : null);
+        public byte[] bytes => request == null ? fileBytes : (request.isDone ? request.downloadHandler.data : null);
+        public string text { get { byte[] b = bytes; return b == null ? "" : Encoding.UTF8.GetString(b); } }
+
+        public Texture2D texture
+        {
+            get
+            {
+                byte[] b = bytes;
+                if (b == null) return null;
+                var t = new Texture2D(2, 2);
+                t.LoadImage(b);
+                return t;
+            }
+        }
+
+        public void Dispose() { request?.Dispose(); }
+    }
+}

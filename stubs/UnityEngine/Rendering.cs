@@ -1,0 +1,77 @@
+// Stand-in for the Unity engine's scene renderers and animation: Renderer, MeshRenderer, SpriteRenderer, ShadowCastingMode, ParticleSystem, Animation, AnimationClip (state only).
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        Material shared, instance;
+
+        public bool enabled { get; set; } = true;
+        public bool receiveShadows { get; set; } = true;
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+
+        public Material sharedMaterial { get => shared; set { shared = value; instance = null; } }
+        public Material material
+        {
+            get
+            {
+                if (instance == null && shared != null) { instance = new Material(shared); instance.name = shared.name + " (Instance)"; shared = instance; }
+                return instance ?? shared;
+            }
+            set { shared = instance = value; }
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class ParticleSystem : Component
+    {
+        bool playing, paused, emitting = true;
+
+        public bool isPlaying => playing && !paused;
+        public bool isPaused => paused;
+        public bool isStopped => !playing;
+
+        public struct EmissionModule
+        {
+            readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem s) { system = s; }
+            public bool enabled { get => system.emitting; set => system.emitting = value; }
+        }
+
+        public EmissionModule emission => new EmissionModule(this);
+
+        ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+
+        public void Play(bool withChildren = true) { foreach (var s in Systems(withChildren)) { s.playing = true; s.paused = false; } }
+        public void Stop(bool withChildren = true) { foreach (var s in Systems(withChildren)) { s.playing = false; s.paused = false; } }
+        public void Pause(bool withChildren = true) { foreach (var s in Systems(withChildren)) if (s.playing) s.paused = true; }
+        public void Clear(bool withChildren = true) { }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public bool Play() { isPlaying = clip != null; return isPlaying; }
+        public void Stop() { isPlaying = false; }
+        public void Rewind() { }
+        public void Sample() { }
+    }
+}

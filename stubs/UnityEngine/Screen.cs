@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine's Screen (window size the host sets, display modes), Resolution and SleepTimeout.
+namespace UnityEngine
+{
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Screen
+    {
+        static readonly int[,] modes = { { 800, 600 }, { 1024, 768 }, { 1280, 720 }, { 1280, 1024 }, { 1366, 768 }, { 1600, 900 }, { 1920, 1080 } };
+
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        public static bool fullScreen { get; set; } = true;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+        }
+
+        public static Resolution currentResolution =>
+            new Resolution { width = System.Math.Max(1920, width), height = System.Math.Max(1080, height), refreshRate = 60 };
+
+        public static Resolution[] resolutions
+        {
+            get
+            {
+                Resolution desk = currentResolution;
+                var list = new System.Collections.Generic.List<Resolution>();
+                for (int i = 0; i < modes.GetLength(0); i++)
+                    if (modes[i, 0] <= desk.width && modes[i, 1] <= desk.height) list.Add(new Resolution { width = modes[i, 0], height = modes[i, 1], refreshRate = 60 });
+                if (desk.width > 1920 || desk.height > 1080) list.Add(desk);
+                return list.ToArray();
+            }
+        }
+    }
+}
