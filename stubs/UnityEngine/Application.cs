@@ -28,6 +28,7 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         static string s_Persistent = Path.GetFullPath("userdata");
+        static bool s_Made;
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isMobilePlatform { get; set; } = true;
@@ -38,8 +39,8 @@ namespace UnityEngine
         public static string dataPath { get; set; } = AppContext.BaseDirectory;
         public static string persistentDataPath
         {
-            get { Directory.CreateDirectory(s_Persistent); return s_Persistent; }
-            set { s_Persistent = Path.GetFullPath(value); }
+            get { if (!s_Made) { Directory.CreateDirectory(s_Persistent); s_Made = true; } return s_Persistent; }
+            set { s_Persistent = Path.GetFullPath(value); s_Made = false; }
         }
 
         public static readonly List<string> OpenedURLs = new List<string>();

@@ -24,20 +24,9 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         bool m_Done;
-        float m_Progress;
         public virtual bool isDone => m_Done;
-        public virtual float progress => m_Done ? 1f : m_Progress;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        protected void SetProgress(float p) { m_Progress = p; }
-        protected void SetDone()
-        {
-            if (m_Done) return;
-            m_Done = true;
-            completed?.Invoke(this);
-        }
-        internal void Finish() => SetDone();
+        public virtual float progress => m_Done ? 1f : 0f;
+        internal void Finish() { m_Done = true; }
     }
 
     public sealed class Coroutine : YieldInstruction

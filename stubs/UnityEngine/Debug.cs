@@ -27,7 +27,7 @@ namespace UnityEngine
         static void Write(LogType type, object message, string stack)
         {
             string text = message == null ? "Null" : message is Object o && !o ? "null" : message.ToString();
-            string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
+            string prefix = type == LogType.Log || type == LogType.Exception ? "" : type == LogType.Warning ? "Warning: " : "Error: ";
             Console.Error.WriteLine(prefix + text + (stack != null ? Environment.NewLine + stack : ""));
             if (s_InHandler) return;
             s_InHandler = true;

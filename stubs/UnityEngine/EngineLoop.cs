@@ -19,7 +19,6 @@ namespace UnityEngine
         static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
         static bool s_InStep;
         static int s_Building;
-        static int s_ActiveScene = -1;
 
         public static bool QuitRequested { get; set; }
 
@@ -67,7 +66,6 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             s_PendingLoads.Clear();
             s_Scenes.Clear();
-            s_ActiveScene = -1;
             s_Building = 0;
             Coroutines.Reset();
             Time.Reset();
@@ -80,28 +78,21 @@ namespace UnityEngine
         static List<GameObject> s_All() => GameObject.s_All;
 
         // ---- scenes ----
-        internal static string ActiveSceneName => s_ActiveScene >= 0 ? s_Scenes[s_ActiveScene].name : "";
-        internal static int ActiveSceneIndex => s_ActiveScene;
-        internal static int SceneCount => s_Scenes.Count;
         internal static int SceneIndex(int index) => index >= 0 && index < s_Scenes.Count ? index : -1;
         internal static int SceneIndex(string name) => s_Scenes.FindIndex(s => s.name == name);
 
         internal static void RequestLoad(int index, LoadSceneMode mode, AsyncOperation op)
         {
             if (index < 0) { Debug.LogError("Scene couldn't be loaded because it has not been added to the build settings."); return; }
-            if (!s_InStep && (op == null || op.allowSceneActivation)) { LoadNow(index, mode); op?.Finish(); return; }
+            if (!s_InStep) { LoadNow(index, mode); op?.Finish(); return; }
             s_PendingLoads.Add(new PendingLoad { index = index, mode = mode, op = op });
         }
 
         static void ProcessLoads()
         {
-            foreach (PendingLoad p in s_PendingLoads.ToArray())
-            {
-                if (p.op != null && !p.op.allowSceneActivation) continue;
-                s_PendingLoads.Remove(p);
-                LoadNow(p.index, p.mode);
-                p.op?.Finish();
-            }
+            PendingLoad[] loads = s_PendingLoads.ToArray();
+            s_PendingLoads.Clear();
+            foreach (PendingLoad p in loads) { LoadNow(p.index, p.mode); p.op?.Finish(); }
         }
 
         static void LoadNow(int index, LoadSceneMode mode)
@@ -109,7 +100,6 @@ namespace UnityEngine
             if (mode == LoadSceneMode.Single)
                 foreach (GameObject go in s_All().ToArray())
                     if (!go.m_Destroyed && go.transform.m_Parent is null && !go.m_DontDestroy) DestroyNow(go);
-            s_ActiveScene = index;
             Time.LevelLoaded();
             s_Building++;
             try { s_Scenes[index].build(); }

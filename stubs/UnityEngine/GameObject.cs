@@ -95,21 +95,10 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components) if (!c.m_Destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -133,17 +122,6 @@ namespace UnityEngine
             Collect(this, includeInactive, list, false);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            Collect(this, includeInactive, result, false);
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            foreach (Component c in GetComponentsInChildren<Component>(includeInactive)) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
         static bool Collect<T>(GameObject go, bool includeInactive, List<T> list, bool first)
         {
@@ -165,13 +143,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default(T);
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-                if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
-            return list.ToArray();
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

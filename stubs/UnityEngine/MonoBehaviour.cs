@@ -34,8 +34,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => Coroutines.CancelInvoke(this, methodName);
         public bool IsInvoking() => Coroutines.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => Coroutines.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -21,8 +21,6 @@ namespace UnityEngine
             set { if (this is Component c) { if (!(c.m_GameObject is null)) c.m_GameObject.m_Name = value; } else m_Name = value; }
         }
 
-        public int GetInstanceID() => m_Id;
-
         internal static bool IsNull(Object o) => o is null || o.m_Destroyed;
         public static implicit operator bool(Object o) => !IsNull(o);
         public static bool operator ==(Object a, Object b)
@@ -73,7 +71,7 @@ namespace UnityEngine
             foreach (Object o in FindObjectsOfType(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type)
+        static Object[] FindObjectsOfType(Type type)
         {
             var list = new List<Object>();
             foreach (GameObject go in GameObject.s_All)
@@ -216,6 +214,7 @@ namespace UnityEngine
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             if (src is Transform st) ((Transform)dst).CopyLocal(st);
+            if (src is Behaviour sb) ((Behaviour)dst).m_Enabled = sb.m_Enabled;
             foreach (FieldInfo fi in Fields(src.GetType())) fi.SetValue(dst, CopyValue(fi.GetValue(src), map));
         }
 

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => (float)s_UnscaledDelta;
         public static float realtimeSinceStartup => (float)s_Realtime;
         public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoad);
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
         public static float timeScale
         {

@@ -66,7 +66,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo)
@@ -104,7 +103,7 @@ namespace UnityEngine
             if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return m_Children[index];
         }
-        public bool IsChildOf(Transform p)
+        internal bool IsChildOf(Transform p)
         {
             for (Transform t = this; !(t is null); t = t.m_Parent) if (ReferenceEquals(t, p)) return true;
             return false;
@@ -146,7 +145,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => m_Parent is null ? 0 : m_Parent.m_Children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent is null) return;
