@@ -11,6 +11,7 @@ public static class Fresh
         string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
+        Resources.RootPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         EnvironmentController.reset();
         UnityEngine.Random.InitState(0);
         return dir;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -99,5 +100,55 @@ public class RuleTests
 
         Assert.Equal(a, b);
         Assert.NotEqual(a, c);
+    }
+
+    [Fact]
+    public void AConfigValueHidesAPanelsPartWhateverTheCaseOfTheKey()
+    {
+        Fresh.Engine();
+        EnvironmentController.addEnvironmentValueForKey("Steam", "Marketplace");
+        var helper = new GameObject("Panels").AddComponent<PanelHelper>();
+        var panel = new GameObject("StorePanel");
+        panel.transform.SetParent(helper.transform);
+        panel.AddComponent<PanelMover>();
+        var badge = new GameObject("NotOnSteamBadge");
+        badge.transform.SetParent(panel.transform);
+        var rule = badge.AddComponent<SetActiveOnEnvironmentVar>();
+        rule.key = "marketplace"; rule.value = "STEAM"; rule.activeWhenFalse = true;
+        panel.SetActive(false);
+        helper.bootstrap();
+        Fresh.Frames(1);
+
+        helper.moveInPanelWithName("StorePanel", 0);
+        Fresh.Frames(30);
+
+        Assert.True(panel.activeInHierarchy);
+        Assert.False(badge.activeSelf);
+    }
+
+    [Fact]
+    public void DailyGiftAmountsFollowTheScriptedTableWeightsAndRepeatForTheSameDay()
+    {
+        string dir = Fresh.Engine();
+        EnvironmentController.addEnvironmentValueForKey("YES", "isPCversion");
+        new GameObject("missions").AddComponent<DailyMissionController>();
+        new GameObject("deterministic").AddComponent<DeterministicController>();
+        var loot = new GameObject("loot").AddComponent<LootDropTableController>();
+        Fresh.Frames(1);
+        loot.SendMessage("bootstrap");
+        File.WriteAllText(Path.Combine(dir, "gifts.txt"),
+            "lootTable\tdaily_gift_range\nlootEntry\tdaily_gift_range\t10-10\t1\nlootEntry\tdaily_gift_range\t50-50\t3\n");
+        Resources.RootPath = dir;
+        CommandDispatch.run("gifts");
+
+        var reward = new DailyReward { dayIndex = 13, coinAmount = 5 };
+        int fifties = 0;
+        for (int day = 0; day < 400; day++)
+        {
+            int coins = reward.tweakedCoinAmount("2026-" + day);
+            Assert.Equal(coins, reward.tweakedCoinAmount("2026-" + day));
+            if (coins == 50) fifties++; else Assert.Equal(10, coins);
+        }
+        Assert.InRange(fifties, 260, 340);
     }
 }
