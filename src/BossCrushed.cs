@@ -320,16 +320,15 @@ public class AchievementController : SingletonMono<AchievementController>
 
 	public void unlockAchievement(string econID, bool unlockInEconomyController = true)
 	{
-		if(!LeaderboardController.instance.leaderboardsAreAvailable())
-		{
-			return;
-		}
-
 		// Unlocking locally happens before the authentication check, so progress is kept and later
 		// pushed by the sync even when offline.
 		if(unlockInEconomyController)
 		{
 			EconomyController.unlockItem(econID);
+		}
+		if(!LeaderboardController.instance.leaderboardsAreAvailable())
+		{
+			return;
 		}
 		if(!Social.localUser.authenticated)
 		{ //If we're not authenticated, the leaderboard code will initialize achievements when it has connection
@@ -352,9 +351,7 @@ public class AchievementController : SingletonMono<AchievementController>
 		{
 			for (int lvl = 0; lvl < achievementGroups[g].levels.Count; lvl++)
 			{
-				// Passes the zero-based index here, whereas the sync passes lvl+1 for the same
-				// level.
-				if(achievementGroups[g].LevelUnlocked(lvl))
+				if(achievementGroups[g].LevelUnlocked(lvl+1))
 				{
 					sum += 1;
 				}

@@ -66,10 +66,9 @@ public virtual void reset()
 	isExploded = false;
 	needsCull = false;
 	
-	// This edits a copy of the position and never assigns it back, so the bullet's local z is left
-	// unchanged.
 	var position = bullet.transform.localPosition;
 	position.z = -0.1f;
+	bullet.transform.localPosition = position;
 	mover.restart();
 	
 	if (destructor != null)

@@ -53,8 +53,7 @@ public class BulletTowTruck: Bullet
 		}
 		myCollider.enabled = true;
 
-		// The range is fixed at 15 here rather than read from towRange.
-		var enemies = EnemyInfoController.instance.enemiesWithinRange(transform.position, 15f);
+		var enemies = EnemyInfoController.instance.enemiesWithinRange(transform.position, towRange);
 
 		if (enemies.Count == 0)
 		{

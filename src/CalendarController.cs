@@ -118,18 +118,11 @@ public class CalendarController
             daysInARow++;
 
             theDay--;
-            // Crossing New Year tries day 366 of the previous year, then falls back to 365 for
-            // non-leap years.
+            // Crossing New Year goes to the previous year's last day: 366 in leap years, else 365.
             if (theDay <= 0)
             {
                 theYear--;
-                theDay = 366;
-                didRegisterOnThisDay = didRegisterOnDay(theYear, theDay);
-                if (didRegisterOnThisDay == false)
-                {
-                    //if we havent registered on the 366th day
-                    theDay = 365;
-                }
+                theDay = System.DateTime.IsLeapYear(theYear) ? 366 : 365;
             }
             didRegisterOnThisDay = didRegisterOnDay(theYear, theDay);
         }

@@ -673,9 +673,8 @@ public class CarouselInputHandler : MonoBehaviour {
 			if(Mathf.Abs(xPosition)>0 && !wasTap &&
 				(VendingButtonController.carouselNavSelected ||
 				VendingButtonController.terrainNavSelected)){
-				// The power curve shapes magnitude, and Sin keeps the sign. Full deflection gives
-				// about 0.84, not 1.
-				xPosition = Mathf.Pow(Mathf.Abs(xPosition), stickPowerCurve) * Mathf.Sin(xPosition);
+				// The power curve shapes magnitude, and Sign keeps the sign.
+				xPosition = Mathf.Pow(Mathf.Abs(xPosition), stickPowerCurve) * Mathf.Sign(xPosition);
 				dragInertia = -xPosition * allowedSensitivity * Time.deltaTime;
 				shiftKids(dragInertia);
 			}else if(!touchIsDown && Mathf.Abs(dragInertia) > 0 && allowDrift){

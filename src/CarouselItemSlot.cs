@@ -57,9 +57,10 @@ public class CarouselItemSlot : MonoBehaviour
 
     private void Awake()
     {
-        if (killOnAndroid)
+        if (killOnAndroid && Application.platform == RuntimePlatform.Android)
         {
             UnityEngine.Object.DestroyImmediate(this.gameObject);
+            return;
         }
 
         // Gold variants keep the gold material set in attachHead, so the swapper's first material
@@ -512,6 +513,7 @@ public class CarouselItemSlot : MonoBehaviour
 
     public void UpdateHeadPackDisplay()
 	{
+		updateHeadDisplay();
 	}
 
     public void setInitialRotation()

@@ -72,7 +72,7 @@ public class CarouselShareButton : MonoBehaviour
     if (oneShot) return;
     oneShot = true;
     shareStart();
-    CharacterDetailController theController = FindObjectOfType<CharacterDetailController>();
+    UnlockDisplayController theController = FindObjectOfType<UnlockDisplayController>();
     theController.playButtonWasPressed();
   }
 

@@ -242,9 +242,7 @@ public class CharacterMeta
 
     public void addXP(int xpToAdd, bool applyDifficultyMultiplier = true)
     {
-        // The multiplier is applied only when applyDifficultyMultiplier is false, so the flag
-        // works the inverse of its name.
-        xpToAdd = (applyDifficultyMultiplier) ? xpToAdd : (int)((float)xpToAdd * DifficultyController.instance.experienceMultiplier());
+        xpToAdd = (applyDifficultyMultiplier) ? (int)((float)xpToAdd * DifficultyController.instance.experienceMultiplier()) : xpToAdd;
 
         xpThisRoundLevel += xpToAdd;
 

@@ -40,6 +40,7 @@ public class CharacterSelectionController : VendingItemController {
 
 		enableVendingController(false);
 		inputControl.gameObject.SetActive(false);
+		stateKey = "character selected";
 		string lastCharacter = EconomyController.playerStringForKey(stateKey, null);
 		if (lastCharacter == null) {
 			EconomyController.setPlayerStringForKey(stateKey, defaultItemKey);
@@ -252,8 +253,7 @@ public class CharacterSelectionController : VendingItemController {
 			return;
 		}
 
-		// This check uses the prefab name, while the earlier check uses itemIdKey.
-		if (EconomyController.itemIsUnlocked(packPrefab.name)) {
+		if (EconomyController.itemIsUnlocked(packPrefab.itemIdKey)) {
 			return;
 		}
 
@@ -305,6 +305,7 @@ public class CharacterSelectionController : VendingItemController {
 				group = GameObject.Instantiate(itemGroupPrefab).GetComponent<CarouselItemGroup>();
 				group.baseItemID = groupID;
 				itemGroups.Add(group);
+				allGroups.Add(group);
 				carouselSpacer.placeObject(group.gameObject);
 			}
 

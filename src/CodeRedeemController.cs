@@ -91,7 +91,7 @@ GameController.instance.showPanelWithName("darkDrop", 0f);
                 }
 
                 if (aCode.ContainsKey("adfree") && MathfExtensions.parseInt(aCode["adfree"].ToString()) == 1) {
-                    EconomyController.setPlayerStringForKey("playerHasPurchasedItem", "YES");
+                    EconomyController.setPlayerStringForKey("legacyadremoval", "YES");
                 }
                 
 
@@ -172,7 +172,7 @@ if (x.ContainsKey("errorMessage")) {
 
         float timeout = 30f;
 
-        while (timeout > 0 && !www.isDone && DeepLinkController.fitoutHasLoaded == false) {
+        while (timeout > 0 && (!www.isDone || DeepLinkController.fitoutHasLoaded == false)) {
 
             yield return new WaitForSeconds(0.5f);
             timeout -= 0.5f;

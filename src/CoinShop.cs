@@ -40,6 +40,7 @@ public class CoinShop : SingletonMono<CoinShop>, IVariableDefaultSelectable
    {
 		for(int i = 0; i < SKUs.Count; i++)
 		{
+			EconomyController.instance.addIAP("consumable", SKUs[i].name);
 			var entry = Instantiate(entryPrefab, entryParent, false);
 			entry.SetSKU(SKUs[i]);
 			entries.Add(entry);

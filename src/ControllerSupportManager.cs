@@ -323,6 +323,11 @@ public class ControllerSupportManager : SingletonMono<ControllerSupportManager> 
         if(binding as KeyBindingSource != null){
           Debug.Log("[CONTROLLER SUPPORT] Binding added... " + binding.DeviceName + ": " + binding.Name);
           Key newKey = (binding as KeyBindingSource).Control.GetInclude(0);
+          // The discrete fly action that shared the old key takes the new one too.
+          var oldKey = new KeyBindingSource(module.currentKeys[action]);
+          foreach(var discrete in new PlayerAction[]{ module.FlyDiscreteUp, module.FlyDiscreteDown, module.FlyDiscreteLeft, module.FlyDiscreteRight }){
+            if(discrete.HasBinding(oldKey)){ discrete.RemoveBinding(oldKey); discrete.AddBinding(binding); }
+          }
           // currentKeys and PlayerPrefs are updated together, so the saved key is reloaded as a
           // default binding by CreateWithDefaultBindings in the next session.
           module.currentKeys[action] = newKey;
@@ -417,7 +422,7 @@ public class ControllerSupportManager : SingletonMono<ControllerSupportManager> 
         // reversed and held reads as not pressed.
         case InputType.Controller    : return reverseFireGamepadButton != PlayerActions.Fire.IsPressed;
         case InputType.Keyboard      : return reverseFireKey != PlayerActions.Fire.IsPressed;
-        case InputType.MouseOrTouch  : return PlayerActions.Fire.WasPressed;
+        case InputType.MouseOrTouch  : return PlayerActions.Fire.IsPressed;
       }
       return false;
     }
@@ -428,7 +433,7 @@ public class ControllerSupportManager : SingletonMono<ControllerSupportManager> 
       switch(LastInputType){
         case InputType.Controller    : return (!reverseFireGamepadButton && PlayerActions.Fire.WasReleased) || (reverseFireGamepadButton && PlayerActions.Fire.WasPressed);
         case InputType.Keyboard      : return (!reverseFireKey && PlayerActions.Fire.WasReleased) || (reverseFireKey && PlayerActions.Fire.WasPressed);
-        case InputType.MouseOrTouch  : return PlayerActions.Fire.WasPressed;
+        case InputType.MouseOrTouch  : return PlayerActions.Fire.WasReleased;
       }
       return false;
     }

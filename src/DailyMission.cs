@@ -83,9 +83,9 @@ public class DailyMission {
 		var pilotFallbackSafetySet = ConfigurationController.instance.allPilotsAllVersions;
 		if (!allPilotIDs.Contains(pilot)) {
 			// Seeded by date so the same day always picks the same replacement pilot. The loop
-			// ends only when it draws an ID that is also in the ordered list.
+			// ends when it draws an ID that is also in the ordered list, or after 100 draws.
 			var fallbackSafetyRandom = DeterministicController.instance.InitializeRandomForKeyWithDate("pilotFallback", date);
-			while (!allPilotIDs.Contains(pilot)) {
+			for (int draws = 0; draws < 100 && pilotFallbackSafetySet.Count > 0 && !allPilotIDs.Contains(pilot); draws++) {
 				pilot = pilotFallbackSafetySet[fallbackSafetyRandom.Range(0, pilotFallbackSafetySet.Count)];
 			}
 		}
@@ -243,7 +243,7 @@ public class DailyMission {
 		get {
 			// Key includes the objective name, so the same date with another objective keeps a
 			// separate score.
-			return "DailyMissionCumulativeScore" + date.Year + "-" + date.Month + "-" + date.Day + "-" + objective.name;
+			return "DailyMissionCumulativeScoreProgress" + date.Year + "-" + date.Month + "-" + date.Day + "-" + objective.name;
 		}
 	}
 

@@ -31,8 +31,9 @@ public class DailyMissionsFitoutPanel : MonoBehaviour
       offlineDailyMissionButton();
     }
 
-    // The date is read even when the cloud time is not ready, and both labels show the same day.
-    string dateString = CloudTime.UtcTime().Day.ToString();
+    // The date is read even when the cloud time is not ready, and both labels show the same local
+    // day as the calendar.
+    string dateString = CloudTime.UtcTime().ToLocalTime().Day.ToString();
     dateText.text = dateTextOffline.text = dateString;
   }
 

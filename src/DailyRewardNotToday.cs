@@ -29,7 +29,7 @@ public class DailyRewardNotToday : MonoBehaviour
     else
     {
       cashPrizeObject.SetActive(true);
-      cashPrizeLabel.text = reward.tweakedCoinAmount(titleText).ToString();
+      cashPrizeLabel.text = reward.tweakedCoinAmount(dayIndex.ToString()).ToString();
     }
   }
 }

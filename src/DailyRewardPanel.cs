@@ -36,7 +36,7 @@ public class DailyRewardPanel : MonoBehaviour
 		else
 		{
 			todayCashButton.SetActive(true);
-			todayCashLabel.text = dayReward.tweakedCoinAmount(partialText).ToString();
+			todayCashLabel.text = dayReward.tweakedCoinAmount(totalDailyRewards.ToString()).ToString();
 		}
 		
 		// The following cards show the days after today, in order. With 3 rewards claimed,

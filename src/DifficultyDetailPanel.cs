@@ -26,14 +26,14 @@ public class DifficultyDetailPanel : SingletonMono<DifficultyDetailPanel>
 			icons[i].SetActive(i == (int)level);
 		}
 
-		// The buttons disable at the ends: level 0 has no previous and Expert has no next.
+		// The buttons disable at the ends: level 0 has no previous and Extreme has no next.
 		prevButton.interactable = displayedLevel > 0;
-		nextButton.interactable = displayedLevel < DifficultyLevel.Expert;
+		nextButton.interactable = displayedLevel < DifficultyLevel.Extreme;
 
 		var diffLevel = displayedLevel.ToString();
 
-		// The key is built from the enum name in upper case. For example, Expert gives
-		// "DIFFICULTY_LABEL_EXPERT".
+		// The key is built from the enum name in upper case. For example, Extreme gives
+		// "DIFFICULTY_LABEL_EXTREME".
 		difficultyNameLabel.text = LocalizationController.stringForKey(("DIFFICULTY_LABEL_" + diffLevel).ToUpper());
 		
 		var diffSettings = DifficultyController.instance.getDifficultySettings(diffLevel);

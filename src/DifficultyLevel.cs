@@ -4,6 +4,5 @@ public enum DifficultyLevel
     Easy = 0,
     Medium = 1,
     Hard = 2,
-    Extreme = 3,
-    Expert = 4
+    Extreme = 3
 }

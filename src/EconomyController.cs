@@ -137,6 +137,7 @@ public class EconomyController : MonoBehaviour {
         CommandDispatch.dispatcher.registerFunction("dailyReward", defineDailyReward);
 
         NotificationServer.instance.addObserver(gameObject, "GameShouldClearNotification", gameClearNotification);
+        NotificationServer.instance.addObserver(gameObject, "EnemyDidDieNotification", enemyDidDie);
 
 
         //this forces EnvironmentController to tell us to load the test prefs directory. Used for debugging
@@ -587,6 +588,9 @@ public class EconomyController : MonoBehaviour {
     }
 
     public static bool ballModeActive () {
+        if (UnityEngine.PlayerPrefs.GetInt("BallMode", 0) == 1) {
+            return true;
+        }
         string activeBoostID = EconomyController.playerStringForKey("slot item selected");
         if (activeBoostID == "item_mode_ball") {
             return true;
@@ -907,7 +911,7 @@ public class EconomyController : MonoBehaviour {
         string lastTimePopupShownString = EconomyController.playerStringForKey("last other platform popup");
         if (lastTimePopupShownString == null) { return new TimeSpan(); }
 
-        int popupDismissedTimes = playerIntForKey("OtherPlatformDismissed");
+        int popupDismissedTimes = playerIntForKey("OtherPlatformDismissed" + ConfigurationController.majorVersion());
         int intervalToshow = 0;
         int oneDay = 86400;
 

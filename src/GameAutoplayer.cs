@@ -553,7 +553,7 @@ public class GameAutoplayer : MonoBehaviour
 			hasRunConfig = true;
 		} else {
 			// we need to reset this value anyhow
-			EnvironmentController.addEnvironmentValueForKey ("YES", "autoplayer is active");
+			EnvironmentController.addEnvironmentValueForKey ("YES", "autoplay is active");
 		}
 		gameObject.SetActive (true);
 		// Gives the player one shield point so a demo run survives a hit; stopping resets it to
@@ -566,7 +566,7 @@ public class GameAutoplayer : MonoBehaviour
 	public void stopAutoplayerForAttractMode ()
 	{
 		MDebug.LogGreen ("[AUTOPLAYER] Stopping Autoplayer");
-		EnvironmentController.addEnvironmentValueForKey ("NO", "autoplayer is active");
+		EnvironmentController.addEnvironmentValueForKey ("NO", "autoplay is active");
 		StopAllCoroutines ();
 		fingerUp ();
 		gameObject.SetActive (false);

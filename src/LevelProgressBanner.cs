@@ -43,6 +43,15 @@ public class LevelProgressBanner : MonoBehaviour
         {
             totalXP = SingletonMono<VerticalProgressionController>.instance.xpRequirement(currentCharacter.level);
 
+            // Only on first show are dots gathered and XP taken from the pilot. Later shows
+            // continue from the XP the last animation ended on.
+            if (!didStart)
+            {
+                gatherDots();
+                currentXP = currentCharacter.xp;
+                didStart = true;
+            }
+
             // Level-up is predicted from the XP shown so far plus this round's XP reaching the
             // requirement.
             if (currentXP + currentCharacter.xpThisRoundLevel >= totalXP)
@@ -52,15 +61,6 @@ public class LevelProgressBanner : MonoBehaviour
             else
             {
                 willLevelUp = false;
-            }
-
-            // Only on first show are dots gathered and XP taken from the pilot. Later shows
-            // continue from the XP the last animation ended on.
-            if (!didStart)
-            {
-                gatherDots();
-                currentXP = currentCharacter.xp;
-                didStart = true;
             }
         }
     }

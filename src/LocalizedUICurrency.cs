@@ -12,9 +12,7 @@ public class LocalizedUICurrency:MonoBehaviour
 			myText = GetComponent<Text> ();
 		}
 
-        // Listens for "LanguageDidChangeNotification", while loadLanguage posts
-        // "LanguageDidChange".
-        NotificationServer.instance.addObserver(this.gameObject, "LanguageDidChangeNotification", updateText);
+        NotificationServer.instance.addObserver(this.gameObject, "LanguageDidChange", updateText);
         updateText (null);
 	}
 

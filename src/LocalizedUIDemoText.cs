@@ -76,11 +76,9 @@ public class LocalizedUIDemoText : MonoBehaviour
 
                         int startIndex2 = myText.cachedTextGenerator.lines[i].startCharIdx;
 
-                        // Without the Mathf.Max clamp used in LocalizedUIText, a negative length
-                        // here throws ArgumentOutOfRangeException.
-                        MDebug.Log("GENERATOR1: " + original.Substring(startIndex2, startIndex - startIndex2));
+                        MDebug.Log("GENERATOR1: " + original.Substring(startIndex2, Mathf.Max(startIndex - startIndex2, 0)));
 
-                        sb.Append(original.Substring(startIndex2, startIndex - startIndex2));
+                        sb.Append(original.Substring(startIndex2, Mathf.Max(startIndex - startIndex2, 0)));
 
                         if (i > 0)
                         {

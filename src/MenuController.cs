@@ -413,7 +413,7 @@ public class MenuController : MonoBehaviour {
 
 	/// <summary>
 	/// Runs after a delay so the banners have begun showing and the current panel navigation
-	/// exists; only the first three panels in the list are scanned for buttons.
+	/// exists; every panel in the list is scanned for a button.
 	/// </summary>
 	public void SetContinueBannerNavigation(List<string> panelList, float delay) {
 		this.playAfterDelay(delay, () => {
@@ -427,7 +427,7 @@ public class MenuController : MonoBehaviour {
 
 			List<Selectable> bannerButtonList = new List<Selectable>();
 
-			for (int i = 0; i < panelList.Count && i < 3; i++) {
+			for (int i = 0; i < panelList.Count; i++) {
 				// panelWithName can return null (setPanelSticky checks for it), and
 				// GetComponentInChildren on a null mover here would throw.
 				PanelMover thePanelMover = GameController.instance.interfacePanels.panelWithName(panelList[i]);
@@ -585,16 +585,12 @@ public class MenuController : MonoBehaviour {
 
 			BonusCoinExploder bonusExplode = FindObjectOfType<BonusCoinExploder>();
 			
-			string daysOfDailyRewards = LocalizationController.stringForKey ("CNY2017_DAILYREWARD_DAYS");
-			
-			// By here the activation has raised the count, so one is subtracted to show the days
-			// before today.
+			// By here the activation has raised the count, so one is subtracted to seed with the
+			// same day number as the reward panel.
 			int daysCount = EconomyController.playerTotalDailyRewards() - 1;
 			
-			daysOfDailyRewards = daysOfDailyRewards.Replace ("<1>", daysCount.ToString());
-			
 			if(bonusExplode != null)
-				bonusExplode.explodeCoinsWithAmountDisplayAndContinue(todaysReward.tweakedCoinAmount(daysOfDailyRewards));
+				bonusExplode.explodeCoinsWithAmountDisplayAndContinue(todaysReward.tweakedCoinAmount(daysCount.ToString()));
 		}
 	}
 
@@ -1528,9 +1524,9 @@ public class MenuController : MonoBehaviour {
 	}
 
 	public void continueWithCoins(){
-		// The price is worked out again at press time from the current score, and the wallet is
-		// debited by that amount with no new affordability check here.
-		int contCoins = calculateContinueCoins();
+		// The price is worked out again at press time from the current score (free in the tutorial,
+		// as showContinue offers it), and the wallet is debited with no new affordability check here.
+		int contCoins = GameController.instance.shouldShowTutorial() ? 0 : calculateContinueCoins();
 		EconomyController.incrementContinuesPurchasedPerSession();
 		EconomyController.incrementWallet(-contCoins);
 		
@@ -1585,7 +1581,6 @@ public class MenuController : MonoBehaviour {
 		hideDailyMissionContinue();
 		if(EnvironmentController.boolForKey("developmentBuild"))
 			DebugStatusController.pushConsoleLine("[PLAYER] Continue with coins");
-		GameController.instance.startContinue();
 		// false marks this as a coin continue; the ad completion passes true.
 		GameController.instance.startContinueDailyMission(false);
 		
@@ -1837,7 +1832,7 @@ public class MenuController : MonoBehaviour {
 		}
 		Application.OpenURL(ratingurl);
 		Debug.Log("HEY WE SHOULD BE RATING US");
-		EconomyController.setPlayerStringForKey("player_has_rated", "YES");
+		EconomyController.setPlayerStringForKey("player_has_rated"+ConfigurationController.majorVersion(), "YES");
 		
 	}
 	

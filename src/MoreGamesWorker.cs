@@ -112,12 +112,12 @@ public class MoreGamesWorker {
 		// run counts only after discoverOrDownloadFile has seen it.
 		if (localFileState.ContainsKey(fileName) && localFileState[fileName] == FileState.OnDisk) {
 			WWW www = new WWW(fileUri);
-			float timer = Time.time + 5f;
+			float timer = Time.realtimeSinceStartup + 5f;
 			if (verboseDebugLogging) {
 				MDebug.Log(fileUri);
 			}
 
-			while (!www.isDone && timer > Time.time){}
+			while (!www.isDone && timer > Time.realtimeSinceStartup){}
 
 			if (verboseDebugLogging) {
 				MDebug.Log("www.isDone: " + www.isDone);

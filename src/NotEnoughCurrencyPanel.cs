@@ -31,7 +31,7 @@ public class NotEnoughCurrencyPanel : MonoBehaviour
 
 	public void checkPurchasableCurrency()
 	{
-		// Related panels are hidden before the ticket shop opens, so the shop is not covered.
+		// Related panels are hidden before the shop opens, so the shop is not covered.
 		if(isGoldenTickets)
 		{
 			hidePanel();
@@ -40,6 +40,7 @@ public class NotEnoughCurrencyPanel : MonoBehaviour
 		else
 		{
 			hidePanel();
+			SingletonMono<CoinShop>.instance.Show();
 		}
 	}
 

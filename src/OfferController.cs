@@ -92,9 +92,7 @@ public class OfferController : MonoBehaviour
 		
 		for (int i = 0; i < offersToDeregister.Count; i++)
 		{
-			// Queued deregistrations only take offersToShow entries out; allOffers keeps them, so
-			// the offers are still reset each round.
-			offersToShow.Remove(offersToDeregister[i]);
+			allOffers.Remove(offersToDeregister[i]);
 		}
 		
 		offersToDeregister.Clear();

@@ -29,7 +29,7 @@ public class SetUiToRandomPosition : MonoBehaviour {
         rt.localScale = ns;
 
         Vector3 np = op;
-        op.x = rt.offsetMin.x + (rt.offsetMax.x - rt.offsetMin.x) * Random.value;
+        np.x = rt.offsetMin.x + (rt.offsetMax.x - rt.offsetMin.x) * Random.value;
         rt.localPosition = np;
 
     }

@@ -419,6 +419,7 @@ public class VendingItemController : MonoBehaviour {
 		{
 			activateCoinButton ();
 		}
+		showWinAPrizeInCarouselButton();
 
 		if (prizeArrow) {
 			prizeArrow.SetActive(false);
@@ -763,10 +764,9 @@ public class VendingItemController : MonoBehaviour {
 
 	public virtual void unlockItem(PilotVariant variant = PilotVariant.Normal, bool unique = false) {
 		string unlockKey = string.Empty;
-		// prepickedUnlockKey is never cleared here, so every later unlockItem reuses the same key
-		// until prepickUnlockForPrizeMachine runs again.
 		if (prepickedUnlockKey != null) {
 			unlockKey = prepickedUnlockKey;
+			prepickedUnlockKey = null;
 			MDebug.Log("UNLOCKING PREPICKED ITEM: " + unlockKey);
 		}		else {
 			int unlockedCount = 0;
@@ -1041,6 +1041,11 @@ public class VendingItemController : MonoBehaviour {
 				coinBoxActive = true;
 				EconomyController.setPlayerStringForKey("coinMachineIsAvailable", "true");
 			}
+		}
+		// The carousel's coin or ticket machine button shows only once that machine is open.
+		if (currentSelection != null && coinButton != null && ticketButton != null) {
+			coinButton.SetActive(coinBoxActive && !currentSelection.isGoldVariant);
+			ticketButton.SetActive(ticketBoxActive && currentSelection.isGoldVariant);
 		}
 	}
 

@@ -30,10 +30,10 @@ public class WhatsNewController : MonoBehaviour {
 
         if (newSinceLastTime) {
             SingletonMono<WhatsNewPanel>.instance.Update();
-            // The version is saved only when the delayed panel shows, so leaving within that
-            // second means it appears next time too.
+            // The version is marked at once, so the fitout's second notification does not schedule
+            // the panel again; it is written to disk only when the delayed panel shows.
+            EconomyController.setPlayerStringForKey("lastWhatsNewVersion", currentVersionString);
             AnimationHelper.playAfterDelay(this, 1f, () => {
-                EconomyController.setPlayerStringForKey("lastWhatsNewVersion", currentVersionString);
                 GameController.instance.showPanelWithName("WhatsNewPanel", 0.1f);
                 EconomyController.instance.saveLocalEconomicState();
             });

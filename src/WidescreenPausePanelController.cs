@@ -35,7 +35,7 @@ public class WidescreenPausePanelController : MonoBehaviour
         // A pending restore from an earlier panel is cancelled so it cannot bring the frame back
         // under this overlay.
         if (resetRoutine != null)
-            StopCoroutine(resetRoutine);
+            GameController.instance.StopCoroutine(resetRoutine);
         resetRoutine = null;
 
         GetComponent<RawImage>().color = Color.clear;
