@@ -17,25 +17,33 @@ namespace Host
         public bool Finished { get; private set; }
         Vector2 touchPosition;
 
-        // Flags: -Flag value (build-time flags, as BuildTimeConfig reads them), --data DIR, --language NAME,
-        // --desktop (the desktop player), and a file of commands as the last plain argument.
+        // Flags: -Flag value (build-time flags into BuildTimeConfig.flags, e.g. -ispaxdemo YES), --data DIR (default
+        // ./userdata), --language NAME, --desktop (the desktop player and build), and a file of commands as the last plain argument.
         public GameHost(string[] args, out string scriptPath)
         {
             scriptPath = null;
             string dataPath = "userdata";
-            var flags = new List<KeyValuePair<string, string>>();
+            bool desktop = false;
+            BuildTimeConfig.flags.Clear();
             for (int i = 0; i < args.Length; i++)
             {
                 string a = args[i];
                 if (a == "--data") dataPath = args[++i];
                 else if (a == "--language") Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
-                else if (a == "--desktop") { Application.platform = RuntimePlatform.LinuxPlayer; Application.isMobilePlatform = false; }
-                else if (a.StartsWith("-") && i + 1 < args.Length) flags.Add(new KeyValuePair<string, string>(a, args[++i]));
+                else if (a == "--desktop") desktop = true;
+                else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;
+            }
+            if (desktop)
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+                Application.isMobilePlatform = false;
+                if (!BuildTimeConfig.flags.ContainsKey("-isPCversion")) BuildTimeConfig.flags["-isPCversion"] = "YES";
             }
             Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = Path.GetFullPath(dataPath);
-            Scenes.Register(flags);
+            UnityEngine.Random.InitState(0);
+            Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         }
 
@@ -97,7 +105,7 @@ namespace Host
             return "";
         }
 
-        // The panels shown (active panel roots, by their PanelMover), with their visible texts and buttons.
+        // The panels shown (active panel roots, by their PanelMover), with their visible texts and buttons, and the pilot on the craft.
         public string ShowScreen()
         {
             var sb = new StringBuilder();
@@ -111,6 +119,10 @@ namespace Host
                     if (button.GetComponentInParent<PanelMover>() == panel)
                         sb.Append("  button: ").Append(button.name).Append(button.interactable ? "" : " (off)").Append('\n');
             }
+            var player = Object.FindObjectOfType<PlayerController>();
+            if (player != null && player.headMount != null)
+                foreach (Transform head in player.headMount)
+                    if (head.gameObject.activeSelf) sb.Append("[Player]\n  pilot: ").Append(head.name.Replace("(Clone)", "")).Append('\n');
             return sb.ToString();
         }
 

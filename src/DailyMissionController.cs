@@ -62,6 +62,7 @@ public class DailyMissionController : SingletonMono<DailyMissionController> {
 	#region Bootstrap
 	public void bootstrap() {
 		MDebug.Log("DailyMissionController starting up...");
+		CommandDispatch.dispatcher.registerFunction("AddDailyMission", AddDailyMission);
 		NotificationServer.instance.addObserver(gameObject, "ObjectiveWasCompleted", CompleteObjective);
 		NotificationServer.instance.addObserver(gameObject, "ShowFitoutDidCompleteNotification", OnFitoutScreen);
 		NotificationServer.instance.addObserver(gameObject, "GameShouldLoadNotification", OnFitoutScreen);

@@ -34,6 +34,7 @@ public class DifficultyController : MonoBehaviour
 		// Restores the saved level only; explosion detail is not adjusted here, only in
 		// changeDifficulty.
 		loadCurrentDifficulty ();
+		CommandDispatch.dispatcher.registerFunction ("loadDifficultySettings", loadDifficultySettings);
 	}
 
 	/// <summary>

@@ -22,3 +22,36 @@ public static class Fresh
         for (int i = 0; i < n; i++) EngineLoop.Step();
     }
 }
+
+// The game started the way the host starts it, on a save folder.
+public static class Play
+{
+    public static Host.GameHost Start(string dataDir, params string[] flags)
+    {
+        EngineLoop.Reset();
+        var args = new System.Collections.Generic.List<string> { "--data", dataDir };
+        args.AddRange(flags);
+        return new Host.GameHost(args.ToArray(), out _);
+    }
+
+    // A whole run of the host program in its own process (a restart starts afresh), fed typed commands.
+    public static string Run(string dataDir, string commands, params string[] flags)
+    {
+        var start = new System.Diagnostics.ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            WorkingDirectory = System.AppContext.BaseDirectory,
+        };
+        start.ArgumentList.Add(typeof(Host.GameHost).Assembly.Location);
+        start.ArgumentList.Add("--data");
+        start.ArgumentList.Add(dataDir);
+        foreach (var flag in flags) start.ArgumentList.Add(flag);
+        using var process = System.Diagnostics.Process.Start(start);
+        process.StandardInput.Write(commands + "\nquit\n");
+        process.StandardInput.Close();
+        var errors = process.StandardError.ReadToEndAsync();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+}

@@ -1,0 +1,347 @@
+// The main scene's interface: the canvas with MenuController and PanelHelper, the panels the code moves by name,
+// and their buttons, each wired to the handler its name implies.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class ScenePanels
+    {
+        public static CoinShop coinShop;
+        public static GoldenTicketShop ticketShop;
+        public static Cockpit cockpit;
+        public static readonly List<OfferPanel> offers = new List<OfferPanel>();
+
+        static Transform canvas, prefabs;
+        static readonly Dictionary<string, PanelMover> panels = new Dictionary<string, PanelMover>();
+
+        static PanelMover P(string name, string textKey = null)
+        {
+            PanelMover p;
+            if (panels.TryGetValue(name, out p)) return p;
+            p = Kit.Panel(canvas, name);
+            panels[name] = p;
+            if (textKey != null) Kit.Localized(p.transform, "Title", textKey);
+            return p;
+        }
+
+        static Button B(PanelMover panel, string name, UnityAction action, string labelKey = null)
+        {
+            var b = Kit.Btn(panel.transform, name, action);
+            if (labelKey != null) Kit.Localized(b.transform, "Label", labelKey);
+            return b;
+        }
+
+        // A button that posts a notification (DecoupledButtonClickEvent), as the continue banners do.
+        static void Notifier(PanelMover panel, string name, string notification, string labelKey)
+        {
+            var b = B(panel, name, null, labelKey);
+            b.gameObject.AddComponent<DecoupledButtonClickEvent>().notification = notification;
+        }
+
+        public static GameObject Build(GameController gc, PlayerController player, CharacterSelectionController carousel, Transform prefabRoot)
+        {
+            prefabs = prefabRoot;
+            panels.Clear();
+            offers.Clear();
+            var root = Kit.Ui("Canvas", null);
+            canvas = root.transform;
+            var rect = (RectTransform)canvas;
+            rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
+            root.AddComponent<GraphicRaycaster>();
+            var helper = root.AddComponent<PanelHelper>();
+            var menu = root.AddComponent<MenuController>();
+            gc.menuController = menu;
+            gc.interfacePanels = helper;
+            gc.gameUIRect = rect;
+            var demo = Kit.Ui("DemoAnnounce", canvas);
+            var demoText = Kit.Label(demo.transform, "DemoText");
+            demo.AddComponent<DemoAnnouncementController>().text = demoText.gameObject.AddComponent<LocalizedUIDemoText>();
+            demoText.GetComponent<LocalizedUIDemoText>().key = "DEMO_VERSION";
+            menu.demoAnnounce = demo;
+            var worldUI = Kit.Ui("WorldUI", canvas);
+            ((RectTransform)worldUI.transform).sizeDelta = rect.sizeDelta;
+            worldUI.AddComponent<WorldUIParker>();
+            gc.earnedCoinsText = Kit.Label(canvas, "EarnedCoinsText");
+            var logo = Kit.MakeUi<LogoMover>("LogoMover", canvas);
+            logo.logo = Kit.MakeUi<Image>("Logo", logo.transform).transform;
+            logo.backdrop = Kit.MakeUi<Image>("LogoBackdrop", canvas);
+            gc.logoMover = logo;
+
+            Boot(gc);
+            Hangar(gc, menu, carousel);
+            Round(gc, menu, player);
+            GameOver(gc, menu);
+            Options(gc, menu);
+            Shops(gc, menu);
+            BackButtons(gc, menu, carousel);
+            Plain();
+            return root;
+        }
+
+        static void Boot(GameController gc)
+        {
+            P("PregameLoadScreen", "game title");
+            P("DevBuildPanel");
+        }
+
+        static void Hangar(GameController gc, MenuController menu, CharacterSelectionController carousel)
+        {
+            var top = P("FitoutTopButtons");
+            B(top, "options", menu.showOptionsFromFitout, "OPTIONS");
+            B(top, "scoresactive", menu.showInGameLeaderboard, "LEADERBOARD");
+            B(top, "AchievementsOSButton", menu.showAchievements, "ACHIEVEMENTS");
+
+            var middle = P("FitoutMiddleButtons");
+            B(middle, "PilotButton", carousel.showButtonWasPressed, "PILOTS");
+            B(middle, "DailyMissionsButton", menu.showDailyMissions, "DAILY_MISSIONS");
+            B(middle, "FreeGiftButton", menu.showFreeGift, "FREE_GIFT");
+
+            var bottom = P("FitoutBottomButtons");
+            var buttons = bottom.gameObject.AddComponent<FitoutPanelBottomButtons>();
+            B(bottom, "PlayButton", buttons.PlayButtonWasPressed, "PLAY");
+            B(bottom, "CoinMachineButton", menu.showCoinMachineFromFitout, "WIN_A_PRIZE");
+            buttons.ticketMachineButton = B(bottom, "TicketMachineButton", menu.showTicketMachineFromFitout, "TICKET_SHOP").gameObject;
+            buttons.ticketMachineButtonPlaceholder = Kit.Ui("TicketMachinePlaceholder", bottom.transform);
+            buttons.achievementsButton = B(bottom, "AchievementsButton", menu.showAchievements, "ACHIEVEMENTS").gameObject;
+            buttons.achievementsButtonPlaceholder = Kit.Ui("AchievementsPlaceholder", bottom.transform);
+
+            P("TopScorePanel");
+            var whatsNew = P("WhatsNewPanel");
+            var news = whatsNew.gameObject.AddComponent<WhatsNewPanel>();
+            news.image = Kit.MakeUi<Image>("Picture", whatsNew.transform);
+            news.text = Kit.Localized(whatsNew.transform, "Text", "whats_new_31");
+            B(whatsNew, "backbutton", menu.backFromWhatsNew, "CLOSE");
+            P("FingerAnimation").gameObject.AddComponent<FingerAnimator>();
+        }
+
+        static void Round(GameController gc, MenuController menu, PlayerController player)
+        {
+            var touch = P("GameTouchControlPanel");
+            touch.willMoveInNotification = "GameTouchInputWillMoveInNotification";
+            touch.willMoveOutNotification = "GameTouchInputWillMoveOutNotification";
+            ((RectTransform)touch.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            touch.gameObject.AddComponent<Image>();
+            touch.gameObject.AddComponent<UIEventCollector>();
+            touch.sticky = false;
+
+            B(P("PauseButtonPanel"), "PauseButton", menu.pauseGame);
+            var paused = P("PausedGamePanel", "PAUSED");
+            B(paused, "ResumeButton", menu.unpauseGame, "CONTINUE");
+            B(paused, "EndGameButton", menu.endGameFromPause, "QUIT_CONFIRM");
+            B(paused, "options", menu.showOptions, "OPTIONS");
+            P("ThreeTwoOneCountdown");
+            P("CoinsPanel");
+            P("TicketsPanel");
+            P("ScorePanel");
+            P("QuestProgressBanner");
+            P("ObjectiveScorePanel");
+            P("BossHealthBanner").gameObject.AddComponent<BossHealthBanner>();
+            var intro = P("TutorialInputIntroPanel", "TUTORIAL_MOVE");
+            Kit.Localized(intro.transform, "Shoot", "TUTORIAL_SHOOT");
+            B(intro, "dismiss button", gc.hideTutorialInputIntro, "CONTINUE");
+            P("PinkBackdrop");
+
+            var cont = P("ContinueBanner", "CONTINUE");
+            Notifier(cont, "dismiss button", "DoNotContinuePressedNotification", "NO_THANKS");
+            var noTouch = P("ContinueBannerNoTouch", "CONTINUE_FOR_FREE");
+            Notifier(noTouch, "ContinueButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
+            Notifier(P("ContinueBannerCoins"), "ContinueWithCoinsButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
+            Notifier(P("ContinueBannerAd"), "ContinueWithAdButton", "ContinueWithAdPressedNotification", "EARN_COINS");
+            P("ContinueBannerThermometer").gameObject.AddComponent<ContinuePanelThermometer>();
+            var mission = P("DailyMissionsContinueBanner", "CONTINUE");
+            Notifier(mission, "dismiss button", "DailyMissionDoNotContinuePressedNotification", "NO_THANKS");
+            Notifier(P("ContinueBannerDailyMissionsCoins"), "ContinueWithCoinsButton", "DailyMissionContinueWithCoinsPressedNotification", "CONTINUE");
+            Notifier(P("ContinueBannerDailyMissionAd"), "ContinueWithAdButton", "DailyMissionContinueWithAdPressedNotification", "EARN_COINS");
+            P("DailyMissionContinueBannerThermometer").gameObject.AddComponent<ContinuePanelThermometer>();
+        }
+
+        static void GameOver(GameController gc, MenuController menu)
+        {
+            var over = P("GameOverMenu", "GAME_OVER");
+            B(over, "Restart", menu.restartGame, "RESTART");
+            B(over, "options", menu.showOptions, "OPTIONS");
+            B(over, "share", menu.shareButtonWasPressed, "SHARE");
+            B(over, "scoresinactive", menu.showInGameLeaderboardFromGameOver, "LEADERBOARD");
+            P("HighScoreBanner", "HIGH_SCORE");
+            P("GoodScoreBanner", "GOOD_SCORE");
+            var mystery = P("MysteryBoxBanner", "MYSTERY_BOX");
+            B(mystery, "BuyPrize", menu.purchaseMysteryWasBoxPressed, "WIN_A_PRIZE");
+            B(P("GameOverEarnCoins"), "EarnCoinsButton", menu.gameOverEarnWasPressed, "EARN_COINS");
+            B(P("GameOverRemoveAds"), "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
+            B(P("SkipDeathPhoto"), "skip", menu.restartGame, "SKIP");
+            B(P("SkipDeathPhotoHighScore"), "skip", menu.restartGame, "SKIP");
+            var gift = P("FreeGiftButtons", "FREE_GIFT");
+            B(gift, "ClaimButton", menu.claimFreeGift, "YES");
+            B(gift, "ContinueButton", menu.continueFromFreeGift, "CONTINUE");
+            B(P("DailyRewardButtons", "DAILY_REWARD"), "ClaimButton", menu.claimDailyReward, "YES");
+            var other = P("PlayOnOtherPlatformPanel");
+            B(other, "PlayOnGooglePlayButton", () => menu.playOnGooglePlayWasPressed());
+            B(other, "PlayOnIOSButton", () => menu.playOnIOSWasPressed());
+            B(other, "PlayOnSteamButton", () => menu.playOnSteamWasPressed());
+            B(other, "dismiss button", menu.backFromOtherPlatformPanel, "NO_THANKS");
+            var latest = P("LatestThingPanel");
+            B(latest, "LatestThingButton", () => menu.latestThingOfferWasPressed(), "YES");
+            B(latest, "dismiss button", menu.backFromLatestThingPanel, "NO_THANKS");
+            var vote = P("VoteYes");
+            B(vote, "RateUsButton", menu.rateUsOnAppStoreWasPressed, "RATE_US");
+            B(vote, "dismiss button", menu.backFromVoteYesPopup, "NO_THANKS");
+            B(P("TellYourFriends"), "share", menu.shareWithFriendsPressed, "SHARE");
+            var adFree = P("REMOVE_ADS");
+            B(adFree, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
+            B(adFree, "dismiss button", menu.backFromAdFreePopup, "NO_THANKS");
+            B(P("KeyboardControls"), "backbutton", menu.backFromKeyboardControls, "BACK");
+            var quit = P("QuitPanel", "QUIT_CONFIRM");
+            B(quit, "YesButton", menu.exitButtonWasPressed, "YES");
+            B(quit, "NoButton", () => gc.hidePanelWithName("QuitPanel"), "NO");
+        }
+
+        static void Options(GameController gc, MenuController menu)
+        {
+            var o = P("OptionsPanel", "OPTIONS");
+            menu.soundIsOnButton = B(o, "SoundOnButton", menu.turnSoundOffWasPressed).gameObject;
+            menu.soundIsOffButton = B(o, "SoundOffButton", menu.turnSoundOnWasPressed).gameObject;
+            menu.shakeIsOnButton = B(o, "ShakeOnButton", menu.turnShakeOffWasPressed).gameObject;
+            menu.shakeIsOffButton = B(o, "ShakeOffButton", menu.turnShakeOnWasPressed).gameObject;
+            menu.goldModeIsOnButton = B(o, "GoldModeOnButton", menu.turnGoldModeOffWasPressed).gameObject;
+            menu.goldModeIsOffButton = B(o, "GoldModeOffButton", menu.turnGoldModeOnWasPressed).gameObject;
+            menu.changeToDirectButton = B(o, "DirectControlButton", menu.changeToDirectControlWasPressed).gameObject;
+            menu.changeToRelativeButton = B(o, "RelativeControlButton", menu.changeToRelativeControlWasPressed).gameObject;
+            menu.explosionQualityHighButton = B(o, "ExplosionsHighButton", menu.turnExplosionsToHigh).gameObject;
+            menu.explosionQualityMedButton = B(o, "ExplosionsMediumButton", menu.turnExplosionsToMedium).gameObject;
+            menu.explosionQualityLowButton = B(o, "ExplosionsLowButton", menu.turnExplosionsToLow).gameObject;
+            menu.explosionQualityOffButton = B(o, "ExplosionsOffButton", menu.turnExplosionsOff).gameObject;
+            B(o, "LanguageButton", menu.showLanguages, "LANGUAGE");
+            B(o, "DifficultyButton", menu.showDifficulties, "DIFFICULTY");
+            B(o, "CreditsButton", menu.showCredits, "CREDITS");
+            B(o, "RestorePurchasesButton", menu.restorePurchasesWasPressed, "RESTORE_PURCHASES");
+            menu.removeAdsBanner = B(o, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS").gameObject;
+            B(o, "ReplayTutorialButton", menu.replayTutorialWasPressed);
+            B(o, "FireModeButton", menu.showFireModes);
+            B(o, "KeyboardControlsButton", menu.showKeyboardControls);
+            B(o, "VideoOptionsButton", menu.showVideoOptions);
+            B(o, "SupportDataButton", menu.showSupportDataPanel);
+            menu.quitButton = B(o, "QuitButton", () => gc.showPanelWithName("QuitPanel", 0f)).gameObject;
+            B(P("DifficultyPanel", "DIFFICULTY"), "DifficultyInfoButton", () => gc.showPanelWithName("DifficultyInfoPanel", 0f));
+            P("LanguagesPanel", "LANGUAGE");
+            P("CreditsPanel", "CREDITS");
+            var ads = P("ClearAdCacheConfirmationPanel");
+            B(ads, "YesButton", gc.clearAdCache, "YES");
+            B(ads, "NoButton", menu.hideAdCacheConfirmation, "NO");
+        }
+
+        static void Shops(GameController gc, MenuController menu)
+        {
+            var coins = P("CoinShop", "COIN_SHOP");
+            coinShop = coins.gameObject.AddComponent<CoinShop>();
+            coinShop.entryParent = Kit.Ui("Entries", coins.transform).transform;
+            coinShop.entryPrefab = Entry("CoinShopEntry");
+            coinShop.SKUs = new List<ShopSKU> { Sku("coinpack_small", "coin", 1000), Sku("coinpack_large", "coin", 5000) };
+            B(P("CoinShopTitle"), "CoinShopBack", () => { gc.hidePanelWithName("CoinShop"); gc.hidePanelWithName("CoinShopTitle"); }, "BACK");
+            var tickets = P("GoldenTicketShop", "TICKET_SHOP");
+            ticketShop = tickets.gameObject.AddComponent<GoldenTicketShop>();
+            ticketShop.entryParent = Kit.Ui("Entries", tickets.transform).transform;
+            ticketShop.entryPrefab = Entry("TicketShopEntry");
+            ticketShop.SKUs = new List<ShopSKU> { Sku("ticketpack_small", "goldenTicket", 10), Sku("ticketpack_large", "goldenTicket", 50) };
+            B(tickets, "TicketShopBackButton", () => gc.hidePanelWithName("GoldenTicketShop"), "BACK");
+
+            var cockpitPanel = P("Cockpit");
+            cockpit = cockpitPanel.gameObject.AddComponent<Cockpit>();
+        }
+
+        static ShopEntry Entry(string name)
+        {
+            var entry = Kit.MakeUi<ShopEntry>(name, prefabs);
+            entry.button = Kit.Btn(entry.transform, "BuyButton", null);
+            entry.amountLabel = Kit.Label(entry.transform, "Amount");
+            entry.priceLabel = Kit.Label(entry.transform, "Price");
+            return entry;
+        }
+
+        static ShopSKU Sku(string id, string item, int count)
+        {
+            var sku = ScriptableObject.CreateInstance<ShopSKU>();
+            sku.name = id;
+            sku.items.Add(new ShopSKU.Item { itemID = item, count = count });
+            return sku;
+        }
+
+        static void BackButtons(GameController gc, MenuController menu, CharacterSelectionController carousel)
+        {
+            var backs = new Dictionary<string, UnityAction>
+            {
+                { "AchievementsBackButton", menu.backFromAchievenents },
+                { "CharacterSelectBackButton", carousel.backButtonWasPressed },
+                { "CreditsBackButton", menu.backFromCredits },
+                { "CreditsBackButtonToFitout", menu.backFromCredits },
+                { "DailyMissionDetailBackButton", menu.backFromDailyMissionsDetail },
+                { "DailyMissionsBackButton", menu.backFromDailyMissions },
+                { "DebugFurtherOptionsBackButton", menu.backFromFurtherDevOptions },
+                { "DebugOptionsBackButton", menu.backFromDevOptions },
+                { "DifficultyBackButton", menu.backFromDifficulty },
+                { "DifficultyDetailBackButton", menu.backFromDifficultyDetail },
+                { "DifficultyFromGameOverBackButton", menu.backFromGameOverDifficulty },
+                { "FireModeBackButton", menu.backFromOptions },
+                { "FreeGiftBackButton", menu.backFromFreeGift },
+                { "LanguageBackButton", menu.backFromLanguages },
+                { "LeaderboardBackButton", menu.backFromLeaderboard },
+                { "LeaderboardFromGameOverBackButton", menu.backToGameOverFromLeaderboard },
+                { "OptionsBackButton", menu.backFromOptions },
+                { "OptionsBackButtonToFitout", menu.backToFitoutFromOptions },
+                { "PrizeBackButton", menu.backFromPrizes },
+                { "WinAPrizeBackButton", menu.backFromWinAPrize },
+                { "WinAPrizeBackButtonToFitout", menu.backToFitoutFromWinAPrize },
+            };
+            var names = new Dictionary<string, string>
+            {
+                { "LanguageBackButton", "LanguageBack" }, { "CreditsBackButton", "creditsCloseButton" },
+                { "CreditsBackButtonToFitout", "creditsCloseButton" },
+            };
+            foreach (var pair in backs)
+            {
+                string buttonName;
+                if (!names.TryGetValue(pair.Key, out buttonName)) buttonName = "backbutton";
+                B(P(pair.Key), buttonName, pair.Value, "BACK");
+            }
+        }
+
+        // The other panels the code shows and hides by name (DATA §6), each a PanelMover.
+        static readonly string[] plainPanels =
+        {
+            "AchievementRewardPanel", "AchievementUnlockedBanner", "AchievementsInfoPanel", "AchievementsPanel",
+            "AdRemovalConfirmPanel", "AdRemovalPopup", "BallModeHighScorePanel", "BallModeScorePanel", "BlueBackdrop",
+            "BonusCoinContinueButtons", "BonusXPDisplayAmount", "BouncingBallController", "CameraFlashPanel",
+            "CarouselEventDrop", "CarouselSharePanel", "CharacterCreditsPanel", "CharacterDetailButtons",
+            "CharacterSelectButtons", "CharacterSelectName", "CharacterSelectionWorldBanner", "CoinBackdrop",
+            "CoinDoublerInfoPanel", "Container", "ContinueQuestProgressBanner", "DailyMissionCompleteButtons",
+            "DailyMissionDebugButtons", "DailyMissionDetailPanel", "DailyMissionFailedButtons", "DailyMissionProgressBanner",
+            "DailyMissionsCompleteBanner", "DailyMissionsFailScreen", "DailyMissionsInfoPanel", "DailyMissionsOfflinePopup",
+            "DailyMissionsPanel", "DailyMissionsSecretCharacterBanner", "DailyMissionsTicketImageBanner",
+            "DailyMissionsUnlockCharacterBanner", "DailyMissionsWinPrizeBanner", "DailyRewardPanel", "darkDrop",
+            "darkDropAds", "darkDropTickets", "DeathPolaroidBanner", "Fullscreen DeathPolaroidBanner", "DebugCoinsPanel",
+            "DebugOptionsPanel", "DebugStatusPanel", "DebugTicketsPanel", "DebugTimePanel", "DebugXpPanel",
+            "DevConsolePanel", "DevErrorPanel", "DifficultyDetailPanel", "DifficultyInfoPanel", "EndOfGame LevelUpPanel",
+            "fakeAdBackdrop", "fakeAdPanel", "FireModePanel", "FreeGiftActivator", "FreeGiftMoney", "FreeTicketMoney",
+            "GameOverBuyTheTry_0", "GameOverBuyTheTry_1", "GameOverBuyTheTry_2", "GetMoreCoinsPanel", "GoldPrizeButtons",
+            "InfoPanelBackButton", "ItemSelectBackButton", "ItemSelectFromBoostBackButton", "ItemSelectPanelButtons",
+            "ItemSelectPanelName", "LeaderboardErrorPanel", "LeaderboardInfoPanel",
+            "LeaderboardPanel", "LevelProgressBanner", "LevelUpLozenge", "LocalNotificationsPanel", "MoreGamesPanel",
+            "NewPilotInfoPanel", "NotEnoughCoinsPanel", "NotEnoughTicketsPanel", "OrangeBackdrop", 
+            "PrizeButtons", "PrizeChoiceButtons", "PurchaseErrorPanel", "PurchaseTicketsErrorPanel", "PurpleBackdrop",
+            "PurpleBackdrop2", "PurpleBackdropTransparent", "QuitConfirmationPanel", "RedeemAlreadyClaimed",
+            "RedeemErrorPanel", "RedeemSuccessPanel", "RestoreErrorPanel", "RestoreSuccessPanel", "SaveSpaceErrorPanel",
+            "SecretUnlockBanner", "ShareErrorPanel", "ShareSpaceErrorPanel", "supportDarkDrop", "SupportDataErrorPanel",
+            "SupportDataPanel", "SupportDataSentPanel", "TapGoldPilot", "TicketDoublerInfoPanel",
+            "UnappliedVideoOptionsPanel", "UnlockDisplayButtons", "VideoOptions", 
+        };
+
+        static void Plain()
+        {
+            foreach (string name in plainPanels) P(name);
+        }
+    }
+}
