@@ -16,6 +16,7 @@ namespace Host
     {
         public bool Finished { get; private set; }
         Vector2 touchPosition;
+        GameObject pressed;
 
         // Flags: -Flag value (build-time flags into BuildTimeConfig.flags, e.g. -ispaxdemo YES), --data DIR (default
         // ./userdata), --language NAME, --desktop (the desktop player and build), and a file of commands as the last plain argument.
@@ -71,13 +72,34 @@ namespace Host
                 case "release": Input.SetKey(ParseKey(arg), false); Frames(1); break;
                 case "touch":
                 case "drag":
+                    var last = touchPosition;
                     touchPosition = new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture) * Screen.width, float.Parse(parts[2], CultureInfo.InvariantCulture) * Screen.height);
                     Input.SetTouches(touchPosition);
                     Input.SetMousePosition(touchPosition);
                     Input.SetMouseButton(0, true);
+                    if (parts[0] == "touch" || pressed == null)
+                    {
+                        pressed = PointerTarget(touchPosition);
+                        if (pressed != null) ExecuteEvents.ExecuteHierarchy(pressed, Pointer(), ExecuteEvents.pointerDownHandler);
+                    }
+                    else
+                    {
+                        var data = Pointer();
+                        data.delta = touchPosition - last;
+                        ExecuteEvents.ExecuteHierarchy(pressed, data, ExecuteEvents.dragHandler);
+                    }
                     Frames(1);
                     break;
-                case "lift": Input.SetTouches(); Input.SetMouseButton(0, false); Frames(1); break;
+                case "lift":
+                    Input.SetTouches(); Input.SetMouseButton(0, false);
+                    if (pressed != null)
+                    {
+                        ExecuteEvents.ExecuteHierarchy(pressed, Pointer(), ExecuteEvents.pointerUpHandler);
+                        if (PointerTarget(touchPosition) == pressed) ExecuteEvents.ExecuteHierarchy(pressed, Pointer(), ExecuteEvents.pointerClickHandler);
+                        pressed = null;
+                    }
+                    Frames(1);
+                    break;
                 case "pause": EngineLoop.SendApplicationFocus(false); EngineLoop.SendApplicationPause(true); Frames(1); break;
                 case "resume": EngineLoop.SendApplicationPause(false); EngineLoop.SendApplicationFocus(true); Frames(1); break;
                 case "screen": return ShowScreen();
@@ -89,6 +111,35 @@ namespace Host
         }
 
         static KeyCode ParseKey(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+        PointerEventData Pointer() => new PointerEventData(EventSystem.current) { position = touchPosition };
+
+        // The engine's pointer input: the topmost active UI object under the point (the last one drawn, in hierarchy
+        // order) that takes pointer presses; the screen maps onto each root canvas's rectangle.
+        static GameObject PointerTarget(Vector2 screen)
+        {
+            GameObject hit = null;
+            var corners = new Vector3[4];
+            foreach (var canvas in Object.FindObjectsOfType<Canvas>())
+            {
+                if (canvas.transform.parent != null && canvas.transform.parent.GetComponentInParent<Canvas>() != null) continue;
+                ((RectTransform)canvas.transform).GetWorldCorners(corners);
+                var point = new Vector2(Mathf.Lerp(corners[0].x, corners[2].x, screen.x / Screen.width), Mathf.Lerp(corners[0].y, corners[2].y, screen.y / Screen.height));
+                Visit(canvas.transform, point, corners, ref hit);
+            }
+            return hit;
+        }
+
+        static void Visit(Transform t, Vector2 point, Vector3[] corners, ref GameObject hit)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            if (t is RectTransform rect && (t.GetComponent<IPointerDownHandler>() != null || t.GetComponent<IPointerClickHandler>() != null))
+            {
+                rect.GetWorldCorners(corners);
+                if (point.x >= corners[0].x && point.x <= corners[2].x && point.y >= corners[0].y && point.y <= corners[2].y) hit = t.gameObject;
+            }
+            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i), point, corners, ref hit);
+        }
 
         // A pointer click on the active object of that name: down, up and click go through ExecuteEvents.
         string Click(string name)

@@ -26,7 +26,7 @@ namespace Host
         }
 
         // The daily missions' objectives, modifiers and packs, matched by name from the mission rows.
-        static void Missions(DailyMissionController missions, PlaylistController playlist)
+        static void Missions(DailyMissionController missions, PlaylistController playlist, Transform prefabs)
         {
             missions.allObjectives = new List<Objective>();
             foreach (string name in new[] { "kill_enemies", "collect_coins", "score_points", "escort" })
@@ -35,6 +35,10 @@ namespace Host
                 objective.nameKey = "objective_" + name;
                 objective.hintKey = "objective_" + name + "_hint";
                 objective.goalScore = name == "score_points" ? 1000 : 20;
+                // What it scores (ObjectiveController): grunt kills, pick-ups of a collectable, seconds of escort.
+                if (name == "kill_enemies") objective.scoreObject = prefabs.Find("enemy_grunt").gameObject;
+                if (name == "collect_coins") objective.scoreObject = Kit.Go("objective_coin", prefabs);
+                if (name == "escort") objective.scoreObject = Kit.Go("escort", prefabs);
                 missions.allObjectives.Add(objective);
             }
             var doubleCoins = Asset<GameModifier>("double_coins");
@@ -122,6 +126,8 @@ namespace Host
             var attract = Kit.Make<AttractMode>("AttractMode", controllers);
             var achievements = Kit.Make<AchievementController>("AchievementController", controllers);
             var deepLink = Kit.Make<DeepLinkController>("DeepLinkController", controllers);
+            // The support-code server: the config key (or a -customerSupportURL flag) names it; empty, the redeem fails.
+            Kit.Make<CodeRedeemController>("CodeRedeemController", controllers).customerSupportURL = EnvironmentController.stringForKey("customerSupportURL") ?? "";
             var fonts = Kit.Make<FontBooter>("FontBooter", controllers);
             var heatmap = Kit.Make<HeatmapTouchCollector>("HeatmapTouchCollector", controllers);
             var progression = Kit.Make<ProgressionController>("ProgressionController", controllers);
@@ -184,7 +190,10 @@ namespace Host
             var touch = Kit.Make<TouchEventCollector>("TouchEventCollector", world);
             touch.playerCamera = camera;
             touch.player = player;
-            touch.gameObject.AddComponent<BoxCollider>();
+            touch.gameObject.layer = LayerMask.NameToLayer("playerInput");   // the flight plane the finger's ray hits
+            touch.playerInputMask = LayerMask.GetMask("playerInput");
+            touch.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 0.01f, 200f);
+            touch.screenPointMax = Vector2.one;
 
             // The carousel (pilot selection) with its own camera.
             var carousel = ScenePrefabs.Carousel(world, prefabs, specials);
@@ -199,20 +208,20 @@ namespace Host
             autoPlayer.items = Object.FindObjectOfType<SlotItemController>();
 
             ScenePrefabs.Templates(factory, prefabs, playlist);
-            Missions(dailyMissions, playlist);
+            Missions(dailyMissions, playlist, prefabs);
             ScenePrefabs.Bursts(world, prefabs, gc);
             gc.shareControllerPrefab = ScenePrefabs.ShareController(prefabs);
 
             gc.bootstrapObjects = new[]
             {
-                loot.gameObject, economy.gameObject, specials.gameObject, difficulty.gameObject, deterministic.gameObject,
-                analytics.gameObject, appsFlyer.gameObject, attract.gameObject, achievements.gameObject, camera.gameObject,
+                loot.gameObject, analytics.gameObject, economy.gameObject, specials.gameObject, difficulty.gameObject, deterministic.gameObject,
+                appsFlyer.gameObject, attract.gameObject, achievements.gameObject, camera.gameObject,
                 dailyMissions.gameObject, missionsProgress.gameObject, deepLink.gameObject, fonts.gameObject,
                 heatmap.gameObject, progression.gameObject, vertical.gameObject, whatsNew.gameObject, zones.gameObject,
-                turnOn.gameObject, terrain.gameObject, ScenePanels.coinShop.gameObject,
-                ScenePanels.ticketShop.gameObject, ScenePanels.cockpit.gameObject,
+                turnOn.gameObject, terrain.gameObject, ScenePanels.cockpit.gameObject,
                 gc.menuController.gameObject, carousel.gameObject, controllerSupport.gameObject, debug.gameObject,
             };
+            gc.bootstrapObjects = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(gc.bootstrapObjects, ScenePanels.storeBoot));
             Kit.Finish();
         }
     }

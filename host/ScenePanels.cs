@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class ScenePanels
+    public static partial class ScenePanels
     {
         public static CoinShop coinShop;
         public static GoldenTicketShop ticketShop;
@@ -79,7 +79,13 @@ namespace Host
             Options(gc, menu);
             Shops(gc, menu);
             BackButtons(gc, menu, carousel);
+            Store(gc, menu, carousel);
+            Pilots(gc, menu, carousel);
+            Daily(gc, menu);
             Plain();
+            SceneAchievements.Build(canvas, menu);
+            SceneLanguages.Build(canvas);
+            SceneSupportInput.Build(canvas, menu);
             return root;
         }
 
@@ -94,11 +100,11 @@ namespace Host
             var top = P("FitoutTopButtons");
             B(top, "options", menu.showOptionsFromFitout, "OPTIONS");
             B(top, "scoresactive", menu.showInGameLeaderboard, "LEADERBOARD");
-            B(top, "AchievementsOSButton", menu.showAchievements, "ACHIEVEMENTS");
+            B(top, "AchievementsOSButton", null, "ACHIEVEMENTS");
 
             var middle = P("FitoutMiddleButtons");
             B(middle, "PilotButton", carousel.showButtonWasPressed, "PILOTS");
-            B(middle, "DailyMissionsButton", menu.showDailyMissions, "DAILY_MISSIONS");
+            DailyFitout(middle, menu);
             B(middle, "FreeGiftButton", menu.showFreeGift, "FREE_GIFT");
 
             var bottom = P("FitoutBottomButtons");
@@ -134,7 +140,9 @@ namespace Host
             B(paused, "ResumeButton", menu.unpauseGame, "CONTINUE");
             B(paused, "EndGameButton", menu.endGameFromPause, "QUIT_CONFIRM");
             B(paused, "options", menu.showOptions, "OPTIONS");
-            P("ThreeTwoOneCountdown");
+            var countdown = P("ThreeTwoOneCountdown");
+            countdown.gameObject.AddComponent<HideSelfAfterSeconds>();   // 3 s, then play goes on
+            countdown.willMoveOutNotification = "UnpauseGameNotification";
             P("CoinsPanel");
             P("TicketsPanel");
             P("ScorePanel");
@@ -150,14 +158,31 @@ namespace Host
             Notifier(cont, "dismiss button", "DoNotContinuePressedNotification", "NO_THANKS");
             var noTouch = P("ContinueBannerNoTouch", "CONTINUE_FOR_FREE");
             Notifier(noTouch, "ContinueButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
-            Notifier(P("ContinueBannerCoins"), "ContinueWithCoinsButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
+            var coins = P("ContinueBannerCoins");
+            Notifier(coins, "ContinueWithCoinsButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
+            menu.coinsToContinueButton = coins.GetComponentInChildren<Button>(true);
+            menu.coinsToContinueLabel = Kit.Label(coins.transform, "CoinsLabel");
+            menu.coinsToContinueValue = Kit.Label(coins.transform, "CoinsValue");
             Notifier(P("ContinueBannerAd"), "ContinueWithAdButton", "ContinueWithAdPressedNotification", "EARN_COINS");
-            P("ContinueBannerThermometer").gameObject.AddComponent<ContinuePanelThermometer>();
+            Thermometer(P("ContinueBannerThermometer"), false);
             var mission = P("DailyMissionsContinueBanner", "CONTINUE");
             Notifier(mission, "dismiss button", "DailyMissionDoNotContinuePressedNotification", "NO_THANKS");
-            Notifier(P("ContinueBannerDailyMissionsCoins"), "ContinueWithCoinsButton", "DailyMissionContinueWithCoinsPressedNotification", "CONTINUE");
+            var missionCoins = P("ContinueBannerDailyMissionsCoins");
+            Notifier(missionCoins, "ContinueWithCoinsButton", "DailyMissionContinueWithCoinsPressedNotification", "CONTINUE");
+            menu.coinsToContinueDailyMissionsButton = missionCoins.GetComponentInChildren<Button>(true);
+            menu.coinsToContinueDailyMissionsLabel = Kit.Label(missionCoins.transform, "CoinsLabel");
+            menu.coinsToContinueDailyMissionsValue = Kit.Label(missionCoins.transform, "CoinsValue");
             Notifier(P("ContinueBannerDailyMissionAd"), "ContinueWithAdButton", "DailyMissionContinueWithAdPressedNotification", "EARN_COINS");
-            P("DailyMissionContinueBannerThermometer").gameObject.AddComponent<ContinuePanelThermometer>();
+            Thermometer(P("DailyMissionContinueBannerThermometer"), true);
+        }
+
+        // The continue countdown: its digit shrinks each second; past zero the round goes on to scoring.
+        static void Thermometer(PanelMover panel, bool forDailyMissions)
+        {
+            var thermometer = panel.gameObject.AddComponent<ContinuePanelThermometer>();
+            thermometer.counter = Kit.Label(panel.transform, "Counter");
+            thermometer.scaler = thermometer.counter.transform;
+            thermometer.forDailyMissions = forDailyMissions;
         }
 
         static void GameOver(GameController gc, MenuController menu)
@@ -170,6 +195,9 @@ namespace Host
             P("HighScoreBanner", "HIGH_SCORE");
             P("GoodScoreBanner", "GOOD_SCORE");
             var mystery = P("MysteryBoxBanner", "MYSTERY_BOX");
+            // The banner's machine (on an object always active, found while the banner is still hidden) fills the
+            // banner's label toward the box's price, then brings up the game-over menu.
+            Kit.MakeUi<MysteryBoxController>("MysteryBoxMachine", canvas).progressLabel = Kit.Label(mystery.transform, "Progress");
             B(mystery, "BuyPrize", menu.purchaseMysteryWasBoxPressed, "WIN_A_PRIZE");
             B(P("GameOverEarnCoins"), "EarnCoinsButton", menu.gameOverEarnWasPressed, "EARN_COINS");
             B(P("GameOverRemoveAds"), "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
@@ -195,9 +223,10 @@ namespace Host
             B(adFree, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
             B(adFree, "dismiss button", menu.backFromAdFreePopup, "NO_THANKS");
             B(P("KeyboardControls"), "backbutton", menu.backFromKeyboardControls, "BACK");
-            var quit = P("QuitPanel", "QUIT_CONFIRM");
-            B(quit, "YesButton", menu.exitButtonWasPressed, "YES");
-            B(quit, "NoButton", () => gc.hidePanelWithName("QuitPanel"), "NO");
+            P("QuitPanel");
+            var quit = P("QuitConfirmationPanel", "QUIT_CONFIRM");
+            B(quit, "YesButton", Application.Quit, "YES");
+            B(quit, "NoButton", () => gc.hidePanelWithName("QuitConfirmationPanel"), "NO");
         }
 
         static void Options(GameController gc, MenuController menu)
@@ -207,25 +236,34 @@ namespace Host
             menu.soundIsOffButton = B(o, "SoundOffButton", menu.turnSoundOnWasPressed).gameObject;
             menu.shakeIsOnButton = B(o, "ShakeOnButton", menu.turnShakeOffWasPressed).gameObject;
             menu.shakeIsOffButton = B(o, "ShakeOffButton", menu.turnShakeOnWasPressed).gameObject;
-            menu.goldModeIsOnButton = B(o, "GoldModeOnButton", menu.turnGoldModeOffWasPressed).gameObject;
-            menu.goldModeIsOffButton = B(o, "GoldModeOffButton", menu.turnGoldModeOnWasPressed).gameObject;
+            menu.goldModeBanner = Kit.Ui("GoldModeBanner", o.transform);
+            menu.goldModeIsOnButton = Kit.Btn(menu.goldModeBanner.transform, "GoldModeOnButton", menu.turnGoldModeOffWasPressed).gameObject;
+            menu.goldModeIsOffButton = Kit.Btn(menu.goldModeBanner.transform, "GoldModeOffButton", menu.turnGoldModeOnWasPressed).gameObject;
             menu.changeToDirectButton = B(o, "DirectControlButton", menu.changeToDirectControlWasPressed).gameObject;
             menu.changeToRelativeButton = B(o, "RelativeControlButton", menu.changeToRelativeControlWasPressed).gameObject;
-            menu.explosionQualityHighButton = B(o, "ExplosionsHighButton", menu.turnExplosionsToHigh).gameObject;
-            menu.explosionQualityMedButton = B(o, "ExplosionsMediumButton", menu.turnExplosionsToMedium).gameObject;
-            menu.explosionQualityLowButton = B(o, "ExplosionsLowButton", menu.turnExplosionsToLow).gameObject;
-            menu.explosionQualityOffButton = B(o, "ExplosionsOffButton", menu.turnExplosionsOff).gameObject;
+            // The shown button names the current level; pressing it steps to the next one down (off wraps to high).
+            menu.explosionQualityHighButton = B(o, "ExplosionsHighButton", menu.turnExplosionsToMedium).gameObject;
+            menu.explosionQualityMedButton = B(o, "ExplosionsMediumButton", menu.turnExplosionsToLow).gameObject;
+            menu.explosionQualityLowButton = B(o, "ExplosionsLowButton", menu.turnExplosionsOff).gameObject;
+            menu.explosionQualityOffButton = B(o, "ExplosionsOffButton", menu.turnExplosionsToHigh).gameObject;
             B(o, "LanguageButton", menu.showLanguages, "LANGUAGE");
             B(o, "DifficultyButton", menu.showDifficulties, "DIFFICULTY");
             B(o, "CreditsButton", menu.showCredits, "CREDITS");
             B(o, "RestorePurchasesButton", menu.restorePurchasesWasPressed, "RESTORE_PURCHASES");
+            foreach (string result in new[] { "RestoreSuccessPanel", "RestoreErrorPanel" })
+            {
+                // The result's close button hides it and the backdrop the restore put up.
+                var hider = P(result).gameObject.AddComponent<ErrorPanelHider>();
+                hider.panelsToHide = new[] { result, "darkDrop" };
+                B(P(result), "dismiss button", hider.hidePanel, "CLOSE");
+            }
             menu.removeAdsBanner = B(o, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS").gameObject;
             B(o, "ReplayTutorialButton", menu.replayTutorialWasPressed);
             B(o, "FireModeButton", menu.showFireModes);
             B(o, "KeyboardControlsButton", menu.showKeyboardControls);
             B(o, "VideoOptionsButton", menu.showVideoOptions);
             B(o, "SupportDataButton", menu.showSupportDataPanel);
-            menu.quitButton = B(o, "QuitButton", () => gc.showPanelWithName("QuitPanel", 0f)).gameObject;
+            menu.quitButton = B(o, "QuitButton", menu.exitButtonWasPressed).gameObject;
             B(P("DifficultyPanel", "DIFFICULTY"), "DifficultyInfoButton", () => gc.showPanelWithName("DifficultyInfoPanel", 0f));
             P("LanguagesPanel", "LANGUAGE");
             P("CreditsPanel", "CREDITS");
@@ -247,10 +285,10 @@ namespace Host
             ticketShop.entryParent = Kit.Ui("Entries", tickets.transform).transform;
             ticketShop.entryPrefab = Entry("TicketShopEntry");
             ticketShop.SKUs = new List<ShopSKU> { Sku("ticketpack_small", "goldenTicket", 10), Sku("ticketpack_large", "goldenTicket", 50) };
-            B(tickets, "TicketShopBackButton", () => gc.hidePanelWithName("GoldenTicketShop"), "BACK");
+            B(tickets, "TicketShopBackButton", () => ticketShop.Hide(), "BACK").gameObject.AddComponent<BackButton>();
 
-            var cockpitPanel = P("Cockpit");
-            cockpit = cockpitPanel.gameObject.AddComponent<Cockpit>();
+            // The landscape HUD: always on (not a panel the code moves); its mission display sits on ObjectiveScorePanel.
+            cockpit = Kit.MakeUi<Cockpit>("Cockpit", canvas);
         }
 
         static ShopEntry Entry(string name)

@@ -127,7 +127,8 @@ namespace Host
                 packs.Add(p);
             }
             csc.headPacks = packs.ToArray();
-            if (packs.Count > 0) csc.headPackPrefab = packs[0].gameObject;
+            // Each pack is placed before its own first pilot; no extra pack is inserted before headPackInsertBefore.
+            Kit.keepNull.Add("CharacterSelectionController.headPackPrefab");
             var group = Kit.Make<CarouselItemGroup>("CarouselItemGroup", prefabs);
             group.itemPrefab = csc.itemPrefab.GetComponent<CarouselItemSlot>();
             csc.itemGroupPrefab = group.gameObject;
@@ -152,7 +153,9 @@ namespace Host
         static CharacterHead Head(Transform prefabs, string id)
         {
             var head = Kit.Make<CharacterHead>(id, prefabs);
-            head.gameObject.AddComponent<SpecialCharacterInformation>();
+            var info = head.gameObject.AddComponent<SpecialCharacterInformation>();
+            // A pilot links to its page when the config (or a build flag) names one under "<id>_url".
+            if (!string.IsNullOrEmpty(EnvironmentController.stringForKey(id + "_url"))) info.externalURLKey = id + "_url";
             Model(head.transform, id + "_model");
             return head;
         }
@@ -269,15 +272,14 @@ namespace Host
             tutorial.enemies.Add(flyby);
             tutorial.terrainTable = "forest_terrain_table";
             playlist.tutorialQuest = tutorial;
-            string[] tables = { "forest_terrain_table", "western_terrain_table", "ocean_terrain_table", "space_terrain_table" };
-            for (int i = 0; i < tables.Length; i++)
+            // The quests keep the pilot's terrain (SpecialCharacterController sets it when the pilot changes).
+            for (int i = 0; i < 4; i++)
             {
                 var quest = ScriptableObject.CreateInstance<QuestDefinitionHolder>();
                 quest.name = "quest_" + (i + 1);
                 quest.enemies.Add(grunt);
                 if (i > 0) quest.enemies.Add(tough);
                 quest.boss = boss;
-                quest.terrainTable = tables[i];
                 playlist.quests.Add(quest);
             }
         }

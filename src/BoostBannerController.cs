@@ -146,7 +146,7 @@ public class BoostBannerController : MonoBehaviour
         else if (rewardType == "coins")
         {
             //make sure the purchase button is valid
-            coinButton.GetComponentInChildren<UnityEngine.UI.Button>().interactable = true;
+            coinButton.GetComponentInChildren<UnityEngine.UI.Button>(true).interactable = true;
             // A negative price also counts as not affordable.
             bool doesNotHaveEnoughMoney = EconomyController.playerWallet() < price || price < 0;
             if (doesNotHaveEnoughMoney)
@@ -155,7 +155,7 @@ public class BoostBannerController : MonoBehaviour
                 // replaces it and the price is not shown.
                 if (EnvironmentController.isPCversion())
                 {
-                    coinButton.GetComponentInChildren<UnityEngine.UI.Button>().interactable = false;
+                    coinButton.GetComponentInChildren<UnityEngine.UI.Button>(true).interactable = false;
                 }
                 else
                 {

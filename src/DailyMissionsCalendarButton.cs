@@ -47,11 +47,10 @@ public class DailyMissionsCalendarButton : MonoBehaviour
   {
     this.currentTime = currentTime;
 
-    // A null mission leaves the previous mission and day in place, so refresh still works from
-    // that older mission.
+    // A null mission empties the cell, which then shows as a future day that cannot be pressed.
+    this.mission = mission;
     if (mission != null)
     {
-      this.mission = mission;
       day = mission.date.Day;
       dayNumberText.text = day.ToString();
     }

@@ -126,9 +126,13 @@ public class DailyMissionsPanel : SingletonMono<DailyMissionsPanel>, IVariableDe
 
         DateTime dateToShow = new DateTime(display.Year, display.Month, displayDay);
 
-        // Days that have no mission still show their cell, but keep whatever setup they had
-        // before.
-        if (SingletonMono<DailyMissionController>.instance.dailyMissionsByDate.ContainsKey(dateToShow))
+        // Days that have no mission still show their cell, emptied of any mission it showed for
+        // another month.
+        if (!SingletonMono<DailyMissionController>.instance.dailyMissionsByDate.ContainsKey(dateToShow))
+        {
+          missionButtons[calendarIndex].setup(null, timeNow);
+        }
+        else
         {
           DailyMission missionDay = SingletonMono<DailyMissionController>.instance.dailyMissionsByDate[dateToShow];
           missionButtons[calendarIndex].setup(missionDay, timeNow);

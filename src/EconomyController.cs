@@ -1846,6 +1846,12 @@ public class EconomyController : MonoBehaviour {
                 mergeStringFromCloud(cloudKeys[i]);
             }
         }
+
+        // The merged totals also back the fields saveLocalEconomicState writes, or the next save puts the old ones back.
+        _playerTopScore = Mathf.Max(_playerTopScore, playerIntForKey("playerTopScore"));
+        _playerTopBallScore = Mathf.Max(_playerTopBallScore, playerIntForKey("playerTopBallScore"));
+        _playerTotalMysteryBoxesUnlocked = Mathf.Max(_playerTotalMysteryBoxesUnlocked, playerIntForKey("playerTotalMysteryBoxesUnlocked"));
+        _playerTotalFreeGifts = Mathf.Max(_playerTotalFreeGifts, playerIntForKey("playerTotalFreeGifts"));
     }
 
     public static string timeToString (TimeSpan interval) {

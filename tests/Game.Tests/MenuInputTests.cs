@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Menu controls driven by keys, through the game's ControllerSupportManager and the UI selection.
-public class InputTests
+public class MenuInputTests
 {
     [Fact]
     public void AHeldArrowOnASelectedListSwitchClicksItsNextButtonOnce()

@@ -1,0 +1,229 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// Jobs 43-47 (achievements, their screen and tickets, the platform's achievements, leaderboards, pilot XP) and 51-53, 6
+// (the language at start, changing it, localized text, What's New), through the host's scenes.
+public class AchievementLanguageTests
+{
+    // A returning player (one start done) whose save says the golden ticket machine is unlocked, as it is once
+    // enough pilots are owned; achievements count only from then on.
+    static string TicketPlayer(params (string key, string value)[] more)
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");
+        string path = Path.Combine(dir, "core.dmp");
+        var save = JsonNode.Parse(File.ReadAllText(path));
+        save["state"]["goldenticketmachineisavailable"] = "true";
+        foreach (var (key, value) in more) save["state"][key] = value;
+        File.WriteAllText(path, save.ToJsonString());
+        return dir;
+    }
+
+    // The panel's section of a screen print: its header line and its indented lines.
+    static string Panel(string screen, string name)
+    {
+        int at = screen.IndexOf("[" + name + "]\n");
+        if (at < 0) return null;
+        int end = screen.IndexOf("\n[", at + 1);
+        return end < 0 ? screen.Substring(at) : screen.Substring(at, end - at + 1);
+    }
+
+    static JsonNode Saved(string dir, string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file)));
+
+    [Fact]
+    public void AnAchievementEarnedShowsItsBannerIsKeptAndIsReportedToGameServices()
+    {
+        string dir = TicketPlayer();
+        var commands = new System.Text.StringBuilder();
+        for (int i = 0; i < 20; i++) commands.Append("frames 15\nscreen\n");
+        string run = Play.Run(dir, commands.ToString());
+
+        Assert.Contains("[AchievementUnlockedBanner]\n  text: Crew Cabin\n", run);
+        var group = JsonNode.Parse((string)Saved(dir, "core.dmp")["state"]["achievement_crew_cabin"]);
+        Assert.True((bool)group["unlocked1"]);
+        Assert.False((bool)group["unlocked2"]);
+        Assert.Equal(100, (double)Saved(dir, "playgames.json")["achievements"]["CgkIvfn9y4MIEAIQEA"]);
+    }
+
+    [Fact]
+    public void TheAchievementsScreenListsTheLevelsAndPaysGoldenTicketsForAnUnclaimedLevel()
+    {
+        string dir = TicketPlayer();
+        string run = Play.Run(dir, "frames 600\nclick backbutton\nframes 30\nscreen\nclick AchievementsButton\nframes 60\nscreen\n" +
+            "click dismiss button\nframes 240\nscreen");
+        var screens = run.Split("[Player]");
+
+        Assert.Contains("  text: Achievements\n  text: 1\n", Panel(screens[0], "FitoutBottomButtons"));   // the badge: one unclaimed level
+        Assert.Contains("[AchievementsInfoPanel]", screens[1]);                                             // the first visit explains
+        string list = Panel(screens[2], "AchievementsPanel");
+        Assert.Contains("text: The Big Score\n", list);
+        Assert.Contains("text: Crew Cabin\n", list);
+        Assert.Contains("text: Unlock 4 pilots\n  text: 2 / 4\n  text: 2 / 2\n", list);
+        var group = JsonNode.Parse((string)Saved(dir, "core.dmp")["state"]["achievement_crew_cabin"]);
+        Assert.True((bool)group["gotTicket1"]);
+        Assert.EndsWith(":5", (string)Saved(dir, "core.dmp")["state"]["playergoldenticketmightycurrency"]);
+    }
+
+    [Fact]
+    public void ThePlatformScreenOpensSignedInAndAnUnlockMissingThereIsPushedWhenAchievementsAreShown()
+    {
+        string dir = TicketPlayer();
+        Play.Run(dir, "frames 600");
+        File.WriteAllText(Path.Combine(dir, "playgames.json"), "{\"scores\":{}}");   // the platform lost it
+        var logs = new List<string>();
+        var game = Play.Start(dir);
+        Application.LogCallback log = (text, stack, type) => logs.Add(text);
+        Application.logMessageReceived += log;
+        try
+        {
+            game.Run("frames 600");
+            game.Run("click AchievementsOSButton");
+            Assert.Contains("[PlayGames] ShowAchievementsUI", logs);
+            Assert.Null(Saved(dir, "playgames.json")["achievements"]);
+            game.Run("click AchievementsButton");
+            game.Run("frames 60");
+            Assert.Equal(100, (double)Saved(dir, "playgames.json")["achievements"]["CgkIvfn9y4MIEAIQEA"]);
+        }
+        finally { Application.logMessageReceived -= log; }
+    }
+
+    [Fact]
+    public void SavedBestScoresAreReportedAndTheInGameBoardShowsTheBackEndsFailure()
+    {
+        string dir = TicketPlayer(("playertopscore", "1234"), ("playertopballscore", "56"));
+        string run = Play.Run(dir, "frames 600\nclick scoresactive\nframes 60\nscreen");
+
+        var scores = Saved(dir, "playgames.json")["scores"];
+        Assert.Equal(1234, (int)scores["CgkIvfn9y4MIEAIQAQ"]);
+        Assert.Equal(56, (int)scores["CgkIvfn9y4MIEAIQDQ"]);
+        Assert.Contains("text: Global high scores\n", Panel(run, "LeaderboardPanel"));
+        Assert.Contains("text: Error\n", Panel(run, "LeaderboardErrorPanel"));
+    }
+
+    // The counting rules: a single game's points fill the current level, what is over carries into the next one, an
+    // unlock on the platform's level is reported, and a group bound to a difficulty counts nothing on another.
+    [Fact]
+    public void PointsFillTheCurrentLevelCarryIntoTheNextAndCountOnlyOnTheRequiredDifficulty()
+    {
+        string dir = TicketPlayer();
+        Play.Run(dir, "frames 600");
+        var game = Play.Start(dir);
+        game.Run("frames 600");
+        var groups = AchievementController.instance.achievementGroups;
+        var score = groups.Find(g => g.id == "achievement_the_big_score");
+        var furious = groups.Find(g => g.id == "achievement_the_big_score_furious");
+
+        EconomyController.incrementCurrentScore(600);
+        Assert.Equal(600, score.ProgressForLevel(1));
+        Assert.False(score.LevelUnlocked(1));
+        EconomyController.incrementCurrentScore(500);
+        Assert.True(score.LevelUnlocked(1));
+        Assert.Equal(1000, score.ProgressForLevel(1));
+        Assert.Equal(1100, score.ProgressForLevel(2));
+        Assert.Equal(2, score.currentLevel);
+        Assert.Equal(0, furious.ProgressForLevel(1));
+        game.Run("frames 2");
+        Assert.Equal(100, (double)Saved(dir, "playgames.json")["achievements"]["CgkIvfn9y4MIEAIQMg"]);
+        var saved = JsonNode.Parse((string)Saved(dir, "core.dmp")["state"]["achievement_the_big_score"]);
+        Assert.True((bool)saved["unlocked1"]);
+    }
+
+    // Pilot XP is a feature behind the progression controller's switch (off in the shipped scene); turned on, a boss
+    // killed adds XP to the pilot in play, the level bar shows it, and reaching the first requirement levels up.
+    [Fact]
+    public void WithProgressionOnABossKilledAddsPilotXPShownOnTheLevelBarAndLevelsUp()
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");
+        var game = Play.Start(dir);
+        VerticalProgressionController progression = null;
+        for (int i = 0; i < 600 && progression == null; i++)
+        {
+            game.Run("frames 1");
+            progression = Object.FindObjectOfType<VerticalProgressionController>();
+        }
+        progression.TurnVerticalProgressionOn = true;
+        game.Run("frames 600");
+
+        NotificationServer.instance.postNotification("BossWasKilled");
+        game.Run("frames 120");
+        Assert.Contains("[LevelProgressBanner]\n  text: 50/100\n", game.ShowScreen());
+        Assert.Equal(50, EconomyController.playerIntForKey("goodguy_cat_shooty_xp"));
+
+        NotificationServer.instance.postNotification("BossWasKilled");
+        game.Run("frames 90");
+        Assert.Contains("[LevelUpLozenge]", game.ShowScreen());
+        Assert.Equal(1, EconomyController.playerIntForKey("goodguy_cat_shooty_level"));
+    }
+
+    [Fact]
+    public void TheLanguageAtStartIsTheSavedChoiceElseTheDeviceLanguageElseTheFirstSupported()
+    {
+        string french = Fresh.Engine();
+        Play.Run(french, "frames 600", "--language", "French");
+        Assert.Contains("text: Jouer\n", Play.Run(french, "frames 600\nscreen", "--language", "French"));
+        Assert.Contains("text: Jouer\n", Play.Run(french, "frames 600\nscreen", "--language", "English"));   // the saved choice wins
+
+        string german = Fresh.Engine();
+        Play.Run(german, "frames 600", "--language", "German");
+        Assert.Contains("text: Play\n", Play.Run(german, "frames 600\nscreen", "--language", "German"));
+        Assert.Contains("MIGHTY_PLAYER_LANGUAGE\tEnglish", File.ReadAllText(Path.Combine(german, "playerprefs.txt")));
+    }
+
+    [Fact]
+    public void TheLanguagesPanelListsEachLanguageInItsOwnNameAndAClickChangesTheLabelsAndIsSaved()
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");
+        string run = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick LanguageButton\nframes 60\nscreen\n" +
+            "click French\nframes 60\nscreen");
+        var screens = run.Split("[Player]");
+
+        string panel = Panel(screens[0], "LanguagesPanel");
+        Assert.Contains("text: English\n  text: Français\n", panel);
+        Assert.Contains("button: French\n", panel);
+        Assert.Contains("text: Options\n  text: Langue\n  text: Difficulté\n", Panel(screens[1], "OptionsPanel"));
+        Assert.Contains("MIGHTY_PLAYER_LANGUAGE\tFrench", File.ReadAllText(Path.Combine(dir, "playerprefs.txt")));
+        Assert.Contains("text: Jouer\n", Play.Run(dir, "frames 600\nscreen"));
+    }
+
+    [Fact]
+    public void InArabicLabelsRunRightToLeftLineByLineAndAMissingKeyFallsBackToEnglish()
+    {
+        string dir = TicketPlayer();
+        string run = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick LanguageButton\nframes 60\nclick Arabic\nframes 60\nscreen");
+        string achievements = Play.Run(dir, "frames 600\nclick AchievementsButton\nframes 60\nscreen");
+
+        // "استعادة المشتريات" (restore purchases) wraps onto two lines; shown left to right, each line is reversed and
+        // the first word of the sentence is on the first line.
+        Assert.Contains("text: " + Reverse("استعادة") + " / " + Reverse("المشتريات") + " \n", Panel(run, "OptionsPanel"));
+        Assert.Contains("text: The Big Score\n", Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
+    }
+
+    static string Reverse(string s)
+    {
+        var chars = s.ToCharArray();
+        System.Array.Reverse(chars);
+        return new string(chars);
+    }
+
+    [Fact]
+    public void WhatsNewShowsOnceForANewVersion()
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");   // the tutorial
+        string first = Play.Run(dir, "frames 600\nscreen\nclick backbutton\nframes 300\nscreen");
+        var screens = first.Split("[Player]");
+        Assert.Contains("text: New pilots and daily missions!\n", Panel(screens[0], "WhatsNewPanel"));
+        Assert.Null(Panel(screens[1], "WhatsNewPanel"));
+        Assert.Null(Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
+
+        var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "core.dmp")));
+        save["state"]["lastwhatsnewversion"] = "3.0";
+        File.WriteAllText(Path.Combine(dir, "core.dmp"), save.ToJsonString());
+        Assert.NotNull(Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
+    }
+}

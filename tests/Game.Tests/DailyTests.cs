@@ -1,0 +1,210 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+// Jobs 38-42: the daily missions calendar, a day's mission and its end, the daily reward, the free gift.
+public class DailyTests
+{
+    // A saved player past the tutorial, with these pilots and coins.
+    static string Save(int wallet, params string[] pilots)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        var state = new StringBuilder("{\"version\":2,\"state\":{\"hasseentutorial\":\"YES\",\"playerwallet\":\"" + wallet + "\"");
+        foreach (string pilot in pilots) state.Append(",\"" + pilot + "unlocked\":\"YES\"");
+        File.WriteAllText(Path.Combine(dir, "core.dmp"), state + "}}");
+        return dir;
+    }
+
+    static readonly string[] threePilots = { "goodguy_cat_shooty", "goodguy_maul_cop", "goodguy_ace_v2" };
+
+    // A time server on this machine (it answers the real time); the debug offset (the debug menu's time travel)
+    // then moves the game's clock to noon of the test's day. The game waits for the network time before the hangar.
+    sealed class OnDay : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public readonly Host.GameHost game;
+
+        public OnDay(string dir, DateTime day, params string[] flags)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+            CloudTime.resetDebugTime();
+            CloudTime.incrementDebugTime((int)(day.Date.AddHours(12) - CloudTime.UtcTime().ToLocalTime()).TotalSeconds);
+            var args = new System.Collections.Generic.List<string>(flags) { "-CloudTimeHTTPFallbackEndpoint", "http://127.0.0.1:" + port + "/" };
+            game = Play.Start(dir, args.ToArray());
+            for (int i = 0; i < 300 && !CloudTime.IsReady(); i++)
+            {
+                game.Run("frames 2");
+                Thread.Sleep(10);
+            }
+            Assert.True(CloudTime.IsReady());
+        }
+
+        void Serve()
+        {
+            try
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes("{\"unixtime\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }
+            catch (Exception) { }
+        }
+
+        public string Run(string commands)
+        {
+            var output = new StringBuilder();
+            foreach (string line in commands.Split('\n')) output.Append(game.Run(line));
+            return output.ToString();
+        }
+
+        public void Dispose()
+        {
+            CloudTime.resetDebugTime();
+            listener.Close();
+        }
+    }
+
+    [Fact]
+    public void TheCalendarOpensAfterEnoughPilotsOnceTheNetworkTimeIsKnown()
+    {
+        // The config names 2 pilots besides the first (the random pilot counts as owned); offline, the button is greyed.
+        Assert.DoesNotContain("DailyMissions", Play.Run(Save(0, "goodguy_cat_shooty"), "frames 600\nscreen"));
+        Assert.Contains("button: DailyMissionsOfflineButton (off)", Play.Run(Save(0, "goodguy_cat_shooty", "goodguy_maul_cop"), "frames 600\nscreen"));
+
+        string dir = Save(0, threePilots);
+        using (var day = new OnDay(dir, new DateTime(2026, 12, 13)))
+        {
+            string hangar = day.Run("frames 600\nscreen");
+            Assert.Contains("text: Daily missions\n  text: 13\n", hangar);
+            string calendar = day.Run("click DailyMissionsButton\nframes 60\nscreen\nprefs");
+            Assert.Contains("text: Here are some free golden tickets to start!", calendar);
+            Assert.Contains("text: December", calendar);
+            Assert.Contains("text: 11\n  text: locked\n", calendar);
+            Assert.Contains("text: 13\n  text: today\n", calendar);
+            Assert.Contains("text: 15\n  text: future\n", calendar);
+            Assert.Contains("button: NextMonthButton (off)", calendar);
+            Assert.Contains("\"hasvieweddailymissions\":\"true\"", calendar);
+            Assert.Equal(20, EconomyController.playerGoldenTickets());
+            string november = day.Run("click InfoBackButton\nframes 30\nclick PrevMonthButton\nframes 10\nscreen");
+            Assert.DoesNotContain("[DailyMissionsInfoPanel]", november);
+            Assert.Contains("text: November\n  text: 1\n  text: locked\n", november);
+            Assert.Contains("button: PrevMonthButton (off)", november);
+        }
+    }
+
+    [Fact]
+    public void APastDayIsUnlockedWithCoinsAndPlaysWithItsPilotAndTheCockpitShowsTheObjective()
+    {
+        string dir = Save(100, threePilots);
+        using (var day = new OnDay(dir, new DateTime(2026, 11, 13)))
+        {
+            string today = day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick CellButton12\nframes 30\nscreen");
+            Assert.Contains("text: Friday, November 13, 2026\n  text: Escort\n", today);
+            Assert.Contains("button: PlayMissionButton", today);
+            Assert.DoesNotContain("UnlockMissionButton", today);
+            string past = day.Run("click backbutton\nframes 30\nclick CellButton2\nframes 30\nscreen");
+            Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Double coins\n", past);
+            Assert.Contains("button: UnlockMissionButton\n", past);
+            string round = day.Run("click UnlockMissionButton\nframes 180\nscreen\npause\nprefs");
+            Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Double coins\n", round);
+            Assert.Contains("pilot: goodguy_maul_cop", round);
+            Assert.Contains("\"dailymissionunlocked-2026-11-3\":\"true\"", round);
+            Assert.Contains("\"playerwallet\":\"50\"", round);
+        }
+    }
+
+    [Fact]
+    public void AFailedMissionIsReplayedAndCompletedForTicketsByDifficulty()
+    {
+        string dir = Save(0, threePilots);
+        using (var day = new OnDay(dir, new DateTime(2026, 11, 13), "-showQAPanel", "YES"))
+        {
+            day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick CellButton12\nframes 30");
+            // The QA build's buttons post the objective's failure and completion (ObjectiveWasFailed/Completed).
+            string failed = day.Run("click PlayMissionButton\nframes 120\nclick FailMissionButton\nframes 120\nscreen");
+            Assert.Contains("[DailyMissionsFailScreen]\n  text: Mission failed\n", failed);
+            Assert.Contains("button: ReplayButton", failed);
+            string replay = day.Run("click ReplayButton\nframes 200\nscreen");
+            Assert.Contains("[PauseButtonPanel]", replay);
+            Assert.Equal(20, EconomyController.playerGoldenTickets());
+            string complete = day.Run("click CompleteMissionButton\nframes 300\nscreen");
+            Assert.Contains("[DailyMissionsCompleteBanner]\n  text: Mission complete!\n", complete);
+            Assert.Equal(40, EconomyController.playerGoldenTickets());   // 20 for a win on Hard, the default
+            string calendar = day.Run("click ContinueButton\nframes 60\nscreen\nprefs");
+            Assert.Contains("text: 13\n  text: done\n", calendar);
+            Assert.Contains("\"dailymissioncompleted-2026-11-13\":\"true\"", calendar);
+        }
+    }
+
+    [Fact]
+    public void ADayRewardIsCollectedOnceAndTheBannerThenShowsTheHoursToTheNext()
+    {
+        string dir = Save(0);
+        string first = Play.Run(dir, "frames 600\nclick DailyRewardButton\nframes 30\nscreen\nclick ClaimButton\nframes 600\nscreen\npause\nprefs");
+        Assert.Contains("[DailyRewardPanel]", first);
+        Assert.Contains("text: Day 1\n  text: 40\n", first);
+        Assert.Contains("[FreeGiftMoney]\n  text: 40\n", first);
+        Assert.Contains("\"dailyrewardsunlocked\":\"1\"", first);
+        Assert.Contains("\"playerwallet\":\"40\"", first);
+
+        string later = Play.Run(dir, "frames 600\nscreen");
+        Assert.Matches(@"text: Next reward in \d+h", later);
+        Assert.DoesNotContain("button: DailyRewardButton", later);
+    }
+
+    [Fact]
+    public void AMysteryDayUnlocksWhatTheMysteryTableDrawsAndShowsIt()
+    {
+        string dir = Save(0);
+        File.WriteAllText(Path.Combine(dir, "core.dmp"), File.ReadAllText(Path.Combine(dir, "core.dmp")).Replace("}}", ",\"dailyrewardsunlocked\":\"6\"}}"));
+        string run = Play.Run(dir, "frames 600\nclick DailyRewardButton\nframes 30\nclick ClaimButton\nframes 300\nscreen\nprefs");
+        Assert.Contains("[UnlockDisplayButtons]", run);
+        Assert.Contains("text: Missiles", run);
+        Assert.Contains("\"item_tom_cruze_missileunlocked\":\"YES\"", run);
+        Assert.Contains("\"dailyrewardsunlocked\":\"7\"", run);
+        Assert.Contains("\"playerwallet\":\"0\"", run);
+    }
+
+    [Fact]
+    public void PagingTheMonthsLeavesNoOtherMonthsMissionInAnEmptyDay()
+    {
+        // January's missions fall on even days, February's on odd days: the cells swap between mission and none.
+        using (var day = new OnDay(Save(0, threePilots), new DateTime(2027, 2, 13)))
+        {
+            string february = day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick PrevMonthButton\nframes 10\nclick NextMonthButton\nframes 10\nscreen");
+            Assert.Contains("text: February\n  text: 1\n  text: locked\n  text: --\n  text: future\n  text: 3\n", february);
+            string grid = february.Substring(february.IndexOf("[DailyMissionsPanel]"));
+            grid = grid.Substring(0, grid.IndexOf("\n[") + 1);
+            Assert.DoesNotContain("text: 2\n", grid);
+        }
+    }
+
+    [Fact]
+    public void TheFreeGiftBurstsIntoTheWalletAndRestartsItsTimer()
+    {
+        string dir = Save(0);
+        string run = Play.Run(dir, "frames 600\nclick FreeGiftButton\nframes 90\nscreen\nclick FreeGiftActivatorButton\nframes 300\nscreen\npause\nprefs");
+        Assert.Contains("[FreeGiftActivator]", run);
+        Assert.Contains("[FreeGiftMoney]\n  text: 300\n", run);
+        Assert.Contains("button: ContinueButton", run);
+        Assert.Contains("\"playerwallet\":\"300\"", run);
+        Assert.Contains("\"freegiftscollected\":\"1\"", run);
+        Assert.Contains("\"last free gift time\":\"", run);
+    }
+}

@@ -1,0 +1,98 @@
+using Xunit;
+
+// Jobs 22, 23 and 26: panels by name, the options panel, credits and quitting, played from the hangar.
+public class OptionsTests
+{
+    static string Hangar()
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");   // the first start plays the tutorial
+        return dir;
+    }
+
+    [Fact]
+    public void OptionsChosenInTheHangarAreSavedAndShownAgainAfterARestart()
+    {
+        string dir = Hangar();
+        string changed = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick SoundOnButton\nclick ShakeOnButton\n"
+            + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\nframes 5\nprefs");
+        Assert.Contains("i\tSoundEnabled\t0", changed);
+        Assert.Contains("i\tCameraShakeEnabled\t0", changed);
+        Assert.Contains("i\tDirectControl\t0", changed);
+        Assert.Contains("i\tExplosionQuality\t0", changed);
+
+        string options = Play.Run(dir, "frames 600\nclick options\nframes 30\nscreen");
+        Assert.Contains("button: SoundOffButton", options);
+        Assert.Contains("button: ShakeOffButton", options);
+        Assert.Contains("button: DirectControlButton", options);
+        Assert.Contains("button: ExplosionsLowButton", options);
+        Assert.DoesNotContain("button: SoundOnButton", options);
+        Assert.DoesNotContain("button: ExplosionsHighButton", options);
+        Assert.DoesNotContain("GoldMode", options);   // the code keeps the gold mode banner hidden
+    }
+
+    [Fact]
+    public void CreditsShowAndTheQuitButtonQuitsOnlyAfterTheConfirmation()
+    {
+        string dir = Hangar();
+        var game = Play.Start(dir);
+        game.Run("frames 600");
+        game.Run("click options");
+        game.Run("frames 30");
+        game.Run("click CreditsButton");
+        game.Run("frames 60");
+        string credits = game.ShowScreen();
+        Assert.True(credits.Contains("[CreditsPanel]\n  text: Credits"), credits);
+        Assert.DoesNotContain("[OptionsPanel]", credits);
+
+        game.Run("click creditsCloseButton");
+        game.Run("frames 30");
+        game.Run("click QuitButton");
+        game.Run("frames 30");
+        Assert.Contains("[QuitConfirmationPanel]\n  text: Quit the game?", game.ShowScreen());
+        game.Run("click NoButton");
+        game.Run("frames 30");
+        Assert.DoesNotContain("[QuitConfirmationPanel]", game.ShowScreen());
+        Assert.False(game.Finished);
+
+        game.Run("click QuitButton");
+        game.Run("frames 30");
+        game.Run("click YesButton");
+        Assert.True(game.Finished);
+    }
+    [Fact]
+    public void PanelsAreShownAndHiddenByTheNamesTheCodeUsesWhateverTheirCase()
+    {
+        string dir = Hangar();
+        var game = Play.Start(dir);
+        game.Run("frames 600");
+        game.Run("click options");
+        game.Run("frames 30");
+        game.Run("click RestorePurchasesButton");   // the store finds nothing: a backdrop and the error panel
+        game.Run("frames 30");
+        string failed = game.ShowScreen();
+        Assert.Contains("[darkDrop]", failed);
+        Assert.Contains("[RestoreErrorPanel]", failed);
+        game.Run("click dismiss button");
+        game.Run("frames 30");
+        string closed = game.ShowScreen();
+        Assert.DoesNotContain("[darkDrop]", closed);
+        Assert.DoesNotContain("[RestoreErrorPanel]", closed);
+        Assert.Contains("[OptionsPanel]", closed);
+
+        var menu = GameController.instance.menuController;
+        menu.showPanelWithName("darkdrop", 0f);     // as ShareController names it
+        menu.showPanelWithName("coinsPanel", 0f);   // as the daily reward names it
+        game.Run("frames 30");
+        string shown = game.ShowScreen();
+        Assert.Contains("[darkDrop]", shown);
+        Assert.Contains("[CoinsPanel]", shown);
+        menu.hidePanelWithName("DarkDrop");
+        GameController.instance.showDebugStatus();   // the debugStatus script: hide all, showPanel DebugStatusPanel
+        game.Run("frames 60");
+        string status = game.ShowScreen();
+        Assert.Contains("[DebugStatusPanel]", status);
+        Assert.DoesNotContain("[darkDrop]", status);
+        Assert.DoesNotContain("[OptionsPanel]", status);
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Jobs 3-5: progress kept and merged with the cloud copy, leaving and coming back, analytics and attribution calls.
+public class ProgressTests
+{
+    [Fact]
+    public void ProgressAndTheCloudCopySurviveARestartUnderOneKeyEach()
+    {
+        string dir = Fresh.Engine();
+        File.WriteAllText(Path.Combine(dir, "core.dmp"), "{\"version\":2,\"state\":{\"playerwallet\":\"250\"}}");
+        // Another device's cloud copy: tutorial seen, a higher top score, its tickets and a pilot it unlocked.
+        File.WriteAllText(Path.Combine(dir, "cloudstore.json"), "{\"bhasseentutorial\":\"YES\",\"bplayerisonnewcloudsavesystem\":\"YES\","
+            + "\"iplayertopscore\":\"1200\",\"tplayergoldenticketmightycurrency\":\"otherdevice1:7\",\"g_originalpack\":"
+            + "\"{\\\"groupKey\\\":\\\"originalpack\\\",\\\"groupedKeyValues\\\":[{\\\"key\\\":\\\"goodguy_ace_v2unlocked\\\",\\\"value\\\":\\\"YES\\\"}]}\"}");
+        Play.Run(dir, "frames 600\npause");
+        File.Delete(Path.Combine(dir, "cloudstore.json"));
+
+        string later = Play.Run(dir, "frames 600\nscreen\nprefs");
+        Assert.Contains("button: PlayButton", later);
+        Assert.Contains("\"playerwallet\":\"250\"", later);
+        Assert.Contains("\"playertopscore\":\"1200\"", later);
+        Assert.Contains("\"playergoldenticketmightycurrency\":\"otherdevice1:7\"", later);
+        Assert.Contains("\"goodguy_ace_v2unlocked\":\"YES\"", later);
+        Assert.DoesNotContain("\"playerTopScore\"", later);
+        Assert.DoesNotContain("\"playerWallet\"", later);
+    }
+
+    [Fact]
+    public void LeavingMidRoundSavesAndComingBackCountsASessionAndCountsDown()
+    {
+        string dir = Fresh.Engine();
+        string run = Play.Run(dir, "frames 600\npause\nresume\nframes 5\nscreen\nframes 240\nscreen\npause\nprefs");
+        int second = run.IndexOf("[GameTouchControlPanel]", run.IndexOf("[ThreeTwoOneCountdown]"));
+        Assert.Contains("[ThreeTwoOneCountdown]", run.Substring(0, second));
+        Assert.DoesNotContain("[ThreeTwoOneCountdown]", run.Substring(second));
+        Assert.Contains("\"playersessioncount\":\"1\"", run);
+    }
+
+    [Fact]
+    public void TheAbGroupEventsAndAttributionReachTheStandInsLogs()
+    {
+        string dir = Fresh.Engine();
+        var log = new StringWriter();
+        TextWriter stderr = Console.Error;
+        Console.SetError(log);
+        string prefs;
+        try
+        {
+            var game = Play.Start(dir, "-enableAppsFlyer", "YES");
+            game.Run("frames 600");
+            game.Run("pause");
+            prefs = game.Prefs();
+        }
+        finally
+        {
+            Console.SetError(stderr);
+        }
+        string text = log.ToString();
+        Assert.Matches(@"\[Analytics stand-in\] appOpened \[group, [A-F]\]", text);
+        Assert.Contains("[AppsFlyer stand-in] init", text);
+        Assert.Matches("\"aabg\":\"[1-6]0\"", prefs);
+    }
+}

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+// A server the game calls, stood in on 127.0.0.1 (a free port) for the length of one test.
+public sealed class StandInServer : IDisposable
+{
+    readonly HttpListener listener = new HttpListener();
+    public readonly string Url;
+    public readonly List<string> Requests = new List<string>();
+
+    public StandInServer(Func<HttpListenerRequest, string, string> answer)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Url = "http://127.0.0.1:" + port + "/";
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                lock (Requests) Requests.Add(context.Request.Url.AbsolutePath + " " + body);
+                string reply = answer(context.Request, body);
+                if (reply == null) context.Response.StatusCode = 404;
+                byte[] bytes = Encoding.Latin1.GetBytes(reply ?? "");
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        });
+    }
+
+    public static Dictionary<string, string> Form(string body) =>
+        body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2))
+            .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
+
+    public void Dispose() { listener.Stop(); listener.Close(); }
+}
+
+// Jobs 54-62: sharing, links, support codes, support data, more games; input devices, keyboard menus, rebinding, fire mode.
+public class ShareInputTests
+{
+    static string Booted()
+    {
+        string dir = Fresh.Engine();
+        Play.Run(dir, "frames 600");
+        return dir;
+    }
+
+    [Fact]
+    public void ADeepLinkedSupportCodeIsCheckedByTheRedeemServerAndItsGrantApplied()
+    {
+        var codes = new HashSet<string> { "GIFT42" };
+        var claimed = new HashSet<string>();
+        using var server = new StandInServer((request, body) =>
+        {
+            var form = StandInServer.Form(body);
+            string code = form.GetValueOrDefault("supportid", "");
+            if (!form.ContainsKey("gamestate") || !codes.Contains(code)) return "{\"errorMessage\":\"unknown code\"}";
+            if (!claimed.Add(code)) return "{\"message\":\"claimed\"}";
+            return "{\"message\":\"success\",\"data\":[{\"coins\":500,\"tickets\":3,\"adfree\":1,\"characters\":[\"goodguy_piggy_gold\"]}]}";
+        });
+        string dir = Booted();
+        // The deep link's plug-in leaves the opened URL in PlayerPrefs "url"; the game reads it at boot.
+        File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=GIFT42\n");
+
+        // At a cold start the redeem waits (up to its 30 s time-out) for the hangar before it shows the answer.
+        string first = Play.Run(dir, "wait 45\nscreen\nprefs", "-customerSupportURL", server.Url + "redeem");
+        Assert.Contains("[RedeemSuccessPanel]", first);
+        Assert.Contains("\"playerwallet\":\"500\"", first);
+        Assert.Contains("\"goodguy_piggy_goldunlocked\":\"YES\"", first);
+        Assert.Contains("\"legacyadremoval\":\"YES\"", first);
+
+        File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=GIFT42\n");
+        string again = Play.Run(dir, "wait 45\nscreen", "-customerSupportURL", server.Url + "redeem");
+        Assert.Contains("[RedeemAlreadyClaimed]", again);
+        Assert.DoesNotContain("[RedeemSuccessPanel]", again);
+
+        // A code the server does not know is tried once more (each try waits out the cold start), then the error panel shows.
+        File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=NOPE\n");
+        string unknown = Play.Run(dir, "wait 80\nscreen", "-customerSupportURL", server.Url + "redeem");
+        Assert.Contains("[RedeemErrorPanel]", unknown);
+        Assert.Equal(2, server.Requests.Count(r => r.Contains("supportid=NOPE")));
+    }
+    [Fact]
+    public void SupportDataIsPostedAfterARestoreAndTheReferenceIdShows()
+    {
+        string posted = null;
+        using var server = new StandInServer((request, body) =>
+        {
+            posted = body;
+            var payload = System.Text.Json.JsonDocument.Parse(body).RootElement;
+            string data = payload.GetProperty("data").GetString();
+            if (payload.GetProperty("gameid").GetString() != "shootyskies" || !data.Contains("\"purchases\"") || !data.Contains("\"state\"")) return "{\"Code\":400}";
+            return "{\"Code\":200,\"requestId\":\"" + payload.GetProperty("uuid").GetString() + "\"}";
+        });
+        string dir = Booted();
+        var host = Play.Start(dir, "-supportDataURL", server.Url + "submit");
+        UnityEngine.Purchasing.StandInStore.Pays = true;
+        try
+        {
+            host.Run("frames 600");
+            host.Run("click options");
+            host.Run("frames 30");
+            host.Run("click SupportDataButton");
+            host.Run("frames 30");
+            host.Run("click RestoreButton");
+            for (int i = 0; i < 120 && !host.ShowScreen().Contains("[SupportDataSentPanel]"); i++) { host.Run("frames 5"); System.Threading.Thread.Sleep(10); }
+        }
+        finally { UnityEngine.Purchasing.StandInStore.Pays = false; }
+        host.Run("frames 60");
+        string screen = host.ShowScreen();
+        Assert.NotNull(posted);
+        string uuid = System.Text.Json.JsonDocument.Parse(posted).RootElement.GetProperty("uuid").GetString();
+        Assert.Contains("[SupportDataSentPanel]\n  text: " + uuid, screen);
+        Assert.DoesNotContain("[SupportDataErrorPanel]", screen);
+        Assert.DoesNotContain("[SupportDataPanel]", screen);
+    }
+
+    [Fact]
+    public void TheFireModePanelSetsChargedMissilesAndTheOptionsToggleShowsItAfterARestart()
+    {
+        string dir = Booted();
+        string panel = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick FireModeButton\nframes 30\nscreen\nclick MissilesButton\nscreen");
+        Assert.Contains("text: Bullets\n  text: Hold to fire\n  button: BulletsButton", panel);
+        Assert.Contains("text: Missiles\n  text: Hold to charge missiles\n  button: BulletsButton", panel);
+
+        string options = Play.Run(dir, "frames 600\nclick options\nframes 30\nscreen");
+        Assert.Contains("button: ChargeMissilesOnButton", options);
+        Assert.DoesNotContain("button: MainGunOnButton", options);
+        string back = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick ChargeMissilesOnButton\nscreen");
+        Assert.Contains("button: MainGunOnButton", back);
+    }
+
+    [Fact]
+    public void AFlightKeyIsRebound_AUsedKeyIsRefused_EscapeCancels_AndTheSavedBindingFliesTheCraft()
+    {
+        string dir = Booted();
+        string run = Play.Run(dir, "frames 600\nclick backbutton\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\nscreen\n"
+            + "click RebindUpButton\nscreen\nkey W\nframes 2\nscreen\nclick RebindDownButton\nkey W\nscreen\nkey Escape\nframes 2\nscreen\nprefs", "--desktop");
+        var screens = run.Split("[KeyboardControls]").Skip(1).Select(s => s.Substring(0, s.IndexOf("button:"))).ToArray();
+        Assert.Equal(5, screens.Length);
+        Assert.Contains("text: Up arrow\n  text: Down arrow", screens[0]);
+        Assert.Contains("text: ??\n  text: Down arrow", screens[1]);
+        Assert.Contains("text: W\n  text: Down arrow", screens[2]);
+        Assert.Contains("text: W\n  text: ??", screens[3]);
+        Assert.Contains("text: W\n  text: Down arrow", screens[4]);
+        Assert.Contains("Fly Up_key\tW", run);
+
+        // The next start flies the craft up with W (speeding up, then coasting), and no longer with the up arrow.
+        var host = Play.Start(dir, "--desktop");
+        try
+        {
+            host.Run("frames 600");
+            host.Run("click PlayButton");
+            host.Run("wait 4");
+            var craft = UnityEngine.Object.FindObjectOfType<PlayerController>().transform;
+            float start = craft.position.z;
+            host.Run("hold UpArrow");
+            host.Run("frames 30");
+            host.Run("release UpArrow");
+            host.Run("frames 30");
+            Assert.Equal(start, craft.position.z, 3);
+            host.Run("hold W");
+            host.Run("frames 30");
+            host.Run("release W");
+            host.Run("frames 30");
+            Assert.True(craft.position.z > start + 1f, "the craft stayed at " + craft.position.z);
+        }
+        finally
+        {
+            UnityEngine.Application.platform = UnityEngine.RuntimePlatform.Android;
+            UnityEngine.Application.isMobilePlatform = true;
+            EnvironmentController.reset();
+        }
+    }
+
+    [Fact]
+    public void TheLinkPanelsOpenTheirConfiguredLinksAndDismissalsStopThePopup()
+    {
+        string dir = Booted();
+        var host = Play.Start(dir, "-ratingurl", "127.0.0.1:9/rate", "-questy_url", "http://127.0.0.1:9/latest",
+            "-shooty_steam_url", "http://127.0.0.1:9/steam");
+        host.Run("frames 600");
+        var game = GameController.instance;
+        for (int i = 0; i < 4; i++)
+        {
+            game.showPanelWithName("PlayOnOtherPlatformPanel", 0f);
+            host.Run("frames 30");
+            Assert.Equal("", host.Run("click dismiss button"));
+            host.Run("frames 60");
+        }
+        game.showPanelWithName("PlayOnOtherPlatformPanel", 0f);
+        host.Run("frames 30");
+        host.Run("click PlayOnSteamButton");
+        game.showPanelWithName("VoteYes", 0f);
+        host.Run("frames 30");
+        host.Run("click RateUsButton");
+        game.showPanelWithName("LatestThingPanel", 0f);
+        host.Run("frames 30");
+        host.Run("click LatestThingButton");
+        host.Run("frames 60");
+
+        Assert.Equal(new[] { "http://127.0.0.1:9/steam", "http://127.0.0.1:9/rate", "http://127.0.0.1:9/latest" }, UnityEngine.Application.OpenedURLs);
+        string version = ConfigurationController.majorVersion();
+        Assert.Equal(4, EconomyController.playerIntForKey("OtherPlatformDismissed" + version, 0));
+        Assert.Equal("YES", EconomyController.playerStringForKey("OtherPlatformStopShowing" + version));
+        Assert.Equal("YES", EconomyController.playerStringForKey("player_has_rated" + version));
+        Assert.Equal("YES", EconomyController.playerStringForKey("player_has_seen_questy"));
+        Assert.DoesNotContain("[PlayOnOtherPlatformPanel]", host.ShowScreen());
+        Assert.DoesNotContain("[LatestThingPanel]", host.ShowScreen());
+    }
+    [Fact]
+    public void TheDeathPolaroidAndThePilotPhotoGoToTheShareSheetAndTheOverlayComesDown()
+    {
+        // The first start's tutorial round ends on the game-over menu.
+        string dir = Fresh.Engine();
+        var host = Play.Start(dir);
+        host.Run("frames 600");
+        for (int i = 0; i < 90 && !host.ShowScreen().Contains("[GameOverMenu]"); i++) host.Run("wait 1");
+        host.Run("wait 1");
+        string run = "";
+        foreach (string line in "click share\nframes 60\nscreen\nclick share\nframes 5\nscreen\nframes 120\nscreen".Split('\n')) run += host.Run(line);
+        host.Run("quit");
+        string[] screens = run.Split("[Player]");
+        Assert.Contains("[DeathPolaroidBanner]\n  button: share", screens[0]);
+        Assert.DoesNotContain("[GameOverMenu]", screens[0]);
+        Assert.Contains("[darkDrop]", screens[1]);
+        string shared = Path.Combine(dir, "shared");
+        Assert.True(File.Exists(Path.Combine(shared, "shared.jpg")));
+        Assert.Matches(@"^New top score: [1-9][0-9]*!$", File.ReadAllText(Path.Combine(shared, "shared.txt")));
+        Assert.DoesNotContain("[darkDrop]", screens[2]);
+        Assert.DoesNotContain("[DeathPolaroidBanner]", screens[2]);
+
+        // The carousel's share button photographs the pilot once the hangar is back and shares that picture.
+        Directory.Delete(shared, true);
+        string carousel = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nclick ShareButton\nframes 60\nscreen\nframes 60\nscreen");
+        screens = carousel.Split("[Player]");
+        Assert.Contains("[CarouselSharePanel]\n  text: Shooty Cat\n", screens[0]);
+        Assert.Contains("[darkDrop]", screens[0]);
+        Assert.True(File.Exists(Path.Combine(shared, "shared.jpg")));
+        Assert.DoesNotContain("[darkDrop]", screens[1]);
+        Assert.DoesNotContain("[CarouselSharePanel]", screens[1]);
+        Assert.Contains("[FitoutBottomButtons]", screens[1]);
+    }
+
+    [Fact]
+    public void MoreGamesListsTheServedCatalogueAndCachesItAndItsImages()
+    {
+        byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+        using var server = new StandInServer((request, body) =>
+            request.Url.AbsolutePath == "/android.json"
+                ? "{\"games\":[{\"appID\":\"com.example.rocket\",\"title\":\"Rocket Race\",\"desc\":\"Race rockets\",\"logo\":\"rocket.png\",\"store\":\"http://127.0.0.1:9/rocket\",\"events\":[]},"
+                  + "{\"appID\":\"com.example.hidden\",\"title\":\"Hidden\",\"hide\":true,\"events\":[]}]}"
+                : request.Url.AbsolutePath == "/img/rocket.png" ? Encoding.Latin1.GetString(png) : null);
+        string dir = Booted();
+        const string commands = "frames 600\nclick options\nframes 30\nclick MoreGamesButton\nframes 120\nscreen";
+        string first = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
+        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", first);
+        Assert.DoesNotContain("Hidden", first);
+        Assert.True(File.Exists(Path.Combine(dir, "moregames", "rocket.png")));
+        int served = server.Requests.Count;
+        Assert.Equal(2, served);
+
+        string again = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
+        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", again);
+        Assert.Equal(served, server.Requests.Count);
+    }
+    [Fact]
+    public void TheLastInputTypeFollowsKeysAndTouchesAndSwitchesMouseRaycasting()
+    {
+        string dir = Booted();
+        var host = Play.Start(dir);
+        host.Run("frames 600");
+        var input = SingletonMono<ControllerSupportManager>.instance;
+        var raycaster = UnityEngine.Object.FindObjectOfType<UnityEngine.UI.GraphicRaycaster>();
+        var module = UnityEngine.Object.FindObjectOfType<InControl.InControlInputModule>();
+        Assert.Equal(ControllerSupportManager.InputType.MouseOrTouch, input.LastInputType);
+        Assert.True(raycaster.enabled);
+
+        host.Run("key RightArrow");
+        host.Run("frames 2");
+        Assert.Equal(ControllerSupportManager.InputType.Keyboard, input.LastInputType);
+        Assert.False(raycaster.enabled);
+        Assert.False(module.allowMouseInput);
+
+        host.Run("touch 0.5 0.5");
+        host.Run("drag 0.6 0.6");
+        host.Run("lift");
+        host.Run("frames 2");
+        Assert.Equal(ControllerSupportManager.InputType.MouseOrTouch, input.LastInputType);
+        Assert.True(raycaster.enabled);
+        Assert.True(module.allowMouseInput);
+    }
+
+    [Fact]
+    public void OnTheDesktopBuildArrowsMoveTheFocusAcrossAPanelAndSubmitPressesIt()
+    {
+        string dir = Booted();
+        string run = Play.Run(dir, "frames 600\nclick backbutton\nclick options\nframes 30\nclick FireModeButton\nframes 30\n"
+            + "key RightArrow\nframes 5\nkey RightArrow\nframes 5\nkey Return\nframes 5\nscreen\nkey LeftArrow\nframes 5\nkey Space\nframes 5\nscreen\n"
+            + "click backbutton\nframes 30\nscreen\nclick KeyboardControlsButton\nframes 30\nkey DownArrow\nframes 5\nkey DownArrow\nframes 5\nkey Return\nframes 2\nscreen", "--desktop");
+        string[] screens = run.Split("[Player]");
+        Assert.Contains("[FireModePanel]\n  text: Missiles\n", screens[0]);
+        Assert.Contains("[FireModePanel]\n  text: Bullets\n", screens[1]);
+        Assert.Contains("[OptionsPanel]", screens[2]);
+        // The keyboard was in use already, so the panel came in with its first control focused; two downs reach the third.
+        Assert.Contains("text: Up arrow\n  text: Down arrow\n  text: ??\n  text: Right arrow", screens[3]);
+    }
+}
