@@ -35,14 +35,15 @@ namespace Host
                 else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;
             }
+            Application.platform = desktop ? RuntimePlatform.LinuxPlayer : RuntimePlatform.Android;
+            Application.isMobilePlatform = !desktop;
             if (desktop)
             {
-                Application.platform = RuntimePlatform.LinuxPlayer;
-                Application.isMobilePlatform = false;
                 if (!BuildTimeConfig.flags.ContainsKey("-isPCversion")) BuildTimeConfig.flags["-isPCversion"] = "YES";
             }
             Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = Path.GetFullPath(dataPath);
+            if (desktop) Screen.RestoreSaved();
             UnityEngine.Random.InitState(0);
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);

@@ -86,6 +86,7 @@ namespace Host
             SceneAchievements.Build(canvas, menu);
             SceneLanguages.Build(canvas);
             SceneSupportInput.Build(canvas, menu);
+            DevMenu(gc, menu);
             return root;
         }
 
@@ -115,9 +116,17 @@ namespace Host
             buttons.ticketMachineButtonPlaceholder = Kit.Ui("TicketMachinePlaceholder", bottom.transform);
             buttons.achievementsButton = B(bottom, "AchievementsButton", menu.showAchievements, "ACHIEVEMENTS").gameObject;
             buttons.achievementsButtonPlaceholder = Kit.Ui("AchievementsPlaceholder", bottom.transform);
+            // The kiosk's start button, shown only in the kiosk build, kept selected there.
+            var kiosk = Kit.Ui("KioskButtons", bottom.transform);
+            kiosk.AddComponent<EnableOnlyInPaxMode>();
+            var kioskNavigation = bottom.gameObject.AddComponent<SetButtonNavigationInPaxMode>();
+            kioskNavigation.buttons = new[] { Kit.Btn(kiosk.transform, "StartGameButton", kioskNavigation.StartGame) };
+            Kit.Localized(kioskNavigation.buttons[0].transform, "Label", "TAP_TO_START");
+            kioskNavigation.resetHighlightInterval = 1f;
 
             P("TopScorePanel");
             var whatsNew = P("WhatsNewPanel");
+            whatsNew.gameObject.AddComponent<CancelPanelInPaxMode>();
             var news = whatsNew.gameObject.AddComponent<WhatsNewPanel>();
             news.image = Kit.MakeUi<Image>("Picture", whatsNew.transform);
             news.text = Kit.Localized(whatsNew.transform, "Text", "whats_new_31");
@@ -145,7 +154,7 @@ namespace Host
             countdown.willMoveOutNotification = "UnpauseGameNotification";
             P("CoinsPanel");
             P("TicketsPanel");
-            P("ScorePanel");
+            Kit.Label(P("ScorePanel").transform, "Score").gameObject.AddComponent<Score>();
             P("QuestProgressBanner");
             P("ObjectiveScorePanel");
             P("BossHealthBanner").gameObject.AddComponent<BossHealthBanner>();
@@ -190,7 +199,8 @@ namespace Host
             var over = P("GameOverMenu", "GAME_OVER");
             B(over, "Restart", menu.restartGame, "RESTART");
             B(over, "options", menu.showOptions, "OPTIONS");
-            B(over, "share", menu.shareButtonWasPressed, "SHARE");
+            var share = B(over, "share", menu.shareButtonWasPressed, "SHARE");
+            share.gameObject.AddComponent<DisableInPaxMode>().nonSelfTarget = share.gameObject;   // no sharing at the kiosk
             B(over, "scoresinactive", menu.showInGameLeaderboardFromGameOver, "LEADERBOARD");
             P("HighScoreBanner", "HIGH_SCORE");
             P("GoodScoreBanner", "GOOD_SCORE");
@@ -202,6 +212,10 @@ namespace Host
             B(P("GameOverEarnCoins"), "EarnCoinsButton", menu.gameOverEarnWasPressed, "EARN_COINS");
             B(P("GameOverRemoveAds"), "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
             B(P("SkipDeathPhoto"), "skip", menu.restartGame, "SKIP");
+            // The kiosk's merchandise panel, shown after a game over in the kiosk build.
+            var merch = P("MerchAdPanel");
+            merch.gameObject.AddComponent<MerchAdPanel>();
+            Kit.MakeUi<Image>("Merch", merch.transform);
             B(P("SkipDeathPhotoHighScore"), "skip", menu.restartGame, "SKIP");
             var gift = P("FreeGiftButtons", "FREE_GIFT");
             B(gift, "ClaimButton", menu.claimFreeGift, "YES");
@@ -247,7 +261,6 @@ namespace Host
             menu.explosionQualityLowButton = B(o, "ExplosionsLowButton", menu.turnExplosionsOff).gameObject;
             menu.explosionQualityOffButton = B(o, "ExplosionsOffButton", menu.turnExplosionsToHigh).gameObject;
             B(o, "LanguageButton", menu.showLanguages, "LANGUAGE");
-            B(o, "DifficultyButton", menu.showDifficulties, "DIFFICULTY");
             B(o, "CreditsButton", menu.showCredits, "CREDITS");
             B(o, "RestorePurchasesButton", menu.restorePurchasesWasPressed, "RESTORE_PURCHASES");
             foreach (string result in new[] { "RestoreSuccessPanel", "RestoreErrorPanel" })
@@ -260,11 +273,18 @@ namespace Host
             menu.removeAdsBanner = B(o, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS").gameObject;
             B(o, "ReplayTutorialButton", menu.replayTutorialWasPressed);
             B(o, "FireModeButton", menu.showFireModes);
+            var ball = Kit.MakeUi<BallModeBanner>("BallModeBanner", o.transform);
+            ball.theBanner = ball.gameObject;
+            ball.ballModeIsOnButton = Kit.Btn(ball.transform, "BallModeOnButton", ball.turnBallModeOffWasPressed).gameObject;
+            ball.ballModeIsOnLabel = Kit.Ui("BallModeOnLabel", ball.transform);
+            ball.ballModeIsOffButton = Kit.Btn(ball.transform, "BallModeOffButton", ball.turnBallModeOnWasPressed).gameObject;
+            ball.ballModeIsOffLabel = Kit.Ui("BallModeOffLabel", ball.transform);
             B(o, "KeyboardControlsButton", menu.showKeyboardControls);
             B(o, "VideoOptionsButton", menu.showVideoOptions);
+            Video(menu);
             B(o, "SupportDataButton", menu.showSupportDataPanel);
             menu.quitButton = B(o, "QuitButton", menu.exitButtonWasPressed).gameObject;
-            B(P("DifficultyPanel", "DIFFICULTY"), "DifficultyInfoButton", () => gc.showPanelWithName("DifficultyInfoPanel", 0f));
+            Difficulty(menu);
             P("LanguagesPanel", "LANGUAGE");
             P("CreditsPanel", "CREDITS");
             var ads = P("ClearAdCacheConfirmationPanel");
@@ -380,6 +400,9 @@ namespace Host
         static void Plain()
         {
             foreach (string name in plainPanels) P(name);
+            // The ball's panels cancel their move-in unless ball mode is on.
+            foreach (string name in new[] { "BouncingBallController", "BallModeScorePanel", "BallModeHighScorePanel" })
+                P(name).gameObject.AddComponent<BallModeTooltip>();
         }
     }
 }

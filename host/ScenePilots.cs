@@ -99,7 +99,7 @@ namespace Host
             vending.uniquePrizeBubble.SetActive(false);
 
             // The pilot detail page and the unlock page.
-            var details = Kit.Make<CharacterDetailController>("CharacterDetailController", canvas);
+            Kit.Make<CharacterDetailController>("CharacterDetailController", canvas);
             var detail = P("CharacterDetailButtons");
             var detailButtons = detail.gameObject.AddComponent<CharacterDetailButtons>();
             detailButtons.characterName = Kit.Label(detail.transform, "Name");
@@ -113,7 +113,9 @@ namespace Host
             B(unlock, "PlayButton", unlockButtons.playButtonWasPressed, "PLAY");
             B(unlock, "nameButton", unlockButtons.characterNameButtonWasPressed);
 
-            // The prize machines: the coin machine (gc.prizes) and the golden-ticket machine; PrizeMachineChoice picks one.
+            // The prize machines, below the play field: the coin machine (gc.prizes) and the golden-ticket machine;
+            // PrizeMachineChoice picks one.
+            gc.prizes.transform.position = new Vector3(0f, -100f, 0f);
             Kit.Make<PrizeMachineChoice>("PrizeMachineChoice", canvas);
             var prizeButtons = P("PrizeButtons", "WIN_A_PRIZE");
             var goldButtons = P("GoldPrizeButtons", "TICKET_SHOP");

@@ -1,19 +1,29 @@
 using UnityEngine;
+using UnityEngine.UI;
 
-/// <summary>
-/// Empty component; Unity constructs MonoBehaviours itself, so the constructor does nothing.
-/// </summary>
+// The score panel's label: shows the round's score and follows PlayerScoreDidChange.
 public class Score : MonoBehaviour
 {
-	public Score()
+	public Text label;
+
+	void OnEnable()
 	{
-	}
-		
-	void Start()
-	{
+		if (label == null) {
+			label = GetComponentInChildren<Text>(true);
+		}
+		NotificationServer.instance.addObserver(gameObject, "PlayerScoreDidChange", updateScore);
+		updateScore();
 	}
 
-	void Update()
+	void OnDisable()
 	{
+		NotificationServer.instance.removeObserver(gameObject, "PlayerScoreDidChange");
+	}
+
+	void updateScore()
+	{
+		if (label != null) {
+			label.text = EconomyController.playerScore().ToString();
+		}
 	}
 }

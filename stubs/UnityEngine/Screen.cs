@@ -24,9 +24,20 @@ namespace UnityEngine
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
+        // The desktop player remembers the window it was given in its prefs and opens with it next time (RestoreSaved).
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
+            PlayerPrefs.SetInt("Screenmanager Fullscreen mode", fullscreen ? 1 : 0);
+        }
+
+        public static void RestoreSaved()
+        {
+            width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+            height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+            fullScreen = PlayerPrefs.GetInt("Screenmanager Fullscreen mode", 1) == 1;
         }
 
         public static Resolution currentResolution =>

@@ -185,7 +185,10 @@ public class AchievementLanguageTests
         string panel = Panel(screens[0], "LanguagesPanel");
         Assert.Contains("text: English\n  text: Français\n", panel);
         Assert.Contains("button: French\n", panel);
-        Assert.Contains("text: Options\n  text: Langue\n  text: Difficulté\n", Panel(screens[1], "OptionsPanel"));
+        string options = Panel(screens[1], "OptionsPanel");
+        Assert.Contains("text: Langue\n", options);
+        Assert.Contains("text: Difficile\n", options);   // the current level's button, Hard
+        Assert.DoesNotContain("text: Language\n", options);
         Assert.Contains("MIGHTY_PLAYER_LANGUAGE\tFrench", File.ReadAllText(Path.Combine(dir, "playerprefs.txt")));
         Assert.Contains("text: Jouer\n", Play.Run(dir, "frames 600\nscreen"));
     }

@@ -191,7 +191,8 @@ public class PilotTests : System.IDisposable
         var banners = new System.Collections.Generic.List<string>();
         for (int round = 0; round < 4; round++)
         {
-            if (game.ShowScreen().Contains("[PlayOnOtherPlatformPanel]")) { game.Run("click dismiss button"); game.Run("frames 60"); }
+            // The hangar's pop-ups (other platforms, the latest thing) are dismissed first.
+            for (int i = 0; i < 3 && game.ShowScreen().Contains("button: dismiss button"); i++) { game.Run("click dismiss button"); game.Run("frames 60"); }
             game.Run("click PlayButton");
             game.Run("frames 120");
             flown.Add(game.ShowScreen());

@@ -1,0 +1,229 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// Jobs 7 (desktop), 10-12, 14, 16, 18, 21: the desktop tutorial intro, shooting, missiles, enemy waves, camera shake,
+// ball mode, continuing with coins and the hangar screen.
+public class CombatTests
+{
+    static string seeded;
+
+    // A save folder past the tutorial (a first start plays it), copied afresh for each test.
+    static string HangarData()
+    {
+        if (seeded == null)
+        {
+            seeded = Fresh.Engine();
+            Play.Run(seeded, "frames 600");
+        }
+        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (var file in Directory.GetFiles(seeded)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+        return dir;
+    }
+
+    static string Section(string screen, string panel)
+    {
+        var m = Regex.Match(screen, @"\[" + Regex.Escape(panel) + @"\]\n((  .*\n)*)");
+        return m.Success ? m.Value : null;
+    }
+
+    // Job 7 on the desktop build: the tutorial first shows the input intro; its button starts the tutorial round.
+    [Fact]
+    public void OnTheDesktopTheTutorialInputIntroButtonStartsTheTutorialRound()
+    {
+        string[] screens = Play.Run(Fresh.Engine(), "frames 300\nscreen\nclick dismiss button\nframes 120\nscreen", "--desktop")
+            .Split("[Player]");
+        Assert.Contains("button: dismiss button", Section(screens[0], "TutorialInputIntroPanel"));
+        Assert.DoesNotContain("button: PauseButton", screens[0]);
+        Assert.Null(Section(screens[1], "TutorialInputIntroPanel"));
+        Assert.Contains("button: PauseButton", Section(screens[1], "PauseButtonPanel"));
+    }
+
+    static int Shots()
+    {
+        int n = 0;
+        foreach (var b in Object.FindObjectsOfType<Bullet>()) if (b.name.StartsWith("PlayerBullet")) n++;
+        return n;
+    }
+
+    // Job 10: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown.
+    [Fact]
+    public void ShootingEnemiesRaisesTheScoreShown()
+    {
+        var game = Play.Start(HangarData());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        game.Run("wait 1");
+        Assert.Equal(0, Shots());
+        Assert.Contains("text: 0\n", Section(game.ShowScreen(), "ScorePanel"));
+        game.Run("touch 0.5 0.3");
+        game.Run("wait 0.5");
+        Assert.True(Shots() > 0, "the guns fire");
+        game.Run("wait 6");
+        Assert.True(EconomyController.playerKills() > 0, "kills");
+        int score = int.Parse(Regex.Match(Section(game.ShowScreen(), "ScorePanel"), @"text: (\d+)").Groups[1].Value);
+        Assert.True(score >= 10, "score " + score);
+        Assert.Equal(EconomyController.playerScore(), score);
+    }
+
+    static int Missiles()
+    {
+        int n = 0;
+        foreach (var b in Object.FindObjectsOfType<Bullet>()) if (b.name.StartsWith("MissileBullet")) n++;
+        return n;
+    }
+
+    // Job 11: a lifted finger charges the missile gun; the next press fires the fan, sized by the charge.
+    [Fact]
+    public void LiftingTheFingerChargesMissilesThatTheNextPressFires()
+    {
+        var game = Play.Start(HangarData());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        game.Run("touch 0.5 0.3");
+        game.Run("wait 1");
+        Assert.Equal(0, Missiles());
+        game.Run("lift");
+        game.Run("wait 2.5");
+        Assert.Equal(0, Missiles());
+        game.Run("touch 0.5 0.3");
+        game.Run("frames 30");
+        Assert.True(Missiles() >= 4, "missiles " + Missiles());
+    }
+
+    // Job 12: enemy waves spawn and fly in, fire at the idle craft, wear down its shield and health and kill it.
+    [Fact]
+    public void EnemyWavesFireOnTheCraftUntilItDies()
+    {
+        var game = Play.Start(HangarData());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        var player = Object.FindObjectOfType<PlayerController>();
+        var health = player.GetComponent<Health>();
+        int enemies = 0, enemyBullets = 0;
+        float lowestShield = health.shield;
+        for (int i = 0; i < 60 && !player.isDead; i++)
+        {
+            game.Run("wait 0.5");
+            int onScreen = 0;
+            foreach (var e in Object.FindObjectsOfType<EnemyController>())
+            {
+                Vector3 v = Camera.main.WorldToViewportPoint(e.transform.position);
+                if (!e.killed && v.x > 0f && v.x < 1f && v.y > 0f && v.y < 1f) onScreen++;
+            }
+            enemies = System.Math.Max(enemies, onScreen);
+            foreach (var b in Object.FindObjectsOfType<Bullet>()) if (!EnemyController.isPlayerBullet(b)) enemyBullets++;
+            if (!player.isDead) lowestShield = System.Math.Min(lowestShield, health.shield);
+        }
+        Assert.True(enemies >= 2, "enemies on screen " + enemies);
+        Assert.True(enemyBullets > 0, "enemy bullets");
+        Assert.True(lowestShield < health.maxShield, "shield " + lowestShield);
+        Assert.True(player.isDead);
+        Assert.True(health.health <= 0f, "health " + health.health);
+    }
+
+    // Job 14: a hit on the craft (finger held, so no missile-charge shake) shakes the camera.
+    [Fact]
+    public void AHitOnTheCraftShakesTheCamera()
+    {
+        var game = Play.Start(HangarData());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        game.Run("touch 0.5 0.3");
+        game.Run("wait 1");
+        var health = Object.FindObjectOfType<PlayerController>().GetComponent<Health>();
+        var cam = Camera.main.transform;
+        Vector3 rest = cam.position;
+        float before = 0f, shake = 0f;
+        int frames = 0;
+        for (; frames < 1800; frames++)
+        {
+            game.Frames(1);
+            if (health.shield < health.maxShield) break;
+            before = System.Math.Max(before, (cam.position - rest).magnitude);
+        }
+        Assert.True(frames < 1800, "never hit");
+        for (int i = 0; i < 10; i++)
+        {
+            shake = System.Math.Max(shake, (cam.position - rest).magnitude);
+            game.Frames(1);
+        }
+        Assert.True(before < 0.01f, "still before the hit " + before);
+        Assert.True(shake > 0.05f, "shake " + shake);
+    }
+
+    // Job 16: ball mode is off at first (no ball panels in a round); the options' toggle switches it on, and the
+    // next round shows the ball and its score panels.
+    [Fact]
+    public void TheBallModeToggleSwitchesTheBallPanelsOn()
+    {
+        string data = HangarData();
+        string off = Play.Run(data, "frames 600\nclick PlayButton\nwait 3\nscreen");
+        Assert.Contains("button: PauseButton", off);
+        Assert.Null(Section(off, "BallModeScorePanel"));
+        Assert.Null(Section(off, "BouncingBallController"));
+
+        string[] screens = Play.Run(data, "frames 600\nclick options\nframes 60\nclick BallModeOffButton\nframes 10\nscreen\n" +
+            "click backbutton\nframes 60\nclick PlayButton\nwait 3\nscreen\nprefs").Split("[Player]");
+        Assert.Contains("button: BallModeOnButton", Section(screens[0], "OptionsPanel"));
+        Assert.NotNull(Section(screens[1], "BallModeScorePanel"));
+        Assert.NotNull(Section(screens[1], "BallModeHighScorePanel"));
+        Assert.NotNull(Section(screens[1], "BouncingBallController"));
+        Assert.Contains("BallMode\t1", screens[2]);
+    }
+
+    // Job 18: continuing with coins takes score x 0.5 coins and play resumes, the craft invulnerable for a while.
+    [Fact]
+    public void ContinuingWithCoinsTakesThePriceAndResumesPlayInvulnerable()
+    {
+        var game = Play.Start(HangarData());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        EconomyController.incrementWallet(500);
+        EconomyController.incrementCurrentScore(120);
+        var player = Object.FindObjectOfType<PlayerController>();
+        string screen = game.ShowScreen();
+        for (int i = 0; i < 60 && Section(screen, "ContinueBannerCoins") == null; i++)
+        {
+            game.Run("wait 0.5");
+            screen = game.ShowScreen();
+        }
+        Assert.True(player.isDead);
+        int wallet = EconomyController.playerWallet();
+        int price = int.Parse(Regex.Match(Section(screen, "ContinueBannerCoins"), @"text: (\d+)\n").Groups[1].Value);
+        Assert.Equal((int)System.Math.Round(EconomyController.playerScore() * 0.5), price);
+        game.Run("click ContinueWithCoinsButton");
+        game.Run("wait 1");
+        Assert.Equal(wallet - price, EconomyController.playerWallet());
+        Assert.False(player.isDead);
+        Assert.True(player.unbreakable);
+        string after = game.ShowScreen();
+        Assert.Null(Section(after, "ContinueBanner"));
+        Assert.Contains("button: PauseButton", after);
+        game.Run("wait 5");
+        Assert.False(player.unbreakable);
+    }
+
+    // Job 21: the hangar shows the pilot and its buttons; the pilot button opens the pilot carousel and the prize
+    // machine button the prize machine.
+    [Fact]
+    public void TheHangarShowsThePilotAndItsButtons()
+    {
+        string[] screens = Play.Run(HangarData(),
+            "frames 600\nclick backbutton\nframes 60\nscreen\nclick PilotButton\nframes 60\nscreen\n" +
+            "click backbutton\nframes 60\nclick CoinMachineButton\nframes 60\nscreen").Split("[Player]");
+        Assert.Contains("pilot: goodguy_cat_shooty", screens[1]);
+        Assert.Contains("button: PlayButton", Section(screens[0], "FitoutBottomButtons"));
+        Assert.Contains("button: CoinMachineButton", Section(screens[0], "FitoutBottomButtons"));
+        Assert.Contains("button: PilotButton", Section(screens[0], "FitoutMiddleButtons"));
+        string top = Section(screens[0], "FitoutTopButtons");
+        Assert.Contains("button: options", top);
+        Assert.Contains("button: scoresactive", top);
+        Assert.Contains("button: AchievementsOSButton", top);
+        Assert.Contains("button: CarouselNav", Section(screens[1], "CharacterSelectButtons"));
+        Assert.Null(Section(screens[1], "FitoutBottomButtons"));
+        Assert.Contains("button: BuyPrizeButton", Section(screens[2], "PrizeButtons"));
+    }
+}
