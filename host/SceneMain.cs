@@ -173,7 +173,7 @@ namespace Host
             terrain.treadmillSpeedOverTime = AnimationCurve.Linear(0f, 4f, 60f, 6f);
             terrain.treadmillReverseSpeed = 2f;
             var treadmill = terrain.gameObject.AddComponent<MovementTreadmill>();
-            treadmill.direction = Vector3.back;
+            treadmill.direction = Vector3.forward;
             treadmill.speed = 0f;
 
             // The player's craft.

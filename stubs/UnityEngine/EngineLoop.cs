@@ -46,6 +46,8 @@ namespace UnityEngine
             }
             finally { s_InStep = false; }
             Input.EndFrame();
+            // While a web request is out, frames take a player's real 1/60 s, so answers arrive within the frames they would in play.
+            if (UnityEngine.Networking.UnityWebRequest.inFlight > 0) System.Threading.Thread.Sleep(16);
         }
 
         public static void SendApplicationPause(bool paused)

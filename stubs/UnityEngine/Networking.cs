@@ -41,6 +41,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         internal static readonly HttpClient client = new HttpClient();
+        internal static int inFlight;
 
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         volatile bool done;
@@ -69,6 +70,7 @@ namespace UnityEngine.Networking
         {
             if (operation != null) return operation;
             operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            System.Threading.Interlocked.Increment(ref inFlight);
             Task.Run(Run);
             return operation;
         }
@@ -100,6 +102,7 @@ namespace UnityEngine.Networking
                 error = e is TaskCanceledException ? "Request timeout" : (e.InnerException ?? e).Message;
             }
             done = true;
+            System.Threading.Interlocked.Decrement(ref inFlight);
         }
 
         public void Abort() { }

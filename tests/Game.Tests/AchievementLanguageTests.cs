@@ -22,14 +22,6 @@ public class AchievementLanguageTests
         return dir;
     }
 
-    // The panel's section of a screen print: its header line and its indented lines.
-    static string Panel(string screen, string name)
-    {
-        int at = screen.IndexOf("[" + name + "]\n");
-        if (at < 0) return null;
-        int end = screen.IndexOf("\n[", at + 1);
-        return end < 0 ? screen.Substring(at) : screen.Substring(at, end - at + 1);
-    }
 
     static JsonNode Saved(string dir, string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file)));
 
@@ -56,9 +48,9 @@ public class AchievementLanguageTests
             "click dismiss button\nframes 240\nscreen");
         var screens = run.Split("[Player]");
 
-        Assert.Contains("  text: Achievements\n  text: 1\n", Panel(screens[0], "FitoutBottomButtons"));   // the badge: one unclaimed level
+        Assert.Contains("  text: Achievements\n  text: 1\n", Play.Panel(screens[0], "FitoutBottomButtons"));   // the badge: one unclaimed level
         Assert.Contains("[AchievementsInfoPanel]", screens[1]);                                             // the first visit explains
-        string list = Panel(screens[2], "AchievementsPanel");
+        string list = Play.Panel(screens[2], "AchievementsPanel");
         Assert.Contains("text: The Big Score\n", list);
         Assert.Contains("text: Crew Cabin\n", list);
         Assert.Contains("text: Unlock 4 pilots\n  text: 2 / 4\n  text: 2 / 2\n", list);
@@ -99,8 +91,8 @@ public class AchievementLanguageTests
         var scores = Saved(dir, "playgames.json")["scores"];
         Assert.Equal(1234, (int)scores["CgkIvfn9y4MIEAIQAQ"]);
         Assert.Equal(56, (int)scores["CgkIvfn9y4MIEAIQDQ"]);
-        Assert.Contains("text: Global high scores\n", Panel(run, "LeaderboardPanel"));
-        Assert.Contains("text: Error\n", Panel(run, "LeaderboardErrorPanel"));
+        Assert.Contains("text: Global high scores\n", Play.Panel(run, "LeaderboardPanel"));
+        Assert.Contains("text: Error\n", Play.Panel(run, "LeaderboardErrorPanel"));
     }
 
     // The counting rules: a single game's points fill the current level, what is over carries into the next one, an
@@ -182,10 +174,10 @@ public class AchievementLanguageTests
             "click French\nframes 60\nscreen");
         var screens = run.Split("[Player]");
 
-        string panel = Panel(screens[0], "LanguagesPanel");
+        string panel = Play.Panel(screens[0], "LanguagesPanel");
         Assert.Contains("text: English\n  text: Français\n", panel);
         Assert.Contains("button: French\n", panel);
-        string options = Panel(screens[1], "OptionsPanel");
+        string options = Play.Panel(screens[1], "OptionsPanel");
         Assert.Contains("text: Langue\n", options);
         Assert.Contains("text: Difficile\n", options);   // the current level's button, Hard
         Assert.DoesNotContain("text: Language\n", options);
@@ -202,8 +194,8 @@ public class AchievementLanguageTests
 
         // "استعادة المشتريات" (restore purchases) wraps onto two lines; shown left to right, each line is reversed and
         // the first word of the sentence is on the first line.
-        Assert.Contains("text: " + Reverse("استعادة") + " / " + Reverse("المشتريات") + " \n", Panel(run, "OptionsPanel"));
-        Assert.Contains("text: The Big Score\n", Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
+        Assert.Contains("text: " + Reverse("استعادة") + " / " + Reverse("المشتريات") + " \n", Play.Panel(run, "OptionsPanel"));
+        Assert.Contains("text: The Big Score\n", Play.Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
     }
 
     static string Reverse(string s)
@@ -220,13 +212,13 @@ public class AchievementLanguageTests
         Play.Run(dir, "frames 600");   // the tutorial
         string first = Play.Run(dir, "frames 600\nscreen\nclick backbutton\nframes 300\nscreen");
         var screens = first.Split("[Player]");
-        Assert.Contains("text: New pilots and daily missions!\n", Panel(screens[0], "WhatsNewPanel"));
-        Assert.Null(Panel(screens[1], "WhatsNewPanel"));
-        Assert.Null(Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
+        Assert.Contains("text: New pilots and daily missions!\n", Play.Panel(screens[0], "WhatsNewPanel"));
+        Assert.Null(Play.Panel(screens[1], "WhatsNewPanel"));
+        Assert.Null(Play.Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
 
         var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "core.dmp")));
         save["state"]["lastwhatsnewversion"] = "3.0";
         File.WriteAllText(Path.Combine(dir, "core.dmp"), save.ToJsonString());
-        Assert.NotNull(Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
+        Assert.NotNull(Play.Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
     }
 }

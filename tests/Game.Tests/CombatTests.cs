@@ -7,27 +7,6 @@ using Xunit;
 // ball mode, continuing with coins and the hangar screen.
 public class CombatTests
 {
-    static string seeded;
-
-    // A save folder past the tutorial (a first start plays it), copied afresh for each test.
-    static string HangarData()
-    {
-        if (seeded == null)
-        {
-            seeded = Fresh.Engine();
-            Play.Run(seeded, "frames 600");
-        }
-        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        foreach (var file in Directory.GetFiles(seeded)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-        return dir;
-    }
-
-    static string Section(string screen, string panel)
-    {
-        var m = Regex.Match(screen, @"\[" + Regex.Escape(panel) + @"\]\n((  .*\n)*)");
-        return m.Success ? m.Value : null;
-    }
 
     // Job 7 on the desktop build: the tutorial first shows the input intro; its button starts the tutorial round.
     [Fact]
@@ -35,10 +14,10 @@ public class CombatTests
     {
         string[] screens = Play.Run(Fresh.Engine(), "frames 300\nscreen\nclick dismiss button\nframes 120\nscreen", "--desktop")
             .Split("[Player]");
-        Assert.Contains("button: dismiss button", Section(screens[0], "TutorialInputIntroPanel"));
+        Assert.Contains("button: dismiss button", Play.Panel(screens[0], "TutorialInputIntroPanel"));
         Assert.DoesNotContain("button: PauseButton", screens[0]);
-        Assert.Null(Section(screens[1], "TutorialInputIntroPanel"));
-        Assert.Contains("button: PauseButton", Section(screens[1], "PauseButtonPanel"));
+        Assert.Null(Play.Panel(screens[1], "TutorialInputIntroPanel"));
+        Assert.Contains("button: PauseButton", Play.Panel(screens[1], "PauseButtonPanel"));
     }
 
     static int Shots()
@@ -52,18 +31,18 @@ public class CombatTests
     [Fact]
     public void ShootingEnemiesRaisesTheScoreShown()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         game.Run("wait 1");
         Assert.Equal(0, Shots());
-        Assert.Contains("text: 0\n", Section(game.ShowScreen(), "ScorePanel"));
+        Assert.Contains("text: 0\n", Play.Panel(game.ShowScreen(), "ScorePanel"));
         game.Run("touch 0.5 0.3");
         game.Run("wait 0.5");
         Assert.True(Shots() > 0, "the guns fire");
         game.Run("wait 6");
         Assert.True(EconomyController.playerKills() > 0, "kills");
-        int score = int.Parse(Regex.Match(Section(game.ShowScreen(), "ScorePanel"), @"text: (\d+)").Groups[1].Value);
+        int score = int.Parse(Regex.Match(Play.Panel(game.ShowScreen(), "ScorePanel"), @"text: (\d+)").Groups[1].Value);
         Assert.True(score >= 10, "score " + score);
         Assert.Equal(EconomyController.playerScore(), score);
     }
@@ -79,7 +58,7 @@ public class CombatTests
     [Fact]
     public void LiftingTheFingerChargesMissilesThatTheNextPressFires()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         game.Run("touch 0.5 0.3");
@@ -93,11 +72,34 @@ public class CombatTests
         Assert.True(Missiles() >= 4, "missiles " + Missiles());
     }
 
+    // Job 13: during a round the ground scrolls towards the craft; blocks that pass behind it are removed and new ones
+    // are laid ahead, so the terrain never runs out.
+    [Fact]
+    public void TheGroundScrollsAndItsBlocksAreRecycledAhead()
+    {
+        var game = Play.Start(Play.PastTutorial());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        game.Run("wait 1");
+        var terrain = Object.FindObjectOfType<TerrainMachine>();
+        Assert.NotEmpty(terrain.terrainBlocks);
+        Transform block = terrain.mostForwardTransform();
+        float z = block.position.z;
+        game.Run("wait 1");
+        Assert.True(block.position.z < z - 2f, "scrolls: " + z + " -> " + block.position.z);
+        game.Run("wait 12");
+        float behind = terrain.lowerTilePosition.position.z - terrain.gridSize;
+        foreach (var b in terrain.terrainBlocks)
+            Assert.True(b.transform.position.z > behind - 5f, "a block left behind at " + b.transform.position.z);
+        Assert.True(terrain.mostForwardTransform().position.z >= terrain.upperTilePosition.position.z - terrain.zSpacing,
+            "ground ahead: " + terrain.mostForwardTransform().position.z);
+    }
+
     // Job 12: enemy waves spawn and fly in, fire at the idle craft, wear down its shield and health and kill it.
     [Fact]
     public void EnemyWavesFireOnTheCraftUntilItDies()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         var player = Object.FindObjectOfType<PlayerController>();
@@ -128,7 +130,7 @@ public class CombatTests
     [Fact]
     public void AHitOnTheCraftShakesTheCamera()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         game.Run("touch 0.5 0.3");
@@ -159,18 +161,18 @@ public class CombatTests
     [Fact]
     public void TheBallModeToggleSwitchesTheBallPanelsOn()
     {
-        string data = HangarData();
+        string data = Play.PastTutorial();
         string off = Play.Run(data, "frames 600\nclick PlayButton\nwait 3\nscreen");
         Assert.Contains("button: PauseButton", off);
-        Assert.Null(Section(off, "BallModeScorePanel"));
-        Assert.Null(Section(off, "BouncingBallController"));
+        Assert.Null(Play.Panel(off, "BallModeScorePanel"));
+        Assert.Null(Play.Panel(off, "BouncingBallController"));
 
         string[] screens = Play.Run(data, "frames 600\nclick options\nframes 60\nclick BallModeOffButton\nframes 10\nscreen\n" +
             "click backbutton\nframes 60\nclick PlayButton\nwait 3\nscreen\nprefs").Split("[Player]");
-        Assert.Contains("button: BallModeOnButton", Section(screens[0], "OptionsPanel"));
-        Assert.NotNull(Section(screens[1], "BallModeScorePanel"));
-        Assert.NotNull(Section(screens[1], "BallModeHighScorePanel"));
-        Assert.NotNull(Section(screens[1], "BouncingBallController"));
+        Assert.Contains("button: BallModeOnButton", Play.Panel(screens[0], "OptionsPanel"));
+        Assert.NotNull(Play.Panel(screens[1], "BallModeScorePanel"));
+        Assert.NotNull(Play.Panel(screens[1], "BallModeHighScorePanel"));
+        Assert.NotNull(Play.Panel(screens[1], "BouncingBallController"));
         Assert.Contains("BallMode\t1", screens[2]);
     }
 
@@ -178,21 +180,21 @@ public class CombatTests
     [Fact]
     public void ContinuingWithCoinsTakesThePriceAndResumesPlayInvulnerable()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         EconomyController.incrementWallet(500);
         EconomyController.incrementCurrentScore(120);
         var player = Object.FindObjectOfType<PlayerController>();
         string screen = game.ShowScreen();
-        for (int i = 0; i < 60 && Section(screen, "ContinueBannerCoins") == null; i++)
+        for (int i = 0; i < 60 && Play.Panel(screen, "ContinueBannerCoins") == null; i++)
         {
             game.Run("wait 0.5");
             screen = game.ShowScreen();
         }
         Assert.True(player.isDead);
         int wallet = EconomyController.playerWallet();
-        int price = int.Parse(Regex.Match(Section(screen, "ContinueBannerCoins"), @"text: (\d+)\n").Groups[1].Value);
+        int price = int.Parse(Regex.Match(Play.Panel(screen, "ContinueBannerCoins"), @"text: (\d+)\n").Groups[1].Value);
         Assert.Equal((int)System.Math.Round(EconomyController.playerScore() * 0.5), price);
         game.Run("click ContinueWithCoinsButton");
         game.Run("wait 1");
@@ -200,7 +202,7 @@ public class CombatTests
         Assert.False(player.isDead);
         Assert.True(player.unbreakable);
         string after = game.ShowScreen();
-        Assert.Null(Section(after, "ContinueBanner"));
+        Assert.Null(Play.Panel(after, "ContinueBanner"));
         Assert.Contains("button: PauseButton", after);
         game.Run("wait 5");
         Assert.False(player.unbreakable);
@@ -211,19 +213,19 @@ public class CombatTests
     [Fact]
     public void TheHangarShowsThePilotAndItsButtons()
     {
-        string[] screens = Play.Run(HangarData(),
+        string[] screens = Play.Run(Play.PastTutorial(),
             "frames 600\nclick backbutton\nframes 60\nscreen\nclick PilotButton\nframes 60\nscreen\n" +
             "click backbutton\nframes 60\nclick CoinMachineButton\nframes 60\nscreen").Split("[Player]");
         Assert.Contains("pilot: goodguy_cat_shooty", screens[1]);
-        Assert.Contains("button: PlayButton", Section(screens[0], "FitoutBottomButtons"));
-        Assert.Contains("button: CoinMachineButton", Section(screens[0], "FitoutBottomButtons"));
-        Assert.Contains("button: PilotButton", Section(screens[0], "FitoutMiddleButtons"));
-        string top = Section(screens[0], "FitoutTopButtons");
+        Assert.Contains("button: PlayButton", Play.Panel(screens[0], "FitoutBottomButtons"));
+        Assert.Contains("button: CoinMachineButton", Play.Panel(screens[0], "FitoutBottomButtons"));
+        Assert.Contains("button: PilotButton", Play.Panel(screens[0], "FitoutMiddleButtons"));
+        string top = Play.Panel(screens[0], "FitoutTopButtons");
         Assert.Contains("button: options", top);
         Assert.Contains("button: scoresactive", top);
         Assert.Contains("button: AchievementsOSButton", top);
-        Assert.Contains("button: CarouselNav", Section(screens[1], "CharacterSelectButtons"));
-        Assert.Null(Section(screens[1], "FitoutBottomButtons"));
-        Assert.Contains("button: BuyPrizeButton", Section(screens[2], "PrizeButtons"));
+        Assert.Contains("button: CarouselNav", Play.Panel(screens[1], "CharacterSelectButtons"));
+        Assert.Null(Play.Panel(screens[1], "FitoutBottomButtons"));
+        Assert.Contains("button: BuyPrizeButton", Play.Panel(screens[2], "PrizeButtons"));
     }
 }

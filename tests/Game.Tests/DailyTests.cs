@@ -175,8 +175,14 @@ public class DailyTests
         File.WriteAllText(Path.Combine(dir, "core.dmp"), File.ReadAllText(Path.Combine(dir, "core.dmp")).Replace("}}", ",\"dailyrewardsunlocked\":\"6\"}}"));
         string run = Play.Run(dir, "frames 600\nclick DailyRewardButton\nframes 30\nclick ClaimButton\nframes 300\nscreen\nprefs");
         Assert.Contains("[UnlockDisplayButtons]", run);
-        Assert.Contains("text: Missiles", run);
-        Assert.Contains("\"item_tom_cruze_missileunlocked\":\"YES\"", run);
+        // The table (bootstrap.txt's daily_mystery_table) draws one of its items: that one is unlocked and named.
+        string[] table = { "item_double_guns", "item_tom_cruze_missile", "item_mode_ball" };
+        string[] drawn = Array.FindAll(table, item => run.Contains("\"" + item + "unlocked\":\"YES\""));
+        Assert.Single(drawn);
+        string names = File.ReadAllText(Path.Combine(UnityEngine.Resources.RootPath, "localization_english.json"));
+        string name = System.Text.RegularExpressions.Regex.Match(names, "\"" + drawn[0] + "\": \"([^\"]+)\"").Groups[1].Value;
+        Assert.NotEqual("", name);
+        Assert.Contains("text: " + name + "\n", run);
         Assert.Contains("\"dailyrewardsunlocked\":\"7\"", run);
         Assert.Contains("\"playerwallet\":\"0\"", run);
     }

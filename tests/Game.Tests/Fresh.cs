@@ -54,4 +54,27 @@ public static class Play
         process.WaitForExit();
         return output;
     }
+
+    static string seeded;
+
+    // A save folder past the tutorial (a first start plays it), copied afresh from one seeded folder per test process.
+    public static string PastTutorial()
+    {
+        if (seeded == null)
+        {
+            seeded = Fresh.Engine();
+            Run(seeded, "frames 600");
+        }
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(dir);
+        foreach (var file in System.IO.Directory.GetFiles(seeded)) System.IO.File.Copy(file, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(file)));
+        return dir;
+    }
+
+    // A panel's section of a screen print: its header line and its indented lines; null when it is not shown.
+    public static string Panel(string screen, string name)
+    {
+        var m = System.Text.RegularExpressions.Regex.Match(screen, @"\[" + System.Text.RegularExpressions.Regex.Escape(name) + @"\]\n((  .*\n)*)");
+        return m.Success ? m.Value : null;
+    }
 }

@@ -19,18 +19,11 @@ public class PilotTests : System.IDisposable
         PrizeController.visitedPrizesFromCarousel = false;
     }
 
-    // A save folder past the tutorial (its first start plays it on the phone build).
-    static string PastTutorial()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");
-        return dir;
-    }
 
     [Fact]
     public void ArrowKeysMoveTheCarouselSelectionAndItsNameAndCountFollow()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         string shown = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nscreen\nkey RightArrow\nkey RightArrow\nframes 30\nscreen", "--desktop");
         int second = shown.IndexOf("[CarouselEventDrop]", 1);
         Assert.True(second > 0);
@@ -46,7 +39,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void ATapOnTheNextSlotSelectsItAndADragScrollsThePilots()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         string shown = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\ntouch 0.6 0.4\nlift\nframes 40\nscreen\n"
             + "touch 0.6 0.4\ndrag 0.5 0.4\ndrag 0.4 0.4\ndrag 0.3 0.4\nlift\nframes 60\nscreen");
         int second = shown.IndexOf("[CarouselEventDrop]", 1);
@@ -59,7 +52,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void PlayOnAnUnlockedPilotSavesItAndTheNextRoundFliesIt()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir, "--desktop");
         game.Run("frames 600");
         EconomyController.unlockItem("goodguy_maul_cop");
@@ -78,7 +71,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void TheCoinMachineTakesItsPriceAndUnlocksAPilotFromItsTable()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         EconomyController.incrementWallet(130);
@@ -98,7 +91,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void AShortfallAtTheCoinMachineOpensTheNotEnoughCoinsPanel()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         string shown = Play.Run(dir, "frames 600\nclick CoinMachineButton\nframes 60\nclick BuyPrizeButton\nframes 30\nscreen\nprefs");
         Assert.Contains("[NotEnoughCoinsPanel]", shown);
         Assert.Contains("button: GetMoreButton", shown);
@@ -109,7 +102,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void ThePilotsNameOpensItsDetailPageAndItsLinkOpensTheConfiguredPage()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir, "-goodguy_cat_shooty_url", "example.test/cat");
         game.Run("frames 600");
         game.Run("click PilotButton");
@@ -128,7 +121,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void ADuplicateFromTheCoinMachinePaysGoldenTickets()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         foreach (string id in new[] { "goodguy_maul_cop", "goodguy_ace_v2", "goodguy_space_dog" }) EconomyController.unlockItem(id);
@@ -146,7 +139,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void KillsFlyingOnTheWesternTerrainArmTheSecretPilot()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir, "--desktop");
         game.Run("frames 600");
         EconomyController.unlockItem("goodguy_maul_cop");
@@ -159,7 +152,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void AnArmedSecretPilotShowsItsBannerAtGameOverAndTheCoinMachineRevealsIt()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         // What 100 kills on the western terrain leave behind (SpecialTerrainWestern).
@@ -180,7 +173,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void ATriedPilotFliesForTheCountedRoundsWithTheBuyTheTryBannerThenReverts()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         EconomyController.setPlayerIntForKey("numberOfTutorialPanelsSeen", 2);
@@ -217,7 +210,7 @@ public class PilotTests : System.IDisposable
     [Fact]
     public void TheGoldenTicketMachineTakesTenTicketsAndUnlocksAGoldPilot()
     {
-        string dir = PastTutorial();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         EconomyController.incrementGoldenTickets(12, "test", false);

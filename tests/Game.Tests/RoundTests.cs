@@ -6,35 +6,14 @@ using Xunit;
 // and back to the hangar; then the continue price and high-score rules.
 public class RoundTests
 {
-    static string seeded;
-
-    // A save folder past the tutorial (a first start plays it), copied afresh for each test.
-    static string HangarData()
-    {
-        if (seeded == null)
-        {
-            seeded = Fresh.Engine();
-            Play.Run(seeded, "frames 600");
-        }
-        string dir = Path.Combine(Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        foreach (var file in Directory.GetFiles(seeded)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-        return dir;
-    }
-
-    static string Section(string screen, string panel)
-    {
-        var m = Regex.Match(screen, @"\[" + Regex.Escape(panel) + @"\]\n((  .*\n)*)");
-        return m.Success ? m.Value : null;
-    }
 
     [Fact]
     public void PlayInTheHangarStartsTheRoundWithItsHud()
     {
-        string output = Play.Run(HangarData(), "frames 600\nclick PlayButton\nwait 2\nscreen");
+        string output = Play.Run(Play.PastTutorial(), "frames 600\nclick PlayButton\nwait 2\nscreen");
         Assert.Contains("button: PauseButton", output);
-        Assert.NotNull(Section(output, "ScorePanel"));
-        Assert.NotNull(Section(output, "QuestProgressBanner"));
+        Assert.NotNull(Play.Panel(output, "ScorePanel"));
+        Assert.NotNull(Play.Panel(output, "QuestProgressBanner"));
         Assert.DoesNotContain("button: PlayButton", output);
         Assert.DoesNotContain("button: PilotButton", output);
     }
@@ -42,27 +21,27 @@ public class RoundTests
     [Fact]
     public void ThePauseButtonStopsPlayAndResumeCountsDownBackIntoTheRound()
     {
-        string[] screens = Play.Run(HangarData(),
+        string[] screens = Play.Run(Play.PastTutorial(),
             "frames 600\nclick PlayButton\nwait 1\npause\nresume\nscreen\nwait 4\nclick PauseButton\nwait 15\nscreen\n" +
             "click ResumeButton\nwait 4\nscreen\nwait 30\nscreen").Split("[Player]");
         // Back from the background mid-round: the 3-2-1 countdown.
-        Assert.NotNull(Section(screens[0], "ThreeTwoOneCountdown"));
+        Assert.NotNull(Play.Panel(screens[0], "ThreeTwoOneCountdown"));
         // Paused for 15 s: the paused panel stays and the idle craft is not shot down.
-        Assert.Contains("button: ResumeButton", Section(screens[1], "PausedGamePanel"));
-        Assert.Null(Section(screens[1], "GameOverMenu"));
+        Assert.Contains("button: ResumeButton", Play.Panel(screens[1], "PausedGamePanel"));
+        Assert.Null(Play.Panel(screens[1], "GameOverMenu"));
         // Resumed: after the countdown the pause button is back, and play runs on until the idle craft is lost.
-        Assert.Null(Section(screens[2], "PausedGamePanel"));
-        Assert.Null(Section(screens[2], "ThreeTwoOneCountdown"));
+        Assert.Null(Play.Panel(screens[2], "PausedGamePanel"));
+        Assert.Null(Play.Panel(screens[2], "ThreeTwoOneCountdown"));
         Assert.Contains("button: PauseButton", screens[2]);
-        Assert.Contains("button: Restart", Section(screens[3], "GameOverMenu"));
+        Assert.Contains("button: Restart", Play.Panel(screens[3], "GameOverMenu"));
     }
 
     [Fact]
     public void ALostRoundShowsTheGameOverMenuAndSavesTheNewHighScore()
     {
-        string output = Play.Run(HangarData(), "frames 600\nclick PlayButton\nwait 30\nscreen\nprefs");
-        Assert.Contains("button: Restart", Section(output, "GameOverMenu"));
-        Assert.NotNull(Section(output, "MysteryBoxBanner"));
+        string output = Play.Run(Play.PastTutorial(), "frames 600\nclick PlayButton\nwait 30\nscreen\nprefs");
+        Assert.Contains("button: Restart", Play.Panel(output, "GameOverMenu"));
+        Assert.NotNull(Play.Panel(output, "MysteryBoxBanner"));
         int top = int.Parse(Regex.Match(output, "\"playertopscore\":\"(\\d+)\"").Groups[1].Value);
         Assert.True(top > 0, "high score saved: " + top);
         Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + top, output);   // sent to the leaderboard
@@ -71,21 +50,21 @@ public class RoundTests
     [Fact]
     public void RestartAfterGameOverGoesBackToTheHangarAndPlayStartsTheNextRound()
     {
-        string[] screens = Play.Run(HangarData(),
+        string[] screens = Play.Run(Play.PastTutorial(),
             "frames 600\nclick PlayButton\nwait 20\nclick Restart\nwait 3\nscreen\nclick PlayButton\nwait 2\nscreen").Split("[Player]");
-        Assert.Null(Section(screens[0], "GameOverMenu"));
-        Assert.Null(Section(screens[0], "MysteryBoxBanner"));
-        Assert.Contains("button: PlayButton", Section(screens[0], "FitoutBottomButtons"));
-        Assert.Contains("button: PilotButton", Section(screens[0], "FitoutMiddleButtons"));
+        Assert.Null(Play.Panel(screens[0], "GameOverMenu"));
+        Assert.Null(Play.Panel(screens[0], "MysteryBoxBanner"));
+        Assert.Contains("button: PlayButton", Play.Panel(screens[0], "FitoutBottomButtons"));
+        Assert.Contains("button: PilotButton", Play.Panel(screens[0], "FitoutMiddleButtons"));
         Assert.Contains("button: PauseButton", screens[1]);
         Assert.DoesNotContain("button: PlayButton", screens[1]);
     }
 
-    // Frames until the panel shows (at most 30 s of play); the screen then.
-    static string Until(Host.GameHost game, string panel)
+    // Frames until the panels show (at most 30 s of play); the screen then.
+    static string Until(Host.GameHost game, params string[] panels)
     {
         string screen = game.ShowScreen();
-        for (int i = 0; i < 60 && Section(screen, panel) == null; i++)
+        for (int i = 0; i < 60 && System.Array.Exists(panels, p => Play.Panel(screen, p) == null); i++)
         {
             game.Run("wait 0.5");
             screen = game.ShowScreen();
@@ -93,28 +72,44 @@ public class RoundTests
         return screen;
     }
 
+    // The game records the high score as it counts a kill: an enemy of the round is shot down as in play.
+    static void KillAnEnemy(Host.GameHost game)
+    {
+        for (int i = 0; i < 60; i++)
+        {
+            var enemy = System.Array.Find(UnityEngine.Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.gameObject.activeInHierarchy);
+            if (enemy != null)
+            {
+                enemy.makeYourPeace();
+                return;
+            }
+            game.Run("wait 0.5");
+        }
+        Assert.Fail("no enemy came in 30 s");
+    }
+
     // The continue rules: a death with at least the minimum score (config 50) offers a continue priced at score x 0.5
     // coins, with its countdown; the countdown running out goes on to scoring. The round's score is set directly.
     [Fact]
     public void ADeathWithEnoughScoreOffersAContinuePricedByTheScoreThatTimesOutIntoScoring()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         EconomyController.incrementWallet(100);
         EconomyController.incrementCurrentScore(120);
-        string offer = Until(game, "ContinueBanner");
-        Assert.Contains("button: dismiss button", Section(offer, "ContinueBanner"));
-        string coins = Section(offer, "ContinueBannerCoins");
+        string offer = Until(game, "ContinueBanner", "ContinueBannerCoins", "ContinueBannerThermometer");
+        Assert.Contains("button: dismiss button", Play.Panel(offer, "ContinueBanner"));
+        string coins = Play.Panel(offer, "ContinueBannerCoins");
         int price = (int)System.Math.Round(EconomyController.playerScore() * 0.5);   // 120, and any kills the craft made
         Assert.True(price >= 60, "price " + price);
         Assert.Contains("text: " + price + "\n", coins);
         if (price <= 100) Assert.Contains("button: ContinueWithCoinsButton\n", coins);   // affordable with 100 coins
-        Assert.NotNull(Section(offer, "ContinueBannerThermometer"));
-        Assert.Null(Section(offer, "GameOverMenu"));
+        Assert.NotNull(Play.Panel(offer, "ContinueBannerThermometer"));
+        Assert.Null(Play.Panel(offer, "GameOverMenu"));
         string scoring = Until(game, "GameOverMenu");
-        Assert.Null(Section(scoring, "ContinueBanner"));
-        Assert.Contains("button: Restart", Section(scoring, "GameOverMenu"));
+        Assert.Null(Play.Panel(scoring, "ContinueBanner"));
+        Assert.Contains("button: Restart", Play.Panel(scoring, "GameOverMenu"));
     }
 
     // The high-score rules: the session's first round saves its high score quietly; a later round that beats it
@@ -122,27 +117,29 @@ public class RoundTests
     [Fact]
     public void ALaterRoundBeatingTheHighScoreShowsTheHighScoreBannerAndSavesIt()
     {
-        var game = Play.Start(HangarData());
+        var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
         game.Run("click PlayButton");
         EconomyController.incrementCurrentScore(120);
+        KillAnEnemy(game);
         Until(game, "ContinueBanner");
         int firstScore = EconomyController.playerScore();
         game.Run("click dismiss button");
         string first = Until(game, "GameOverMenu");
-        Assert.Null(Section(first, "HighScoreBanner"));
+        Assert.Null(Play.Panel(first, "HighScoreBanner"));
         Assert.Contains("\"playertopscore\":\"" + firstScore + "\"", game.Prefs());
 
         game.Run("click Restart");
         game.Run("wait 3");
         game.Run("click PlayButton");
         EconomyController.incrementCurrentScore(300);
+        KillAnEnemy(game);
         Until(game, "ContinueBanner");
         int secondScore = EconomyController.playerScore();
         game.Run("click dismiss button");
         string second = Until(game, "HighScoreBanner");
-        Assert.Contains("text: ", Section(second, "HighScoreBanner"));
-        Assert.Null(Section(second, "GameOverMenu"));
+        Assert.Contains("text: ", Play.Panel(second, "HighScoreBanner"));
+        Assert.Null(Play.Panel(second, "GameOverMenu"));
         string prefs = game.Prefs();
         Assert.Contains("\"playertopscore\":\"" + secondScore + "\"", prefs);
         Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + secondScore, prefs);

@@ -42,13 +42,6 @@ public class StoreTests
         return output;
     }
 
-    static string Panel(string screen, string name)
-    {
-        int at = screen.IndexOf("[" + name + "]\n", StringComparison.Ordinal);
-        if (at < 0) return null;
-        int end = screen.IndexOf("\n[", at + 1, StringComparison.Ordinal);
-        return end < 0 ? screen.Substring(at) : screen.Substring(at, end - at);
-    }
 
     // Job 37: Restore in the options: unpaid the error panel (closed by its button), paid the success panel.
     [Fact]
@@ -62,8 +55,8 @@ public class StoreTests
         Assert.DoesNotContain("[RestoreSuccessPanel]", unpaid);
 
         string paid = Paid(dir, game => Run(game, "click options\nframes 30\nclick RestorePurchasesButton\nframes 60\nscreen"));
-        Assert.Contains("text: Purchases restored", Panel(paid, "RestoreSuccessPanel"));
-        Assert.Null(Panel(paid, "RestoreErrorPanel"));
+        Assert.Contains("text: Purchases restored", Play.Panel(paid, "RestoreSuccessPanel"));
+        Assert.Null(Play.Panel(paid, "RestoreErrorPanel"));
     }
 
     // Job 36: Remove ads in the options: unpaid the error panel and no unlock; paid the confirmation, the button gone
@@ -73,13 +66,13 @@ public class StoreTests
     {
         string dir = Hangar();
         string unpaid = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\nprefs");
-        Assert.Contains("text: Purchase failed", Panel(unpaid, "PurchaseTicketsErrorPanel"));
-        Assert.Contains("button: RemoveAdsButton", Panel(unpaid, "OptionsPanel"));
+        Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
+        Assert.Contains("button: RemoveAdsButton", Play.Panel(unpaid, "OptionsPanel"));
         Assert.DoesNotContain("remove_ads_iapunlocked", unpaid);
 
         string paid = Paid(dir, game => Run(game, "click options\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\nprefs"));
-        Assert.Contains("text: Ads removed", Panel(paid, "AdRemovalConfirmPanel"));
-        Assert.DoesNotContain("button: RemoveAdsButton", Panel(paid, "OptionsPanel"));
+        Assert.Contains("text: Ads removed", Play.Panel(paid, "AdRemovalConfirmPanel"));
+        Assert.DoesNotContain("button: RemoveAdsButton", Play.Panel(paid, "OptionsPanel"));
         Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", paid);
         Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", Play.Run(dir, "frames 600\nprefs"));
     }
@@ -107,11 +100,11 @@ public class StoreTests
     public void TheCoinShopListsItsPacksAndOnlyAPaidPurchaseFillsTheWallet()
     {
         string[] runs = Shop(Hangar(), false);
-        Assert.Contains("text: 1000", Panel(runs[0], "CoinShop"));
-        Assert.Contains("text: $0.99", Panel(runs[0], "CoinShop"));
-        Assert.Contains("text: Purchase failed", Panel(runs[0], "PurchaseTicketsErrorPanel"));
+        Assert.Contains("text: 1000", Play.Panel(runs[0], "CoinShop"));
+        Assert.Contains("text: $0.99", Play.Panel(runs[0], "CoinShop"));
+        Assert.Contains("text: Purchase failed", Play.Panel(runs[0], "PurchaseTicketsErrorPanel"));
         Assert.Contains("\"playerwallet\":\"0\"", runs[0]);
-        Assert.Null(Panel(runs[1], "PurchaseTicketsErrorPanel"));
+        Assert.Null(Play.Panel(runs[1], "PurchaseTicketsErrorPanel"));
         Assert.Contains("\"playerwallet\":\"1000\"", runs[1]);
     }
 
@@ -120,10 +113,10 @@ public class StoreTests
     public void TheTicketShopListsItsPacksAndOnlyAPaidPurchaseAddsTickets()
     {
         string[] runs = Shop(Hangar(), true);
-        Assert.Contains("text: 10", Panel(runs[0], "GoldenTicketShop"));
-        Assert.Contains("text: Purchase failed", Panel(runs[0], "PurchaseTicketsErrorPanel"));
+        Assert.Contains("text: 10", Play.Panel(runs[0], "GoldenTicketShop"));
+        Assert.Contains("text: Purchase failed", Play.Panel(runs[0], "PurchaseTicketsErrorPanel"));
         Assert.Contains("\"playergoldenticketmightycurrency\":\"\"", runs[0]);
-        Assert.Null(Panel(runs[1], "PurchaseTicketsErrorPanel"));
+        Assert.Null(Play.Panel(runs[1], "PurchaseTicketsErrorPanel"));
         Assert.Matches("\"playergoldenticketmightycurrency\":\"[0-9a-f]+:10\"", runs[1]);
     }
 
@@ -187,16 +180,16 @@ public class StoreTests
                 string over = GameOver(game);
                 string first = over.Substring(0, over.IndexOf("[Player]", StringComparison.Ordinal));
                 string second = over.Substring(over.LastIndexOf("[FreeGiftOffer]", StringComparison.Ordinal));
-                Assert.Contains("button: Restart", Panel(first, "GameOverMenu"));
-                Assert.Null(Panel(first, "RemoveAdsOffer"));
-                Assert.Contains("button: Restart", Panel(second, "GameOverMenu"));
-                Assert.Contains("text: $0.99", Panel(second, "RemoveAdsOffer"));
+                Assert.Contains("button: Restart", Play.Panel(first, "GameOverMenu"));
+                Assert.Null(Play.Panel(first, "RemoveAdsOffer"));
+                Assert.Contains("button: Restart", Play.Panel(second, "GameOverMenu"));
+                Assert.Contains("text: $0.99", Play.Panel(second, "RemoveAdsOffer"));
 
                 string unpaid = Run(game, "click RemoveAdsButton\nframes 60\nscreen");
-                Assert.Contains("text: Purchase failed", Panel(unpaid, "PurchaseTicketsErrorPanel"));
+                Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
                 StandInStore.Pays = true;
                 string paid = Run(game, "click dismiss button\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
-                Assert.Contains("text: Ads removed", Panel(paid, "AdRemovalConfirmPanel"));
+                Assert.Contains("text: Ads removed", Play.Panel(paid, "AdRemovalConfirmPanel"));
                 Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", paid);
             }
             finally
@@ -217,10 +210,10 @@ public class StoreTests
             var game = Play.Start(dir, "-internetCheckURL", online.url);
             AdNetworkController.instance.resetAdTimer();   // process-wide: as in a fresh process
             string over = Run(game, "frames 600\nwait 30\nclick PlayButton\nwait 40\nscreen");
-            Assert.Contains("text: 225", Panel(over, "GameOverEarnCoins"));
+            Assert.Contains("text: 225", Play.Panel(over, "GameOverEarnCoins"));
             string earned = Run(game, "click EarnCoinsButton\nframes 30\nscreen\nwait 5\nscreen\npause\nprefs");
-            Assert.Contains("text: 225", Panel(earned, "FreeGiftMoney"));
-            Assert.Null(Panel(earned, "darkDropAds"));
+            Assert.Contains("text: 225", Play.Panel(earned, "FreeGiftMoney"));
+            Assert.Null(Play.Panel(earned, "darkDropAds"));
             Assert.Contains("\"playerwallet\":\"225\"", earned);
         }
     }
@@ -241,11 +234,11 @@ public class StoreTests
             StandInStore.Pays = true;
             return Run(game, "resume\nclick dismiss button\nframes 30\nclick BuyButton\nframes 90\nscreen\npause\nprefs");
         });
-        Assert.Contains("button: BuyTheTryButton", Panel(over, "GameOverBuyTheTry_0"));
-        Assert.Contains("text: Maul Cop", Panel(unpaid, "CharacterSelectName"));
-        Assert.Contains("text: Purchase failed", Panel(unpaid, "PurchaseErrorPanel"));
+        Assert.Contains("button: BuyTheTryButton", Play.Panel(over, "GameOverBuyTheTry_0"));
+        Assert.Contains("text: Maul Cop", Play.Panel(unpaid, "CharacterSelectName"));
+        Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseErrorPanel"));
         Assert.DoesNotContain("goodguy_maul_copunlocked", unpaid);
-        Assert.Null(Panel(paid, "PurchaseErrorPanel"));
+        Assert.Null(Play.Panel(paid, "PurchaseErrorPanel"));
         Assert.Contains("\"goodguy_maul_copunlocked\":\"YES\"", paid);
     }
 
@@ -261,15 +254,20 @@ public class StoreTests
         Run(game, "click PlayButton\nwait 40");
         GameController.instance.showPanelWithName("BoostBanner", 0f);
         string free = Run(game, "frames 30\nscreen\nclick BoostCoinButton\nframes 30\nscreen\nprefs");
+        // The wallet empty (whatever the round picked up) and the network up, so a video can be offered whichever
+        // offer type the banner draws (an ad offer, or coins the wallet cannot pay).
+        EconomyController.incrementWallet(-EconomyController.playerWallet());
+        GameController.instance.internetIsAvailable = true;
+        AdNetworkController.instance.resetAdTimer();   // process-wide: as in a fresh process
         GameController.instance.showPanelWithName("BoostBanner", 0f);
         string video = Run(game, "frames 30\nscreen\nclick BoostAdButton\nwait 5\nscreen\nprefs");
-        Assert.Contains("button: BoostCoinButton", Panel(free, "BoostBanner"));
-        Assert.Contains("text: 0", Panel(free, "BoostBanner"));
+        Assert.Contains("button: BoostCoinButton", Play.Panel(free, "BoostBanner"));
+        Assert.Contains("text: 0", Play.Panel(free, "BoostBanner"));
         Assert.Contains("\"slot item selected\":\"item_double_guns\"", free);
         Assert.Contains("\"item_double_guns tryout start time\"", free);
         Assert.Contains("\"player_has_had_free_boost\":\"YES\"", free);
-        Assert.Contains("button: BoostAdButton", Panel(video, "BoostBanner"));
-        Assert.DoesNotContain("BoostCoinButton", Panel(video, "BoostBanner"));
+        Assert.Contains("button: BoostAdButton", Play.Panel(video, "BoostBanner"));
+        Assert.DoesNotContain("BoostCoinButton", Play.Panel(video, "BoostBanner"));
         Assert.Contains("\"playerwallet\":\"0\"", video);
         Assert.Matches("\"slot item selected\":\"item_[a-z_]+\"", video);
     }
@@ -336,10 +334,10 @@ public class StoreTests
             seen = new[] { Run(game, "frames 30\nscreen\nclick BuyStarterPackButton\nwait 1\nscreen"), Run(game, "wait 1.3\nscreen") };
             return Run(game, "wait 3\nscreen\npause\nprefs");
         });
-        Assert.Contains("button: BuyStarterPackButton", Panel(seen[0], "StarterPackOffer"));
-        Assert.Contains("text: Maul Cop", Panel(seen[0].Substring(seen[0].IndexOf("[Player]", StringComparison.Ordinal)), "CharacterSelectName"));
-        Assert.Contains("text: Ace", Panel(seen[1], "CharacterSelectName"));
-        Assert.Contains("button: PlayButton", Panel(paid, "CharacterSelectButtons"));
+        Assert.Contains("button: BuyStarterPackButton", Play.Panel(seen[0], "StarterPackOffer"));
+        Assert.Contains("text: Maul Cop", Play.Panel(seen[0].Substring(seen[0].IndexOf("[Player]", StringComparison.Ordinal)), "CharacterSelectName"));
+        Assert.Contains("text: Ace", Play.Panel(seen[1], "CharacterSelectName"));
+        Assert.Contains("button: PlayButton", Play.Panel(paid, "CharacterSelectButtons"));
         Assert.Contains("\"goodguy_maul_copunlocked\":\"YES\"", paid);
         Assert.Contains("\"goodguy_ace_v2unlocked\":\"YES\"", paid);
     }
@@ -357,9 +355,9 @@ public class StoreTests
         EconomyController.incrementWallet(4000);
         GameController.instance.showPanelWithName("StarterPackOffer", 0f);
         string bought = Run(game, "resume\nclick dismiss button\nframes 30\nclick BuyStarterPackButton\nwait 5\nscreen\npause\nprefs");
-        Assert.Contains("text: Purchase failed", Panel(shortWallet, "PurchaseErrorPanel"));
+        Assert.Contains("text: Purchase failed", Play.Panel(shortWallet, "PurchaseErrorPanel"));
         Assert.DoesNotContain("goodguy_maul_copunlocked", shortWallet);
-        Assert.Null(Panel(bought, "PurchaseErrorPanel"));
+        Assert.Null(Play.Panel(bought, "PurchaseErrorPanel"));
         Assert.Contains("\"goodguy_maul_copunlocked\":\"YES\"", bought);
         Assert.Contains("\"playerwallet\":\"0\"", bought);
     }
