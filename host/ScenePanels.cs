@@ -309,6 +309,15 @@ namespace Host
 
             // The landscape HUD: always on (not a panel the code moves); its mission display sits on ObjectiveScorePanel.
             cockpit = Kit.MakeUi<Cockpit>("Cockpit", canvas);
+            cockpit.specialWeapons = Kit.MakeUi<CockpitSpecialWeapons>("SpecialWeapons", cockpit.transform);
+            // Its gun slots, one per gun of the firing sequence the guns report.
+            var guns = Kit.MakeUi<CockpitGunBattery>("GunBattery", cockpit.transform);
+            guns.gunSlots = new CockpitGunSlot[4];
+            for (int i = 0; i < guns.gunSlots.Length; i++) 
+            {
+                guns.gunSlots[i] = Kit.MakeUi<CockpitGunSlot>("GunSlot" + i, guns.transform);
+                guns.gunSlots[i].background = guns.gunSlots[i].gameObject.AddComponent<Image>();
+            }
         }
 
         static ShopEntry Entry(string name)

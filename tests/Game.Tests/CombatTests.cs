@@ -27,7 +27,7 @@ public class CombatTests
         return n;
     }
 
-    // Job 10: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown.
+    // Jobs 10 and 14: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown.
     [Fact]
     public void ShootingEnemiesRaisesTheScoreShown()
     {
@@ -45,6 +45,11 @@ public class CombatTests
         int score = int.Parse(Regex.Match(Play.Panel(game.ShowScreen(), "ScorePanel"), @"text: (\d+)").Groups[1].Value);
         Assert.True(score >= 10, "score " + score);
         Assert.Equal(EconomyController.playerScore(), score);
+        // Job 14: the landscape cockpit counts the kills and fills its quest bar as waves are cleared.
+        for (int i = 0; i < 20 && PlaylistController.instance.questProgress == 0; i++) game.Run("wait 1");
+        var cockpit = Object.FindObjectOfType<Cockpit>();
+        Assert.Equal(EconomyController.playerKills().ToString(), cockpit.killCountText.text);
+        Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
     }
 
     static int Missiles()
