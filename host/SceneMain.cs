@@ -35,7 +35,7 @@ namespace Host
                 objective.nameKey = "objective_" + name;
                 objective.hintKey = "objective_" + name + "_hint";
                 objective.goalScore = name == "score_points" ? 1000 : 20;
-                // What it scores (ObjectiveController): grunt kills, pick-ups of a collectable, seconds of escort.
+                // What it scores (ObjectiveController): grunt kills, pick-ups of a collectable, seconds of escort, points.
                 if (name == "kill_enemies") objective.scoreObject = prefabs.Find("enemy_grunt").gameObject;
                 if (name == "collect_coins") objective.scoreObject = Kit.Go("objective_coin", prefabs);
                 if (name == "escort") objective.scoreObject = Kit.Go("escort", prefabs);

@@ -237,7 +237,11 @@ namespace Host
             B(adFree, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
             B(adFree, "dismiss button", menu.backFromAdFreePopup, "NO_THANKS");
             B(P("KeyboardControls"), "backbutton", menu.backFromKeyboardControls, "BACK");
-            P("QuitPanel");
+            // The quit panel sits in the hangar's bottom buttons and shows with them (sticky, shown in the scene), so Esc in
+            // the hangar asks to quit (FitoutPanelBottomButtons.Update).
+            var quitPanel = Kit.Panel(P("FitoutBottomButtons").transform, "QuitPanel");
+            quitPanel.gameObject.SetActive(true);
+            quitPanel.sticky = true;
             var quit = P("QuitConfirmationPanel", "QUIT_CONFIRM");
             B(quit, "YesButton", Application.Quit, "YES");
             B(quit, "NoButton", () => gc.hidePanelWithName("QuitConfirmationPanel"), "NO");

@@ -21,6 +21,9 @@ namespace Host
                 slot.gameObject.AddComponent<CarouselMoveOnSelect>().geometry = slot.geometry;
             }
             carousel.carouselSpacer.horizontalSpace = 2f;
+            // Each pilot is a group of its normal and gold variant; a flip turns the group (kiosk builds drop gold at bootstrap).
+            carousel.useItemGroups = true;
+            carousel.useGoldPilots = true;
             // A terrain nubbin for each pilot block the bootstrap script sets.
             var script = Resources.Load<TextAsset>("bootstrap");
             if (script != null)
@@ -112,6 +115,15 @@ namespace Host
             unlockButtons.characterName = Kit.Label(unlock.transform, "Name");
             B(unlock, "PlayButton", unlockButtons.playButtonWasPressed, "PLAY");
             B(unlock, "nameButton", unlockButtons.characterNameButtonWasPressed);
+
+            // The try-out banner is TryCharacterOffer's own panel (it shows when no try runs and the gameover_offers bag
+            // names it): it offers a locked pilot, and its button flies that pilot for a few rounds.
+            var tryPanel = P("TryCharacterOffer");
+            var tryOut = tryPanel.gameObject.AddComponent<CharacterTryOutPanel>();
+            tryOut.menuController = menu;
+            tryOut.displayImage = Kit.MakeUi<RawImage>("Picture", tryPanel.transform);
+            tryOut.titleLabel = Kit.Label(tryPanel.transform, "Name");
+            B(tryPanel, "TryPilotButton", tryOut.tryCharacter, "TRY_PILOT");
 
             // The prize machines, below the play field: the coin machine (gc.prizes) and the golden-ticket machine;
             // PrizeMachineChoice picks one.

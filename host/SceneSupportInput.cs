@@ -67,6 +67,14 @@ namespace Host
             fireBack.onClick.RemoveAllListeners();
             fireBack.onClick.AddListener(modes.hideFireModeOptions);   // back to the options the panel was opened from
             if (canvas.Find("TopButtons") == null) Kit.Ui("TopButtons", canvas);
+            // The back-button panels sit under TopButtons, where panel navigation looks for their BackButtons.
+            var top = canvas.Find("TopButtons");
+            foreach (var backPanel in canvas.GetComponentsInChildren<PanelMover>(true))
+                if (backPanel.name.Contains("BackButton") && backPanel.transform.parent == canvas && backPanel.GetComponentInChildren<Button>(true) != null)
+                {
+                    backPanel.transform.SetParent(top, false);
+                    backPanel.GetComponentInChildren<Button>(true).gameObject.AddComponent<BackButton>();
+                }
             modes.modeNameLabel = Kit.Label(fire, "ModeName");
             modes.description = Kit.Label(fire, "Description");
             var toggle = Kit.Ui("FireModeToggle", canvas.Find("OptionsPanel")).AddComponent<FireButtonModeToggle>();
@@ -92,9 +100,46 @@ namespace Host
                 Kit.Btn(keys, "RebindFireButton", panel.RebindFire),
             };
             for (int i = 0; i < rebinds.Length; i++)
+            {
                 Link(rebinds[i], i > 0 ? rebinds[i - 1] : null, i + 1 < rebinds.Length ? rebinds[i + 1] : null, null, null);
+                ((RectTransform)rebinds[i].transform).anchoredPosition = new Vector2(0f, 200f - 100f * i);   // a column, top to bottom
+            }
             panel.panelNav = keys.gameObject.AddComponent<PanelUINavigation>();
             panel.panelNav.defaultSelectable = rebinds[0];
+            Guide(keys, ButtonGuideLabel.Back, ButtonGuideLabel.Change, ButtonGuideLabel.Navigate, ButtonGuideLabel.None);
+            Guide(fire, ButtonGuideLabel.Back, ButtonGuideLabel.Select, ButtonGuideLabel.None, ButtonGuideLabel.Navigate);
+
+            // The desktop build's highlight frame over the focused control (pivot at its corner, as UINavFrame places it),
+            // and the button guide, the hints of the keys the current panel takes.
+            var frame = Kit.MakeUi<UINavFrame>("UINavFrame", canvas);
+            ((RectTransform)frame.transform).pivot = Vector2.zero;
+            Kit.MakeUi<Image>("Outline", frame.transform).enabled = false;
+            menu.navFrame = frame;
+            var guide = Kit.MakeUi<ButtonGuide>("ButtonGuide", canvas);
+            guide.backParent = Kit.Ui("Back", guide.transform);
+            guide.backLabel = Kit.Label(guide.backParent.transform, "Label");
+            guide.submitParent = Kit.Ui("Submit", guide.transform);
+            guide.submitLabel = Kit.Label(guide.submitParent.transform, "Label");
+            guide.yNavParent = Kit.Ui("YNav", guide.transform);
+            guide.yNavLabel = Kit.Label(guide.yNavParent.transform, "Label");
+            guide.xNavParent = Kit.Ui("XNav", guide.transform);
+            guide.xNavLabel = Kit.Label(guide.xNavParent.transform, "Label");
+            guide.rightStickIndicator = Kit.Ui("RightStick", guide.transform, false);
+            guide.lightLabelColor = Color.white;
+            guide.darkLabelColor = Color.black;
+            // No panel's list scrolls to follow the focus, nor has banners regenerated: those stay unset.
+            Kit.keepNull.Add("PanelUINavigation.autoScrollRect");
+            Kit.keepNull.Add("PanelUINavigation.regenerateBannersUnderParent");
+        }
+
+        // A panel's button-guide hints: back, submit, up/down and left/right.
+        static void Guide(Transform panel, ButtonGuideLabel back, ButtonGuideLabel submit, ButtonGuideLabel yNav, ButtonGuideLabel xNav)
+        {
+            var settings = panel.gameObject.AddComponent<ButtonGuideSettings>();
+            settings.backButtonLabelKey = back;
+            settings.submitButtonLabelKey = submit;
+            settings.yNavLabelKey = yNav;
+            settings.xNavLabelKey = xNav;
         }
 
         // The explicit keyboard/controller navigation a scene sets on a control.

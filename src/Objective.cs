@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // A daily-mission objective: what to score (scoreObject: an enemy prefab to kill, a collectable prefab to pick up, or
-// anything named "escort" for seconds survived), how much, and its localized texts.
+// anything named "escort" for seconds survived, or none for the round's points), how much, and its localized texts.
 [CreateAssetMenu(menuName = "Scriptable Objects/Objective")]
 public class Objective : ScriptableObject
 {

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Tracks the daily mission's objective during a round: counts kills of the objective's enemy, pick-ups of its
-// collectable (spawned ahead of the player) or seconds of escort, and completes or fails it.
+// collectable (spawned ahead of the player), seconds of escort or, with no score object, the round's points, and
+// completes or fails it.
 public class ObjectiveController : SingletonMono<ObjectiveController>
 {
     public Objective currentObjective;
@@ -50,6 +51,7 @@ public class ObjectiveController : SingletonMono<ObjectiveController>
         {
             observing = true;
             NotificationServer.instance.addObserver(gameObject, "EnemyDidDieNotification", enemyDidDie);
+            NotificationServer.instance.addObserver(gameObject, "PlayerScoreDidChange", scoreDidChange);
             NotificationServer.instance.addObserver(gameObject, "GameShouldClearNotification", clearCollectables);
         }
         MDebug.LogChatreuse("[OBJECTIVE] start " + objective.name + " goal " + objective.goalScore);
@@ -106,6 +108,13 @@ public class ObjectiveController : SingletonMono<ObjectiveController>
         {
             addScore(1);
         }
+    }
+
+    // An objective with nothing to kill, collect or escort counts the round's points.
+    void scoreDidChange(object note)
+    {
+        if (!isCounting || currentObjective.scoreObject != null || !(note is int)) return;
+        addScore((int)note);
     }
 
     void Update()

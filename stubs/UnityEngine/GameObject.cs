@@ -105,6 +105,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            // As in Unity, the object it is called on is searched even when inactive; its children only when active.
+            if (!m_Destroyed) foreach (Component c in m_Components) if (!c.m_Destroyed && c is T self) return self;
             var list = new List<T>();
             Collect(this, includeInactive, list, true);
             return list.Count > 0 ? list[0] : default(T);

@@ -25,6 +25,7 @@ public class AchievementLanguageTests
 
     static JsonNode Saved(string dir, string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file)));
 
+    // Job 43.
     [Fact]
     public void AnAchievementEarnedShowsItsBannerIsKeptAndIsReportedToGameServices()
     {
@@ -40,6 +41,7 @@ public class AchievementLanguageTests
         Assert.Equal(100, (double)Saved(dir, "playgames.json")["achievements"]["CgkIvfn9y4MIEAIQEA"]);
     }
 
+    // Job 44.
     [Fact]
     public void TheAchievementsScreenListsTheLevelsAndPaysGoldenTicketsForAnUnclaimedLevel()
     {
@@ -59,6 +61,7 @@ public class AchievementLanguageTests
         Assert.EndsWith(":5", (string)Saved(dir, "core.dmp")["state"]["playergoldenticketmightycurrency"]);
     }
 
+    // Job 45.
     [Fact]
     public void ThePlatformScreenOpensSignedInAndAnUnlockMissingThereIsPushedWhenAchievementsAreShown()
     {
@@ -82,6 +85,7 @@ public class AchievementLanguageTests
         finally { Application.logMessageReceived -= log; }
     }
 
+    // Job 46: the in-game board's back-end (SteamController, a stub in the first commit) always fails.
     [Fact]
     public void SavedBestScoresAreReportedAndTheInGameBoardShowsTheBackEndsFailure()
     {
@@ -95,7 +99,7 @@ public class AchievementLanguageTests
         Assert.Contains("text: Error\n", Play.Panel(run, "LeaderboardErrorPanel"));
     }
 
-    // The counting rules: a single game's points fill the current level, what is over carries into the next one, an
+    // Job 43, the counting rules: a single game's points fill the current level, what is over carries into the next one, an
     // unlock on the platform's level is reported, and a group bound to a difficulty counts nothing on another.
     [Fact]
     public void PointsFillTheCurrentLevelCarryIntoTheNextAndCountOnlyOnTheRequiredDifficulty()
@@ -123,7 +127,7 @@ public class AchievementLanguageTests
         Assert.True((bool)saved["unlocked1"]);
     }
 
-    // Pilot XP is a feature behind the progression controller's switch (off in the shipped scene); turned on, a boss
+    // Job 47: pilot XP is a feature behind the progression controller's switch (off in the shipped scene); turned on, a boss
     // killed adds XP to the pilot in play, the level bar shows it, and reaching the first requirement levels up.
     [Fact]
     public void WithProgressionOnABossKilledAddsPilotXPShownOnTheLevelBarAndLevelsUp()
@@ -151,6 +155,7 @@ public class AchievementLanguageTests
         Assert.Equal(1, EconomyController.playerIntForKey("goodguy_cat_shooty_level"));
     }
 
+    // Job 51.
     [Fact]
     public void TheLanguageAtStartIsTheSavedChoiceElseTheDeviceLanguageElseTheFirstSupported()
     {
@@ -165,6 +170,7 @@ public class AchievementLanguageTests
         Assert.Contains("MIGHTY_PLAYER_LANGUAGE\tEnglish", File.ReadAllText(Path.Combine(german, "playerprefs.txt")));
     }
 
+    // Job 52.
     [Fact]
     public void TheLanguagesPanelListsEachLanguageInItsOwnNameAndAClickChangesTheLabelsAndIsSaved()
     {
@@ -185,6 +191,7 @@ public class AchievementLanguageTests
         Assert.Contains("text: Jouer\n", Play.Run(dir, "frames 600\nscreen"));
     }
 
+    // Job 53.
     [Fact]
     public void InArabicLabelsRunRightToLeftLineByLineAndAMissingKeyFallsBackToEnglish()
     {
@@ -205,6 +212,7 @@ public class AchievementLanguageTests
         return new string(chars);
     }
 
+    // Job 6.
     [Fact]
     public void WhatsNewShowsOnceForANewVersion()
     {
@@ -220,5 +228,50 @@ public class AchievementLanguageTests
         save["state"]["lastwhatsnewversion"] = "3.0";
         File.WriteAllText(Path.Combine(dir, "core.dmp"), save.ToJsonString());
         Assert.NotNull(Play.Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
+    }
+
+    // Jobs 51, 53: the languagePatch script's row, in the player's language column, overlays the table at start; gold tags colour.
+    [Fact]
+    public void ALanguagePatchRowOverlaysTheTableAtStartAndItsGoldTagsAreColoured()
+    {
+        string dir = Play.PastTutorial();
+        string resources = Resources.RootPath;
+        string patched = Directory.CreateDirectory(Path.Combine(dir, "resources")).FullName;
+        foreach (var file in Directory.GetFiles(resources)) File.Copy(file, Path.Combine(patched, Path.GetFileName(file)));
+        File.WriteAllText(Path.Combine(patched, "languagePatch.txt"), "key\tfrench\tenglish\nPLAY\tVolez\t<goldopen>Fly<goldclose>\n");
+        Resources.RootPath = patched;
+        try
+        {
+            var game = Play.Start(dir);
+            game.Run("frames 600");
+            Assert.Contains("text: <color=#FFD900FF>Fly</color>\n", Play.Panel(game.ShowScreen(), "FitoutBottomButtons"));
+        }
+        finally { Resources.RootPath = resources; }
+    }
+
+    // Job 53: a long date in the player's language, the fire-button glyph by the last input (mouse, then keys), config-text labels.
+    [Fact]
+    public void DatesFollowTheLanguageTheFireGlyphFollowsTheInputAndConfigTextShowsTheConfigValue()
+    {
+        var game = Play.Start(Fresh.Engine(), "--desktop", "--language", "French");
+        game.Run("frames 600");
+        Assert.Equal("vendredi 13 novembre 2026", LocalizationController.LocalizedLongDateString(new System.DateTime(2026, 11, 13)));
+
+        var label = new GameObject("FireHint", typeof(UnityEngine.UI.Text));
+        label.SetActive(false);
+        var text = label.AddComponent<LocalizedUIText>();
+        text.key = "COINS_TO_GO";
+        text.substituteControllerFireIcon = true;
+        label.SetActive(true);
+        Assert.Equal("Encore ﬂ pièces", label.GetComponent<UnityEngine.UI.Text>().text);
+        game.Run("key Space");
+        label.SetActive(false);
+        label.SetActive(true);
+        Assert.Equal("Encore · pièces", label.GetComponent<UnityEngine.UI.Text>().text);
+
+        var version = new GameObject("Version", typeof(UnityEngine.UI.Text));
+        version.AddComponent<ConfigText>().key = "bundleVersion";
+        game.Run("frames 1");
+        Assert.Equal("3.1.0", version.GetComponent<UnityEngine.UI.Text>().text);
     }
 }

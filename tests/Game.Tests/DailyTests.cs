@@ -213,4 +213,32 @@ public class DailyTests
         Assert.Contains("\"freegiftscollected\":\"1\"", run);
         Assert.Contains("\"last free gift time\":\"", run);
     }
+
+    // Job 40: played to its goal (20 seconds of escort, the finger down), the objective completes the mission and pays.
+    [Fact]
+    public void PlayingTodaysMissionToItsGoalCompletesItAndPaysTheTickets()
+    {
+        using (var day = new OnDay(Save(0, threePilots), new DateTime(2026, 12, 31)))
+        {
+            day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick CellButton32\nframes 30\nclick PlayMissionButton\nframes 120\ntouch 0.5 0.3");
+            Assert.Equal(20, EconomyController.playerGoldenTickets());
+            string complete = day.Run("wait 25\nscreen\nprefs");
+            Assert.Contains("[DailyMissionsCompleteBanner]\n  text: Mission complete!\n", complete);
+            Assert.Contains("\"dailymissioncompleted-2026-12-31\":\"true\"", complete);
+            Assert.Equal(40, EconomyController.playerGoldenTickets());
+        }
+    }
+
+    // Job 40: a points objective (no score object) counts the round's score toward its goal.
+    [Fact]
+    public void APointsMissionCountsTheRoundsScore()
+    {
+        using (var day = new OnDay(Save(0, threePilots), new DateTime(2026, 12, 11)))
+        {
+            day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick CellButton12\nframes 30\nclick PlayMissionButton\nframes 120\ntouch 0.5 0.3\nwait 6");
+            Assert.Equal("score_points", ObjectiveController.instance.currentObjective.name);
+            Assert.True(EconomyController.playerScore() > 0, "score");
+            Assert.Equal(EconomyController.playerScore(), ObjectiveController.instance.objectiveCurrentScore);
+        }
+    }
 }

@@ -54,6 +54,23 @@ public class DebugTests
         Assert.Equal(720, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
     }
 
+    // Job 68: in the development build a logged exception shows the error panel with its message.
+    [Fact]
+    public void ALoggedExceptionShowsTheErrorPanelOnlyInTheDevelopmentBuild()
+    {
+        var game = Play.Start(Play.PastTutorial());
+        game.Run("frames 600");
+        UnityEngine.Debug.LogException(new InvalidOperationException("boom"));
+        game.Run("frames 30");
+        Assert.Null(Play.Panel(game.ShowScreen(), "DevErrorPanel"));
+
+        game = Play.Start(Play.PastTutorial(), Dev);
+        game.Run("frames 600");
+        UnityEngine.Debug.LogException(new InvalidOperationException("boom"));
+        game.Run("frames 30");
+        Assert.Contains("text: InvalidOperationException: boom", Play.Panel(game.ShowScreen(), "DevErrorPanel"));
+    }
+
     // The desktop folder when there is one, else the save folder.
     static string[] Shots(string dir)
     {

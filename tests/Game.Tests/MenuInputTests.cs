@@ -36,4 +36,42 @@ public class MenuInputTests
         Assert.Equal(1, nextClicks);
         Assert.Equal(0, prevClicks);
     }
+
+    // Job 60: on the desktop build the arrows move the focus down the keyboard-controls column; the highlight frame
+    // comes on over the focused control and follows it, goes off on a touch; the button guide names the panel's keys.
+    [Fact]
+    public void OnTheDesktopBuildTheHighlightFrameFollowsTheFocus()
+    {
+        var game = Play.Start(Play.PastTutorial(), "--desktop");
+        foreach (string command in new[] { "frames 600", "click options", "frames 30", "click KeyboardControlsButton", "frames 30" })
+            game.Run(command);
+        var frame = UINavFrame.instance.transform;
+        var outline = frame.GetComponentInChildren<Image>(true);
+        Assert.False(outline.enabled);
+
+        game.Run("key DownArrow");   // the first key focuses the panel's first control (100 x 100, centred at y 200)
+        game.Run("key DownArrow");
+        Assert.Equal("RebindDownButton", EventSystem.current.currentSelectedGameObject.name);
+        Assert.True(outline.enabled);
+        Assert.Equal(new Vector3(-50f, 50f, 0f), frame.position);   // the frame's corner on the control's corner
+        game.Run("key UpArrow");
+        Assert.Equal(new Vector3(-50f, 150f, 0f), frame.position);
+        var guide = ButtonGuide.instance;
+        Assert.Equal(new[] { "Back", "Change", "Navigate" }, new[] { guide.backLabel.text, guide.submitLabel.text, guide.yNavLabel.text });
+        Assert.False(guide.xNavParent.activeSelf);
+
+        game.Run("touch 0.1 0.1");
+        game.Run("lift");
+        Assert.False(outline.enabled);
+    }
+
+    // Job 60: back from a panel by keys: up from the first control reaches the top back button (LanguageBack), Return presses it.
+    [Fact]
+    public void OnTheDesktopBuildUpThenReturnGoesBackFromThePanel()
+    {
+        string screen = Play.Run(Play.PastTutorial(), "frames 600\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\n"
+            + "key UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen", "--desktop");
+        Assert.Contains("[OptionsPanel]", screen);
+        Assert.DoesNotContain("[KeyboardControls]", screen);
+    }
 }

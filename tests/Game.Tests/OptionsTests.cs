@@ -60,6 +60,20 @@ public class OptionsTests
         game.Run("click YesButton");
         Assert.True(game.Finished);
     }
+
+    // Job 26: on the desktop build, Esc in the hangar (its quit panel showing) asks to quit; yes quits.
+    [Fact]
+    public void EscInTheDesktopHangarAsksToQuit()
+    {
+        var game = Play.Start(Hangar(), "--desktop");
+        game.Run("frames 600");
+        game.Run("key Escape");
+        game.Run("frames 30");
+        Assert.Contains("[QuitConfirmationPanel]\n  text: Quit the game?", game.ShowScreen());
+        Assert.False(game.Finished);
+        game.Run("click YesButton");
+        Assert.True(game.Finished);
+    }
     [Fact]
     public void PanelsAreShownAndHiddenByTheNamesTheCodeUsesWhateverTheirCase()
     {

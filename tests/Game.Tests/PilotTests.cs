@@ -36,6 +36,22 @@ public class PilotTests : System.IDisposable
         Assert.Contains("text: 2/8", after);
     }
 
+    // Job 27: the flip (Tab, the Special action) turns the selected pilot's group to its gold pilot and back.
+    [Fact]
+    public void AFlipShowsTheGoldPilotAndFlippingBackTheNormalOne()
+    {
+        string dir = Play.PastTutorial();
+        string shown = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nkey Tab\nframes 30\nscreen\nkey Tab\nframes 30\nscreen");
+        int second = shown.IndexOf("[CarouselEventDrop]", 1);
+        Assert.True(second > 0);
+        string gold = shown.Substring(0, second), normal = shown.Substring(second);
+        // A locked gold pilot names the machine that wins it.
+        Assert.Contains("text: Gold Prize Machine", gold);
+        Assert.Contains("button: LockedButton", gold);
+        Assert.Contains("text: Shooty Cat", normal);
+        Assert.Contains("button: PlayButton", normal);
+    }
+
     [Fact]
     public void ATapOnTheNextSlotSelectsItAndADragScrollsThePilots()
     {
@@ -170,6 +186,7 @@ public class PilotTests : System.IDisposable
         Assert.Contains("\"goodguy_ghostunlocked\":\"YES\"", game.Prefs());
     }
 
+    // Job 29: the try-out banner's button flies its locked pilot for the counted rounds, then the chosen one returns.
     [Fact]
     public void ATriedPilotFliesForTheCountedRoundsWithTheBuyTheTryBannerThenReverts()
     {
@@ -177,8 +194,15 @@ public class PilotTests : System.IDisposable
         var game = Play.Start(dir);
         game.Run("frames 600");
         EconomyController.setPlayerIntForKey("numberOfTutorialPanelsSeen", 2);
-        // The try-out panel's button (CharacterTryOutPanel.tryCharacter) on a locked pilot.
-        GameController.instance.menuController.tryCharacterWasPressed("goodguy_maul_cop");
+        // The try-out banner (TryCharacterOffer's panel, which the gameover_offers bag can name) wants the network and
+        // offers a locked pilot at random: all but one are unlocked here.
+        GameController.instance.internetIsAvailable = true;
+        foreach (var meta in Object.FindObjectOfType<CharacterSelectionController>().allCharactersToOffer())
+            if (meta.characterID != "goodguy_maul_cop") EconomyController.unlockItem(meta.characterID);
+        GameController.instance.showPanelWithName("TryCharacterOffer", 0);
+        game.Run("frames 60");
+        Assert.Contains("text: Maul Cop", Play.Panel(game.ShowScreen(), "TryCharacterOffer"));
+        game.Run("click TryPilotButton");
         game.Run("frames 120");
         var flown = new System.Collections.Generic.List<string>();
         var banners = new System.Collections.Generic.List<string>();

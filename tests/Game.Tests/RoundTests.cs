@@ -2,8 +2,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 8, 15, 17, 19, 20: a round started from the hangar, paused and resumed, lost (with a continue offer), scored,
-// and back to the hangar; then the continue price and high-score rules.
+// Jobs 8, 15, 17, 18, 19, 20: a round started from the hangar, paused and resumed, lost (with a continue offer), scored,
+// and back to the hangar; then the continue price and high-score rules, and the video continue.
 public class RoundTests
 {
 
@@ -143,5 +143,43 @@ public class RoundTests
         string prefs = game.Prefs();
         Assert.Contains("\"playertopscore\":\"" + secondScore + "\"", prefs);
         Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + secondScore, prefs);
+    }
+
+    // Job 18: with the network up, a death with a score offers a video continue; the ad stand-in plays it, the round
+    // resumes after the countdown with the craft alive and shielded, and no coins are taken.
+    [Fact]
+    public void TheVideoContinuePlaysTheAdAndResumesTheRoundForNoCoins()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        using var online = new System.Net.HttpListener();   // answers the game's network check
+        online.Prefixes.Add(url);
+        online.Start();
+        new System.Threading.Thread(() => { try { while (true) online.GetContext().Response.Close(); } catch (System.Exception) { } }) { IsBackground = true }.Start();
+
+        var game = Play.Start(Play.PastTutorial(), "-internetCheckURL", url);
+        game.Run("frames 600");
+        game.Run("wait 30");   // a video is offered only 30 s after the level loads
+        game.Run("click PlayButton");
+        EconomyController.incrementWallet(1000);
+        EconomyController.incrementCurrentScore(120);
+        string offer = Until(game, "ContinueBanner", "ContinueBannerAd");
+        Assert.Contains("button: ContinueWithAdButton", Play.Panel(offer, "ContinueBannerAd"));
+        game.Run("click ContinueWithAdButton");
+        game.Run("wait 1");   // the ad stand-in plays the video over a few frames
+        string countdown = game.ShowScreen();
+        Assert.Null(Play.Panel(countdown, "darkDropAds"));
+        Assert.Null(Play.Panel(countdown, "ContinueBanner"));
+        Assert.NotNull(Play.Panel(countdown, "ThreeTwoOneCountdown"));
+        Assert.False(GameController.instance.player.isDead);
+        Assert.True(GameController.instance.player.unbreakable);
+        game.Run("wait 3");
+        string resumed = game.ShowScreen();
+        Assert.Null(Play.Panel(resumed, "ThreeTwoOneCountdown"));
+        Assert.Contains("button: PauseButton", resumed);
+        Assert.False(GameController.instance.gameIsPaused);
+        Assert.Equal(1000, EconomyController.playerWallet());
     }
 }
