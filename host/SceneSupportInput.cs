@@ -67,13 +67,16 @@ namespace Host
             fireBack.onClick.RemoveAllListeners();
             fireBack.onClick.AddListener(modes.hideFireModeOptions);   // back to the options the panel was opened from
             if (canvas.Find("TopButtons") == null) Kit.Ui("TopButtons", canvas);
-            // The back-button panels sit under TopButtons, where panel navigation looks for their BackButtons.
+            // The back-button panels sit under TopButtons, where panel navigation looks for their BackButtons; on the
+            // desktop, Esc presses the one of the current panel (ExitButton).
             var top = canvas.Find("TopButtons");
             foreach (var backPanel in canvas.GetComponentsInChildren<PanelMover>(true))
                 if (backPanel.name.Contains("BackButton") && backPanel.transform.parent == canvas && backPanel.GetComponentInChildren<Button>(true) != null)
                 {
                     backPanel.transform.SetParent(top, false);
                     backPanel.GetComponentInChildren<Button>(true).gameObject.AddComponent<BackButton>();
+                    if (backPanel.name != "LanguageBackButton")   // it also serves KeyboardControls, where Esc cancels a rebind
+                        backPanel.GetComponentInChildren<Button>(true).gameObject.AddComponent<ExitButton>();
                 }
             modes.modeNameLabel = Kit.Label(fire, "ModeName");
             modes.description = Kit.Label(fire, "Description");

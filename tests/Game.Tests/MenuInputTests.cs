@@ -65,13 +65,17 @@ public class MenuInputTests
         Assert.False(outline.enabled);
     }
 
-    // Job 60: back from a panel by keys: up from the first control reaches the top back button (LanguageBack), Return presses it.
+    // Jobs 60 and 26: back from a panel by keys: up from the first control reaches the top back button (LanguageBack),
+    // Return presses it; in the fire-mode panel Esc presses its back button (ExitButton).
     [Fact]
-    public void OnTheDesktopBuildUpThenReturnGoesBackFromThePanel()
+    public void OnTheDesktopBuildUpThenReturnOrEscGoesBackFromThePanel()
     {
-        string screen = Play.Run(Play.PastTutorial(), "frames 600\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\n"
-            + "key UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen", "--desktop");
-        Assert.Contains("[OptionsPanel]", screen);
-        Assert.DoesNotContain("[KeyboardControls]", screen);
+        string[] screens = Play.Run(Play.PastTutorial(), "frames 600\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\n"
+            + "key UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen\nclick FireModeButton\nframes 30\nkey Escape\nframes 30\nscreen",
+            "--desktop").Split("[Player]");
+        Assert.Contains("[OptionsPanel]", screens[0]);
+        Assert.DoesNotContain("[KeyboardControls]", screens[0]);
+        Assert.Contains("[OptionsPanel]", screens[1]);
+        Assert.DoesNotContain("[FireModePanel]", screens[1]);
     }
 }
