@@ -32,6 +32,7 @@ namespace Host
                 if (a == "--data") dataPath = args[++i];
                 else if (a == "--language") Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
                 else if (a == "--desktop") desktop = true;
+                else if (a.StartsWith("-") && a.Contains('=')) continue;   // `-name=value`: the game reads its own command line
                 else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;
             }

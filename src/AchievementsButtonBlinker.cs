@@ -46,6 +46,7 @@ public class AchievementsButtonBlinker : MonoBehaviour
       {
          badge.SetActive(true);
          badgeCount.text = numAchIvementToShow.ToString();
+         StartCoroutine(blinky());
       }
    }
 

@@ -32,6 +32,7 @@ public class DeepLinkController : MonoBehaviour {
     bool getURI() {
         //GET PlayerPrefs
         string uri = getFromPlayerPrefs();
+        if (string.IsNullOrEmpty(uri)) uri = getFromCommandLineArgs();
 
         if (!string.IsNullOrEmpty(uri)) {
             CodeRedeemController theController = FindObjectOfType<CodeRedeemController>();

@@ -61,7 +61,7 @@ public class AchievementLanguageTests
         Assert.EndsWith(":5", (string)Saved(dir, "core.dmp")["state"]["playergoldenticketmightycurrency"]);
     }
 
-    // Job 45.
+    // Jobs 45 and 44 (the blinking button).
     [Fact]
     public void ThePlatformScreenOpensSignedInAndAnUnlockMissingThereIsPushedWhenAchievementsAreShown()
     {
@@ -75,6 +75,11 @@ public class AchievementLanguageTests
         try
         {
             game.Run("frames 600");
+            // Job 44: with a level's tickets unclaimed the hangar's achievements button blinks.
+            var blinking = Object.FindObjectOfType<AchievementsButtonBlinker>().theButtonImage;
+            Sprite shown = blinking.sprite;
+            game.Run("wait 0.4");
+            Assert.NotEqual(shown, blinking.sprite);
             game.Run("click AchievementsOSButton");
             Assert.Contains("[PlayGames] ShowAchievementsUI", logs);
             Assert.Null(Saved(dir, "playgames.json")["achievements"]);

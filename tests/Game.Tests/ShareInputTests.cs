@@ -60,8 +60,8 @@ public class ShareInputTests
     [Fact]
     public void ADeepLinkedSupportCodeIsCheckedByTheRedeemServerAndItsGrantApplied()
     {
-        var codes = new HashSet<string> { "GIFT42" };
-        var claimed = new HashSet<string>();
+        var codes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "GIFT42" };
+        var claimed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         using var server = new StandInServer((request, body) =>
         {
             var form = StandInServer.Form(body);
@@ -81,8 +81,8 @@ public class ShareInputTests
         Assert.Contains("\"goodguy_piggy_goldunlocked\":\"YES\"", first);
         Assert.Contains("\"legacyadremoval\":\"YES\"", first);
 
-        File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=GIFT42\n");
-        string again = Play.Run(dir, "wait 45\nscreen", "-customerSupportURL", server.Url + "redeem");
+        // The desktop player takes the code from its command line (the first argument named so).
+        string again = Play.Run(dir, "wait 45\nscreen", "-customersupport=GIFT42", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemAlreadyClaimed]", again);
         Assert.DoesNotContain("[RedeemSuccessPanel]", again);
 
