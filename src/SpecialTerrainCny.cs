@@ -26,14 +26,7 @@ public class SpecialTerrainCny : MonoBehaviour
         {
             int column = i % perRow;
             if (column == 0 && i > 0) rowCount++;
-            GameObject old = machine.terrainBlocks[i];
-            GameObject tile = tileFor(column == perRow / 2 ? streetTable : sideTable);
-            if (tile == null || old == null) continue;
-            tile.transform.parent = machine.terrainRoot.transform;
-            tile.transform.localPosition = old.transform.localPosition;
-            tile.transform.localEulerAngles = old.transform.localEulerAngles;
-            ObjectFactory.instance.returnPooledObject(old);
-            machine.terrainBlocks[i] = tile;
+            machine.replaceTerrainBlock(i, tileFor(column == perRow / 2 ? streetTable : sideTable));
         }
         NotificationServer.instance.postNotification("TerrainDidChangeNotification", tableKey);
     }

@@ -23,14 +23,7 @@ public class SpecialTerrainCrossy : MonoBehaviour
         for (int i = 0; i < machine.terrainBlocks.Count; i++)
         {
             if (i > 0 && i % perRow == 0) lane = nextLane();
-            GameObject old = machine.terrainBlocks[i];
-            GameObject tile = tileFor(lane);
-            if (tile == null || old == null) continue;
-            tile.transform.parent = machine.terrainRoot.transform;
-            tile.transform.localPosition = old.transform.localPosition;
-            tile.transform.localEulerAngles = old.transform.localEulerAngles;
-            ObjectFactory.instance.returnPooledObject(old);
-            machine.terrainBlocks[i] = tile;
+            machine.replaceTerrainBlock(i, tileFor(lane));
         }
         NotificationServer.instance.postNotification("TerrainDidChangeNotification", tableKey);
     }
