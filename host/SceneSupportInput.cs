@@ -71,13 +71,14 @@ namespace Host
             // desktop, Esc presses the one of the current panel (ExitButton).
             var top = canvas.Find("TopButtons");
             foreach (var backPanel in canvas.GetComponentsInChildren<PanelMover>(true))
-                if (backPanel.name.Contains("BackButton") && backPanel.transform.parent == canvas && backPanel.GetComponentInChildren<Button>(true) != null)
-                {
-                    backPanel.transform.SetParent(top, false);
-                    backPanel.GetComponentInChildren<Button>(true).gameObject.AddComponent<BackButton>();
-                    if (backPanel.name != "LanguageBackButton")   // it also serves KeyboardControls, where Esc cancels a rebind
-                        backPanel.GetComponentInChildren<Button>(true).gameObject.AddComponent<ExitButton>();
-                }
+            {
+                var back = backPanel.GetComponentInChildren<Button>(true);
+                if (!backPanel.name.Contains("BackButton") || backPanel.transform.parent != canvas || back == null) continue;
+                backPanel.transform.SetParent(top, false);
+                back.gameObject.AddComponent<BackButton>();
+                if (backPanel.name != "LanguageBackButton")   // it also serves KeyboardControls, where Esc cancels a rebind
+                    back.gameObject.AddComponent<ExitButton>();
+            }
             modes.modeNameLabel = Kit.Label(fire, "ModeName");
             modes.description = Kit.Label(fire, "Description");
             var toggle = Kit.Ui("FireModeToggle", canvas.Find("OptionsPanel")).AddComponent<FireButtonModeToggle>();
