@@ -204,17 +204,12 @@ public class AchievementLanguageTests
         string run = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick LanguageButton\nframes 60\nclick Arabic\nframes 60\nscreen");
         string achievements = Play.Run(dir, "frames 600\nclick AchievementsButton\nframes 60\nscreen");
 
-        // "استعادة المشتريات" (restore purchases) wraps onto two lines; shown left to right, each line is reversed and
-        // the first word of the sentence is on the first line.
-        Assert.Contains("text: " + Reverse("استعادة") + " / " + Reverse("المشتريات") + " \n", Play.Panel(run, "OptionsPanel"));
+        // "استعادة المشتريات" (restore purchases), as the plug-in lays it out left to right, wraps after its first word;
+        // the game then shows the wrapped lines last first.
+        string laidOut = ArabicSupport.ArabicFixer.Fix("استعادة المشتريات");
+        int wrap = laidOut.IndexOf(' ') + 1;
+        Assert.Contains("text: " + laidOut.Substring(wrap) + " / " + laidOut.Substring(0, wrap) + "\n", Play.Panel(run, "OptionsPanel"));
         Assert.Contains("text: The Big Score\n", Play.Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
-    }
-
-    static string Reverse(string s)
-    {
-        var chars = s.ToCharArray();
-        System.Array.Reverse(chars);
-        return new string(chars);
     }
 
     // Job 6.

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -26,21 +24,14 @@ public class DailyTests
     // then moves the game's clock to noon of the test's day. The game waits for the network time before the hangar.
     sealed class OnDay : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        readonly StandInServer server = new StandInServer((request, body) => "{\"unixtime\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
         public readonly Host.GameHost game;
 
         public OnDay(string dir, DateTime day, params string[] flags)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
             CloudTime.resetDebugTime();
             CloudTime.incrementDebugTime((int)(day.Date.AddHours(12) - CloudTime.UtcTime().ToLocalTime()).TotalSeconds);
-            var args = new System.Collections.Generic.List<string>(flags) { "-CloudTimeHTTPFallbackEndpoint", "http://127.0.0.1:" + port + "/" };
+            var args = new System.Collections.Generic.List<string>(flags) { "-CloudTimeHTTPFallbackEndpoint", server.Url };
             game = Play.Start(dir, args.ToArray());
             for (int i = 0; i < 300 && !CloudTime.IsReady(); i++)
             {
@@ -48,22 +39,6 @@ public class DailyTests
                 Thread.Sleep(10);
             }
             Assert.True(CloudTime.IsReady());
-        }
-
-        void Serve()
-        {
-            try
-            {
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    byte[] body = Encoding.UTF8.GetBytes("{\"unixtime\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }
-            catch (Exception) { }
         }
 
         public string Run(string commands)
@@ -76,7 +51,7 @@ public class DailyTests
         public void Dispose()
         {
             CloudTime.resetDebugTime();
-            listener.Close();
+            server.Dispose();
         }
     }
 

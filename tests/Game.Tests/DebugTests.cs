@@ -7,17 +7,10 @@ public class DebugTests
 {
     static readonly string[] Dev = { "-developmentBuild", "YES", "-showQAPanel", "YES" };
 
-    static string Hangar()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");   // the first start's tutorial
-        return dir;
-    }
-
     [Fact]
     public void TheDebugMenuAddsCoinsAndTravelsInTimeOnlyInTheDevelopmentBuild()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         Assert.DoesNotContain("DebugOptionsButton", Play.Run(dir, "frames 600\nclick options\nframes 60\nscreen"));
 
         string output = Play.Run(dir, "frames 600\nclick options\nframes 60\nclick DebugOptionsButton\nframes 60\nclick CoinsButton\nframes 60\n" +
@@ -33,7 +26,7 @@ public class DebugTests
     [Fact]
     public void TheAutoplayerStartedByTheConfigFlagFliesARoundByItself()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string output = Play.Run(dir, "frames 5400\npause\nprefs", "-developmentBuild", "YES", "-startAutoPlayerAutomatically", "YES");
         Assert.DoesNotContain("\"playertopscore\":\"0\"", output);
         Assert.Contains("\"playertopscore\":\"", output);

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 
 // A fresh engine and an empty save folder for each test; frames run as the host runs them.
@@ -57,7 +62,7 @@ public static class Play
 
     static string seeded;
 
-    // A save folder past the tutorial (a first start plays it), copied afresh from one seeded folder per test process.
+    // A save folder past the tutorial (a first start plays it) on a fresh engine, copied from one seeded folder per test process.
     public static string PastTutorial()
     {
         if (seeded == null)
@@ -65,8 +70,7 @@ public static class Play
             seeded = Fresh.Engine();
             Run(seeded, "frames 600");
         }
-        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
-        System.IO.Directory.CreateDirectory(dir);
+        string dir = Fresh.Engine();
         foreach (var file in System.IO.Directory.GetFiles(seeded)) System.IO.File.Copy(file, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(file)));
         return dir;
     }
@@ -77,4 +81,44 @@ public static class Play
         var m = System.Text.RegularExpressions.Regex.Match(screen, @"\[" + System.Text.RegularExpressions.Regex.Escape(name) + @"\]\n((  .*\n)*)");
         return m.Success ? m.Value : null;
     }
+}
+
+// A server the game calls, stood in on 127.0.0.1 (a free port) for the length of one test.
+public sealed class StandInServer : IDisposable
+{
+    readonly HttpListener listener = new HttpListener();
+    public readonly string Url;
+    public readonly List<string> Requests = new List<string>();
+
+    public StandInServer(Func<HttpListenerRequest, string, string> answer)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Url = "http://127.0.0.1:" + port + "/";
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                lock (Requests) Requests.Add(context.Request.Url.AbsolutePath + " " + body);
+                string reply = answer(context.Request, body);
+                if (reply == null) context.Response.StatusCode = 404;
+                byte[] bytes = Encoding.Latin1.GetBytes(reply ?? "");
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        });
+    }
+
+    public static Dictionary<string, string> Form(string body) =>
+        body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2))
+            .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
+
+    public void Dispose() { listener.Stop(); listener.Close(); }
 }

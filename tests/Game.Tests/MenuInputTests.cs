@@ -38,7 +38,8 @@ public class MenuInputTests
     }
 
     // Job 60: on the desktop build the arrows move the focus down the keyboard-controls column; the highlight frame
-    // comes on over the focused control and follows it, goes off on a touch; the button guide names the panel's keys.
+    // comes on over the focused control and follows it, goes off on a touch; the button guide names the panel's keys;
+    // arrows across a panel and Return or Space press the focused control.
     [Fact]
     public void OnTheDesktopBuildTheHighlightFrameFollowsTheFocus()
     {
@@ -63,6 +64,20 @@ public class MenuInputTests
         game.Run("touch 0.1 0.1");
         game.Run("lift");
         Assert.False(outline.enabled);
+
+        // Submit presses the focused control: in the fire-mode panel Return picks the second mode, Space the first again;
+        // the keyboard still in use, the keyboard controls come in with their first control focused, so two downs and
+        // Return rebind the third.
+        string run = "";
+        foreach (string line in ("click LanguageBack\nframes 30\nclick FireModeButton\nframes 30\nkey RightArrow\nframes 5\nkey RightArrow\nframes 5\n"
+            + "key Return\nframes 5\nscreen\nkey LeftArrow\nframes 5\nkey Space\nframes 5\nscreen\nclick backbutton\nframes 30\nscreen\n"
+            + "click KeyboardControlsButton\nframes 30\nkey DownArrow\nframes 5\nkey DownArrow\nframes 5\nkey Return\nframes 2\nscreen").Split('\n'))
+            run += game.Run(line);
+        string[] screens = run.Split("[Player]");
+        Assert.Contains("[FireModePanel]\n  text: Missiles\n", screens[0]);
+        Assert.Contains("[FireModePanel]\n  text: Bullets\n", screens[1]);
+        Assert.Contains("[OptionsPanel]", screens[2]);
+        Assert.Contains("text: Up arrow\n  text: Down arrow\n  text: ??\n  text: Right arrow", screens[3]);
     }
 
     // Jobs 60 and 26: back from a panel by keys: up from the first control reaches the top back button (LanguageBack),

@@ -1,19 +1,12 @@
 using Xunit;
 
-// Jobs 22, 23 and 26: panels by name, the options panel, credits and quitting, played from the hangar.
+// Jobs 23 and 26: the options panel, credits and quitting, played from the hangar.
 public class OptionsTests
 {
-    static string Hangar()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");   // the first start plays the tutorial
-        return dir;
-    }
-
     [Fact]
     public void OptionsChosenInTheHangarAreSavedAndShownAgainAfterARestart()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string changed = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick SoundOnButton\nclick ShakeOnButton\n"
             + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\nframes 5\nprefs");
         Assert.Contains("i\tSoundEnabled\t0", changed);
@@ -34,7 +27,7 @@ public class OptionsTests
     [Fact]
     public void CreditsShowAndTheQuitButtonQuitsOnlyAfterTheConfirmation()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         game.Run("click options");
@@ -65,7 +58,7 @@ public class OptionsTests
     [Fact]
     public void EscInTheDesktopHangarAsksToQuit()
     {
-        var game = Play.Start(Hangar(), "--desktop");
+        var game = Play.Start(Play.PastTutorial(), "--desktop");
         game.Run("frames 600");
         game.Run("key Escape");
         game.Run("frames 30");
@@ -73,40 +66,5 @@ public class OptionsTests
         Assert.False(game.Finished);
         game.Run("click YesButton");
         Assert.True(game.Finished);
-    }
-    [Fact]
-    public void PanelsAreShownAndHiddenByTheNamesTheCodeUsesWhateverTheirCase()
-    {
-        string dir = Hangar();
-        var game = Play.Start(dir);
-        game.Run("frames 600");
-        game.Run("click options");
-        game.Run("frames 30");
-        game.Run("click RestorePurchasesButton");   // the store finds nothing: a backdrop and the error panel
-        game.Run("frames 30");
-        string failed = game.ShowScreen();
-        Assert.Contains("[darkDrop]", failed);
-        Assert.Contains("[RestoreErrorPanel]", failed);
-        game.Run("click dismiss button");
-        game.Run("frames 30");
-        string closed = game.ShowScreen();
-        Assert.DoesNotContain("[darkDrop]", closed);
-        Assert.DoesNotContain("[RestoreErrorPanel]", closed);
-        Assert.Contains("[OptionsPanel]", closed);
-
-        var menu = GameController.instance.menuController;
-        menu.showPanelWithName("darkdrop", 0f);     // as ShareController names it
-        menu.showPanelWithName("coinsPanel", 0f);   // as the daily reward names it
-        game.Run("frames 30");
-        string shown = game.ShowScreen();
-        Assert.Contains("[darkDrop]", shown);
-        Assert.Contains("[CoinsPanel]", shown);
-        menu.hidePanelWithName("DarkDrop");
-        GameController.instance.showDebugStatus();   // the debugStatus script: hide all, showPanel DebugStatusPanel
-        game.Run("frames 60");
-        string status = game.ShowScreen();
-        Assert.Contains("[DebugStatusPanel]", status);
-        Assert.DoesNotContain("[darkDrop]", status);
-        Assert.DoesNotContain("[OptionsPanel]", status);
     }
 }

@@ -38,28 +38,17 @@ public class ProgressTests
         Assert.Contains("\"playersessioncount\":\"1\"", run);
     }
 
+    // The A/B group is drawn once and saved; the events the game builds carry the saved group.
     [Fact]
-    public void TheAbGroupEventsAndAttributionReachTheStandInsLogs()
+    public void TheAbGroupIsSavedAndCarriedByTheAnalyticsEvents()
     {
-        string dir = Fresh.Engine();
-        var log = new StringWriter();
-        TextWriter stderr = Console.Error;
-        Console.SetError(log);
-        string prefs;
-        try
-        {
-            var game = Play.Start(dir, "-enableAppsFlyer", "YES");
-            game.Run("frames 600");
-            game.Run("pause");
-            prefs = game.Prefs();
-        }
-        finally
-        {
-            Console.SetError(stderr);
-        }
-        string text = log.ToString();
-        Assert.Matches(@"\[Analytics stand-in\] appOpened \[group, [A-F]\]", text);
-        Assert.Contains("[AppsFlyer stand-in] init", text);
+        var game = Play.Start(Fresh.Engine(), "-enableAppsFlyer", "YES");
+        game.Run("frames 600");
+        game.Run("pause");
+        string prefs = game.Prefs();
         Assert.Matches("\"aabg\":\"[1-6]0\"", prefs);
+        var events = ShootySkiesAnalyticsController.instance;
+        Assert.True(events.bootstrapCompleted);
+        Assert.Contains("\"aabg\":\"" + (int)(AnalyticsController.Group)events.analyticsDictCache["group"] + "\"", prefs);
     }
 }

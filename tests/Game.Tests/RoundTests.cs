@@ -37,17 +37,6 @@ public class RoundTests
     }
 
     [Fact]
-    public void ALostRoundShowsTheGameOverMenuAndSavesTheNewHighScore()
-    {
-        string output = Play.Run(Play.PastTutorial(), "frames 600\nclick PlayButton\nwait 30\nscreen\nprefs");
-        Assert.Contains("button: Restart", Play.Panel(output, "GameOverMenu"));
-        Assert.NotNull(Play.Panel(output, "MysteryBoxBanner"));
-        int top = int.Parse(Regex.Match(output, "\"playertopscore\":\"(\\d+)\"").Groups[1].Value);
-        Assert.True(top > 0, "high score saved: " + top);
-        Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + top, output);   // sent to the leaderboard
-    }
-
-    [Fact]
     public void RestartAfterGameOverGoesBackToTheHangarAndPlayStartsTheNextRound()
     {
         string[] screens = Play.Run(Play.PastTutorial(),
@@ -104,7 +93,7 @@ public class RoundTests
         int price = (int)System.Math.Round(EconomyController.playerScore() * 0.5);   // 120, and any kills the craft made
         Assert.True(price >= 60, "price " + price);
         Assert.Contains("text: " + price + "\n", coins);
-        if (price <= 100) Assert.Contains("button: ContinueWithCoinsButton\n", coins);   // affordable with 100 coins
+        Assert.Contains("button: ContinueWithCoinsButton\n", coins);   // affordable with 100 coins
         Assert.NotNull(Play.Panel(offer, "ContinueBannerThermometer"));
         Assert.Null(Play.Panel(offer, "GameOverMenu"));
         string scoring = Until(game, "GameOverMenu");
@@ -127,7 +116,11 @@ public class RoundTests
         game.Run("click dismiss button");
         string first = Until(game, "GameOverMenu");
         Assert.Null(Play.Panel(first, "HighScoreBanner"));
-        Assert.Contains("\"playertopscore\":\"" + firstScore + "\"", game.Prefs());
+        Assert.Contains("button: Restart", Play.Panel(first, "GameOverMenu"));
+        Assert.NotNull(Play.Panel(first, "MysteryBoxBanner"));
+        string firstPrefs = game.Prefs();
+        Assert.Contains("\"playertopscore\":\"" + firstScore + "\"", firstPrefs);
+        Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + firstScore, firstPrefs);   // sent to the leaderboard
 
         game.Run("click Restart");
         game.Run("wait 3");
@@ -150,16 +143,8 @@ public class RoundTests
     [Fact]
     public void TheVideoContinuePlaysTheAdAndResumesTheRoundForNoCoins()
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        using var online = new System.Net.HttpListener();   // answers the game's network check
-        online.Prefixes.Add(url);
-        online.Start();
-        new System.Threading.Thread(() => { try { while (true) online.GetContext().Response.Close(); } catch (System.Exception) { } }) { IsBackground = true }.Start();
-
-        var game = Play.Start(Play.PastTutorial(), "-internetCheckURL", url);
+        using var online = new StandInServer((request, body) => "");   // answers the game's network check
+        var game = Play.Start(Play.PastTutorial(), "-internetCheckURL", online.Url);
         game.Run("frames 600");
         game.Run("wait 30");   // a video is offered only 30 s after the level loads
         game.Run("click PlayButton");

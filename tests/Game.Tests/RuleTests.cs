@@ -81,6 +81,9 @@ public class RuleTests
         Assert.False(panel.activeInHierarchy);
         Assert.False(helper.panelIsShowing("DesktopOnlyPanel"));
         Assert.True(helper.panelIsShowing("CoinsPanel"));
+        helper.moveOutPanelWithName("COINSPANEL");   // hidden by a name in another case too
+        Fresh.Frames(60);
+        Assert.False(helper.panelIsShowing("CoinsPanel"));
     }
 
     [Fact]

@@ -2,61 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
-
-// A server the game calls, stood in on 127.0.0.1 (a free port) for the length of one test.
-public sealed class StandInServer : IDisposable
-{
-    readonly HttpListener listener = new HttpListener();
-    public readonly string Url;
-    public readonly List<string> Requests = new List<string>();
-
-    public StandInServer(Func<HttpListenerRequest, string, string> answer)
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Url = "http://127.0.0.1:" + port + "/";
-        listener.Prefixes.Add(Url);
-        listener.Start();
-        System.Threading.Tasks.Task.Run(() =>
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                lock (Requests) Requests.Add(context.Request.Url.AbsolutePath + " " + body);
-                string reply = answer(context.Request, body);
-                if (reply == null) context.Response.StatusCode = 404;
-                byte[] bytes = Encoding.Latin1.GetBytes(reply ?? "");
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        });
-    }
-
-    public static Dictionary<string, string> Form(string body) =>
-        body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2))
-            .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
-
-    public void Dispose() { listener.Stop(); listener.Close(); }
-}
 
 // Jobs 54-62: sharing, links, support codes, support data, more games; input devices, keyboard menus, rebinding, fire mode.
 public class ShareInputTests
 {
-    static string Booted()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");
-        return dir;
-    }
-
     [Fact]
     public void ADeepLinkedSupportCodeIsCheckedByTheRedeemServerAndItsGrantApplied()
     {
@@ -70,7 +21,7 @@ public class ShareInputTests
             if (!claimed.Add(code)) return "{\"message\":\"claimed\"}";
             return "{\"message\":\"success\",\"data\":[{\"coins\":500,\"tickets\":3,\"adfree\":1,\"characters\":[\"goodguy_piggy_gold\"]}]}";
         });
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         // The deep link's plug-in leaves the opened URL in PlayerPrefs "url"; the game reads it at boot.
         File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=GIFT42\n");
 
@@ -104,7 +55,7 @@ public class ShareInputTests
             if (payload.GetProperty("gameid").GetString() != "shootyskies" || !data.Contains("\"purchases\"") || !data.Contains("\"state\"")) return "{\"Code\":400}";
             return "{\"Code\":200,\"requestId\":\"" + payload.GetProperty("uuid").GetString() + "\"}";
         });
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         var host = Play.Start(dir, "-supportDataURL", server.Url + "submit");
         UnityEngine.Purchasing.StandInStore.Pays = true;
         try
@@ -130,7 +81,7 @@ public class ShareInputTests
     [Fact]
     public void TheFireModePanelSetsChargedMissilesAndTheOptionsToggleShowsItAfterARestart()
     {
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         string panel = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick FireModeButton\nframes 30\nscreen\nclick MissilesButton\nscreen");
         Assert.Contains("text: Bullets\n  text: Hold to fire\n  button: BulletsButton", panel);
         Assert.Contains("text: Missiles\n  text: Hold to charge missiles\n  button: BulletsButton", panel);
@@ -145,7 +96,7 @@ public class ShareInputTests
     [Fact]
     public void AFlightKeyIsRebound_AUsedKeyIsRefused_EscapeCancels_AndTheSavedBindingFliesTheCraft()
     {
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         string run = Play.Run(dir, "frames 600\nclick backbutton\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\nscreen\n"
             + "click RebindUpButton\nscreen\nkey W\nframes 2\nscreen\nclick RebindDownButton\nkey W\nscreen\nkey Escape\nframes 2\nscreen\nprefs", "--desktop");
         var screens = run.Split("[KeyboardControls]").Skip(1).Select(s => s.Substring(0, s.IndexOf("button:"))).ToArray();
@@ -188,7 +139,7 @@ public class ShareInputTests
     [Fact]
     public void TheLinkPanelsOpenTheirConfiguredLinksAndDismissalsStopThePopup()
     {
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         var host = Play.Start(dir, "-ratingurl", "127.0.0.1:9/rate", "-questy_url", "http://127.0.0.1:9/latest",
             "-shooty_steam_url", "http://127.0.0.1:9/steam");
         host.Run("frames 600");
@@ -263,7 +214,7 @@ public class ShareInputTests
                 ? "{\"games\":[{\"appID\":\"com.example.rocket\",\"title\":\"Rocket Race\",\"desc\":\"Race rockets\",\"logo\":\"rocket.png\",\"store\":\"http://127.0.0.1:9/rocket\",\"events\":[]},"
                   + "{\"appID\":\"com.example.hidden\",\"title\":\"Hidden\",\"hide\":true,\"events\":[]}]}"
                 : request.Url.AbsolutePath == "/img/rocket.png" ? Encoding.Latin1.GetString(png) : null);
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         const string commands = "frames 600\nclick options\nframes 30\nclick MoreGamesButton\nframes 120\nscreen";
         string first = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
         Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", first);
@@ -279,7 +230,7 @@ public class ShareInputTests
     [Fact]
     public void TheLastInputTypeFollowsKeysAndTouchesAndSwitchesMouseRaycasting()
     {
-        string dir = Booted();
+        string dir = Play.PastTutorial();
         var host = Play.Start(dir);
         host.Run("frames 600");
         var input = SingletonMono<ControllerSupportManager>.instance;
@@ -301,20 +252,5 @@ public class ShareInputTests
         Assert.Equal(ControllerSupportManager.InputType.MouseOrTouch, input.LastInputType);
         Assert.True(raycaster.enabled);
         Assert.True(module.allowMouseInput);
-    }
-
-    [Fact]
-    public void OnTheDesktopBuildArrowsMoveTheFocusAcrossAPanelAndSubmitPressesIt()
-    {
-        string dir = Booted();
-        string run = Play.Run(dir, "frames 600\nclick backbutton\nclick options\nframes 30\nclick FireModeButton\nframes 30\n"
-            + "key RightArrow\nframes 5\nkey RightArrow\nframes 5\nkey Return\nframes 5\nscreen\nkey LeftArrow\nframes 5\nkey Space\nframes 5\nscreen\n"
-            + "click backbutton\nframes 30\nscreen\nclick KeyboardControlsButton\nframes 30\nkey DownArrow\nframes 5\nkey DownArrow\nframes 5\nkey Return\nframes 2\nscreen", "--desktop");
-        string[] screens = run.Split("[Player]");
-        Assert.Contains("[FireModePanel]\n  text: Missiles\n", screens[0]);
-        Assert.Contains("[FireModePanel]\n  text: Bullets\n", screens[1]);
-        Assert.Contains("[OptionsPanel]", screens[2]);
-        // The keyboard was in use already, so the panel came in with its first control focused; two downs reach the third.
-        Assert.Contains("text: Up arrow\n  text: Down arrow\n  text: ??\n  text: Right arrow", screens[3]);
     }
 }

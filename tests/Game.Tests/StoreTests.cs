@@ -1,8 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -10,14 +6,6 @@ using Xunit;
 // videos for coins and boosts, through the host's scenes.
 public class StoreTests
 {
-    // A save folder past the tutorial: the next start shows the hangar.
-    static string Hangar()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");
-        return dir;
-    }
-
     // The game started in this process, with the store paying for this test only (the test may turn it off for a while).
     static string Paid(string dir, Func<Host.GameHost, string> play)
     {
@@ -47,12 +35,16 @@ public class StoreTests
     [Fact]
     public void RestoreShowsTheErrorPanelUnpaidAndTheSuccessPanelWhenTheStorePays()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string unpaid = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick RestorePurchasesButton\nframes 60\nscreen\nclick dismiss button\nframes 60\nscreen");
         int second = unpaid.LastIndexOf("[OptionsPanel]", StringComparison.Ordinal);
         Assert.Contains("text: Nothing could be restored", unpaid.Substring(0, second));
         Assert.DoesNotContain("[RestoreErrorPanel]", unpaid.Substring(second));
         Assert.DoesNotContain("[RestoreSuccessPanel]", unpaid);
+        string[] screens = unpaid.Split("[Player]");
+        Assert.Contains("[darkDrop]", screens[0]);   // a backdrop behind the error panel, gone with it
+        Assert.DoesNotContain("[darkDrop]", screens[1]);
+        Assert.Contains("[OptionsPanel]", screens[1]);
 
         string paid = Paid(dir, game => Run(game, "click options\nframes 30\nclick RestorePurchasesButton\nframes 60\nscreen"));
         Assert.Contains("text: Purchases restored", Play.Panel(paid, "RestoreSuccessPanel"));
@@ -64,7 +56,7 @@ public class StoreTests
     [Fact]
     public void RemoveAdsFailsUnpaidAndWhenPaidHidesTheButtonAndSavesTheUnlock()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string unpaid = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\nprefs");
         Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
         Assert.Contains("button: RemoveAdsButton", Play.Panel(unpaid, "OptionsPanel"));
@@ -99,7 +91,7 @@ public class StoreTests
     [Fact]
     public void TheCoinShopListsItsPacksAndOnlyAPaidPurchaseFillsTheWallet()
     {
-        string[] runs = Shop(Hangar(), false);
+        string[] runs = Shop(Play.PastTutorial(), false);
         Assert.Contains("text: 1000", Play.Panel(runs[0], "CoinShop"));
         Assert.Contains("text: $0.99", Play.Panel(runs[0], "CoinShop"));
         Assert.Contains("text: Purchase failed", Play.Panel(runs[0], "PurchaseTicketsErrorPanel"));
@@ -112,47 +104,12 @@ public class StoreTests
     [Fact]
     public void TheTicketShopListsItsPacksAndOnlyAPaidPurchaseAddsTickets()
     {
-        string[] runs = Shop(Hangar(), true);
+        string[] runs = Shop(Play.PastTutorial(), true);
         Assert.Contains("text: 10", Play.Panel(runs[0], "GoldenTicketShop"));
         Assert.Contains("text: Purchase failed", Play.Panel(runs[0], "PurchaseTicketsErrorPanel"));
         Assert.Contains("\"playergoldenticketmightycurrency\":\"\"", runs[0]);
         Assert.Null(Play.Panel(runs[1], "PurchaseTicketsErrorPanel"));
         Assert.Matches("\"playergoldenticketmightycurrency\":\"[0-9a-f]+:10\"", runs[1]);
-    }
-
-    // A stand-in on this machine that answers the game's network check, so videos and online offers are there.
-    sealed class Online : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly string url;
-
-        public Online()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (listener.IsListening)
-                    {
-                        var context = listener.GetContext();
-                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("ok"));
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
-        }
     }
 
     // Rounds played to their end in this process, by a player past the game-over tutorial panels (a restart may first
@@ -170,12 +127,12 @@ public class StoreTests
     public void AfterARoundTheGameOverShowsTheOffersThatApplyAndTheRemoveAdsBannerBuysThroughTheStore()
     {
         StandInStore.Reset();
-        string dir = Hangar();
-        using (var online = new Online())
+        string dir = Play.PastTutorial();
+        using (var online = new StandInServer((request, body) => "ok"))   // answers the game's network check
         {
             try
             {
-                var game = Play.Start(dir, "-internetCheckURL", online.url);
+                var game = Play.Start(dir, "-internetCheckURL", online.Url);
                 AdNetworkController.instance.resetAdTimer();   // process-wide: as in a fresh process
                 string over = GameOver(game);
                 string first = over.Substring(0, over.IndexOf("[Player]", StringComparison.Ordinal));
@@ -204,10 +161,10 @@ public class StoreTests
     [Fact]
     public void EarnCoinsPlaysAVideoAndPutsTheRewardInTheWallet()
     {
-        string dir = Hangar();
-        using (var online = new Online())
+        string dir = Play.PastTutorial();
+        using (var online = new StandInServer((request, body) => "ok"))   // answers the game's network check
         {
-            var game = Play.Start(dir, "-internetCheckURL", online.url);
+            var game = Play.Start(dir, "-internetCheckURL", online.Url);
             AdNetworkController.instance.resetAdTimer();   // process-wide: as in a fresh process
             string over = Run(game, "frames 600\nwait 30\nclick PlayButton\nwait 40\nscreen");
             Assert.Contains("text: 225", Play.Panel(over, "GameOverEarnCoins"));
@@ -224,7 +181,7 @@ public class StoreTests
     public void BuyingTheTriedPilotFailsUnpaidAndUnlocksItWhenPaid()
     {
         string paid = null, unpaid = null, over = null;
-        paid = Paid(Hangar(), game =>
+        paid = Paid(Play.PastTutorial(), game =>
         {
             StandInStore.Pays = false;
             EconomyController.setPlayerIntForKey("numberOfTutorialPanelsSeen", 2);
@@ -247,7 +204,7 @@ public class StoreTests
     [Fact]
     public void TheBoostBannerGivesTheFirstBoostFreeAndTheNextForAVideo()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         var game = Play.Start(dir);
         game.Run("frames 600");
         EconomyController.setPlayerIntForKey("numberOfTutorialPanelsSeen", 2);
@@ -270,6 +227,11 @@ public class StoreTests
         Assert.DoesNotContain("BoostCoinButton", Play.Panel(video, "BoostBanner"));
         Assert.Contains("\"playerwallet\":\"0\"", video);
         Assert.Matches("\"slot item selected\":\"item_[a-z_]+\"", video);
+        // The video's own boost: the item its banner offered is equipped and counted as a boost watched for.
+        string boost = System.Text.RegularExpressions.Regex.Match(video, "\"slot item selected\":\"(item_[a-z_]+)\"").Groups[1].Value;
+        Assert.Contains("text: " + LocalizationController.stringForKey(boost) + "\n", Play.Panel(video, "BoostBanner"));
+        Assert.Contains("\"playerboostsactivated\":\"2\"", video);
+        Assert.Contains("\"playerboostwithadcount\":\"1\"", video);
     }
 
     // An offer whose rule is fixed by the test; it counts its resets and showings.
@@ -328,7 +290,7 @@ public class StoreTests
     public void APaidStarterPackRevealsItsPilotsOneByOneAndUnlocksThem()
     {
         string[] seen = null;
-        string paid = Paid(Hangar(), game =>
+        string paid = Paid(Play.PastTutorial(), game =>
         {
             GameController.instance.showPanelWithName("StarterPackOffer", 0f);
             seen = new[] { Run(game, "frames 30\nscreen\nclick BuyStarterPackButton\nwait 1\nscreen"), Run(game, "wait 1.3\nscreen") };
@@ -348,7 +310,7 @@ public class StoreTests
     public void WithCoinPricesAPackIsBoughtWithTheWalletAndNotTheStore()
     {
         StandInStore.Reset();
-        var game = Play.Start(Hangar(), "-useCoinsForIAPs", "YES");
+        var game = Play.Start(Play.PastTutorial(), "-useCoinsForIAPs", "YES");
         game.Run("frames 600");
         GameController.instance.showPanelWithName("StarterPackOffer", 0f);
         string shortWallet = Run(game, "frames 30\nclick BuyStarterPackButton\nwait 1\nscreen\npause\nprefs");

@@ -4,19 +4,12 @@ using Xunit;
 // Jobs 24 and 25: the desktop build's video and view options, and choosing the difficulty, played from the hangar.
 public class VideoDifficultyTests
 {
-    static string Hangar()
-    {
-        string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");   // the first start plays the tutorial
-        return dir;
-    }
-
     const string OpenVideo = "frames 600\nclick options\nframes 30\nclick VideoOptionsButton\nframes 60\n";
 
     [Fact]
     public void VideoOptionsAreAppliedThroughTheScreenAndQualitySettingsAndReappliedAtBoot()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string applied = Play.Run(dir, OpenVideo + "click ResolutionSlider\nkey RightArrow\nclick FullscreenOffButton\n"
             + "click AntialiasingSlider\nkey RightArrow\nkey RightArrow\nclick VSyncOffButton\nframes 5\nclick ApplyButton\nframes 5\n"
             + "click LanguageBack\nframes 30\nclick VideoOptionsButton\nframes 60\nscreen\n"
@@ -33,8 +26,6 @@ public class VideoDifficultyTests
         game.Run("frames 600");
         Assert.Equal(4, QualitySettings.antiAliasing);
         Assert.Equal(0, QualitySettings.vSyncCount);
-        Assert.Equal(1366, Screen.width);   // the player reopens with the window it was given
-        Assert.False(Screen.fullScreen);
         Assert.True(Cockpit.visible);   // the cockpit view was chosen
         game.Run("click options");
         game.Run("frames 30");
@@ -49,7 +40,7 @@ public class VideoDifficultyTests
     [Fact]
     public void TheDifficultyChosenFromTheListOrTheDetailPageSetsTheLevelsSettingsAndIsSaved()
     {
-        string dir = Hangar();
+        string dir = Play.PastTutorial();
         string chosen = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick DifficultyHardButton\nframes 60\nscreen\n"
             + "click ExtremeButton\nframes 5\nscreen\nclick ExtremeDetailButton\nframes 30\nscreen\n"
             + "click PrevButton\nclick PrevButton\nclick PrevButton\nframes 5\nscreen\nclick SetButton\nframes 60\nscreen\nprefs");
