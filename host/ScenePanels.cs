@@ -100,7 +100,7 @@ namespace Host
         {
             var top = P("FitoutTopButtons");
             B(top, "options", menu.showOptionsFromFitout, "OPTIONS");
-            B(top, "scoresactive", menu.showInGameLeaderboard, "LEADERBOARD");
+            B(top, "scoresactive", () => Leaderboards(menu.showInGameLeaderboard), "LEADERBOARD");
             B(top, "AchievementsOSButton", null, "ACHIEVEMENTS");
 
             var middle = P("FitoutMiddleButtons");
@@ -194,6 +194,13 @@ namespace Host
             thermometer.forDailyMissions = forDailyMissions;
         }
 
+        // The leaderboard buttons open the game's own board where the platform shows it in the game, else the platform's board.
+        static void Leaderboards(UnityAction showInGameBoard)
+        {
+            if (LeaderboardController.instance.usingInGameLeaderboard) showInGameBoard();
+            else LeaderboardController.instance.showLeaderboards();
+        }
+
         static void GameOver(GameController gc, MenuController menu)
         {
             var over = P("GameOverMenu", "GAME_OVER");
@@ -201,7 +208,7 @@ namespace Host
             B(over, "options", menu.showOptions, "OPTIONS");
             var share = B(over, "share", menu.shareButtonWasPressed, "SHARE");
             share.gameObject.AddComponent<DisableInPaxMode>().nonSelfTarget = share.gameObject;   // no sharing at the kiosk
-            B(over, "scoresinactive", menu.showInGameLeaderboardFromGameOver, "LEADERBOARD");
+            B(over, "scoresinactive", () => Leaderboards(menu.showInGameLeaderboardFromGameOver), "LEADERBOARD");
             P("HighScoreBanner", "HIGH_SCORE");
             P("GoodScoreBanner", "GOOD_SCORE");
             var mystery = P("MysteryBoxBanner", "MYSTERY_BOX");

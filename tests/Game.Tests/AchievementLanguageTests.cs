@@ -90,7 +90,7 @@ public class AchievementLanguageTests
         finally { Application.logMessageReceived -= log; }
     }
 
-    // Job 46: the in-game board's back-end (SteamController, a stub in the first commit) always fails.
+    // Job 46: the in-game board (Steam's; Google Play shows its own) has a back-end (SteamController, a stub in the first commit) that always fails.
     [Fact]
     public void SavedBestScoresAreReportedAndTheInGameBoardShowsTheBackEndsFailure()
     {
@@ -100,6 +100,8 @@ public class AchievementLanguageTests
         var scores = Saved(dir, "playgames.json")["scores"];
         Assert.Equal(1234, (int)scores["CgkIvfn9y4MIEAIQAQ"]);
         Assert.Equal(56, (int)scores["CgkIvfn9y4MIEAIQDQ"]);
+        Assert.Null(Play.Panel(run, "LeaderboardPanel"));   // Google Play shows its own board
+        run = Play.Run(dir, "frames 600\nclick scoresactive\nframes 60\nscreen", "-marketplace", "steam");
         Assert.Contains("text: Global high scores\n", Play.Panel(run, "LeaderboardPanel"));
         Assert.Contains("text: Error\n", Play.Panel(run, "LeaderboardErrorPanel"));
     }
