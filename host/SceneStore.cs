@@ -15,6 +15,18 @@ namespace Host
             Outcome("RestoreErrorPanel", "RESTORE_ERROR", "darkDrop");
             Outcome("RestoreSuccessPanel", "RESTORE_SUCCESS", "darkDrop");
             Outcome("AdRemovalConfirmPanel", "ADS_REMOVED", "darkDropTickets");
+            // The support code's answer, the support data's, and the share's and save's failures (the code's "error" key).
+            Outcome("RedeemSuccessPanel", "REDEEM_SUCCESS", "darkDrop");
+            Outcome("RedeemAlreadyClaimed", "REDEEM_CLAIMED", "darkDrop");
+            Outcome("RedeemErrorPanel", "error", "darkDrop");
+            Outcome("SupportDataSentPanel", "SUPPORT_DATA_SENT", "darkDrop");
+            Outcome("SupportDataErrorPanel", "error", "darkDrop");
+            // A failed send closes the support panel too, as a sent one does (SendSupportDataPanel's own hider).
+            P("SupportDataErrorPanel").GetComponent<ErrorPanelHider>().panelsToHide = new[] { "SupportDataErrorPanel", "SupportDataPanel", "supportDarkDrop", "darkDrop" };
+            Kit.Localized(P("ShareErrorPanel").transform, "Title", "error");
+            B(P("ShareErrorPanel"), "dismiss button", menu.hideShareFailPanel, "CLOSE");
+            Outcome("ShareSpaceErrorPanel", "error", "darkDrop");
+            Outcome("SaveSpaceErrorPanel", "error", "darkDrop");
 
             // The shops' own back buttons (Show looks for a BackButton inside the shop).
             B(P("CoinShop"), "CoinShopBackButton", () => coinShop.Hide(), "BACK").gameObject.AddComponent<BackButton>();

@@ -122,7 +122,7 @@ public class ShareInputTests
         string screen = host.ShowScreen();
         Assert.NotNull(posted);
         string uuid = System.Text.Json.JsonDocument.Parse(posted).RootElement.GetProperty("uuid").GetString();
-        Assert.Contains("[SupportDataSentPanel]\n  text: " + uuid, screen);
+        Assert.Contains("  text: " + uuid + "\n", Play.Panel(screen, "SupportDataSentPanel"));
         Assert.DoesNotContain("[SupportDataErrorPanel]", screen);
         Assert.DoesNotContain("[SupportDataPanel]", screen);
     }
