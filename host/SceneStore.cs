@@ -60,6 +60,8 @@ namespace Host
             {
                 coinShop.bootstrap();
                 ticketShop.bootstrap();
+                // Each row's button is named by its SKU, so that `click` reaches every row.
+                foreach (ShopEntry entry in canvas.GetComponentsInChildren<ShopEntry>(true)) entry.button.name = entry.sku.name;
                 foreach (OfferPanel offer in offers) offer.bootstrap();
             };
         }

@@ -88,9 +88,10 @@ public class StoreTests
             StandInStore.Pays = false;
             if (tickets) GameController.instance.showPanelWithName("NotEnoughTicketsPanel", 0f);
             else Run(game, "click CoinMachineButton\nframes 120\nclick BuyPrizeButton");
-            unpaid = Run(game, "frames 30\nclick GetMoreButton\nframes 60\nscreen\nclick BuyButton\nframes 120\nscreen\nprefs");
+            string buy = "click " + (tickets ? "ticketpack_small" : "coinpack_large");
+            unpaid = Run(game, "frames 30\nclick GetMoreButton\nframes 60\nscreen\n" + buy + "\nframes 120\nscreen\nprefs");
             StandInStore.Pays = true;
-            return Run(game, "click dismiss button\nframes 30\nclick BuyButton\nframes 120\nscreen\npause\nprefs");
+            return Run(game, "click dismiss button\nframes 30\n" + buy + "\nframes 120\nscreen\npause\nprefs");
         });
         return new[] { unpaid, paid };
     }
@@ -105,7 +106,7 @@ public class StoreTests
         Assert.Contains("text: Purchase failed", Play.Panel(runs[0], "PurchaseTicketsErrorPanel"));
         Assert.Contains("\"playerwallet\":\"0\"", runs[0]);
         Assert.Null(Play.Panel(runs[1], "PurchaseTicketsErrorPanel"));
-        Assert.Contains("\"playerwallet\":\"1000\"", runs[1]);
+        Assert.Contains("\"playerwallet\":\"5000\"", runs[1]);
     }
 
     // Job 35.
