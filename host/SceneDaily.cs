@@ -26,7 +26,8 @@ namespace Host
             return listing;
         }
 
-        // The hangar's daily missions button (hidden until tickets unlock, greyed while the network time is unknown)
+        // The hangar's daily missions button (hidden until tickets unlock; while the network time is unknown, a greyed one that
+        // tells the player so)
         // and the daily reward banner (collect button, or the hours to the next reward).
         static void DailyFitout(PanelMover middle, MenuController menu)
         {
@@ -38,7 +39,6 @@ namespace Host
             fitout.dailyMissionsButton = button.gameObject;
             fitout.dateText = Kit.Label(button.transform, "Date");
             var offline = Kit.Btn(parent, "DailyMissionsOfflineButton", menu.showDailyMissionsOfflinePopup);
-            offline.interactable = false;
             fitout.dailyMissionButtonGreyedOut = offline.gameObject;
             fitout.dateTextOffline = Kit.Label(offline.transform, "Date");
 

@@ -83,9 +83,9 @@ public class DailyTests
     [Fact]
     public void TheCalendarOpensAfterEnoughPilotsOnceTheNetworkTimeIsKnown()
     {
-        // The config names 2 pilots besides the first (the random pilot counts as owned); offline, the button is greyed.
+        // The config names 2 pilots besides the first (the random pilot counts as owned); offline, the greyed button says so.
         Assert.DoesNotContain("DailyMissions", Play.Run(Save(0, "goodguy_cat_shooty"), "frames 600\nscreen"));
-        Assert.Contains("button: DailyMissionsOfflineButton (off)", Play.Run(Save(0, "goodguy_cat_shooty", "goodguy_maul_cop"), "frames 600\nscreen"));
+        Assert.Contains("[DailyMissionsOfflinePopup]", Play.Run(Save(0, "goodguy_cat_shooty", "goodguy_maul_cop"), "frames 600\nclick DailyMissionsOfflineButton\nframes 30\nscreen"));
 
         string dir = Save(0, threePilots);
         using (var day = new OnDay(dir, new DateTime(2026, 12, 13)))

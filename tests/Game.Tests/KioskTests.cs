@@ -44,7 +44,7 @@ public class KioskTests
         demo.Run("frames 600");
         string hangar = demo.ShowScreen();
         Assert.Contains("button: PlayButton", hangar);                  // the tutorial skipped
-        Assert.Contains("button: DailyMissionsOfflineButton (off)", hangar);   // no internet
+        Assert.Contains("button: DailyMissionsOfflineButton\n", hangar);   // no internet
         Assert.Equal("Demo version", GameObject.Find("DemoAnnounce/DemoText").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(EconomyController.itemIsUnlocked("goodguy_space_dog"));
         string prefs = demo.Prefs();
