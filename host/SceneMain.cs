@@ -41,14 +41,18 @@ namespace Host
                 if (name == "escort") objective.scoreObject = Kit.Go("escort", prefabs);
                 missions.allObjectives.Add(objective);
             }
-            var doubleCoins = Asset<GameModifier>("double_coins");
-            doubleCoins.questBlacklist = new List<QuestDefinitionHolder>();
-            var fastEnemies = Asset<GameModifier>("fast_enemies");
-            fastEnemies.questBlacklist = new List<QuestDefinitionHolder>();
-            missions.allModifiers = new List<GameModifier> { doubleCoins, fastEnemies };
+            // The modifiers the code acts on by name: the game runs faster (GameController.accelerationModSpeedFactor),
+            // missiles charge faster (MovementTouchControl.missileFastChargeMultiplier); the tag marks the listing plus or minus.
+            var acceleration = Asset<GameModifier>("DifficultyAcceleration");
+            acceleration.questBlacklist = new List<QuestDefinitionHolder>();
+            acceleration.tags.Add("negative");
+            var fastCharge = Asset<GameModifier>("MissilesFastCharge");
+            fastCharge.questBlacklist = new List<QuestDefinitionHolder>();
+            fastCharge.tags.Add("positive");
+            missions.allModifiers = new List<GameModifier> { fastCharge, acceleration };
             var hard = Asset<GameModifierPack>("pack_hard");
             hard.questBlacklist = new List<QuestDefinitionHolder>();
-            hard.modifiers.Add(fastEnemies);
+            hard.modifiers.Add(acceleration);
             missions.allModifierPacks = new List<GameModifierPack> { hard };
             missions.allQuests = new List<QuestDefinitionHolder>(playlist.quests);
             missions.allTerrainIDs = new List<string> { "forest_terrain_table", "western_terrain_table", "ocean_terrain_table", "space_terrain_table" };

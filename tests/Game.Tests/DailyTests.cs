@@ -119,10 +119,11 @@ public class DailyTests
             Assert.Contains("button: PlayMissionButton", today);
             Assert.DoesNotContain("UnlockMissionButton", today);
             string past = day.Run("click backbutton\nframes 30\nclick CellButton2\nframes 30\nscreen");
-            Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Double coins\n", past);
+            Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Fast-charging missiles\n", past);
             Assert.Contains("button: UnlockMissionButton\n", past);
             string round = day.Run("click UnlockMissionButton\nframes 180\nscreen\npause\nprefs");
-            Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Double coins\n", round);
+            Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Fast-charging missiles\n", round);
+            Assert.True(DailyMissionController.instance.ModifierIsActive(GameModifier.MISSILES_FAST_CHARGE));   // a modifier the code acts on
             Assert.Contains("pilot: goodguy_maul_cop", round);
             Assert.Contains("\"dailymissionunlocked-2026-11-3\":\"true\"", round);
             Assert.Contains("\"playerwallet\":\"50\"", round);
