@@ -142,6 +142,19 @@ namespace Host
             var done = P("DailyMissionCompleteButtons");
             B(done, "ContinueButton", menu.fromDailyMissionCompleteScreen, "CONTINUE");
             B(done, "ReplayButton", menu.replayCurrentMission, "RESTART");
+            // A completed mission flown with a pilot still locked offers it for sale, or shows it as a secret; with tickets
+            // enough, the golden-ticket machine. The sale banner is the purchase panel that fills itself as it moves in.
+            var unlockBanner = P("DailyMissionsUnlockCharacterBanner");
+            var purchase = unlockBanner.gameObject.AddComponent<CharacterPurchasePanel>();
+            purchase.displayImage = Kit.MakeUi<RawImage>("Picture", unlockBanner.transform);
+            purchase.titleLabel = Kit.Label(unlockBanner.transform, "Name");
+            var buy = B(unlockBanner, "BuyPilotButton", purchase.purchaseCharacter, "BUY");
+            purchase.priceLabel = Kit.Label(buy.transform, "Price");
+            var secretBanner = P("DailyMissionsSecretCharacterBanner", "SECRET_CHARACTER_DESCRIPTION");
+            var secret = secretBanner.gameObject.AddComponent<DailyMissionSecretPilotPanel>();
+            secret.displayImage = Kit.MakeUi<RawImage>("Picture", secretBanner.transform);
+            secret.nameLabel = Kit.Label(secretBanner.transform, "Name");
+            B(P("DailyMissionsWinPrizeBanner"), "WinPrizeButton", menu.winAPrizeButtonWasPressedFromDailyMissions, "WIN_A_PRIZE");
             var failed = P("DailyMissionFailedButtons");
             B(failed, "ContinueButton", menu.fromDailyMissionFailScreen, "CONTINUE");
             B(failed, "ReplayButton", menu.replayCurrentMission, "RESTART");

@@ -147,6 +147,7 @@ public class DailyTests
             string complete = day.Run("click CompleteMissionButton\nframes 300\nscreen");
             Assert.Contains("[DailyMissionsCompleteBanner]\n  text: Mission complete!\n", complete);
             Assert.Equal(40, EconomyController.playerGoldenTickets());   // 20 for a win on Hard, the default
+            Assert.Contains("button: WinPrizeButton", Play.Panel(complete, "DailyMissionsWinPrizeBanner"));   // tickets enough for the machine
             string calendar = day.Run("click ContinueButton\nframes 60\nscreen\nprefs");
             Assert.Contains("text: 13\n  text: done\n", calendar);
             Assert.Contains("\"dailymissioncompleted-2026-11-13\":\"true\"", calendar);
