@@ -58,9 +58,9 @@ public class DailyTests
     [Fact]
     public void TheCalendarOpensAfterEnoughPilotsOnceTheNetworkTimeIsKnown()
     {
-        // The config names 2 pilots besides the first (the random pilot counts as owned); offline, the button is greyed.
+        // The config names 2 pilots besides the first (the random pilot counts as owned); offline, the greyed button says so.
         Assert.DoesNotContain("DailyMissions", Play.Run(Save(0, "goodguy_cat_shooty"), "frames 600\nscreen"));
-        Assert.Contains("button: DailyMissionsOfflineButton (off)", Play.Run(Save(0, "goodguy_cat_shooty", "goodguy_maul_cop"), "frames 600\nscreen"));
+        Assert.Contains("[DailyMissionsOfflinePopup]", Play.Run(Save(0, "goodguy_cat_shooty", "goodguy_maul_cop"), "frames 600\nclick DailyMissionsOfflineButton\nframes 30\nscreen"));
 
         string dir = Save(0, threePilots);
         using (var day = new OnDay(dir, new DateTime(2026, 12, 13)))
@@ -94,10 +94,11 @@ public class DailyTests
             Assert.Contains("button: PlayMissionButton", today);
             Assert.DoesNotContain("UnlockMissionButton", today);
             string past = day.Run("click backbutton\nframes 30\nclick CellButton2\nframes 30\nscreen");
-            Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Double coins\n", past);
+            Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Fast-charging missiles\n", past);
             Assert.Contains("button: UnlockMissionButton\n", past);
             string round = day.Run("click UnlockMissionButton\nframes 180\nscreen\npause\nprefs");
-            Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Double coins\n", round);
+            Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Fast-charging missiles\n", round);
+            Assert.True(DailyMissionController.instance.ModifierIsActive(GameModifier.MISSILES_FAST_CHARGE));   // a modifier the code acts on
             Assert.Contains("pilot: goodguy_maul_cop", round);
             Assert.Contains("\"dailymissionunlocked-2026-11-3\":\"true\"", round);
             Assert.Contains("\"playerwallet\":\"50\"", round);
@@ -121,6 +122,7 @@ public class DailyTests
             string complete = day.Run("click CompleteMissionButton\nframes 300\nscreen");
             Assert.Contains("[DailyMissionsCompleteBanner]\n  text: Mission complete!\n", complete);
             Assert.Equal(40, EconomyController.playerGoldenTickets());   // 20 for a win on Hard, the default
+            Assert.Contains("button: WinPrizeButton", Play.Panel(complete, "DailyMissionsWinPrizeBanner"));   // tickets enough for the machine
             string calendar = day.Run("click ContinueButton\nframes 60\nscreen\nprefs");
             Assert.Contains("text: 13\n  text: done\n", calendar);
             Assert.Contains("\"dailymissioncompleted-2026-11-13\":\"true\"", calendar);
