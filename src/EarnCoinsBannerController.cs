@@ -27,8 +27,15 @@ public class EarnCoinsBannerController : MonoBehaviour {
 	
 	public void panelWillMoveIn()
 	{
-		// With no video available the move-in is cancelled and nothing else is set up.
-		if (!AdNetworkController.instance.isVideoAvailable())
+        // A new death count resets alreadyShown, so the offer reappears after each death.
+        if (GameController.instance.gameDeathSessionCount != deathCountCache)
+        {
+            alreadyShown = false;
+            deathCountCache = GameController.instance.gameDeathSessionCount;
+        }
+		// With no video available the offer's move-in is cancelled and nothing else is set up;
+		// the earned message needs no video.
+		if ((!alreadyShown || bannerContent==null) && !AdNetworkController.instance.isVideoAvailable())
 		{
 			var fader = GetComponent<PanelMover>();
 			fader.cancelMoveIn();
@@ -41,12 +48,6 @@ public class EarnCoinsBannerController : MonoBehaviour {
 		Vector3 newPosition = endPanel.localPosition;
 		newPosition.y = startPanel.localPosition.y;
 		endPanel.localPosition = newPosition;
-        // A new death count resets alreadyShown, so the offer reappears after each death.
-        if (GameController.instance.gameDeathSessionCount != deathCountCache)
-        {
-            alreadyShown = false;
-            deathCountCache = GameController.instance.gameDeathSessionCount;
-        }
         if (!alreadyShown || bannerContent==null)
         {
             startPanel.localScale = Vector3.one;

@@ -12,6 +12,9 @@ public class OfferController : MonoBehaviour
 	public OfferPanel tutorialOffers;
 	private List<OfferPanel> offersToShow = new List<OfferPanel>();
 	private List<OfferPanel> offersToDeregister = new List<OfferPanel>();
+	// Set once the current calculation's banners are counted as shown; showing them again (after a
+	// video or a gift) counts nothing.
+	private bool offersWereMarkedShown;
 	private static OfferController sharedInstance = null;
 	
 	/// <summary>
@@ -97,6 +100,7 @@ public class OfferController : MonoBehaviour
 		
 		offersToDeregister.Clear();
 		offersToShow.Clear();
+		offersWereMarkedShown = false;
 		
 		if (Application.isEditor && Input.GetKey(KeyCode.P))
 		{
@@ -270,8 +274,10 @@ public class OfferController : MonoBehaviour
 			menus.showOfferPanel(offersToShow[i], 0.1f,xOffertures[i]);
 			// Only the banners actually laid out are marked as shown, so offers past the third
 			// keep their counters.
-			offersToShow[i].offerWasShown();
+			if (!offersWereMarkedShown)
+				offersToShow[i].offerWasShown();
 		}
+		offersWereMarkedShown = true;
 
 		AnimationHelper.playAfterDelay(this, 0.75f, SetBannerNavigation);
     }

@@ -200,7 +200,8 @@ public class StoreTests
     }
 
     // Job 49: a video is there 30 s into play, so after a wait in the hangar the first game over's tutorial banner offers
-    // one for coins; the ad stand-in plays it, the overlay comes down and the reward bursts into the wallet.
+    // one for coins; the ad stand-in plays it, the overlay comes down, the reward bursts into the wallet and the banner
+    // tells it (the tutorial step counted once).
     [Fact]
     public void EarnCoinsPlaysAVideoAndPutsTheRewardInTheWallet()
     {
@@ -213,8 +214,10 @@ public class StoreTests
             Assert.Contains("text: 225", Play.Panel(over, "GameOverEarnCoins"));
             string earned = Run(game, "click EarnCoinsButton\nframes 30\nscreen\nwait 5\nscreen\npause\nprefs");
             Assert.Contains("text: 225", Play.Panel(earned, "FreeGiftMoney"));
+            Assert.Contains("text: You earned 225 coins!", Play.Panel(earned, "GameOverEarnCoins"));
             Assert.Null(Play.Panel(earned, "darkDropAds"));
             Assert.Contains("\"playerwallet\":\"225\"", earned);
+            Assert.Contains("\"numberoftutorialpanelsseen\":\"1\"", earned);
         }
     }
 
