@@ -129,8 +129,7 @@ public static class EnvironmentController {
 	// At least 10 MB free where the game saves its files.
 	public static bool FreeSpaceAvailable() {
 		try {
-			string root = Path.GetPathRoot(Path.GetFullPath(Application.persistentDataPath));
-			return new DriveInfo(root).AvailableFreeSpace > 10L * 1024 * 1024;
+			return new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace > 10L * 1024 * 1024;
 		} catch (Exception e) {
 			MDebug.LogWarning("[CONFIG] free space unknown: " + e.Message);
 			return true;

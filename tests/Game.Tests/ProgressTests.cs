@@ -14,6 +14,9 @@ public class ProgressTests
         File.WriteAllText(Path.Combine(dir, "cloudstore.json"), "{\"bhasseentutorial\":\"YES\",\"bplayerisonnewcloudsavesystem\":\"YES\","
             + "\"iplayertopscore\":\"1200\",\"tplayergoldenticketmightycurrency\":\"otherdevice1:7\",\"g_originalpack\":"
             + "\"{\\\"groupKey\\\":\\\"originalpack\\\",\\\"groupedKeyValues\\\":[{\\\"key\\\":\\\"goodguy_ace_v2unlocked\\\",\\\"value\\\":\\\"YES\\\"}]}\"}");
+        // The save's second copy in the app's internal folder: a pilot unlocked there.
+        Directory.CreateDirectory(Path.Combine(dir, "internal"));
+        File.WriteAllText(Path.Combine(dir, "internal", "core.dmp"), "{\"version\":2,\"state\":{\"goodguy_maul_copunlocked\":\"YES\"}}");
         Play.Run(dir, "frames 600\npause");
         File.Delete(Path.Combine(dir, "cloudstore.json"));
 
@@ -23,6 +26,7 @@ public class ProgressTests
         Assert.Contains("\"playertopscore\":\"1200\"", later);
         Assert.Contains("\"playergoldenticketmightycurrency\":\"otherdevice1:7\"", later);
         Assert.Contains("\"goodguy_ace_v2unlocked\":\"YES\"", later);
+        Assert.Contains("\"goodguy_maul_copunlocked\":\"YES\"", later);
         Assert.DoesNotContain("\"playerTopScore\"", later);
         Assert.DoesNotContain("\"playerWallet\"", later);
     }
