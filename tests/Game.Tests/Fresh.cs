@@ -23,13 +23,13 @@ public static class Fresh
     }
 }
 
-// The game started the way the host starts it, on a save folder.
+// The game started the way the host starts it, on a save folder, its random numbers from seed 0 (runs repeat).
 public static class Play
 {
     public static Host.GameHost Start(string dataDir, params string[] flags)
     {
         EngineLoop.Reset();
-        var args = new System.Collections.Generic.List<string> { "--data", dataDir };
+        var args = new System.Collections.Generic.List<string> { "--data", dataDir, "--seed", "0" };
         args.AddRange(flags);
         return new Host.GameHost(args.ToArray(), out _);
     }
@@ -43,8 +43,7 @@ public static class Play
             WorkingDirectory = System.AppContext.BaseDirectory,
         };
         start.ArgumentList.Add(typeof(Host.GameHost).Assembly.Location);
-        start.ArgumentList.Add("--data");
-        start.ArgumentList.Add(dataDir);
+        foreach (var arg in new[] { "--data", dataDir, "--seed", "0" }) start.ArgumentList.Add(arg);
         foreach (var flag in flags) start.ArgumentList.Add(flag);
         using var process = System.Diagnostics.Process.Start(start);
         process.StandardInput.Write(commands + "\nquit\n");
