@@ -505,6 +505,7 @@ public class DebugSettings : MonoBehaviour
 		EconomyController.instance.stateHolder.save();
 		
 		EconomyController.instance.playerWalletAmount = 0;
+		EconomyController.instance.playerGoldenTicket.AddTransaction(-EconomyController.playerGoldenTickets());
 		// Value then key.
 		EnvironmentController.addEnvironmentValueForKey(EconomyController.instance.playerWalletAmount.ToString(), "playerwallet");
 		NotificationServer.instance.postNotification("PlayerWalletDidChange");

@@ -28,6 +28,12 @@ public class DebugTests
         Assert.Equal(2, times.Length);
         Assert.NotEqual(times[0], times[1]);
         Assert.Contains("text: God mode on", output);
+
+        // Reset everything leaves no golden tickets for the next start.
+        Play.Run(dir, "frames 600\nclick options\nframes 60\nclick DebugOptionsButton\nframes 60\nclick TicketsButton\nframes 60\n" +
+            "click Add10TicketsButton\nframes 30\nclick backbutton\nframes 60\nclick ResetAllButton\nframes 60", Dev);
+        Play.Start(dir).Run("frames 600");
+        Assert.Equal(0, EconomyController.playerGoldenTickets());
     }
 
     [Fact]
