@@ -47,6 +47,7 @@ namespace Host
             o.gameObject.AddComponent<DebugAdButton>().adButton = D(o, "TestAdButton", debug.showDebugAd, "Test video ad");
             D(o, "TestInterstitialButton", debug.showDebugInterstitial, "Test interstitial");
             D(o, "HideDebugButton", debug.hideDebugPanel, "Hide debug panel");
+            D(o, "StatusButton", gc.showDebugStatus, "Debug status");   // runs the debugStatus script
             debug.uiToggles = new[] { P("FitoutTopButtons").gameObject, P("FitoutMiddleButtons").gameObject, P("FitoutBottomButtons").gameObject };
             debug.fitoutUI = debug.uiToggles;
 

@@ -219,7 +219,7 @@ namespace Host
                 dailyMissions.gameObject, missionsProgress.gameObject, deepLink.gameObject, fonts.gameObject,
                 heatmap.gameObject, progression.gameObject, vertical.gameObject, whatsNew.gameObject, zones.gameObject,
                 turnOn.gameObject, terrain.gameObject, ScenePanels.cockpit.gameObject,
-                gc.menuController.gameObject, carousel.gameObject, controllerSupport.gameObject, debug.gameObject,
+                gc.menuController.gameObject, carousel.gameObject, autoPlayer.items.gameObject, controllerSupport.gameObject, debug.gameObject,
             };
             gc.bootstrapObjects = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(gc.bootstrapObjects, ScenePanels.storeBoot));
             Kit.Finish();

@@ -87,6 +87,7 @@ namespace Host
             SceneLanguages.Build(canvas);
             SceneSupportInput.Build(canvas, menu);
             DevMenu(gc, menu);
+            Slots();
             return root;
         }
 
@@ -106,7 +107,12 @@ namespace Host
             var middle = P("FitoutMiddleButtons");
             B(middle, "PilotButton", carousel.showButtonWasPressed, "PILOTS");
             DailyFitout(middle, menu);
-            B(middle, "FreeGiftButton", menu.showFreeGift, "FREE_GIFT");
+            // The equipped boost (the boost carousel's saved choice): its picture, and its countdown while rented.
+            var boost = Kit.MakeUi<FitoutPanelUpgradeSlot>("UpgradeSlot", middle.transform);
+            boost.slotItemController = Object.FindObjectOfType<SlotItemController>();
+            boost.displayImage = Kit.MakeUi<RawImage>("BoostPicture", boost.transform);
+            boost.timerContainer = Kit.Ui("Timer", boost.transform);
+            boost.timerText = Kit.Label(boost.timerContainer.transform, "TimeLeft");
 
             var bottom = P("FitoutBottomButtons");
             var buttons = bottom.gameObject.AddComponent<FitoutPanelBottomButtons>();
@@ -210,21 +216,29 @@ namespace Host
             Kit.MakeUi<MysteryBoxController>("MysteryBoxMachine", canvas).progressLabel = Kit.Label(mystery.transform, "Progress");
             B(mystery, "BuyPrize", menu.purchaseMysteryWasBoxPressed, "WIN_A_PRIZE");
             B(P("GameOverEarnCoins"), "EarnCoinsButton", menu.gameOverEarnWasPressed, "EARN_COINS");
-            B(P("GameOverRemoveAds"), "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
             B(P("SkipDeathPhoto"), "skip", menu.restartGame, "SKIP");
             // The kiosk's merchandise panel, shown after a game over in the kiosk build.
             var merch = P("MerchAdPanel");
             merch.gameObject.AddComponent<MerchAdPanel>();
             Kit.MakeUi<Image>("Merch", merch.transform);
-            B(P("SkipDeathPhotoHighScore"), "skip", menu.restartGame, "SKIP");
+            B(P("SkipDeathPhotoHighScore"), "skip", () => menu.hideSharePolaroidPanel(true), "SKIP");
+            // The level-up after a round (pilot XP on): the pilot's level icons and picture; it moves out by itself and
+            // the game over goes on (LevelUpPanel.panelDidMoveOut).
+            var levelUp = P("EndOfGame LevelUpPanel");
+            var levelUpPanel = levelUp.gameObject.AddComponent<LevelUpPanel>();
+            levelUpPanel.characterHeadHolder = Kit.MakeUi<RawImage>("Pilot", levelUp.transform);
+            levelUpPanel.wingsHolder = Kit.MakeUi<CharacterLevelUI>("Level", levelUp.transform);
+            levelUpPanel.wingsHolder.levelIcons = new GameObject[6];
+            for (int i = 0; i < 6; i++) levelUpPanel.wingsHolder.levelIcons[i] = Kit.MakeUi<Image>("LevelIcon" + i, levelUpPanel.wingsHolder.transform).gameObject;
+            levelUp.gameObject.AddComponent<HideSelfAfterSeconds>();
             var gift = P("FreeGiftButtons", "FREE_GIFT");
             B(gift, "ClaimButton", menu.claimFreeGift, "YES");
             B(gift, "ContinueButton", menu.continueFromFreeGift, "CONTINUE");
             B(P("DailyRewardButtons", "DAILY_REWARD"), "ClaimButton", menu.claimDailyReward, "YES");
             var other = P("PlayOnOtherPlatformPanel");
-            B(other, "PlayOnGooglePlayButton", () => menu.playOnGooglePlayWasPressed());
-            B(other, "PlayOnIOSButton", () => menu.playOnIOSWasPressed());
-            B(other, "PlayOnSteamButton", () => menu.playOnSteamWasPressed());
+            OnOtherStores(B(other, "PlayOnGooglePlayButton", () => menu.playOnGooglePlayWasPressed())).gpgsPlayer = false;
+            OnOtherStores(B(other, "PlayOnIOSButton", () => menu.playOnIOSWasPressed())).iOSPlayer = false;
+            OnOtherStores(B(other, "PlayOnSteamButton", () => menu.playOnSteamWasPressed())).steamPlayer = false;
             B(other, "dismiss button", menu.backFromOtherPlatformPanel, "NO_THANKS");
             var latest = P("LatestThingPanel");
             B(latest, "LatestThingButton", () => menu.latestThingOfferWasPressed(), "YES");
@@ -245,6 +259,14 @@ namespace Host
             var quit = P("QuitConfirmationPanel", "QUIT_CONFIRM");
             B(quit, "YesButton", Application.Quit, "YES");
             B(quit, "NoButton", () => gc.hidePanelWithName("QuitConfirmationPanel"), "NO");
+        }
+
+        // A store's link to its game, shown on the stores the game is played from (the caller clears its own).
+        static ActivateOnMarketplaces OnOtherStores(Button link)
+        {
+            var stores = link.gameObject.AddComponent<ActivateOnMarketplaces>();
+            stores.iOSPlayer = stores.gpgsPlayer = stores.amazonPlayer = stores.steamPlayer = stores.itchPlayer = stores.unknownPlayer = true;
+            return stores;
         }
 
         static void Options(GameController gc, MenuController menu)
@@ -277,6 +299,13 @@ namespace Host
             menu.removeAdsBanner = B(o, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS").gameObject;
             B(o, "ReplayTutorialButton", menu.replayTutorialWasPressed);
             B(o, "FireModeButton", menu.showFireModes);
+            // The controller sensitivity, saved as it moves (the code keeps it between 0.45 and 1.55).
+            menu.sensitivitySlider = Kit.MakeUi<Slider>("SensitivitySlider", o.transform);
+            menu.sensitivitySlider.minValue = 0.5f;
+            menu.sensitivitySlider.maxValue = 1.5f;
+            menu.sensitivitySlider.value = 1f;
+            menu.sensitivitySlider.onValueChanged.AddListener(menu.setControllerSensitivity);
+            B(o, "ClearAdCacheButton", menu.showAdCacheConfirmation);
             var ball = Kit.MakeUi<BallModeBanner>("BallModeBanner", o.transform);
             ball.theBanner = ball.gameObject;
             ball.ballModeIsOnButton = Kit.Btn(ball.transform, "BallModeOnButton", ball.turnBallModeOffWasPressed).gameObject;
@@ -284,7 +313,9 @@ namespace Host
             ball.ballModeIsOffButton = Kit.Btn(ball.transform, "BallModeOffButton", ball.turnBallModeOnWasPressed).gameObject;
             ball.ballModeIsOffLabel = Kit.Ui("BallModeOffLabel", ball.transform);
             B(o, "KeyboardControlsButton", menu.showKeyboardControls);
-            B(o, "VideoOptionsButton", menu.showVideoOptions);
+            // The window's video options: on the desktop players only.
+            var videoButton = B(o, "VideoOptionsButton", menu.showVideoOptions).gameObject.AddComponent<ActivateOnPlatforms>();
+            videoButton.windowsPlayer = videoButton.macOSPlayer = true;
             Video(menu);
             B(o, "SupportDataButton", menu.showSupportDataPanel);
             menu.quitButton = B(o, "QuitButton", menu.exitButtonWasPressed).gameObject;

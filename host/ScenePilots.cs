@@ -89,6 +89,7 @@ namespace Host
             vending.coinButton = B(buttons, "CoinMachineButton", vending.showPrizesFromItemSelector, "WIN_A_PRIZE").gameObject;
             vending.ticketButton = B(buttons, "TicketMachineButton", () => carousel.showGoldPrizesFromItemSelector(), "TICKET_SHOP").gameObject;
             vending.linkButton = B(buttons, "LinkButton", vending.linkButtonWasPressed).gameObject;
+            vending.linkButton.SetActive(false);   // shown by the pilot's slot, outside demo builds
             vending.linkButtonImage = vending.linkButton.GetComponent<Image>();
             vending.linkLabel = Kit.Label(vending.linkButton.transform, "LinkLabel").gameObject;
             vending.shareButton = B(buttons, "ShareButton", vending.shareButtonWasPressed).gameObject;

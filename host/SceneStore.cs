@@ -85,14 +85,14 @@ namespace Host
             var harder = Offer<HarderDifficultyOffer>("HarderDifficultyOffer", "HarderDifficultyButton", "DIFFICULTY");
             harder.difficultyOfferText = Kit.Label(harder.transform, "OfferText");
             harder.locKey = "HARDER_DIFFICULTY_OFFER";
-            Offer<LatestThingOffer>("LatestThingOffer", "LatestThingButton", "YES", () => menu.latestThingOfferWasPressed());
+            Offer<LatestThingOffer>("LatestThingOffer", "LatestThingButton", "YES", menu.charmingKeepButtonPressed);
             var pack = Offer<PilotPackOffer>("PilotPackOffer", null, null);
             pack.panel = pack.gameObject.AddComponent<PilotPackOfferPanel>();
             pack.panel.packNameLabel = Kit.Label(pack.transform, "PackName");
             pack.panel.priceLabel = Kit.Label(pack.transform, "Price");
             pack.orderedBannerButtons = new Selectable[] { B(P("PilotPackOffer"), "BuyPackButton", pack.panel.buyPackWasPressed, "PILOTS") };
             Offer<RateUsOffer>("RateUsOffer", "RateUsButton", "RATE_US", menu.rateUsOnAppStoreWasPressed);
-            var ads = Offer<RemoveAdsOffer>("RemoveAdsOffer", "RemoveAdsButton", "REMOVE_ADS");
+            var ads = Offer<RemoveAdsOffer>("GameOverRemoveAds", "RemoveAdsButton", "REMOVE_ADS");
             ads.priceLabel = Kit.Label(ads.transform, "Price");
             Offer<SecretUnlockOffer>("SecretUnlockOffer", "SecretUnlockButton", "SECRET_CHARACTER_DESCRIPTION");
             Offer<ShowShootButton>("ShowShootButton", "FireModeButton", "BUTTON_FIRES_MAIN_GUN_MENU_ITEM");
@@ -120,6 +120,25 @@ namespace Host
             grey.interactable = false;
             boost.adButtonGrey = grey.gameObject;
             Offer<FreeGiftOffer>("FreeGiftOffer", "FreeGiftButton", "FREE_GIFT", menu.showFreeGift);
+        }
+
+        // Each banner an offer lays out (GameController.showPanelWithName with a slot), once built: its content moves to
+        // the slot's height, while the panel itself slides in and out.
+        static void Slots()
+        {
+            var banners = new System.Collections.Generic.List<PanelMover> { P("GameOverBuyTheTry_0"), P("GameOverBuyTheTry_1"), P("GameOverBuyTheTry_2") };
+            banners.AddRange(new[] { P("GameOverEarnCoins"), P("MysteryBoxBanner") });   // the tutorial banners (config uiTutorialFlow)
+            foreach (OfferPanel offer in offers) if (offer.transform.childCount > 0) banners.Add(offer.GetComponent<PanelMover>());
+            foreach (PanelMover panel in banners) Slot(panel);
+        }
+
+        static void Slot(PanelMover panel)
+        {
+            var slot = panel.gameObject.AddComponent<BannerSlot>();
+            slot.banner = Kit.Ui("Banner", panel.transform).transform;
+            var content = new System.Collections.Generic.List<Transform>();
+            foreach (Transform child in panel.transform) if (child != slot.banner) content.Add(child);
+            foreach (Transform child in content) child.SetParent(slot.banner, false);
         }
 
         static T Offer<T>(string name, string button, string labelKey, UnityAction action = null) where T : OfferPanel

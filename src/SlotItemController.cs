@@ -93,6 +93,15 @@ public class SlotItemController : VendingItemController
 			ticketsPriceLabel.text = ticketCost.ToString();
 	}
 
+	/// <summary>
+	/// An empty slot holds "item_single_gun" (FitoutPanelUpgradeSlot shows the slot's item): a first start saves it.
+	/// </summary>
+	public override void bootstrap()
+	{
+		if (EconomyController.playerStringForKey(stateKey, null) == null)
+			EconomyController.setPlayerStringForKey(stateKey, UpgradeController.emptySlotItem);
+	}
+
 	public override void buyButtonWasPressed()
 	{
 		if (currentSelection == null)

@@ -158,6 +158,11 @@ public class AchievementLanguageTests
         game.Run("frames 90");
         Assert.Contains("[LevelUpLozenge]", game.ShowScreen());
         Assert.Equal(1, EconomyController.playerIntForKey("goodguy_cat_shooty_level"));
+
+        // The next game over shows the level-up, which moves out by itself, and the game over goes on.
+        string over = "";
+        foreach (string line in "click PlayButton\nwait 11\nscreen\nwait 8\nscreen".Split('\n')) over += game.Run(line);
+        Assert.Matches(@"\[EndOfGame LevelUpPanel\][\s\S]*\[GameOverMenu\]", over);
     }
 
     // Job 51.

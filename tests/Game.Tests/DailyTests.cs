@@ -204,8 +204,10 @@ public class DailyTests
     [Fact]
     public void TheFreeGiftBurstsIntoTheWalletAndRestartsItsTimer()
     {
-        string dir = Save(0);
-        string run = Play.Run(dir, "frames 600\nclick FreeGiftButton\nframes 90\nscreen\nclick FreeGiftActivatorButton\nframes 300\nscreen\npause\nprefs");
+        string dir = Save(0);   // past the game-over tutorial banners, so the game over offers the gift
+        string core = Path.Combine(dir, "core.dmp");
+        File.WriteAllText(core, File.ReadAllText(core).Replace("}}", ",\"numberoftutorialpanelsseen\":\"2\"}}"));
+        string run = Play.Run(dir, "frames 600\nclick PlayButton\nwait 40\nclick FreeGiftButton\nframes 90\nscreen\nclick FreeGiftActivatorButton\nframes 300\nscreen\npause\nprefs");
         Assert.Contains("[FreeGiftActivator]", run);
         Assert.Contains("[FreeGiftMoney]\n  text: 300\n", run);
         Assert.Contains("button: ContinueButton", run);

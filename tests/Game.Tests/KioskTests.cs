@@ -40,7 +40,7 @@ public class KioskTests
     public void TheDemoBuildSkipsTheTutorialGrantsCoinsAndUnlocksAndShowsItsBanner()
     {
         string dir = Fresh.Engine();
-        var demo = Play.Start(dir, "-isappstoredemo", "YES");
+        var demo = Play.Start(dir, "-isappstoredemo", "YES", "-goodguy_cat_shooty_url", "example.test/cat");
         demo.Run("frames 600");
         string hangar = demo.ShowScreen();
         Assert.Contains("button: PlayButton", hangar);                  // the tutorial skipped
@@ -50,5 +50,8 @@ public class KioskTests
         string prefs = demo.Prefs();
         Assert.Contains("\"playerwallet\":\"500\"", prefs);
         Assert.Contains("\"hasseentutorial\":\"YES\"", prefs);
+        demo.Run("click PilotButton");
+        demo.Run("frames 60");
+        Assert.DoesNotContain("LinkButton", demo.ShowScreen());   // no pilot links in the demo build
     }
 }

@@ -15,11 +15,12 @@ public class OptionsTests
     {
         string dir = Hangar();
         string changed = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick SoundOnButton\nclick ShakeOnButton\n"
-            + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\nframes 5\nprefs");
+            + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\nclick SensitivitySlider\nkey LeftArrow\nframes 5\npause\nprefs");
         Assert.Contains("i\tSoundEnabled\t0", changed);
         Assert.Contains("i\tCameraShakeEnabled\t0", changed);
         Assert.Contains("i\tDirectControl\t0", changed);
         Assert.Contains("i\tExplosionQuality\t0", changed);
+        Assert.Contains("\"controllersensitivity\":\"0.9\"", changed);
 
         string options = Play.Run(dir, "frames 600\nclick options\nframes 30\nscreen");
         Assert.Contains("button: SoundOffButton", options);

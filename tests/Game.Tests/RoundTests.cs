@@ -143,6 +143,8 @@ public class RoundTests
         string prefs = game.Prefs();
         Assert.Contains("\"playertopscore\":\"" + secondScore + "\"", prefs);
         Assert.Contains("\"CgkIvfn9y4MIEAIQAQ\":" + secondScore, prefs);
+        game.Run("click skip");   // the photo's skip goes on with the game over
+        Assert.NotNull(Play.Panel(Until(game, "GameOverMenu"), "MysteryBoxBanner"));
     }
 
     // Job 18: with the network up, a death with a score offers a video continue; the ad stand-in plays it, the round

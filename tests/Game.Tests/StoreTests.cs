@@ -181,13 +181,15 @@ public class StoreTests
                 string first = over.Substring(0, over.IndexOf("[Player]", StringComparison.Ordinal));
                 string second = over.Substring(over.LastIndexOf("[FreeGiftOffer]", StringComparison.Ordinal));
                 Assert.Contains("button: Restart", Play.Panel(first, "GameOverMenu"));
-                Assert.Null(Play.Panel(first, "RemoveAdsOffer"));
+                Assert.Null(Play.Panel(first, "GameOverRemoveAds"));
                 Assert.Contains("button: Restart", Play.Panel(second, "GameOverMenu"));
-                Assert.Contains("text: $0.99", Play.Panel(second, "RemoveAdsOffer"));
+                Assert.Contains("text: $0.99", Play.Panel(second, "GameOverRemoveAds"));
 
                 string unpaid = Run(game, "click RemoveAdsButton\nframes 60\nscreen");
                 Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
+                Assert.Null(Play.Panel(unpaid, "GameOverRemoveAds"));   // its button took the banner down
                 StandInStore.Pays = true;
+                GameController.instance.showPanelWithName("GameOverRemoveAds", 0f);   // the banner again, as a later game over brings it
                 string paid = Run(game, "click dismiss button\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
                 Assert.Contains("text: Ads removed", Play.Panel(paid, "AdRemovalConfirmPanel"));
                 Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", paid);
@@ -254,6 +256,7 @@ public class StoreTests
         Run(game, "click PlayButton\nwait 40");
         GameController.instance.showPanelWithName("BoostBanner", 0f);
         string free = Run(game, "frames 30\nscreen\nclick BoostCoinButton\nframes 30\nscreen\nprefs");
+        string hangar = Run(game, "click Restart\nwait 3\nclick dismiss button\nwait 1\nscreen");
         // The wallet empty (whatever the round picked up) and the network up, so a video can be offered whichever
         // offer type the banner draws (an ad offer, or coins the wallet cannot pay).
         EconomyController.incrementWallet(-EconomyController.playerWallet());
@@ -266,6 +269,7 @@ public class StoreTests
         Assert.Contains("\"slot item selected\":\"item_double_guns\"", free);
         Assert.Contains("\"item_double_guns tryout start time\"", free);
         Assert.Contains("\"player_has_had_free_boost\":\"YES\"", free);
+        Assert.Matches("text: 00:[0-5][0-9]:[0-5][0-9]\n", Play.Panel(hangar, "FitoutMiddleButtons"));   // the hangar shows its countdown
         Assert.Contains("button: BoostAdButton", Play.Panel(video, "BoostBanner"));
         Assert.DoesNotContain("BoostCoinButton", Play.Panel(video, "BoostBanner"));
         Assert.Contains("\"playerwallet\":\"0\"", video);
