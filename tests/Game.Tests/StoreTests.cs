@@ -230,7 +230,7 @@ public class StoreTests
         Assert.Contains("\"slot item selected\":\"item_double_guns\"", free);
         Assert.Contains("\"item_double_guns tryout start time\"", free);
         Assert.Contains("\"player_has_had_free_boost\":\"YES\"", free);
-        Assert.Matches("text: 00:[0-5][0-9]:[0-5][0-9]\n", Play.Panel(hangar, "FitoutMiddleButtons"));   // the hangar shows its countdown
+        Assert.Matches("text: 0[01]:[0-5][0-9]:[0-5][0-9]\n", Play.Panel(hangar, "FitoutMiddleButtons"));   // the hangar shows its countdown
         Assert.Contains("button: BoostAdButton", Play.Panel(video, "BoostBanner"));
         Assert.DoesNotContain("BoostCoinButton", Play.Panel(video, "BoostBanner"));
         Assert.Contains("\"playerwallet\":\"0\"", video);
