@@ -36,7 +36,7 @@ namespace Host
             D(o, "ShieldButton", debug.addLifeToPlayer, "Extra shield");
             D(o, "MusicButton", debug.toggleMusic, "Toggle music");
             D(o, "UIButton", debug.toggleUI, "Toggle UI");
-            debug.widescreenToggleLabel = D(o, "WidescreenButton", debug.toggleFullWidescreen, "").GetComponentInChildren<Text>();
+            debug.widescreenToggleLabel = D(o, "WidescreenButton", debug.toggleFullWidescreen, "Toggle widescreen").GetComponentInChildren<Text>(true);
             D(o, "PilotLoopButton", debug.loopThroughPilots, "Loop through pilots");
             D(o, "AutoplayButton", debug.autoplay, "Autoplay");
             D(o, "ResetMissionsButton", debug.ResetDailyMissions, "Reset daily missions");

@@ -187,6 +187,12 @@ namespace Host
             var inputModule = eventSystem.AddComponent<InControlInputModule>();
             var controllerSupport = eventSystem.AddComponent<ControllerSupportManager>();
             controllerSupport.InputModule = inputModule;
+            // The kiosk cabinet's arcade stick and fire button (an arcade encoder's player-one keys), bound in the kiosk build.
+            controllerSupport.arcadeFireKey = Key.LeftControl;
+            controllerSupport.arcadeUpKey = Key.UpArrow;
+            controllerSupport.arcadeDownKey = Key.DownArrow;
+            controllerSupport.arcadeLeftKey = Key.LeftArrow;
+            controllerSupport.arcadeRightKey = Key.RightArrow;
             var touch = Kit.Make<TouchEventCollector>("TouchEventCollector", world);
             touch.playerCamera = camera;
             touch.player = player;

@@ -87,6 +87,7 @@ namespace Host
             SceneLanguages.Build(canvas);
             SceneSupportInput.Build(canvas, menu);
             DevMenu(gc, menu);
+            SceneNavigation.Build(canvas, menu);
             return root;
         }
 

@@ -137,7 +137,7 @@ namespace Host
         }
 
         // A panel's button-guide hints: back, submit, up/down and left/right.
-        static void Guide(Transform panel, ButtonGuideLabel back, ButtonGuideLabel submit, ButtonGuideLabel yNav, ButtonGuideLabel xNav)
+        internal static void Guide(Transform panel, ButtonGuideLabel back, ButtonGuideLabel submit, ButtonGuideLabel yNav, ButtonGuideLabel xNav)
         {
             var settings = panel.gameObject.AddComponent<ButtonGuideSettings>();
             settings.backButtonLabelKey = back;

@@ -8,11 +8,11 @@ using Xunit;
 public class CombatTests
 {
 
-    // Job 7 on the desktop build: the tutorial first shows the input intro; its button starts the tutorial round.
+    // Job 7 on the desktop build: the tutorial first shows the input intro; its button (pressed by Return) starts the tutorial round.
     [Fact]
     public void OnTheDesktopTheTutorialInputIntroButtonStartsTheTutorialRound()
     {
-        string[] screens = Play.Run(Fresh.Engine(), "frames 300\nscreen\nclick dismiss button\nframes 120\nscreen", "--desktop")
+        string[] screens = Play.Run(Fresh.Engine(), "frames 300\nscreen\nkey Return\nframes 120\nscreen", "--desktop")
             .Split("[Player]");
         Assert.Contains("button: dismiss button", Play.Panel(screens[0], "TutorialInputIntroPanel"));
         Assert.DoesNotContain("button: PauseButton", screens[0]);

@@ -8,7 +8,9 @@ public class KioskTests
     public void AnIdleKioskPlaysARoundByItselfAndAKeyStopsIt()
     {
         var kiosk = Play.Start(Fresh.Engine(), "-ispaxdemo", "YES");
-        kiosk.Run("frames 1500");
+        kiosk.Run("frames 600");
+        Assert.Equal(Color.clear, GameObject.Find("FitoutTopButtons/options").GetComponent<UnityEngine.UI.Image>().color);   // for the staff only
+        kiosk.Run("frames 900");
         Assert.Contains("button: PauseButton", kiosk.ShowScreen());   // a round nobody started
         Assert.True(AttractMode.started);
         Assert.True(AttractMode.instance.autoPlayer.gameObject.activeSelf);
@@ -20,7 +22,8 @@ public class KioskTests
     [Fact]
     public void TheKioskStartButtonStartsTheRoundAndAGameOverShowsThePhotoThenTheMerch()
     {
-        string run = Play.Run(Fresh.Engine(), "frames 660\nscreen\nclick StartGameButton\nframes 60\nscreen\n" +
+        // The cabinet's fire button (an arcade key) presses the start button the kiosk keeps selected.
+        string run = Play.Run(Fresh.Engine(), "frames 660\nscreen\nkey LeftControl\nframes 60\nscreen\n" +
             "hold Space\nframes 1500\nscreen\nrelease Space\nclick Restart\nframes 60\nscreen", "-ispaxdemo", "YES");
         string[] screens = run.Split("[Player]");   // each screen ends with the player's pilot
         Assert.Equal(5, screens.Length);

@@ -65,17 +65,37 @@ public class MenuInputTests
         Assert.False(outline.enabled);
     }
 
-    // Jobs 60 and 26: back from a panel by keys: up from the first control reaches the top back button (LanguageBack),
-    // Return presses it; in the fire-mode panel Esc presses its back button (ExitButton).
+    // Jobs 60 and 26: the keys close the what's-new popup and go up from Play to the options; back from a panel by keys:
+    // up from the first control reaches the top back button (LanguageBack), Return presses it; in the fire-mode panel,
+    // then in the options, Esc presses the back button (ExitButton).
     [Fact]
     public void OnTheDesktopBuildUpThenReturnOrEscGoesBackFromThePanel()
     {
-        string[] screens = Play.Run(Play.PastTutorial(), "frames 600\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\n"
-            + "key UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen\nclick FireModeButton\nframes 30\nkey Escape\nframes 30\nscreen",
-            "--desktop").Split("[Player]");
+        string[] screens = Play.Run(Play.PastTutorial(), "frames 600\nkey DownArrow\nkey Return\nframes 30\nkey UpArrow\nkey UpArrow\nkey Return\nframes 30\n"
+            + "click KeyboardControlsButton\nframes 30\nkey UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen\nclick FireModeButton\nframes 30\n"
+            + "key Escape\nframes 30\nscreen\nkey Escape\nframes 30\nscreen", "--desktop").Split("[Player]");
         Assert.Contains("[OptionsPanel]", screens[0]);
         Assert.DoesNotContain("[KeyboardControls]", screens[0]);
         Assert.Contains("[OptionsPanel]", screens[1]);
         Assert.DoesNotContain("[FireModePanel]", screens[1]);
+        Assert.DoesNotContain("[OptionsPanel]", screens[2]);
+    }
+
+    // Job 60: on the leaderboard the focused list switch flips global/friends by left/right.
+    [Fact]
+    public void OnTheDesktopBuildRightOnTheLeaderboardsSwitchShowsTheFriendsBoard()
+    {
+        string run = Play.Run(Play.PastTutorial(), "frames 600\nclick scoresactive\nframes 60\nkey LeftArrow\nkey RightArrow\nframes 5\nscreen", "--desktop");
+        Assert.Contains("button: GlobalButton\n  button: FriendsButton (off)\n", Play.Panel(run, "LeaderboardPanel"));
+    }
+
+    // Jobs 60 and 25: on the difficulty detail page the arrow greyed at the end hands the focus to the other one
+    // (InactiveNavRedirect): Return on next reaches the last level, Return again goes back one.
+    [Fact]
+    public void OnTheDesktopBuildAGreyedDifficultyArrowHandsTheFocusToTheOther()
+    {
+        string run = Play.Run(Play.PastTutorial(), "frames 600\nclick options\nframes 30\nclick DifficultyHardButton\nframes 60\nclick HardDetailButton\n"
+            + "frames 30\nkey RightArrow\nkey RightArrow\nkey Return\nframes 5\nkey Return\nframes 5\nscreen", "--desktop");
+        Assert.Contains("text: Hard\n", Play.Panel(run, "DifficultyDetailPanel"));
     }
 }

@@ -74,6 +74,7 @@ public class PilotTests : System.IDisposable
         EconomyController.unlockItem("goodguy_maul_cop");
         foreach (string line in "click PilotButton\nframes 60\nkey RightArrow\nkey RightArrow\nframes 20\nkey RightArrow\nframes 20\nkey RightArrow\nframes 30".Split('\n')) game.Run(line);
         Assert.Contains("text: Maul Cop", game.ShowScreen());
+        Assert.Equal("Swap pilot", ButtonGuide.instance.xNavLabel.text);   // the carousel's hint for left/right
         game.Run("click PlayButton");
         game.Run("frames 60");
         Assert.Contains("\"character selected\":\"goodguy_maul_cop\"", game.Prefs());

@@ -17,10 +17,11 @@ public class VideoDifficultyTests
     public void VideoOptionsAreAppliedThroughTheScreenAndQualitySettingsAndReappliedAtBoot()
     {
         string dir = Hangar();
-        string applied = Play.Run(dir, OpenVideo + "click ResolutionSlider\nkey RightArrow\nclick FullscreenOffButton\n"
-            + "click AntialiasingSlider\nkey RightArrow\nkey RightArrow\nclick VSyncOffButton\nframes 5\nclick ApplyButton\nframes 5\n"
+        // The panel's navigation: the first key focuses the resolution slider, left/right move the focused slider.
+        string applied = Play.Run(dir, OpenVideo + "key RightArrow\nkey RightArrow\nclick FullscreenOffButton\n"
+            + "key DownArrow\nkey RightArrow\nkey RightArrow\nclick VSyncOffButton\nframes 5\nclick ApplyButton\nframes 5\n"
             + "click LanguageBack\nframes 30\nclick VideoOptionsButton\nframes 60\nscreen\n"
-            + "click LanguageBack\nframes 30\nclick DebugOptionsButton\nframes 30\nclick WidescreenButton\nframes 5\nprefs",
+            + "click LanguageBack\nframes 30\nclick DebugOptionsButton\nframes 30\nclick WidescreenButton\nframes 5\nscreen\nprefs",
             "--desktop", "-showQAPanel", "YES");   // the view toggle is among the QA build's debug options
         // Shown again, the panel reads the window from the engine's Screen.
         Assert.Contains("text: Resolution is 1366*768\n  text: Fullscreen is off\n  text: Antialiasing is 4x\n  text: vSync is off\n", applied);
@@ -28,6 +29,7 @@ public class VideoDifficultyTests
         Assert.Contains("i\tAntialiasing\t2", applied);
         Assert.Contains("i\tvSync\t0", applied);
         Assert.Contains("i\tfullWidescreenMode\t0", applied);
+        Assert.Contains("text: Switch to full widescreen", Play.Panel(applied, "DebugOptionsPanel"));   // the toggle names what it does next
 
         var game = Play.Start(dir, "--desktop");
         game.Run("frames 600");
