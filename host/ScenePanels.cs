@@ -154,7 +154,7 @@ namespace Host
             countdown.willMoveOutNotification = "UnpauseGameNotification";
             P("CoinsPanel");
             P("TicketsPanel");
-            Kit.Label(P("ScorePanel").transform, "Score").gameObject.AddComponent<Score>();
+            P("ScorePanel");
             P("QuestProgressBanner");
             P("ObjectiveScorePanel");
             P("BossHealthBanner").gameObject.AddComponent<BossHealthBanner>();

@@ -1,29 +1,19 @@
 using UnityEngine;
-using UnityEngine.UI;
 
-// The score panel's label: shows the round's score and follows PlayerScoreDidChange.
+/// <summary>
+/// Empty component; Unity constructs MonoBehaviours itself, so the constructor does nothing.
+/// </summary>
 public class Score : MonoBehaviour
 {
-	public Text label;
-
-	void OnEnable()
+	public Score()
 	{
-		if (label == null) {
-			label = GetComponentInChildren<Text>(true);
-		}
-		NotificationServer.instance.addObserver(gameObject, "PlayerScoreDidChange", updateScore);
-		updateScore();
+	}
+		
+	void Start()
+	{
 	}
 
-	void OnDisable()
+	void Update()
 	{
-		NotificationServer.instance.removeObserver(gameObject, "PlayerScoreDidChange");
-	}
-
-	void updateScore()
-	{
-		if (label != null) {
-			label.text = EconomyController.playerScore().ToString();
-		}
 	}
 }

@@ -36,20 +36,25 @@ public class CombatTests
         game.Run("click PlayButton");
         game.Run("wait 1");
         Assert.Equal(0, Shots());
-        Assert.Contains("text: 0\n", Play.Panel(game.ShowScreen(), "ScorePanel"));
         game.Run("touch 0.5 0.3");
         game.Run("wait 0.5");
         Assert.True(Shots() > 0, "the guns fire");
         game.Run("wait 6");
         Assert.True(EconomyController.playerKills() > 0, "kills");
-        int score = int.Parse(Regex.Match(Play.Panel(game.ShowScreen(), "ScorePanel"), @"text: (\d+)").Groups[1].Value);
-        Assert.True(score >= 10, "score " + score);
-        Assert.Equal(EconomyController.playerScore(), score);
         // Job 14: the landscape cockpit counts the kills and fills its quest bar as waves are cleared.
         for (int i = 0; i < 20 && PlaylistController.instance.questProgress == 0; i++) game.Run("wait 1");
         var cockpit = Object.FindObjectOfType<Cockpit>();
         Assert.Equal(EconomyController.playerKills().ToString(), cockpit.killCountText.text);
         Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
+        // Shown at the first input, the round's score rises to what the kills made once the round ends in a high score.
+        Assert.Equal("0", cockpit.highScoreText.text);
+        game.Run("click PauseButton");
+        game.Run("frames 30");
+        game.Run("click EndGameButton");
+        for (int i = 0; i < 5 && cockpit.highScoreText.text == "0"; i++) game.Run("wait 1");
+        int score = int.Parse(cockpit.highScoreText.text);
+        Assert.True(score >= 10, "score " + score);
+        Assert.Equal(EconomyController.playerScore(), score);
     }
 
     static int Missiles()
