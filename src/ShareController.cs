@@ -162,14 +162,6 @@ public class ShareController : MonoBehaviour {
     private void standaloneScreenShot(string message, Texture2D tex)
     {
     }
-
-    // The share sheet plug-in takes the picture and text; its completed or cancelled event finishes the share.
-    private void diffusionShare(string message, Texture2D tex)
-    {
-        diffusionManager.image = tex;
-        diffusionManager.text = message.Trim();
-        diffusionManager.StartDiffusion();
-    }
     
     /// <summary>
     /// Writes the texture as a JPEG and opens the Android chooser; with no free space it shows the
@@ -227,8 +219,6 @@ public class ShareController : MonoBehaviour {
             if (currentActivity == null)
             {
                 Debug.LogError("[ShareController] androidScreenShot - Error: Unable to get the current activity");
-                // With no activity to start the chooser from, the share sheet plug-in takes the picture instead.
-                diffusionShare(message + " " + DefaultShareURL, tex);
                 return;
             }
 

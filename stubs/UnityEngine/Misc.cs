@@ -1,5 +1,6 @@
 // Stand-in for small Unity engine services: SystemInfo, RemoteSettings, GUIUtility, GUIStyle, QualitySettings, Gizmos, JsonUtility, AndroidJavaClass/Object.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
@@ -108,14 +109,19 @@ namespace UnityEngine
         }
     }
 
+    // The Android classes the game's share calls: the current activity, an intent with its extras, a file, its
+    // provider's uri, and the chooser, whose start plays the OS chooser: it writes the intent's text and the file at
+    // its stream uri into persistentDataPath/shared. Anything else has no Java runtime here and answers nothing.
     public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
+        readonly object[] args;
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
         public AndroidJavaObject(string className, params object[] args)
         {
             this.className = className;
-            Debug.Log("[AndroidJava] no Java runtime here: new " + className);
+            this.args = args;
         }
 
         protected static T Nothing<T>(string what)
@@ -124,11 +130,62 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string method, params object[] args) => Nothing<object>(className + "." + method);
-        public T Call<T>(string method, params object[] args) => Nothing<T>(className + "." + method);
+        public void Call(string method, params object[] args) => Call<object>(method, args);
+
+        public T Call<T>(string method, params object[] args)
+        {
+            switch (className + "." + method)
+            {
+                case "android.content.Intent.putExtra": extras[(string)args[0]] = args[1]; return (T)(object)this;
+                case "android.content.Intent.setAction":
+                case "android.content.Intent.setType":
+                case "android.content.Intent.addFlags": return (T)(object)this;
+                case "java.io.File.exists": return (T)(object)File.Exists((string)this.args[0]);
+                case "android.app.Activity.startActivity": Choose((AndroidJavaObject)((AndroidJavaObject)args[0]).extras["android.intent.extra.INTENT"]); return default(T);
+            }
+            return Nothing<T>(className + "." + method);
+        }
+
         public void CallStatic(string method, params object[] args) => Nothing<object>(className + "." + method);
-        public T CallStatic<T>(string method, params object[] args) => Nothing<T>(className + "." + method);
-        public T GetStatic<T>(string field) => Nothing<T>(className + "." + field);
+
+        public T CallStatic<T>(string method, params object[] args)
+        {
+            switch (className + "." + method)
+            {
+                case "android.support.v4.content.FileProvider.getUriForFile": return (T)(object)new AndroidJavaObject("android.net.Uri", ((AndroidJavaObject)args[2]).args[0]);
+                case "android.content.Intent.createChooser":
+                    var chooser = new AndroidJavaObject("android.content.Intent");
+                    chooser.extras["android.intent.extra.INTENT"] = args[0];
+                    return (T)(object)chooser;
+            }
+            return Nothing<T>(className + "." + method);
+        }
+
+        public T GetStatic<T>(string field)
+        {
+            switch (className + "." + field)
+            {
+                case "com.unity3d.player.UnityPlayer.currentActivity": return (T)(object)new AndroidJavaObject("android.app.Activity");
+                case "android.content.Intent.ACTION_SEND": return (T)(object)"android.intent.action.SEND";
+                case "android.content.Intent.EXTRA_TEXT": return (T)(object)"android.intent.extra.TEXT";
+                case "android.content.Intent.EXTRA_STREAM": return (T)(object)"android.intent.extra.STREAM";
+            }
+            return Nothing<T>(className + "." + field);
+        }
+
+        static void Choose(AndroidJavaObject intent)
+        {
+            string folder = Path.Combine(Application.persistentDataPath, "shared");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "shared.txt"), intent.extras.TryGetValue("android.intent.extra.TEXT", out object text) ? (string)text : "");
+            if (intent.extras.TryGetValue("android.intent.extra.STREAM", out object uri))
+            {
+                string file = (string)((AndroidJavaObject)uri).args[0];
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+            }
+            Debug.Log("[AndroidJava] chooser: shared into " + folder);
+        }
+
         public void Dispose() { }
     }
 

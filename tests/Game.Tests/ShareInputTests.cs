@@ -230,25 +230,26 @@ public class ShareInputTests
         for (int i = 0; i < 90 && !host.ShowScreen().Contains("[GameOverMenu]"); i++) host.Run("wait 1");
         host.Run("wait 1");
         string run = "";
-        foreach (string line in "click share\nframes 60\nscreen\nclick share\nframes 5\nscreen\nframes 120\nscreen".Split('\n')) run += host.Run(line);
+        // The Android chooser takes the picture and text; coming back from it (pause, resume) ends the share.
+        foreach (string line in "click share\nframes 60\nscreen\nclick share\nframes 5\nscreen\npause\nresume\nframes 120\nscreen".Split('\n')) run += host.Run(line);
         host.Run("quit");
         string[] screens = run.Split("[Player]");
         Assert.Contains("[DeathPolaroidBanner]\n  button: share", screens[0]);
         Assert.DoesNotContain("[GameOverMenu]", screens[0]);
         Assert.Contains("[darkDrop]", screens[1]);
         string shared = Path.Combine(dir, "shared");
-        Assert.True(File.Exists(Path.Combine(shared, "shared.jpg")));
-        Assert.Matches(@"^New top score: [1-9][0-9]*!$", File.ReadAllText(Path.Combine(shared, "shared.txt")));
+        Assert.Single(Directory.GetFiles(shared, "*.jpg"));
+        Assert.Matches(@"^New top score: [1-9][0-9]*! $", File.ReadAllText(Path.Combine(shared, "shared.txt")));
         Assert.DoesNotContain("[darkDrop]", screens[2]);
         Assert.DoesNotContain("[DeathPolaroidBanner]", screens[2]);
 
         // The carousel's share button photographs the pilot once the hangar is back and shares that picture.
         Directory.Delete(shared, true);
-        string carousel = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nclick ShareButton\nframes 60\nscreen\nframes 60\nscreen");
+        string carousel = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nclick ShareButton\nframes 60\nscreen\npause\nresume\nframes 60\nscreen");
         screens = carousel.Split("[Player]");
         Assert.Contains("[CarouselSharePanel]\n  text: Shooty Cat\n", screens[0]);
         Assert.Contains("[darkDrop]", screens[0]);
-        Assert.True(File.Exists(Path.Combine(shared, "shared.jpg")));
+        Assert.Single(Directory.GetFiles(shared, "*.jpg"));
         Assert.DoesNotContain("[darkDrop]", screens[1]);
         Assert.DoesNotContain("[CarouselSharePanel]", screens[1]);
         Assert.Contains("[FitoutBottomButtons]", screens[1]);
