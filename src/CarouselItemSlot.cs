@@ -57,10 +57,9 @@ public class CarouselItemSlot : MonoBehaviour
 
     private void Awake()
     {
-        if (killOnAndroid && Application.platform == RuntimePlatform.Android)
+        if (killOnAndroid)
         {
             UnityEngine.Object.DestroyImmediate(this.gameObject);
-            return;
         }
 
         // Gold variants keep the gold material set in attachHead, so the swapper's first material

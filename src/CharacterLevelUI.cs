@@ -41,10 +41,9 @@ public class CharacterLevelUI : MonoBehaviour
   /// </summary>
   public void popIcon(int levelToPop)
   {
-    if( levelToPop >= levelIcons.Length )
+    if( levelToPop > levelIcons.Length )
     {
       MDebug.LogError("[CharacterLevelUI] Trying to pop a level icon that isn't available. ");
-      return;
     }
 
     var iconHolder = levelIcons[levelToPop];

@@ -83,9 +83,9 @@ public class DailyMission {
 		var pilotFallbackSafetySet = ConfigurationController.instance.allPilotsAllVersions;
 		if (!allPilotIDs.Contains(pilot)) {
 			// Seeded by date so the same day always picks the same replacement pilot. The loop
-			// ends when it draws an ID that is also in the ordered list, or after 100 draws.
+			// ends only when it draws an ID that is also in the ordered list.
 			var fallbackSafetyRandom = DeterministicController.instance.InitializeRandomForKeyWithDate("pilotFallback", date);
-			for (int draws = 0; draws < 100 && pilotFallbackSafetySet.Count > 0 && !allPilotIDs.Contains(pilot); draws++) {
+			while (!allPilotIDs.Contains(pilot)) {
 				pilot = pilotFallbackSafetySet[fallbackSafetyRandom.Range(0, pilotFallbackSafetySet.Count)];
 			}
 		}

@@ -77,14 +77,14 @@ public class GameController : MonoBehaviour
     public static GameController instance
     {
         get {
-            if (isAlive && sharedInstance != null)
+            if (isAlive)
             {
                 return sharedInstance;
             }
             if (sharedInstance == null) {
                 // Locate our instance if we aren't already linked to one
                 sharedInstance = FindObjectOfType<GameController>();
-                isAlive = sharedInstance != null;
+                isAlive = true;
                 if (sharedInstance == null) {
                     MDebug.LogError("Could not locate a GameController object. You have to have exactly one GameController in the scene.");
                     return null;

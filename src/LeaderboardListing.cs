@@ -46,7 +46,8 @@ public class LeaderboardListing : MonoBehaviour, IScrollListing
         rankText.text = entry.rank.ToString();
         scoreText.text = entry.score.ToString();
         
-        // A null pilot key shows the "goodguy_random" label and icon.
+        // A null pilot key shows the "goodguy_random" label and icon. The boost key has no such
+        // fallback.
         if (entry.pilotKey == null)
         {
             pilotText.text = LocalizationController.stringForKey("goodguy_random");
@@ -55,7 +56,7 @@ public class LeaderboardListing : MonoBehaviour, IScrollListing
         {
             pilotText.text = LocalizationController.stringForKey(entry.pilotKey);
         }
-        boostText.text = LocalizationController.stringForKey(entry.boostKey ?? string.Empty);
+        boostText.text = LocalizationController.stringForKey(entry.boostKey);
         if (entry.pilotKey == null)
         {
             icon.texture = ItemIconCache.IconForItem("goodguy_random", false, true);

@@ -76,9 +76,11 @@ public class LocalizedUIDemoText : MonoBehaviour
 
                         int startIndex2 = myText.cachedTextGenerator.lines[i].startCharIdx;
 
-                        MDebug.Log("GENERATOR1: " + original.Substring(startIndex2, Mathf.Max(startIndex - startIndex2, 0)));
+                        // Without the Mathf.Max clamp used in LocalizedUIText, a negative length
+                        // here throws ArgumentOutOfRangeException.
+                        MDebug.Log("GENERATOR1: " + original.Substring(startIndex2, startIndex - startIndex2));
 
-                        sb.Append(original.Substring(startIndex2, Mathf.Max(startIndex - startIndex2, 0)));
+                        sb.Append(original.Substring(startIndex2, startIndex - startIndex2));
 
                         if (i > 0)
                         {

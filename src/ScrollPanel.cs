@@ -41,7 +41,8 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
     {
         get
         {
-            return Mathf.Max(1, activeListings.Count - 1);
+            // With one listing this is 0, and the position maths divides by it.
+            return activeListings.Count - 1;
         }
     }
 
@@ -187,7 +188,7 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
 
     protected virtual void StartCoasting(float? velocity = null)
     {
-        int numEntriesMinusOne = Mathf.Max(1, activeListings.Count - 1);
+        int numEntriesMinusOne = activeListings.Count - 1;
         float currentPosOnBannerSpace = (1.0f - scrollRect.verticalNormalizedPosition) * totalBannerSpaceHeight;
         float normalizedVelocity = velocity != null ? (float)velocity : (scrollRect.verticalNormalizedPosition - lastVertNormPos) / Time.deltaTime;
         
@@ -338,7 +339,7 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
 
         // Divides by count - 1 to convert velocity in entries per second into normalized scroll
         // units.
-        this.scrollRect.verticalNormalizedPosition += velocity * Time.deltaTime / Mathf.Max(1, activeListings.Count - 1);
+        this.scrollRect.verticalNormalizedPosition += velocity * Time.deltaTime / (activeListings.Count - 1);
         lastExternalScrollFrame = Time.frameCount;
     }
 
@@ -346,7 +347,7 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
     {
         // Resetting the frame ends the manual-scroll state at once so StartCoasting can snap.
         lastExternalScrollFrame = 0;
-        StartCoasting(Mathf.Max(recentVelocities.ToArray()) / Mathf.Max(1, activeListings.Count - 1));
+        StartCoasting(Mathf.Max(recentVelocities.ToArray()) / (activeListings.Count - 1));
         recentVelocities.Clear();
     }
 

@@ -7,7 +7,7 @@ public static class Fresh
 {
     public static string Engine()
     {
-        EngineLoop.Reset();
+        Restart();
         string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
@@ -15,6 +15,14 @@ public static class Fresh
         EnvironmentController.reset();
         UnityEngine.Random.InitState(0);
         return dir;
+    }
+
+    // A start in this process stands for a new player process: the engine afresh, and the game controller's static
+    // "alive" flag, which a process sets once, cleared so the new scene's controller is found.
+    public static void Restart()
+    {
+        EngineLoop.Reset();
+        typeof(GameController).GetField("isAlive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
     }
 
     public static void Frames(int n)
@@ -28,7 +36,7 @@ public static class Play
 {
     public static Host.GameHost Start(string dataDir, params string[] flags)
     {
-        EngineLoop.Reset();
+        Fresh.Restart();
         var args = new System.Collections.Generic.List<string> { "--data", dataDir };
         args.AddRange(flags);
         return new Host.GameHost(args.ToArray(), out _);
