@@ -19,7 +19,8 @@ namespace Host
         GameObject pressed;
 
         // Flags: -Flag value (build-time flags into BuildTimeConfig.flags, e.g. -ispaxdemo YES), --data DIR (default
-        // ./userdata), --language NAME, --desktop (the desktop player and build), and a file of commands as the last plain argument.
+        // ./userdata), --language NAME, --desktop (the desktop player and build), --route NAME=ADDRESS (a server name the game's
+        // code fixes, sent to a stand-in on this machine), and a file of commands as the last plain argument.
         public GameHost(string[] args, out string scriptPath)
         {
             scriptPath = null;
@@ -32,6 +33,7 @@ namespace Host
                 if (a == "--data") dataPath = args[++i];
                 else if (a == "--language") Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
                 else if (a == "--desktop") desktop = true;
+                else if (a == "--route") { string[] route = args[++i].Split('='); UnityEngine.Networking.UnityWebRequest.routes[route[0]] = route[1]; }
                 else if (a.StartsWith("-") && a.Contains('=')) continue;   // `-name=value`: the game reads its own command line
                 else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;

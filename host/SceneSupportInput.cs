@@ -45,10 +45,9 @@ namespace Host
             gamesPanel.entryPrefab.gameObject.SetActive(false);
             Kit.Btn(canvas.Find("OptionsPanel"), "MoreGamesButton", menu.showMoreGames);
 
-            // Support data: restore, then post to the server the config key (or a -supportDataURL flag) names.
+            // Support data: restore, then post to the server the panel names.
             var support = canvas.Find("SupportDataPanel");
             var send = support.gameObject.AddComponent<SendSupportDataPanel>();
-            send.submitURL = EnvironmentController.stringForKey("supportDataURL") ?? "";
             send.restoreFirstText = Kit.Label(support, "RestoreFirstText").gameObject;
             send.restoreButton = Kit.Btn(support, "RestoreButton", send.restorePurchases).gameObject;
             send.sendButton = Kit.Btn(support, "SendButton", send.sendSupportData).gameObject;

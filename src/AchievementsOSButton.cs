@@ -106,7 +106,7 @@ public class AchievementsOSButton : MonoBehaviour
       {
          buttonImage.sprite = activeButton;
 
-         if (EnvironmentController.marketplace() == EnvironmentMarketplace.ios)
+         if (EnvironmentController.marketplace() == EnvironmentMarketplace.apple)
          {
             iconImage.sprite = iOSIconSignedIn;
          }
@@ -123,7 +123,7 @@ public class AchievementsOSButton : MonoBehaviour
       {
          buttonImage.sprite = inactiveButton;
 
-         if (EnvironmentController.marketplace() == EnvironmentMarketplace.ios)
+         if (EnvironmentController.marketplace() == EnvironmentMarketplace.apple)
          {
             iconImage.sprite = iOSIcon;
          }

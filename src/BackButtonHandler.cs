@@ -72,8 +72,8 @@ public class BackButtonHandler : MonoBehaviour
             }
         }
 
-        // Submits the last button in hierarchy order, the top panel's.
-        ExecuteEvents.Execute(backButtons[backButtons.Length - 1].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+        // Submits the first button found in hierarchy order.
+        ExecuteEvents.Execute(backButtons[0].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
         return true;
     }
 

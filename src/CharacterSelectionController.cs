@@ -40,7 +40,6 @@ public class CharacterSelectionController : VendingItemController {
 
 		enableVendingController(false);
 		inputControl.gameObject.SetActive(false);
-		stateKey = "character selected";
 		string lastCharacter = EconomyController.playerStringForKey(stateKey, null);
 		if (lastCharacter == null) {
 			EconomyController.setPlayerStringForKey(stateKey, defaultItemKey);

@@ -323,11 +323,6 @@ public class ControllerSupportManager : SingletonMono<ControllerSupportManager> 
         if(binding as KeyBindingSource != null){
           Debug.Log("[CONTROLLER SUPPORT] Binding added... " + binding.DeviceName + ": " + binding.Name);
           Key newKey = (binding as KeyBindingSource).Control.GetInclude(0);
-          // The discrete fly action that shared the old key takes the new one too.
-          var oldKey = new KeyBindingSource(module.currentKeys[action]);
-          foreach(var discrete in new PlayerAction[]{ module.FlyDiscreteUp, module.FlyDiscreteDown, module.FlyDiscreteLeft, module.FlyDiscreteRight }){
-            if(discrete.HasBinding(oldKey)){ discrete.RemoveBinding(oldKey); discrete.AddBinding(binding); }
-          }
           // currentKeys and PlayerPrefs are updated together, so the saved key is reloaded as a
           // default binding by CreateWithDefaultBindings in the next session.
           module.currentKeys[action] = newKey;

@@ -21,13 +21,6 @@ public class FitOutScreenCamera : MonoBehaviour
 		GetComponent<Camera>().enabled = true;
 	}
 	
-	void Start(){
-		// Follows the player: out of the fitout on the first input or the tutorial, back on PlayerShouldMoveToFitoutPosition.
-		NotificationServer.instance.addObserver(gameObject, "FirstPlayerInputNotification", slewToPlayPosition);
-		NotificationServer.instance.addObserver(gameObject, "TutorialWillStartNotification", slewToPlayPosition);
-		NotificationServer.instance.addObserver(gameObject, "PlayerShouldMoveToFitoutPosition", slewToFitOutPosition);
-	}
-	
 	public void slewToFitOutPosition(){
 		// Stops before the state check, so a call made in the current state still halts a glide
 		// that is running.

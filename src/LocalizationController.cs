@@ -145,16 +145,10 @@ public class LocalizationController : MonoBehaviour
         {
             // ArabicFixer reverses the text, so tags are matched in their mirrored form: ">br<"
             // for "<br>", and ">١<" becomes the "<1>" icon placeholder again.
-            string lowerKey = key.ToLower();
-            string s = stringForLowercaseKey(lowerKey);
+            string s = stringForLowercaseKey(key.ToLower());
             if (s == null)
             {
                 return string.Empty;
-            }
-            // Only text from the Arabic table is reordered; the English fallback for a missing key reads as it is.
-            if (!instance.currentLanguageDictionary.ContainsKey(lowerKey) && !instance.currentLanguageDictionary.ContainsKey(lowerKey + "__desktop"))
-            {
-                return s.Replace("<br>", Environment.NewLine);
             }
             s = ArabicSupport.ArabicFixer.Fix(s);
             s = s.Replace(">br<", Environment.NewLine);

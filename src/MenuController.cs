@@ -413,7 +413,7 @@ public class MenuController : MonoBehaviour {
 
 	/// <summary>
 	/// Runs after a delay so the banners have begun showing and the current panel navigation
-	/// exists; every panel in the list is scanned for a button.
+	/// exists; only the first three panels in the list are scanned for buttons.
 	/// </summary>
 	public void SetContinueBannerNavigation(List<string> panelList, float delay) {
 		this.playAfterDelay(delay, () => {
@@ -427,7 +427,7 @@ public class MenuController : MonoBehaviour {
 
 			List<Selectable> bannerButtonList = new List<Selectable>();
 
-			for (int i = 0; i < panelList.Count; i++) {
+			for (int i = 0; i < panelList.Count && i < 3; i++) {
 				// panelWithName can return null (setPanelSticky checks for it), and
 				// GetComponentInChildren on a null mover here would throw.
 				PanelMover thePanelMover = GameController.instance.interfacePanels.panelWithName(panelList[i]);

@@ -15,7 +15,7 @@ public class SendSupportDataPanel : MonoBehaviour
     public GameObject restoreButton;
     public GameObject sendButton;
 
-    public string submitURL = "https://supportrequest.example/submit";
+    static string submitURL = "https://supportrequest.example/submit";
     static string gameID = "shootyskies";
 
     void panelWillMoveIn()

@@ -419,7 +419,6 @@ public class VendingItemController : MonoBehaviour {
 		{
 			activateCoinButton ();
 		}
-		showWinAPrizeInCarouselButton();
 
 		if (prizeArrow) {
 			prizeArrow.SetActive(false);
@@ -1041,11 +1040,6 @@ public class VendingItemController : MonoBehaviour {
 				coinBoxActive = true;
 				EconomyController.setPlayerStringForKey("coinMachineIsAvailable", "true");
 			}
-		}
-		// The carousel's coin or ticket machine button shows only once that machine is open.
-		if (currentSelection != null && coinButton != null && ticketButton != null) {
-			coinButton.SetActive(coinBoxActive && !currentSelection.isGoldVariant);
-			ticketButton.SetActive(ticketBoxActive && currentSelection.isGoldVariant);
 		}
 	}
 

@@ -73,6 +73,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.ClearCache();
             Application.OpenedURLs.Clear();
+            Networking.UnityWebRequest.routes.Clear();
             QuitRequested = false;
             Input.Reset();
         }

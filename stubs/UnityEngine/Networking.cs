@@ -42,6 +42,9 @@ namespace UnityEngine.Networking
     {
         internal static readonly HttpClient client = new HttpClient();
         internal static int inFlight;
+        // This machine's name lookup: a server name fixed in the game's code may be routed to an address here (the host's
+        // --route NAME=127.0.0.1:PORT); the request then goes there over plain http.
+        public static readonly Dictionary<string, string> routes = new Dictionary<string, string>();
 
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         volatile bool done;
@@ -79,7 +82,8 @@ namespace UnityEngine.Networking
         {
             try
             {
-                var msg = new HttpRequestMessage(new HttpMethod(method), url);
+                var uri = new Uri(url);
+                var msg = new HttpRequestMessage(new HttpMethod(method), routes.TryGetValue(uri.Host, out string to) ? "http://" + to + uri.PathAndQuery : url);
                 if (uploadHandler != null && uploadHandler.payload != null)
                 {
                     msg.Content = new ByteArrayContent(uploadHandler.payload);

@@ -207,7 +207,8 @@ public class AchievementLanguageTests
         // "استعادة المشتريات" (restore purchases) wraps onto two lines; shown left to right, each line is reversed and
         // the first word of the sentence is on the first line.
         Assert.Contains("text: " + Reverse("استعادة") + " / " + Reverse("المشتريات") + " \n", Play.Panel(run, "OptionsPanel"));
-        Assert.Contains("text: The Big Score\n", Play.Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
+        // No Arabic name: the English one, laid out as all Arabic text is.
+        Assert.Contains("text: " + ArabicSupport.ArabicFixer.Fix("The Big Score") + "\n", Play.Panel(achievements, "AchievementsPanel"));
     }
 
     static string Reverse(string s)

@@ -105,7 +105,7 @@ public class ShareInputTests
             return "{\"Code\":200,\"requestId\":\"" + payload.GetProperty("uuid").GetString() + "\"}";
         });
         string dir = Booted();
-        var host = Play.Start(dir, "-supportDataURL", server.Url + "submit");
+        var host = Play.Start(dir, "--route", "supportrequest.example=" + new Uri(server.Url).Authority);
         UnityEngine.Purchasing.StandInStore.Pays = true;
         try
         {
