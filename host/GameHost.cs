@@ -20,7 +20,8 @@ namespace Host
 
         // Flags: -Flag value (build-time flags into BuildTimeConfig.flags, e.g. -ispaxdemo YES), --data DIR (default
         // ./userdata), --language NAME, --desktop (the desktop player and build), --seed N (the engine's random numbers
-        // from seed N, for repeatable draws; else they differ each start), and a file of commands as the last plain argument.
+        // from seed N, for repeatable draws; else they differ each start), --route NAME=ADDRESS (a server name the game's
+        // code fixes, sent to a stand-in on this machine), and a file of commands as the last plain argument.
         public GameHost(string[] args, out string scriptPath)
         {
             scriptPath = null;
@@ -34,6 +35,7 @@ namespace Host
                 else if (a == "--language") Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
                 else if (a == "--desktop") desktop = true;
                 else if (a == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
+                else if (a == "--route") { string[] route = args[++i].Split('='); UnityEngine.Networking.UnityWebRequest.routes[route[0]] = route[1]; }
                 else if (a.StartsWith("-") && a.Contains('=')) continue;   // `-name=value`: the game reads its own command line
                 else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;

@@ -216,7 +216,8 @@ public class AchievementLanguageTests
         string laidOut = ArabicSupport.ArabicFixer.Fix("استعادة المشتريات");
         int wrap = laidOut.IndexOf(' ') + 1;
         Assert.Contains("text: " + laidOut.Substring(wrap) + " / " + laidOut.Substring(0, wrap) + "\n", Play.Panel(run, "OptionsPanel"));
-        Assert.Contains("text: The Big Score\n", Play.Panel(achievements, "AchievementsPanel"));   // no Arabic name: English
+        // No Arabic name: the English one, laid out as all Arabic text is.
+        Assert.Contains("text: " + ArabicSupport.ArabicFixer.Fix("The Big Score") + "\n", Play.Panel(achievements, "AchievementsPanel"));
     }
 
     // Job 6.
