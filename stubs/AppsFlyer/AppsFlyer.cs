@@ -1,11 +1,9 @@
-// Stand-in for the AppsFlyer attribution SDK: logs the calls and keeps the tracked events in a list.
+// Stand-in for the AppsFlyer attribution SDK: logs the calls.
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class AppsFlyer
 {
-    public static readonly List<KeyValuePair<string, Dictionary<string, string>>> TrackedEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
-
     public static void setAppsFlyerKey(string key) { Debug.Log("[AppsFlyer stand-in] key set"); }
     public static void setIsDebug(bool shouldEnable) { }
     public static void setAppID(string appID) { Debug.Log("[AppsFlyer stand-in] app id " + appID); }
@@ -19,7 +17,6 @@ public static class AppsFlyer
 
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {
-        TrackedEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, new Dictionary<string, string>(eventValues ?? new Dictionary<string, string>())));
         Debug.Log("[AppsFlyer stand-in] event " + eventName + " " + string.Join(", ", eventValues ?? new Dictionary<string, string>()));
     }
 }

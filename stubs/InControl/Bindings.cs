@@ -18,18 +18,18 @@ namespace InControl
         Numlock, PadDivide, PadMultiply, PadMinus, PadPlus, PadEnter, PadPeriod, Clear, PadEquals, AltGr, CapsLock, ScrollLock, Pause, PrintScreen,
     }
 
-    public enum Mouse { None, NegativeX, PositiveX, NegativeY, PositiveY }
+    public enum Mouse { NegativeX, PositiveX, NegativeY, PositiveY }
 
     public enum InputControlType
     {
-        None, LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight, RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
+        LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight, RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
         DPadUp, DPadDown, DPadLeft, DPadRight, LeftTrigger, RightTrigger, LeftBumper, RightBumper,
         Action1, Action2, Action3, Action4, Start, Menu, Options,
     }
 
-    public enum BindingSourceType { None, DeviceBindingSource, KeyBindingSource, MouseBindingSource }
+    public enum BindingSourceType { DeviceBindingSource, KeyBindingSource, MouseBindingSource }
 
-    public enum BindingSourceRejectionType { None, DuplicateBindingsDisallowed }
+    public enum BindingSourceRejectionType { DuplicateBindingsDisallowed }
 
     public class BindingListenOptions
     {
@@ -67,7 +67,6 @@ namespace InControl
     public class KeyBindingSource : BindingSource
     {
         public KeyCombo Control { get; private set; }
-        public KeyBindingSource(KeyCombo keyCombo) { Control = keyCombo; }
         public KeyBindingSource(params Key[] keys) { Control = new KeyCombo(keys); }
         public override string Name { get { return Control.ToString(); } }
         public override string DeviceName { get { return "Keyboard"; } }
@@ -78,7 +77,7 @@ namespace InControl
 
     public class MouseBindingSource : BindingSource
     {
-        public static float ScaleX = 0.05f, ScaleY = 0.05f;
+        const float Scale = 0.05f;
         public Mouse Control { get; private set; }
         public MouseBindingSource(Mouse mouseControl) { Control = mouseControl; }
         public override string Name { get { return "Mouse " + Control; } }
@@ -91,10 +90,10 @@ namespace InControl
             Vector2 d = InputManager.MouseDelta;
             switch (Control)
             {
-                case Mouse.PositiveX: return Math.Max(0f, d.x * ScaleX);
-                case Mouse.NegativeX: return Math.Max(0f, -d.x * ScaleX);
-                case Mouse.PositiveY: return Math.Max(0f, d.y * ScaleY);
-                case Mouse.NegativeY: return Math.Max(0f, -d.y * ScaleY);
+                case Mouse.PositiveX: return Math.Max(0f, d.x * Scale);
+                case Mouse.NegativeX: return Math.Max(0f, -d.x * Scale);
+                case Mouse.PositiveY: return Math.Max(0f, d.y * Scale);
+                case Mouse.NegativeY: return Math.Max(0f, -d.y * Scale);
             }
             return 0f;
         }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace InControl
 {
-    public enum InputDeviceStyle { Unknown, Xbox360, XboxOne, PlayStation3, PlayStation4, NintendoSwitch, SteamController }
+    public enum InputDeviceStyle { Unknown }
 
     public class InputDevice
     {

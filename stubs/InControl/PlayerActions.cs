@@ -97,10 +97,7 @@ namespace InControl
         }
 
         public void RemoveBinding(BindingSource binding) { bindings.RemoveAll(b => b == binding); }
-        public void ClearBindings() { bindings.Clear(); }
         public bool HasBinding(BindingSource binding) { return bindings.Exists(b => b == binding); }
-
-        public void ListenForBinding() { ListenForBindingReplacing(null); }
 
         public void ListenForBindingReplacing(BindingSource binding)
         {

@@ -8,10 +8,6 @@ public class IronSource
     static readonly IronSource agent = new IronSource();
     public static IronSource Agent { get { return agent; } }
 
-    // The reward a placement reports (settable, e.g. by a test).
-    public static string RewardName = "reward";
-    public static int RewardAmount = 1;
-
     public void init(string appKey) { Debug.Log("[IronSource stand-in] init " + appKey); }
     public void setUserId(string userId) { Debug.Log("[IronSource stand-in] user " + userId); }
     public void onApplicationPause(bool isPaused) { }
@@ -43,7 +39,7 @@ public class IronSource
 
     public IronSourcePlacement getPlacementInfo(string placementName)
     {
-        return new IronSourcePlacement(RewardName, RewardAmount);
+        return new IronSourcePlacement("reward", 1);
     }
 }
 
@@ -59,11 +55,8 @@ public static class IronSourceEvents
 
 public class IronSourceError
 {
-    readonly int code;
-    readonly string description;
-    public IronSourceError(int errorCode, string errorDescription) { code = errorCode; description = errorDescription; }
-    public int getCode() { return code; }
-    public string getDescription() { return description; }
+    public int getCode() { return 0; }
+    public string getDescription() { return null; }
 }
 
 public class IronSourcePlacement

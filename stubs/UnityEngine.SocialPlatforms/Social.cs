@@ -28,13 +28,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
@@ -49,7 +43,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IScore
     {
-        string leaderboardID { get; set; }
         long value { get; set; }
         string userID { get; }
     }
@@ -115,9 +108,6 @@ namespace UnityEngine.SocialPlatforms
 
         protected virtual string MapId(string id) { return id; }
 
-        public IDictionary<string, double> Achievements { get { return Table("achievements"); } }
-        public IDictionary<string, double> Scores { get { return Table("scores"); } }
-
         // Progress never goes down; 100 or more completes the achievement.
         protected bool SetProgress(string achievementID, double progress)
         {
@@ -169,7 +159,7 @@ namespace UnityEngine.SocialPlatforms
         {
             if (!user.authenticated) return false;
             board.SetScores(Table("scores").TryGetValue(MapId(board.id ?? ""), out double best)
-                ? new IScore[] { new Score(board.id, (long)best, user.id) } : new IScore[0]);
+                ? new IScore[] { new Score((long)best, user.id) } : new IScore[0]);
             return true;
         }
 
@@ -183,7 +173,6 @@ namespace UnityEngine.SocialPlatforms.Impl
 {
     public class LocalUser : ILocalUser
     {
-        public string userName { get { return "Local Player"; } }
         public string id { get { return "local"; } }
         public bool authenticated { get; private set; }
 
@@ -204,8 +193,7 @@ namespace UnityEngine.SocialPlatforms.Impl
 
     public class Score : IScore
     {
-        public Score(string leaderboardID, long value, string userID) { this.leaderboardID = leaderboardID; this.value = value; this.userID = userID; }
-        public string leaderboardID { get; set; }
+        public Score(long value, string userID) { this.value = value; this.userID = userID; }
         public long value { get; set; }
         public string userID { get; private set; }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's AnimationCurve/Keyframe (Hermite evaluation) and Gradient (colour and alpha keys).
+// Stand-in for the Unity engine's AnimationCurve/Keyframe (Hermite evaluation) and Gradient (evaluated over its default white keys).
 using System;
 
 namespace UnityEngine
@@ -18,15 +18,8 @@ namespace UnityEngine
     {
         Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public AnimationCurve(params Keyframe[] keys) { m_Keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
         public AnimationCurve() : this(new Keyframe[0]) { }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Keys.Clone();
-            set { m_Keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-        public int length => m_Keys.Length;
 
         public float Evaluate(float t)
         {
@@ -51,14 +44,6 @@ namespace UnityEngine
             float tan = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tan), new Keyframe(timeEnd, valueEnd, tan, 0f));
         }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
     }
 
     [Serializable]
@@ -81,18 +66,6 @@ namespace UnityEngine
     {
         GradientColorKey[] m_Color = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         GradientAlphaKey[] m_Alpha = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys { get => m_Color; set => m_Color = Sorted(value, k => k.time); }
-        public GradientAlphaKey[] alphaKeys { get => m_Alpha; set => m_Alpha = Sorted(value, k => k.time); }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-
-        static T[] Sorted<T>(T[] keys, Func<T, float> time)
-        {
-            T[] k = (T[])(keys ?? new T[0]).Clone();
-            Array.Sort(k, (a, b) => time(a).CompareTo(time(b)));
-            return k;
-        }
 
         public Color Evaluate(float t)
         {

@@ -11,7 +11,7 @@ namespace UnityEngine
         Android = 11, LinuxPlayer = 13, WebGLPlayer = 17
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public enum SystemLanguage
     {

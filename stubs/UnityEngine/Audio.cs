@@ -1,13 +1,10 @@
 // Stand-in for the Unity engine's audio: AudioClip, AudioSource (play state timed by the clip's length) and UnityEngine.Audio's AudioMixer/AudioMixerGroup.
-using System.Collections.Generic;
 
 namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> values = new Dictionary<string, float>();
-        public bool SetFloat(string name, float value) { values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
+        public bool SetFloat(string name, float value) => true;
     }
 
     public class AudioMixerGroup : Object
@@ -22,30 +19,25 @@ namespace UnityEngine
     {
         public int samples { get; private set; }
         public int frequency { get; private set; }
-        public int channels { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         internal AudioClip() { }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
     }
 
     public class AudioSource : Behaviour
     {
-        bool playing, paused;
+        bool playing;
         float startedAt, offset;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-        float Played => !playing ? offset : paused ? offset : offset + (Time.realtimeSinceStartup - startedAt) * System.Math.Abs(pitch);
+        float Played => !playing ? offset : offset + (Time.realtimeSinceStartup - startedAt) * System.Math.Abs(pitch);
 
-        public bool isPlaying => playing && !paused && clip != null && (loop ? clip.length > 0f : Played < clip.length);
+        public bool isPlaying => playing && clip != null && (loop ? clip.length > 0f : Played < clip.length);
 
         public float time
         {
@@ -61,12 +53,9 @@ namespace UnityEngine
         {
             if (clip == null) return;
             if (playing) offset = 0f;
-            playing = true; paused = false; startedAt = Time.realtimeSinceStartup;
+            playing = true; startedAt = Time.realtimeSinceStartup;
         }
 
-        public void Stop() { playing = false; paused = false; offset = 0f; }
-        public void Pause() { if (playing && !paused) { offset = Played; paused = true; } }
-        public void UnPause() { if (paused) { paused = false; startedAt = Time.realtimeSinceStartup; } }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+        public void Stop() { playing = false; offset = 0f; }
     }
 }

@@ -13,26 +13,18 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction
     {
         bool m_Done;
         public virtual bool isDone => m_Done;
-        public virtual float progress => m_Done ? 1f : 0f;
         internal void Finish() { m_Done = true; }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
@@ -44,7 +36,7 @@ namespace UnityEngine
 
     internal static class Coroutines
     {
-        class InvokeEntry { public MonoBehaviour owner; public string name; public double due; public float repeat; public bool cancelled; }
+        class InvokeEntry { public MonoBehaviour owner; public string name; public double due; public bool cancelled; }
 
         static readonly List<Coroutine> s_Running = new List<Coroutine>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
@@ -59,7 +51,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (owner is null ? "" : owner.name) + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner, m_MethodName = methodName };
             c.m_Stack.Push(routine);
             s_Running.Add(c);
             Advance(c);
@@ -94,7 +86,7 @@ namespace UnityEngine
                 c.m_Wait = y;
                 c.m_YieldFrame = Time.frameCount;
                 c.m_EndOfFrame = s_InEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
-                c.m_WaitStart = y is WaitForSecondsRealtime ? Time.s_Realtime : Time.s_Time;
+                c.m_WaitStart = Time.s_Time;
                 return;
             }
         }
@@ -104,7 +96,6 @@ namespace UnityEngine
             switch (c.m_Wait)
             {
                 case WaitForSeconds w: return Time.s_Time - c.m_WaitStart >= w.m_Seconds - 1e-6;
-                case WaitForSecondsRealtime r: return Time.s_Realtime - c.m_WaitStart >= r.waitTime - 1e-6;
                 case WaitForEndOfFrame _: return false;
                 case Coroutine other: return other.m_Finished;
                 case AsyncOperation op: return op.isDone;
@@ -123,7 +114,7 @@ namespace UnityEngine
                 if (e.cancelled) continue;
                 if (Object.IsNull(e.owner)) { e.cancelled = true; continue; }
                 if (Time.s_Time + 1e-6 < e.due) continue;
-                if (e.repeat > 0f) e.due += e.repeat; else e.cancelled = true;
+                e.cancelled = true;
                 var m = Messages.Find(e.owner.GetType(), e.name);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.name + " couldn't be called."); e.cancelled = true; continue; }
                 Messages.Call(e.owner, m, null);
@@ -140,22 +131,15 @@ namespace UnityEngine
             s_Running.RemoveAll(c => c.m_Finished || Object.IsNull(c.m_Owner));
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string name, float time)
         {
-            s_Invokes.Add(new InvokeEntry { owner = owner, name = name, due = Time.s_Time + time, repeat = repeat });
+            s_Invokes.Add(new InvokeEntry { owner = owner, name = name, due = Time.s_Time + time });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string name)
+        internal static void CancelInvoke(MonoBehaviour owner)
         {
             foreach (InvokeEntry e in s_Invokes)
-                if (ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) e.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) return true;
-            return false;
+                if (ReferenceEquals(e.owner, owner)) e.cancelled = true;
         }
     }
 }

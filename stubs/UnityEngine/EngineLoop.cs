@@ -81,7 +81,6 @@ namespace UnityEngine
 
         // ---- scenes ----
         internal static int SceneIndex(int index) => index >= 0 && index < s_Scenes.Count ? index : -1;
-        internal static int SceneIndex(string name) => s_Scenes.FindIndex(s => s.name == name);
 
         internal static void RequestLoad(int index, LoadSceneMode mode, AsyncOperation op)
         {
@@ -297,7 +296,7 @@ namespace UnityEngine
         {
             if (c.m_Destroyed) return;
             if (c.m_EnabledState) { c.m_EnabledState = false; Messages.Call(c, c.m_Life.onDisable, null); }
-            if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Coroutines.CancelInvoke(mb, null); }
+            if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Coroutines.CancelInvoke(mb); }
             if (c.m_Awoken) Messages.Call(c, c.m_Life.onDestroy, null);
             c.m_Destroyed = true;
         }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal string m_Tag = "Untagged";
         internal int m_Layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -43,7 +42,6 @@ namespace UnityEngine
         }
         public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
-        public bool CompareTag(string tag) => m_Tag == tag;
 
         public void SetActive(bool value)
         {
@@ -77,8 +75,7 @@ namespace UnityEngine
                 return rt;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type rtp in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rtp != null && GetComponent(rtp) == null) AddComponent(rtp);
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Cloner.NewInstance(type);
             AttachComponent(c);
             EngineLoop.ComponentAdded(c);
@@ -111,13 +108,11 @@ namespace UnityEngine
             Collect(this, includeInactive, list, true);
             return list.Count > 0 ? list[0] : default(T);
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (Component c in GetComponentsInChildren<Component>(includeInactive)) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -147,25 +142,18 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool got = Messages.SendTo(this, methodName, value);
             if (!got && options == SendMessageOptions.RequireReceiver) Messages.NoReceiver(this, methodName);
         }
-        public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             bool got = false;
             for (Transform t = m_Transform; !(t is null); t = t.m_Parent) got |= Messages.SendTo(t.m_GameObject, methodName, value);
             if (!got && options == SendMessageOptions.RequireReceiver) Messages.NoReceiver(this, methodName);
         }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
@@ -194,17 +182,10 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in s_All) if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in s_All) if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 }

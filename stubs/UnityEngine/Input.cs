@@ -4,15 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -47,7 +45,7 @@ namespace UnityEngine
                     if (live) { Touch t = touchList[i]; t.phase = TouchPhase.Ended; t.deltaPosition = Vector2.zero; touchList[i] = t; }
                     continue;
                 }
-                Touch n = new Touch { fingerId = i, position = positions[i], tapCount = 1, phase = TouchPhase.Began };
+                Touch n = new Touch { position = positions[i], phase = TouchPhase.Began };
                 if (live)
                 {
                     Touch o = touchList[i];
@@ -76,7 +74,7 @@ namespace UnityEngine
             for (int i = 0; i < touchList.Count; i++)
             {
                 Touch t = touchList[i];
-                t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; t.fingerId = i;
+                t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero;
                 touchList[i] = t;
             }
             mouseScrollDelta = Vector2.zero;
@@ -93,9 +91,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
 
         public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
@@ -103,28 +98,6 @@ namespace UnityEngine
 
         public static int touchCount => touchList.Count;
         public static Touch GetTouch(int index) => touchList[index];
-        public static Touch[] touches => touchList.ToArray();
-
-        static readonly Dictionary<string, KeyCode> named = new Dictionary<string, KeyCode>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow }, { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow },
-            { "enter", KeyCode.KeypadEnter }, { "[+]", KeyCode.KeypadPlus }, { "[-]", KeyCode.KeypadMinus }, { "[*]", KeyCode.KeypadMultiply },
-            { "[/]", KeyCode.KeypadDivide }, { "[.]", KeyCode.KeypadPeriod }, { "[=]", KeyCode.KeypadEquals }, { "`", KeyCode.BackQuote },
-            { "-", KeyCode.Minus }, { "=", KeyCode.Equals }, { "[", KeyCode.LeftBracket }, { "]", KeyCode.RightBracket }, { "\\", KeyCode.Backslash },
-            { ";", KeyCode.Semicolon }, { "'", KeyCode.Quote }, { ",", KeyCode.Comma }, { ".", KeyCode.Period }, { "/", KeyCode.Slash },
-            { " ", KeyCode.Space }, { "left ctrl", KeyCode.LeftControl }, { "right ctrl", KeyCode.RightControl },
-            { "left cmd", KeyCode.LeftCommand }, { "right cmd", KeyCode.RightCommand }, { "page up", KeyCode.PageUp }, { "page down", KeyCode.PageDown },
-        };
-
-        static KeyCode KeyFromName(string name)
-        {
-            if (named.TryGetValue(name, out KeyCode k)) return k;
-            string n = name.Replace(" ", "");
-            if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.Length == 3 && n[0] == '[' && char.IsDigit(n[1]) && n[2] == ']') return KeyCode.Keypad0 + (n[1] - '0');
-            if (Enum.TryParse(n, true, out k) && !int.TryParse(n, out _)) return k;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
-        }
     }
 
     public enum KeyCode

@@ -24,16 +24,11 @@ namespace UnityEngine
             return routine == null ? null : Coroutines.Start(this, routine, methodName);
         }
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => ReferenceEquals(c, routine));
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.m_Root == routine);
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.m_MethodName == methodName);
         public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
 
-        public void Invoke(string methodName, float time) => Coroutines.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Coroutines.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Coroutines.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Coroutines.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Coroutines.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Coroutines.IsInvoking(this, methodName);
+        public void Invoke(string methodName, float time) => Coroutines.AddInvoke(this, methodName, time);
+        public void CancelInvoke() => Coroutines.CancelInvoke(this);
     }
 
     public class ScriptableObject : Object

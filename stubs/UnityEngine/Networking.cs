@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's web requests (UnityEngine.Networking's UnityWebRequest and handlers, WWW, WWWForm): real HTTP through one shared HttpClient, off the frame thread.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -11,7 +10,6 @@ namespace UnityEngine.Networking
     public class UploadHandler : IDisposable
     {
         internal byte[] payload;
-        public byte[] data => payload;
         public string contentType { get; set; }
         public void Dispose() { }
     }
@@ -35,7 +33,6 @@ namespace UnityEngine.Networking
     {
         public UnityWebRequest webRequest { get; internal set; }
         public override bool isDone { get { if (webRequest.isDone) Finish(); return base.isDone; } }
-        public override float progress => isDone ? 1f : 0f;
     }
 
     public class UnityWebRequest : IDisposable
@@ -43,7 +40,6 @@ namespace UnityEngine.Networking
         internal static readonly HttpClient client = new HttpClient();
         internal static int inFlight;
 
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         volatile bool done;
         UnityWebRequestAsyncOperation operation;
 
@@ -58,13 +54,10 @@ namespace UnityEngine.Networking
         public bool isDone => done;
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
-
-        public void SetRequestHeader(string name, string value) { headers[name] = value; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -85,9 +78,6 @@ namespace UnityEngine.Networking
                     msg.Content = new ByteArrayContent(uploadHandler.payload);
                     msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
                 }
-                foreach (var h in headers)
-                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
-                    { msg.Content.Headers.Remove(h.Key); msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
                 using (HttpResponseMessage resp = await client.SendAsync(msg).ConfigureAwait(false))
                 {
                     responseCode = (long)resp.StatusCode;
@@ -105,7 +95,6 @@ namespace UnityEngine.Networking
             System.Threading.Interlocked.Decrement(ref inFlight);
         }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 }
@@ -123,7 +112,6 @@ namespace UnityEngine
         }
 
         public byte[] data => Encoding.UTF8.GetBytes(fields.ToString());
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
     }
 
     public class WWW : IDisposable
@@ -136,7 +124,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 try { fileBytes = File.ReadAllBytes(new Uri(url).LocalPath); }
@@ -149,7 +136,6 @@ namespace UnityEngine
             request.SendWebRequest();
         }
 
-        public string url { get; }
         public bool isDone => request == null || request.isDone;
         public string error => request == null ? fileError : (request.isDone ? request.error : null);
         public byte[] bytes => request == null ? fileBytes : (request.isDone ? request.downloadHandler.data : null);

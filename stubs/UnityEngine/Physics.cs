@@ -13,11 +13,8 @@ namespace UnityEngine
         static readonly string[] names = new string[32];
         static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 
         public static int NameToLayer(string layerName)
         {
@@ -52,7 +49,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public abstract Bounds bounds { get; }
 
-        internal abstract bool RaycastLocal(Ray ray, out float distance, out Vector3 normal);
+        internal abstract bool RaycastLocal(Ray ray, out float distance);
 
         internal static Vector3 WorldScale(Transform t)
         {
@@ -84,13 +81,12 @@ namespace UnityEngine
             }
         }
 
-        internal override bool RaycastLocal(Ray ray, out float distance, out Vector3 normal)
+        internal override bool RaycastLocal(Ray ray, out float distance)
         {
             Bounds b = bounds;
             Vector3 lo = b.min, hi = b.max, o = ray.origin, d = ray.direction;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            int axis = 0;
-            distance = 0f; normal = Vector3.zero;
+            distance = 0f;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(d[i]) < 1e-12f)
@@ -100,15 +96,12 @@ namespace UnityEngine
                 }
                 float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
                 if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                if (t1 > tmin) { tmin = t1; axis = i; }
+                if (t1 > tmin) tmin = t1;
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
             if (tmin < 0f) return false;
             distance = tmin;
-            Vector3 n = Vector3.zero;
-            n[axis] = d[axis] > 0f ? -1f : 1f;
-            normal = n;
             return true;
         }
     }
@@ -122,17 +115,15 @@ namespace UnityEngine
 
         public override Bounds bounds { get { float r = WorldRadius; return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f); } }
 
-        internal override bool RaycastLocal(Ray ray, out float distance, out Vector3 normal)
+        internal override bool RaycastLocal(Ray ray, out float distance)
         {
             Vector3 c = transform.TransformPoint(center), oc = ray.origin - c;
             float r = WorldRadius, bq = Vector3.Dot(oc, ray.direction), cq = oc.sqrMagnitude - r * r;
             float disc = bq * bq - cq;
-            distance = 0f; normal = Vector3.zero;
+            distance = 0f;
             if (cq < 0f || disc < 0f) return false;
             distance = -bq - (float)Math.Sqrt(disc);
-            if (distance < 0f) return false;
-            normal = (ray.GetPoint(distance) - c).normalized;
-            return true;
+            return distance >= 0f;
         }
     }
 
@@ -155,8 +146,8 @@ namespace UnityEngine
             foreach (Collider c in ActiveColliders())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (!c.RaycastLocal(ray, out float d, out Vector3 n) || d > maxDistance || (found && d >= hitInfo.distance)) continue;
-                hitInfo = new RaycastHit { point = ray.GetPoint(d), normal = n, distance = d, collider = c };
+                if (!c.RaycastLocal(ray, out float d) || d > maxDistance || (found && d >= hitInfo.distance)) continue;
+                hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c };
                 found = true;
             }
             return found;

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene renderers and animation: Renderer, MeshRenderer, SpriteRenderer, ShadowCastingMode, ParticleSystem, Animation, AnimationClip (state only).
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -30,17 +30,12 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
     public class ParticleSystem : Component
     {
-        bool playing, paused, emitting = true;
-
-        public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isStopped => !playing;
+        bool emitting = true;
 
         public struct EmissionModule
         {
@@ -51,12 +46,8 @@ namespace UnityEngine
 
         public EmissionModule emission => new EmissionModule(this);
 
-        ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
-
-        public void Play(bool withChildren = true) { foreach (var s in Systems(withChildren)) { s.playing = true; s.paused = false; } }
-        public void Stop(bool withChildren = true) { foreach (var s in Systems(withChildren)) { s.playing = false; s.paused = false; } }
-        public void Pause(bool withChildren = true) { foreach (var s in Systems(withChildren)) if (s.playing) s.paused = true; }
-        public void Clear(bool withChildren = true) { }
+        public void Play(bool withChildren = true) { }
+        public void Stop(bool withChildren = true) { }
     }
 
     public class AnimationClip : Object

@@ -36,7 +36,6 @@ namespace UnityEngine
             return placeholder;
         }
 
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
     }
 }

@@ -1,19 +1,14 @@
 // Stand-in for the Unity engine's SceneManager: loading a scene runs the builder the host registered for it.
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => EngineLoop.RequestLoad(EngineLoop.SceneIndex(sceneBuildIndex), mode, null);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => EngineLoop.RequestLoad(EngineLoop.SceneIndex(sceneName), mode, null);
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Async(EngineLoop.SceneIndex(sceneBuildIndex), mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Async(EngineLoop.SceneIndex(sceneName), mode);
 
         static AsyncOperation Async(int index, LoadSceneMode mode)
         {

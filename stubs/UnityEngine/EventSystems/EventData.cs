@@ -3,25 +3,11 @@ namespace UnityEngine.EventSystems
 {
     public enum MoveDirection { Left, Up, Right, Down, None }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-    }
-
-    public abstract class AbstractEventData
-    {
-        protected bool m_Used;
-        public virtual bool used { get { return m_Used; } }
-        public virtual void Use() { m_Used = true; }
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         readonly EventSystem m_EventSystem;
 
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public BaseInputModule currentInputModule { get { return m_EventSystem ? m_EventSystem.currentInputModule : null; } }
 
         public GameObject selectedObject
         {
@@ -32,7 +18,6 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector;
         public MoveDirection moveDir;
 
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
@@ -40,18 +25,12 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public GameObject pointerEnter;
-        public GameObject pointerPress;
-        public RaycastResult pointerCurrentRaycast;
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
-        public int clickCount;
-        public Vector2 scrollDelta;
         public InputButton button;
     }
 }

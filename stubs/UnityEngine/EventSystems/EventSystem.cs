@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's EventSystem, UIBehaviour and input modules: the current selection and its events.
+// Stand-in for the Unity engine's EventSystem, UIBehaviour and input modules: the current selection and the active module's processing.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -11,7 +11,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
         public virtual bool IsActive() { return this != null && enabled && gameObject.activeInHierarchy; }
-        public bool IsDestroyed() { return this == null; }
     }
 
     public class EventSystem : UIBehaviour
@@ -39,7 +38,6 @@ namespace UnityEngine.EventSystems
         bool m_SelectionGuard;
         BaseInputModule m_CurrentInputModule;
 
-        public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected ? m_CurrentSelected : null; } }
 
@@ -56,9 +54,7 @@ namespace UnityEngine.EventSystems
             try
             {
                 if (selected == m_CurrentSelected) return;
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
                 m_CurrentSelected = selected;
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             }
             finally { m_SelectionGuard = false; }
         }
@@ -124,7 +120,6 @@ namespace UnityEngine.EventSystems
         protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
         {
             var data = new AxisEventData(eventSystem);
-            data.moveVector = new Vector2(x, y);
             data.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return data;
         }

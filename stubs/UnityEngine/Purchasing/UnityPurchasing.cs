@@ -5,10 +5,10 @@ using System.Globalization;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
 
     public class ProductDefinition
     {
@@ -21,11 +21,9 @@ namespace UnityEngine.Purchasing
     {
         public string localizedPriceString { get; private set; }
         public decimal localizedPrice { get; private set; }
-        public string isoCurrencyCode { get; private set; }
-        public ProductMetadata(decimal price, string currency)
+        public ProductMetadata(decimal price)
         {
             localizedPrice = price;
-            isoCurrencyCode = currency;
             localizedPriceString = "$" + price.ToString("0.00", CultureInfo.InvariantCulture);
         }
     }
@@ -41,7 +39,6 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
-        public Product[] all { get { return new List<Product>(byId.Values).ToArray(); } }
         internal void Add(Product p) { byId[p.definition.id] = p; }
         public Product WithID(string id) { Product p; return id != null && byId.TryGetValue(id, out p) ? p : null; }
     }
@@ -93,7 +90,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new StandInStore(listener);
-            foreach (var d in builder.products) store.products.Add(new Product(d, new ProductMetadata(StandInStore.Price, "USD")));
+            foreach (var d in builder.products) store.products.Add(new Product(d, new ProductMetadata(StandInStore.Price)));
             StandInStore.Later(() => listener.OnInitialized(store, store));
         }
     }
@@ -103,7 +100,7 @@ namespace UnityEngine.Purchasing
     public class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         public static bool Pays;
-        public static decimal Price = 0.99m;
+        internal const decimal Price = 0.99m;
         static readonly HashSet<string> owned = new HashSet<string>();
 
         readonly IStoreListener listener;
@@ -113,7 +110,7 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener) { this.listener = listener; }
         public ProductCollection products { get { return collection; } }
 
-        public static void Reset() { Pays = false; Price = 0.99m; owned.Clear(); }
+        public static void Reset() { Pays = false; owned.Clear(); }
 
         public void InitiatePurchase(Product product)
         {

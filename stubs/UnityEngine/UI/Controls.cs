@@ -56,21 +56,9 @@ namespace UnityEngine.UI
         public override Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Automatic && !horizontal ? null : base.FindSelectableOnDown(); }
     }
 
-    public class Scrollbar : Selectable
-    {
-        [System.Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
+    public class Scrollbar : Selectable { }
 
-        [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (v == m_Value) return; m_Value = v; m_OnValueChanged.Invoke(v); } }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-    }
-
-    public class ScrollRect : UIBehaviour, IScrollHandler, IDragHandler
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
         [System.Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -79,8 +67,6 @@ namespace UnityEngine.UI
         public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
-        public float scrollSensitivity = 1f;
-        public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
@@ -123,15 +109,12 @@ namespace UnityEngine.UI
             content.localPosition = p;
         }
 
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
         public Vector2 normalizedPosition
         {
             get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
             set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
         }
-
-        public void StopMovement() { velocity = Vector2.zero; }
 
         void MoveContent(Vector2 delta)
         {
@@ -140,14 +123,6 @@ namespace UnityEngine.UI
             if (horizontal) p.x += delta.x;
             if (vertical) p.y += delta.y;
             content.localPosition = p;
-        }
-
-        public virtual void OnScroll(PointerEventData data)
-        {
-            if (!IsActive()) return;
-            Vector2 d = data.scrollDelta;
-            d.y *= -1;
-            MoveContent(new Vector2(d.x * scrollSensitivity, d.y * scrollSensitivity));
         }
 
         public virtual void OnDrag(PointerEventData eventData)
@@ -161,8 +136,6 @@ namespace UnityEngine.UI
             Vector2 pos = normalizedPosition;
             if (pos.x == m_Prev.x && pos.y == m_Prev.y) return;
             m_Prev = pos;
-            if (verticalScrollbar != null) verticalScrollbar.value = pos.y;
-            if (horizontalScrollbar != null) horizontalScrollbar.value = pos.x;
             m_OnValueChanged.Invoke(pos);
         }
     }

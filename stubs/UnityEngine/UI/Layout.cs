@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI layout and effect components: they hold their settings, layout itself is the scene's.
+// Stand-in for the Unity engine's UI layout components: they hold their settings, layout itself is the scene's.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -6,13 +6,9 @@ namespace UnityEngine
     [System.Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int top, bottom;
 
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
 }
 
@@ -20,8 +16,7 @@ namespace UnityEngine.UI
 {
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout;
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+        public float minWidth = -1;
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -39,32 +34,4 @@ namespace UnityEngine.UI
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing;
-    }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
-    }
-
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic = true;
-    }
-
-    public class RectMask2D : UIBehaviour { }
-
-    public class Shadow : UIBehaviour
-    {
-        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance = new Vector2(1f, -1f);
-    }
-
-    public class Outline : Shadow { }
 }

@@ -20,38 +20,13 @@ namespace UnityEngine.UI
     }
 
     [System.Serializable]
-    public struct ColorBlock
-    {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
-
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color(1f, 1f, 1f, 1f), highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-                    colorMultiplier = 1f, fadeDuration = 0.1f
-                };
-            }
-        }
-    }
-
-    [System.Serializable]
     public struct SpriteState
     {
         public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite disabledSprite;
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-        protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
-
         static readonly List<Selectable> s_List = new List<Selectable>();
 
         public static List<Selectable> allSelectables
@@ -60,36 +35,18 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] Transition m_Transition = Transition.ColorTint;
-        [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] SpriteState m_SpriteState;
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
 
-        bool isPointerInside, isPointerDown, hasSelection;
-
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-        public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
         public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public bool interactable
         {
             get { return m_Interactable; }
-            set { m_Interactable = value; if (!value && EventSystem.current && EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null); Transit(); }
-        }
-
-        protected SelectionState currentSelectionState
-        {
-            get
-            {
-                if (!IsInteractable()) return SelectionState.Disabled;
-                if (isPointerDown) return SelectionState.Pressed;
-                if (hasSelection || isPointerInside) return SelectionState.Highlighted;
-                return SelectionState.Normal;
-            }
+            set { m_Interactable = value; if (!value && EventSystem.current && EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null); }
         }
 
         protected override void Awake()
@@ -101,15 +58,11 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             if (!s_List.Contains(this)) s_List.Add(this);
-            hasSelection = EventSystem.current && EventSystem.current.currentSelectedGameObject == gameObject;
-            Transit();
         }
 
         protected override void OnDisable()
         {
             s_List.Remove(this);
-            isPointerInside = isPointerDown = hasSelection = false;
-            Transit();
             base.OnDisable();
         }
 
@@ -124,15 +77,6 @@ namespace UnityEngine.UI
                 if (g.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        void Transit()
-        {
-            if (m_Transition != Transition.SpriteSwap || image == null) return;
-            var s = currentSelectionState;
-            image.overrideSprite = s == SelectionState.Highlighted ? m_SpriteState.highlightedSprite
-                : s == SelectionState.Pressed ? m_SpriteState.pressedSprite
-                : s == SelectionState.Disabled ? m_SpriteState.disabledSprite : null;
         }
 
         public virtual void Select()
@@ -191,20 +135,8 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
-            Transit();
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
-            Transit();
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; Transit(); }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; Transit(); }
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; Transit(); }
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; Transit(); }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 }

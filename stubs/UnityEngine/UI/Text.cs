@@ -3,16 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
+    public enum TextAnchor { UpperLeft }
 
     public struct UILineInfo
     {
         public int startCharIdx;
-        public int height;
-        public float topY;
-        public float leading;
     }
 
     public class TextGenerator
@@ -31,7 +26,7 @@ namespace UnityEngine
         }
 
         // Splits on '\n' and wraps greedily at spaces when maxWidth > 0; charWidth is the estimated advance of one character.
-        internal void Populate(string text, float charWidth, float lineHeight, float maxWidth, bool richText)
+        internal void Populate(string text, float charWidth, float maxWidth, bool richText)
         {
             m_Lines.Clear();
             text = text ?? "";
@@ -41,7 +36,7 @@ namespace UnityEngine
             {
                 if (i == text.Length || text[i] == '\n')
                 {
-                    AddLine(start, lineHeight);
+                    AddLine(start);
                     start = i + 1; w = 0f; lastSpace = -1;
                     continue;
                 }
@@ -49,8 +44,8 @@ namespace UnityEngine
                 if (richText && RichTag(text, i, out end)) { i = end; continue; }
                 if (maxWidth > 0f && w + charWidth > maxWidth && i > start && text[i] != ' ')
                 {
-                    if (lastSpace >= start) { AddLine(start, lineHeight); start = lastSpace + 1; w -= wAtSpace + charWidth; }
-                    else { AddLine(start, lineHeight); start = i; w = 0f; }
+                    if (lastSpace >= start) { AddLine(start); start = lastSpace + 1; w -= wAtSpace + charWidth; }
+                    else { AddLine(start); start = i; w = 0f; }
                     lastSpace = -1;
                 }
                 if (text[i] == ' ') { lastSpace = i; wAtSpace = w; }
@@ -58,9 +53,9 @@ namespace UnityEngine
             }
         }
 
-        void AddLine(int start, float lineHeight)
+        void AddLine(int start)
         {
-            m_Lines.Add(new UILineInfo { startCharIdx = start, height = (int)lineHeight, topY = -m_Lines.Count * lineHeight });
+            m_Lines.Add(new UILineInfo { startCharIdx = start });
         }
     }
 }
@@ -74,13 +69,8 @@ namespace UnityEngine.UI
         [System.NonSerialized] TextGenerator m_Generator;
 
         public int fontSize = 14;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
-        public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
-        public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
         public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
         public int resizeTextMaxSize = 40;
-        public float lineSpacing = 1f;
         public bool supportRichText = true;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -94,8 +84,8 @@ namespace UnityEngine.UI
             {
                 if (m_Generator == null) m_Generator = new TextGenerator();
                 var rt = rectTransform;
-                float width = horizontalOverflow == HorizontalWrapMode.Wrap && rt != null ? rt.rect.width : 0f;
-                m_Generator.Populate(m_Text, size * 0.5f, size * lineSpacing, width, supportRichText);
+                float width = rt != null ? rt.rect.width : 0f;
+                m_Generator.Populate(m_Text, size * 0.5f, width, supportRichText);
                 return m_Generator;
             }
         }
