@@ -6,11 +6,11 @@ using UnityEngine;
 
 namespace Kino
 {
-    public enum DiffusionPlatform { Unknown, Twitter, Facebook, Mail, Message, Other }
+    public enum DiffusionPlatform { Other }
 
     public class Diffusion : MonoBehaviour
     {
-        // The game sets neither field (its own Android path shares the picture); with both empty StartDiffusion only readies the sheet.
+        // The game sets both when its Android share finds no activity (ShareController.diffusionShare); with both empty StartDiffusion only readies the sheet.
         public Texture2D image;
         public string text;
 
