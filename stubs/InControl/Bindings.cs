@@ -18,18 +18,18 @@ namespace InControl
         Numlock, PadDivide, PadMultiply, PadMinus, PadPlus, PadEnter, PadPeriod, Clear, PadEquals, AltGr, CapsLock, ScrollLock, Pause, PrintScreen,
     }
 
-    public enum Mouse { NegativeX, PositiveX, NegativeY, PositiveY }
+    public enum Mouse { None, NegativeX, PositiveX, NegativeY, PositiveY }
 
     public enum InputControlType
     {
-        LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight, RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
+        None, LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight, RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
         DPadUp, DPadDown, DPadLeft, DPadRight, LeftTrigger, RightTrigger, LeftBumper, RightBumper,
         Action1, Action2, Action3, Action4, Start, Menu, Options,
     }
 
-    public enum BindingSourceType { DeviceBindingSource, KeyBindingSource, MouseBindingSource }
+    public enum BindingSourceType { None, DeviceBindingSource, KeyBindingSource, MouseBindingSource }
 
-    public enum BindingSourceRejectionType { DuplicateBindingsDisallowed }
+    public enum BindingSourceRejectionType { None, DuplicateBindingsDisallowed }
 
     public class BindingListenOptions
     {

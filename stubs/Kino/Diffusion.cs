@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Kino
 {
-    public enum DiffusionPlatform { Other }
+    public enum DiffusionPlatform { Unknown, Other }
 
     public class Diffusion : MonoBehaviour
     {

@@ -165,7 +165,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Vertical = 1 }
+        public enum Axis { Horizontal = 0, Vertical = 1 }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
