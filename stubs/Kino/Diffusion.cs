@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Kino
 {
-    public enum DiffusionPlatform { Unknown, Twitter, Facebook, Mail, Message, Other }
+    public enum DiffusionPlatform { Unknown, Other }
 
     public class Diffusion : MonoBehaviour
     {
