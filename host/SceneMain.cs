@@ -172,6 +172,9 @@ namespace Host
             terrain.lowerTilePosition = Tagged("LowerTile", "Untagged", new Vector3(0f, 0f, -15f), world);
             terrain.treadmillSpeedOverTime = AnimationCurve.Linear(0f, 4f, 60f, 6f);
             terrain.treadmillReverseSpeed = 2f;
+            // A row's side tiles sit one tile width (the row spacing: square tiles) either side of its centre tile.
+            terrain.leftOffset = new Vector3(-terrain.zSpacing, 0f, 0f);
+            terrain.rightOffset = new Vector3(terrain.zSpacing, 0f, 0f);
             var treadmill = terrain.gameObject.AddComponent<MovementTreadmill>();
             treadmill.direction = Vector3.forward;
             treadmill.speed = 0f;

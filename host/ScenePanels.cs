@@ -147,7 +147,8 @@ namespace Host
             B(P("PauseButtonPanel"), "PauseButton", menu.pauseGame);
             var paused = P("PausedGamePanel", "PAUSED");
             B(paused, "ResumeButton", menu.unpauseGame, "CONTINUE");
-            B(paused, "EndGameButton", menu.endGameFromPause, "QUIT_CONFIRM");
+            // Ending the round also lifts the player's pause (as the countdown's end does), so a continue or the next round plays.
+            B(paused, "EndGameButton", menu.endGameFromPause, "QUIT_CONFIRM").gameObject.AddComponent<DecoupledButtonClickEvent>().notification = "UnpauseGameNotification";
             B(paused, "options", menu.showOptions, "OPTIONS");
             var countdown = P("ThreeTwoOneCountdown");
             countdown.gameObject.AddComponent<HideSelfAfterSeconds>();   // 3 s, then play goes on

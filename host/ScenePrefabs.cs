@@ -55,7 +55,10 @@ namespace Host
             movement.keyboardAcceleration = 40f;
             movement.keyboardMaxSpeed = 12f;
             movement.stickPowerCurve = Kit.Curve(0f, 1f);
-            movement.cameraShakeOnFingerUp = Kit.Curve(0f, 1f);
+            // No shake below the charge that fires missiles (a shorter lift leaves the camera unreset), then a rising one.
+            movement.cameraShakeOnFingerUp = AnimationCurve.Linear(movement.minimumUptimeToShoot, 0f, movement.minimumUptimeToShoot + 1f, 1f);
+            // The play, hangar, continue and exit spots: the mover finds the scene's tagged anchors itself.
+            foreach (string home in new[] { "playerHome", "fitoutHome", "bonusHome", "fitoutHomeExit" }) Kit.keepNull.Add("MovementTouchControl." + home);
             movement.playerGeometryMount = Kit.Go("Geometry", go.transform).transform;
             player.headMount = Kit.Go("HeadMount", movement.playerGeometryMount).transform;
             player.swapper = Model(movement.playerGeometryMount, "ShipModel");
@@ -74,7 +77,8 @@ namespace Host
             doubleGun.gunLevel = 1;
             var sideGun = Gun(prefabs, "weapon_side_along", playerBullet, false);
             battery.guns.Add(new WeaponPowerupGun { gunPrefab = gun.gameObject, powerupKey = "weapon_single_gun" });
-            battery.guns.Add(new WeaponPowerupGun { gunPrefab = doubleGun.gameObject, powerupKey = "weapon_double_guns" });
+            // Keyed by the boost that gives it, as pick-ups and the full-sequence upgrade name it too.
+            battery.guns.Add(new WeaponPowerupGun { gunPrefab = doubleGun.gameObject, powerupKey = "item_double_guns" });
             battery.guns.Add(new WeaponPowerupGun { gunPrefab = sideGun.gameObject, powerupKey = "weapon_side_along" });
             battery.gunLoops.Add(new GunLoopItem { gunType = PlayerGun.GunSoundType.machineGun, gunLoopClip = SoundEventType.none });
 
@@ -176,7 +180,6 @@ namespace Host
             enemy.geometry = Model(go.transform, id + "_model").gameObject;
             var mover = homing ? go.AddComponent<MovementZoneHoming>() : go.AddComponent<Movement>();
             mover.speed = homing ? 4f : 8f;
-            go.AddComponent<Health>();
             var box = go.AddComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(1.2f, 1f, 1.2f);
@@ -246,6 +249,8 @@ namespace Host
             {
                 var tile = Kit.Make<TerrainTile>(id, prefabs);
                 Model(tile.transform, id + "_model");
+                // A ground tile holds one feature spot, which a building of its loot table fills as the tile is laid.
+                if (!id.Contains("_building_")) Kit.Make<TerrainFeatureSpawn>("FeatureSpot", tile.transform);
                 factory.templates.Add(tile.gameObject);
             }
             factory.targetRetical = Kit.Go("targetRetical", prefabs);

@@ -13,8 +13,10 @@ public class MonoBehaviourThatPools : MonoBehaviour
         return string.Empty;
     }
 
+    // A terrain block leaving the pool to be laid fills its feature spots (TerrainFeatureSpawn) afresh.
     public virtual void OnExitPool(MonoBehaviourObjectPool pool)
     {
+        BroadcastMessage("randomizeTerrain", SendMessageOptions.DontRequireReceiver);
     }
 
     public virtual void OnEnterPool(MonoBehaviourObjectPool pool)

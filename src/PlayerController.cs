@@ -1,8 +1,8 @@
 using System.Collections;
 using UnityEngine;
 
-// The player's craft: fires the GunBattery while the finger is down, takes hits from enemy bullets and enemies
-// through its Health (unless in god mode or unbreakable), dies on makeYourPeace (GameController.playerDidDie and
+// The player's craft: fires the GunBattery while the finger (or the Fire key) is down, takes hits from enemy bullets and
+// enemies through its Health (unless in god mode or unbreakable), dies on makeYourPeace (GameController.playerDidDie and
 // PlayerDidDieNotification), and is revived at each round start and continue.
 public class PlayerController : MonoBehaviour
 {
@@ -55,6 +55,16 @@ public class PlayerController : MonoBehaviour
         NotificationServer.instance.addObserver(gameObject, "PlayerShouldContinueNotification", continueRound);
         NotificationServer.instance.addObserver(gameObject, "GameShouldClearNotification", gameShouldClear);
         NotificationServer.instance.addObserver(gameObject, "GameOverNotification", stopShooting);
+    }
+
+    // The Fire key or button (ControllerSupportManager, its reverse mode included) presses and lifts like a finger; read
+    // after the manager's per-frame update has taken this frame's input type.
+    void LateUpdate()
+    {
+        ControllerSupportManager controls = ControllerSupportManager.instance;
+        if (controls == null || playerMovement == null || playerMovement.ignoreInput || GameController.instance.gameIsPaused) return;
+        if (controls.fireWasPressed) touchDown();
+        else if (controls.fireWasReleased && !playerMovement.fingerDown) touchUp();
     }
 
     public void touchDown()

@@ -292,6 +292,7 @@ public class PlaylistController : MonoBehaviour
         GameController.instance.hidePanelWithName("QuestProgressBanner");
         GameController.instance.showPanelWithName("BossHealthBanner", 0.5f);
         yield return waitForWaveToClear(0f);
+        GameController.instance.hidePanelWithName("BossHealthBanner");
         GameController.instance.showPanelWithName("QuestProgressBanner", 1f);
     }
 

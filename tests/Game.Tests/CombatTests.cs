@@ -8,16 +8,24 @@ using Xunit;
 public class CombatTests
 {
 
-    // Job 7 on the desktop build: the tutorial first shows the input intro; its button starts the tutorial round.
+    // Job 7 on the desktop build: the tutorial first shows the input intro; its button starts the tutorial round, where
+    // the Fire key fires the main gun.
     [Fact]
     public void OnTheDesktopTheTutorialInputIntroButtonStartsTheTutorialRound()
     {
-        string[] screens = Play.Run(Fresh.Engine(), "frames 300\nscreen\nclick dismiss button\nframes 120\nscreen", "--desktop")
-            .Split("[Player]");
-        Assert.Contains("button: dismiss button", Play.Panel(screens[0], "TutorialInputIntroPanel"));
-        Assert.DoesNotContain("button: PauseButton", screens[0]);
-        Assert.Null(Play.Panel(screens[1], "TutorialInputIntroPanel"));
-        Assert.Contains("button: PauseButton", Play.Panel(screens[1], "PauseButtonPanel"));
+        var game = Play.Start(Fresh.Engine(), "--desktop");
+        game.Run("frames 300");
+        string intro = game.ShowScreen();
+        game.Run("click dismiss button");
+        game.Run("frames 120");
+        string round = game.ShowScreen();
+        Assert.Contains("button: dismiss button", Play.Panel(intro, "TutorialInputIntroPanel"));
+        Assert.DoesNotContain("button: PauseButton", intro);
+        Assert.Null(Play.Panel(round, "TutorialInputIntroPanel"));
+        Assert.Contains("button: PauseButton", Play.Panel(round, "PauseButtonPanel"));
+        game.Run("hold Space");
+        game.Run("wait 0.5");
+        Assert.True(Shots() > 0, "the Fire key fires");
     }
 
     static int Shots()
@@ -33,10 +41,21 @@ public class CombatTests
     {
         var game = Play.Start(Play.PastTutorial());
         game.Run("frames 600");
+        NotificationServer.instance.postNotification("BoostShouldUnlockNotification", "item_double_guns");   // as the boost banner rents it
         game.Run("click PlayButton");
         game.Run("wait 1");
         Assert.Equal(0, Shots());
         Assert.Contains("text: 0\n", Play.Panel(game.ShowScreen(), "ScorePanel"));
+        var player = Object.FindObjectOfType<PlayerController>();
+        Assert.True((player.transform.position - GameObject.FindWithTag("bonusHome").transform.position).magnitude < 0.01f, "at its play spot");
+        // Job 12: a grunt falls to one hit (its configured health).
+        var grunt = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.enemyID == "enemy_grunt");
+        grunt.takeDamage(1f);
+        Assert.True(grunt.killed, "a grunt takes one hit");
+        // Job 10: a pick-up dropped where the craft is; it and the boost each put the double gun into the firing sequence.
+        NotificationServer.instance.postNotification("SpawnCollectableNotification", player.transform.position);
+        game.Run("frames 2");
+        Assert.Equal(2, player.gunBattery.firingSequence.FindAll(slot => slot.mainGun.name.StartsWith("weapon_double_guns")).Count);
         game.Run("touch 0.5 0.3");
         game.Run("wait 0.5");
         Assert.True(Shots() > 0, "the guns fire");
@@ -50,6 +69,13 @@ public class CombatTests
         var cockpit = Object.FindObjectOfType<Cockpit>();
         Assert.Equal(EconomyController.playerKills().ToString(), cockpit.killCountText.text);
         Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
+        // Job 12: a boss shot down as it comes in (before its health banner is up) takes the banner with it.
+        EnemyController boss = null;
+        for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
+            boss = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.isBoss);
+        boss.makeYourPeace();
+        game.Run("wait 2");
+        Assert.Null(Play.Panel(game.ShowScreen(), "BossHealthBanner"));
     }
 
     static int Missiles()
@@ -69,6 +95,11 @@ public class CombatTests
         game.Run("touch 0.5 0.3");
         game.Run("wait 1");
         Assert.Equal(0, Missiles());
+        Vector3 rest = Camera.main.transform.position;
+        game.Run("lift");   // too short a charge: no missiles, and the camera back at rest
+        game.Run("wait 1");
+        game.Run("touch 0.5 0.3");
+        Assert.Equal(rest, Camera.main.transform.position);
         game.Run("lift");
         game.Run("wait 2.5");
         Assert.Equal(0, Missiles());
@@ -88,6 +119,9 @@ public class CombatTests
         game.Run("wait 1");
         var terrain = Object.FindObjectOfType<TerrainMachine>();
         Assert.NotEmpty(terrain.terrainBlocks);
+        // Each row: a left, a centre and a right tile, each with a building on its feature spot.
+        Assert.Equal(3, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(terrain.terrainBlocks.ConvertAll(b => b.transform.position.x))));
+        Assert.All(terrain.terrainBlocks, b => Assert.Equal(1, b.GetComponentInChildren<TerrainFeatureSpawn>().transform.childCount));
         Transform block = terrain.mostForwardTransform();
         float z = block.position.z;
         game.Run("wait 1");
@@ -181,7 +215,8 @@ public class CombatTests
         Assert.Contains("BallMode\t1", screens[2]);
     }
 
-    // Job 18: continuing with coins takes score x 0.5 coins and play resumes, the craft invulnerable for a while.
+    // Job 18: a round ended from the pause menu offers the continue; continuing with coins takes score x 0.5 coins and
+    // play resumes, unpaused, the craft invulnerable for a while.
     [Fact]
     public void ContinuingWithCoinsTakesThePriceAndResumesPlayInvulnerable()
     {
@@ -191,6 +226,9 @@ public class CombatTests
         EconomyController.incrementWallet(500);
         EconomyController.incrementCurrentScore(120);
         var player = Object.FindObjectOfType<PlayerController>();
+        game.Run("wait 2");
+        game.Run("click PauseButton");   // the round ended from the pause menu
+        Assert.Equal("", game.Run("click EndGameButton"));
         string screen = game.ShowScreen();
         for (int i = 0; i < 60 && Play.Panel(screen, "ContinueBannerCoins") == null; i++)
         {
@@ -206,6 +244,7 @@ public class CombatTests
         Assert.Equal(wallet - price, EconomyController.playerWallet());
         Assert.False(player.isDead);
         Assert.True(player.unbreakable);
+        Assert.False(GameController.instance.gameIsPaused);
         string after = game.ShowScreen();
         Assert.Null(Play.Panel(after, "ContinueBanner"));
         Assert.Contains("button: PauseButton", after);

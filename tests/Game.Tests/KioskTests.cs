@@ -8,7 +8,7 @@ public class KioskTests
     public void AnIdleKioskPlaysARoundByItselfAndAKeyStopsIt()
     {
         var kiosk = Play.Start(Fresh.Engine(), "-ispaxdemo", "YES");
-        kiosk.Run("frames 1500");
+        kiosk.Run("frames 2100");   // the autoplayer may first try another hangar button (a loot draw)
         Assert.Contains("button: PauseButton", kiosk.ShowScreen());   // a round nobody started
         Assert.True(AttractMode.started);
         Assert.True(AttractMode.instance.autoPlayer.gameObject.activeSelf);

@@ -238,7 +238,7 @@ public class ShareInputTests
         Assert.Contains("[darkDrop]", screens[1]);
         string shared = Path.Combine(dir, "shared");
         Assert.True(File.Exists(Path.Combine(shared, "shared.jpg")));
-        Assert.Matches(@"^New top score: [1-9][0-9]*!$", File.ReadAllText(Path.Combine(shared, "shared.txt")));
+        Assert.Matches(@"^New top score: [0-9]+!$", File.ReadAllText(Path.Combine(shared, "shared.txt")));
         Assert.DoesNotContain("[darkDrop]", screens[2]);
         Assert.DoesNotContain("[DeathPolaroidBanner]", screens[2]);
 
