@@ -10,7 +10,7 @@ public class KioskTests
         var kiosk = Play.Start(Fresh.Engine(), "-ispaxdemo", "YES");
         kiosk.Run("frames 600");
         Assert.Equal(Color.clear, GameObject.Find("FitoutTopButtons/options").GetComponent<UnityEngine.UI.Image>().color);   // for the staff only
-        kiosk.Run("frames 900");
+        kiosk.Run("frames 1500");   // the autoplayer may first try another hangar button (a loot draw)
         Assert.Contains("button: PauseButton", kiosk.ShowScreen());   // a round nobody started
         Assert.True(AttractMode.started);
         Assert.True(AttractMode.instance.autoPlayer.gameObject.activeSelf);
