@@ -30,7 +30,8 @@ namespace Host
             // In the kiosk build the options button is there for the staff only: clear, but still clickable.
             Find("FitoutTopButtons/options").gameObject.AddComponent<InvisibleButtonInPaxMode>();
 
-            // The options: a column; each pair of on/off buttons (one shown at a time) stands in for each other.
+            // The options: a column; each pair of on/off buttons (one shown at a time) stands in for each other; left/right move
+            // the sensitivity slider by a tenth of its range.
             Link(Controls("OptionsPanel"), false);
             var options = Nav("OptionsPanel", "SoundOnButton", Back, Navigate, None);
             options.manualToggleSets = new[]
@@ -42,6 +43,7 @@ namespace Host
             };
             options.toggleSetParents = new[] { Find("OptionsPanel/GoldModeBanner"), Find("OptionsPanel/BallModeBanner"), Find("OptionsPanel/FireModeToggle") };
             options.dontToggleToSameItem = true;
+            options.sliderIncrements = 0.1f;
             Nav("CreditsPanel", "DebugStatusButton", Back, None, None);
             foreach (string debug in new[] { "DebugOptionsPanel", "DebugCoinsPanel", "DebugTicketsPanel", "DebugXpPanel", "DebugTimePanel" })
             {

@@ -96,11 +96,11 @@ public class MenuInputTests
         Assert.DoesNotContain("[OptionsPanel]", screens[2]);
     }
 
-    // Job 60: on the leaderboard the focused list switch flips global/friends by left/right.
+    // Job 60: on the in-game leaderboard (a marketplace that uses it) the focused list switch flips global/friends by left/right.
     [Fact]
     public void OnTheDesktopBuildRightOnTheLeaderboardsSwitchShowsTheFriendsBoard()
     {
-        string run = Play.Run(Play.PastTutorial(), "frames 600\nclick scoresactive\nframes 60\nkey LeftArrow\nkey RightArrow\nframes 5\nscreen", "--desktop");
+        string run = Play.Run(Play.PastTutorial(), "frames 600\nclick scoresactive\nframes 60\nkey LeftArrow\nkey RightArrow\nframes 5\nscreen", "--desktop", "-marketplace", "steam");
         Assert.Contains("button: GlobalButton\n  button: FriendsButton (off)\n", Play.Panel(run, "LeaderboardPanel"));
     }
 

@@ -7,8 +7,10 @@ public class OptionsTests
     public void OptionsChosenInTheHangarAreSavedAndShownAgainAfterARestart()
     {
         string dir = Play.PastTutorial();
+        // By keys (the desktop's): the first focuses the panel's first control, nine more go down the shown ones to the slider.
         string changed = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick SoundOnButton\nclick ShakeOnButton\n"
-            + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\nclick SensitivitySlider\nkey LeftArrow\nframes 5\npause\nprefs");
+            + "click RelativeControlButton\nclick ExplosionsHighButton\nclick ExplosionsMediumButton\n"
+            + string.Concat(System.Linq.Enumerable.Repeat("key DownArrow\n", 10)) + "key LeftArrow\nframes 5\npause\nprefs", "--desktop");
         Assert.Contains("i\tSoundEnabled\t0", changed);
         Assert.Contains("i\tCameraShakeEnabled\t0", changed);
         Assert.Contains("i\tDirectControl\t0", changed);
