@@ -163,7 +163,7 @@ public class AchievementLanguageTests
 
         // The next game over shows the level-up, which moves out by itself, and the game over goes on.
         string over = "";
-        foreach (string line in "click PlayButton\nwait 11\nscreen\nwait 8\nscreen".Split('\n')) over += game.Run(line);
+        foreach (string line in "click PlayButton\nwait 1\nclick PauseButton\nframes 30\nclick EndGameButton\nwait 3\nscreen\nwait 8\nscreen".Split('\n')) over += game.Run(line);
         Assert.Matches(@"\[EndOfGame LevelUpPanel\][\s\S]*\[GameOverMenu\]", over);
     }
 

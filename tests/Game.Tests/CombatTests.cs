@@ -67,13 +67,6 @@ public class CombatTests
         Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
         // Shown at the first input, the round's score rises to what the kills made once the round ends in a high score.
         Assert.Equal("0", cockpit.highScoreText.text);
-        // Job 12: a boss shot down as it comes in (before its health banner is up) takes the banner with it.
-        EnemyController boss = null;
-        for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
-            boss = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.isBoss);
-        boss.makeYourPeace();
-        game.Run("wait 2");
-        Assert.Null(Play.Panel(game.ShowScreen(), "BossHealthBanner"));
         game.Run("click PauseButton");
         game.Run("frames 30");
         game.Run("click EndGameButton");
@@ -81,6 +74,18 @@ public class CombatTests
         int score = int.Parse(cockpit.highScoreText.text);
         Assert.True(score >= 10, "score " + score);
         Assert.Equal(EconomyController.playerScore(), score);
+        // Job 12: a boss shot down as it comes in (before its health banner is up) takes the banner with it.
+        game = Play.Start(Play.PastTutorial());
+        game.Run("frames 600");
+        game.Run("click PlayButton");
+        game.Run("touch 0.5 0.3");
+        Object.FindObjectOfType<PlayerController>().godMode = true;   // as the debug menu's god mode: the craft lives until the boss comes
+        EnemyController boss = null;
+        for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
+            boss = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.isBoss);
+        boss.makeYourPeace();
+        game.Run("wait 2");
+        Assert.Null(Play.Panel(game.ShowScreen(), "BossHealthBanner"));
     }
 
     static int Missiles()
