@@ -64,7 +64,7 @@ namespace Host
             fire.gameObject.AddComponent<PanelUINavigation>();
             var fireBack = canvas.Find("FireModeBackButton/backbutton").GetComponent<Button>();
             fireBack.onClick.RemoveAllListeners();
-            fireBack.onClick.AddListener(modes.hideFireModeOptions);   // back to the options the panel was opened from
+            fireBack.onClick.AddListener(menu.backFromDifficulty);   // back to the options it was opened from (hangar or game over), as from its twin, the difficulty panel
             if (canvas.Find("TopButtons") == null) Kit.Ui("TopButtons", canvas);
             // The back-button panels sit under TopButtons, where panel navigation looks for their BackButtons; on the
             // desktop, Esc presses the one of the current panel (ExitButton).

@@ -94,6 +94,7 @@ public class MenuInputTests
         Assert.Contains("[OptionsPanel]", screens[1]);
         Assert.DoesNotContain("[FireModePanel]", screens[1]);
         Assert.DoesNotContain("[OptionsPanel]", screens[2]);
+        Assert.Contains("[FitoutTopButtons]", screens[2]);   // the hangar the options were opened from
     }
 
     // Job 60: on the in-game leaderboard (a marketplace that uses it) the focused list switch flips global/friends by left/right.
