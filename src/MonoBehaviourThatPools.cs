@@ -16,7 +16,7 @@ public class MonoBehaviourThatPools : MonoBehaviour
     // A terrain block leaving the pool to be laid fills its feature spots (TerrainFeatureSpawn) afresh.
     public virtual void OnExitPool(MonoBehaviourObjectPool pool)
     {
-        BroadcastMessage("randomizeTerrain", SendMessageOptions.DontRequireReceiver);
+        if (this is TerrainTile) BroadcastMessage("randomizeTerrain", SendMessageOptions.DontRequireReceiver);
     }
 
     public virtual void OnEnterPool(MonoBehaviourObjectPool pool)

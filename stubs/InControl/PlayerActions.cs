@@ -96,7 +96,6 @@ namespace InControl
             return true;
         }
 
-        public void RemoveBinding(BindingSource binding) { bindings.RemoveAll(b => b == binding); }
         public bool HasBinding(BindingSource binding) { return bindings.Exists(b => b == binding); }
 
         public void ListenForBindingReplacing(BindingSource binding)

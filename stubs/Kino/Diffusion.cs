@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Kino
 {
-    public enum DiffusionPlatform { Unknown, Other }
+    public enum DiffusionPlatform { Unknown }
 
     public class Diffusion : MonoBehaviour
     {

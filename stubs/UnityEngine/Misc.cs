@@ -112,7 +112,7 @@ namespace UnityEngine
     // The Android classes the game's share calls: the current activity, an intent with its extras, a file, its
     // provider's uri, and the chooser, whose start plays the OS chooser: it writes the intent's text and the file at
     // its stream uri into persistentDataPath/shared. Anything else has no Java runtime here and answers nothing.
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         protected readonly string className;
         readonly object[] args;
@@ -185,8 +185,6 @@ namespace UnityEngine
             }
             Debug.Log("[AndroidJava] chooser: shared into " + folder);
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

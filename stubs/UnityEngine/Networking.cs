@@ -8,11 +8,10 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal byte[] payload;
         public string contentType { get; set; }
-        public void Dispose() { }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -20,12 +19,11 @@ namespace UnityEngine.Networking
         public UploadHandlerRaw(byte[] data) { payload = data; }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] received;
         public byte[] data => received;
         public string text => received == null ? null : Encoding.UTF8.GetString(received);
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -36,7 +34,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { if (webRequest.isDone) Finish(); return base.isDone; } }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         internal static readonly HttpClient client = new HttpClient();
         internal static int inFlight;
@@ -99,8 +97,6 @@ namespace UnityEngine.Networking
             done = true;
             System.Threading.Interlocked.Decrement(ref inFlight);
         }
-
-        public void Dispose() { }
     }
 }
 
@@ -119,7 +115,7 @@ namespace UnityEngine
         public byte[] data => Encoding.UTF8.GetBytes(fields.ToString());
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         readonly Networking.UnityWebRequest request;
         byte[] fileBytes;
@@ -157,7 +153,5 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public void Dispose() { request?.Dispose(); }
     }
 }
