@@ -104,7 +104,11 @@ namespace Host
                 Link(Controls(panel), false);
                 Nav(panel, null, Back, Navigate, None);
             }
-            Nav("GoldenTicketShop", null, Back, Navigate, None);   // its default and order: the shop's own
+            foreach (string shop in new[] { "GoldenTicketShop", "CoinShop" })   // their default and order: the shop's own; Esc presses their back button
+            {
+                Nav(shop, null, Back, Navigate, None);
+                Find(shop).GetComponentInChildren<BackButton>(true).gameObject.AddComponent<ExitButton>();
+            }
 
             // The popups over these menus: one button, focused and pressed by Return; two side by side, the second their
             // own back button (the controller's cancel), so the menu's back button below is not theirs.
