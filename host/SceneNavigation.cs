@@ -110,6 +110,13 @@ namespace Host
                 Find(shop).GetComponentInChildren<BackButton>(true).gameObject.AddComponent<ExitButton>();
             }
 
+            // The game over and the pause menus: a row, play again or resume first; the other-platform popup after a round: a row.
+            foreach (string[] menuPanel in new[] { new[] { "GameOverMenu", "Restart" }, new[] { "PausedGamePanel", "ResumeButton" }, new[] { "PlayOnOtherPlatformPanel", "dismiss button" } })
+            {
+                Link(Controls(menuPanel[0]), true);
+                Nav(menuPanel[0], menuPanel[1], None, None, Navigate);
+            }
+
             // The popups over these menus: one button, focused and pressed by Return; two side by side, the second their
             // own back button (the controller's cancel), so the menu's back button below is not theirs.
             foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel" })

@@ -9,7 +9,7 @@ public class CombatTests
 {
 
     // Job 7 on the desktop build: the tutorial first shows the input intro; its button (pressed by Return) starts the tutorial round, where
-    // the Fire key fires the main gun.
+    // the Fire key fires the main gun; in the pause menu Return presses Resume.
     [Fact]
     public void OnTheDesktopTheTutorialInputIntroButtonStartsTheTutorialRound()
     {
@@ -26,6 +26,8 @@ public class CombatTests
         game.Run("hold Space");
         game.Run("wait 0.5");
         Assert.True(Shots() > 0, "the Fire key fires");
+        foreach (string line in "release Space\nclick PauseButton\nframes 30\nkey Return\nkey Return\nframes 30".Split('\n')) game.Run(line);
+        Assert.Null(Play.Panel(game.ShowScreen(), "PausedGamePanel"));   // Return presses the pause menu's focused Resume
     }
 
     static int Shots()
