@@ -119,12 +119,16 @@ namespace Host
 
             // The popups over these menus: one button, focused and pressed by Return; two side by side, the second their
             // own back button (the controller's cancel), so the menu's back button below is not theirs.
-            foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel" })
+            foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel",
+                "PurchaseErrorPanel", "PurchaseTicketsErrorPanel", "RedeemSuccessPanel", "RedeemAlreadyClaimed", "RedeemErrorPanel", "SupportDataSentPanel",
+                "SupportDataErrorPanel", "SaveSpaceErrorPanel", "ShareErrorPanel", "ShareSpaceErrorPanel", "DailyMissionsOfflinePopup", "AdRemovalConfirmPanel" })
             {
                 var nav = Nav(popup, null, None, None, None);
                 if (nav != null) nav.isModalDialog = true;
             }
-            foreach (string[] popup in new[] { new[] { "QuitConfirmationPanel", "NoButton" }, new[] { "UnappliedVideoOptionsPanel", "PromptApplyButton" }, new[] { "ClearAdCacheConfirmationPanel", "NoButton" } })
+            foreach (string[] popup in new[] { new[] { "QuitConfirmationPanel", "NoButton" }, new[] { "UnappliedVideoOptionsPanel", "PromptApplyButton" }, new[] { "ClearAdCacheConfirmationPanel", "NoButton" },
+                new[] { "NotEnoughCoinsPanel", "GetMoreButton" }, new[] { "NotEnoughTicketsPanel", "GetMoreButton" }, new[] { "LatestThingPanel", "LatestThingButton" },
+                new[] { "VoteYes", "RateUsButton" }, new[] { "REMOVE_ADS", "RemoveAdsButton" } })
             {
                 var buttons = Controls(popup[0]);
                 if (buttons.Length == 0) continue;

@@ -82,7 +82,7 @@ public class MenuInputTests
 
     // Jobs 60 and 26: the keys close the what's-new popup and go up from Play to the options; back from a panel by keys:
     // up from the first control reaches the top back button (LanguageBack), Return presses it; in the fire-mode panel,
-    // then in the options and in the coin shop, Esc presses the back button (ExitButton).
+    // then in the options and in the coin shop (reached by Return on the not-enough-coins popup), Esc presses the back button (ExitButton).
     [Fact]
     public void OnTheDesktopBuildUpThenReturnOrEscGoesBackFromThePanel()
     {
@@ -94,7 +94,7 @@ public class MenuInputTests
         Assert.Contains("[OptionsPanel]", screens[1]);
         Assert.DoesNotContain("[FireModePanel]", screens[1]);
         Assert.DoesNotContain("[OptionsPanel]", screens[2]);
-        string shop = Play.Run(Play.PastTutorial(), "frames 600\nclick CoinMachineButton\nframes 120\nclick BuyPrizeButton\nframes 30\nclick GetMoreButton\nframes 60\n"
+        string shop = Play.Run(Play.PastTutorial(), "frames 600\nclick CoinMachineButton\nframes 120\nclick BuyPrizeButton\nframes 30\nkey RightArrow\nkey Return\nframes 60\n"
             + "key Escape\nframes 60\nscreen", "--desktop");
         Assert.Contains("[PrizeButtons]", shop);   // Esc in the coin shop goes back to the prize machine it was opened from
     }
