@@ -104,16 +104,31 @@ namespace Host
                 Link(Controls(panel), false);
                 Nav(panel, null, Back, Navigate, None);
             }
-            Nav("GoldenTicketShop", null, Back, Navigate, None);   // its default and order: the shop's own
+            foreach (string shop in new[] { "GoldenTicketShop", "CoinShop" })   // their default and order: the shop's own; Esc presses their back button
+            {
+                Nav(shop, null, Back, Navigate, None);
+                Find(shop).GetComponentInChildren<BackButton>(true).gameObject.AddComponent<ExitButton>();
+            }
+
+            // The game over and the pause menus: a row, play again or resume first; the other-platform popup after a round: a row.
+            foreach (string[] menuPanel in new[] { new[] { "GameOverMenu", "Restart" }, new[] { "PausedGamePanel", "ResumeButton" }, new[] { "PlayOnOtherPlatformPanel", "dismiss button" } })
+            {
+                Link(Controls(menuPanel[0]), true);
+                Nav(menuPanel[0], menuPanel[1], None, None, Navigate);
+            }
 
             // The popups over these menus: one button, focused and pressed by Return; two side by side, the second their
             // own back button (the controller's cancel), so the menu's back button below is not theirs.
-            foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel" })
+            foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel",
+                "PurchaseErrorPanel", "PurchaseTicketsErrorPanel", "RedeemSuccessPanel", "RedeemAlreadyClaimed", "RedeemErrorPanel", "SupportDataSentPanel",
+                "SupportDataErrorPanel", "SaveSpaceErrorPanel", "ShareErrorPanel", "ShareSpaceErrorPanel", "DailyMissionsOfflinePopup", "AdRemovalConfirmPanel" })
             {
                 var nav = Nav(popup, null, None, None, None);
                 if (nav != null) nav.isModalDialog = true;
             }
-            foreach (string[] popup in new[] { new[] { "QuitConfirmationPanel", "NoButton" }, new[] { "UnappliedVideoOptionsPanel", "PromptApplyButton" }, new[] { "ClearAdCacheConfirmationPanel", "NoButton" } })
+            foreach (string[] popup in new[] { new[] { "QuitConfirmationPanel", "NoButton" }, new[] { "UnappliedVideoOptionsPanel", "PromptApplyButton" }, new[] { "ClearAdCacheConfirmationPanel", "NoButton" },
+                new[] { "NotEnoughCoinsPanel", "GetMoreButton" }, new[] { "NotEnoughTicketsPanel", "GetMoreButton" }, new[] { "LatestThingPanel", "LatestThingButton" },
+                new[] { "VoteYes", "RateUsButton" }, new[] { "REMOVE_ADS", "RemoveAdsButton" } })
             {
                 var buttons = Controls(popup[0]);
                 if (buttons.Length == 0) continue;
