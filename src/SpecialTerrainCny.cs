@@ -26,7 +26,7 @@ public class SpecialTerrainCny : MonoBehaviour
         {
             int column = i % perRow;
             if (column == 0 && i > 0) rowCount++;
-            machine.replaceTerrainBlock(i, tileFor(column == perRow / 2 ? streetTable : sideTable));
+            SpecialTerrainCrossy.replaceBlock(machine, i, tileFor(column == perRow / 2 ? streetTable : sideTable));
         }
         NotificationServer.instance.postNotification("TerrainDidChangeNotification", tableKey);
     }

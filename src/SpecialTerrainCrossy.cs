@@ -23,7 +23,7 @@ public class SpecialTerrainCrossy : MonoBehaviour
         for (int i = 0; i < machine.terrainBlocks.Count; i++)
         {
             if (i > 0 && i % perRow == 0) lane = nextLane();
-            machine.replaceTerrainBlock(i, tileFor(lane));
+            replaceBlock(machine, i, tileFor(lane));
         }
         NotificationServer.instance.postNotification("TerrainDidChangeNotification", tableKey);
     }
@@ -45,6 +45,19 @@ public class SpecialTerrainCrossy : MonoBehaviour
         string lane = laneTables[laneIndex % laneTables.Count];
         laneIndex++;
         return lane;
+    }
+
+    // A special terrain's own tile takes block index's place (nothing when either is missing); the old block returns to
+    // the pool. SpecialTerrainCny swaps its blocks through this too.
+    public static void replaceBlock(TerrainMachine machine, int index, GameObject tile)
+    {
+        GameObject old = machine.terrainBlocks[index];
+        if (tile == null || old == null) return;
+        tile.transform.parent = machine.terrainRoot.transform;
+        tile.transform.localPosition = old.transform.localPosition;
+        tile.transform.localEulerAngles = old.transform.localEulerAngles;
+        ObjectFactory.instance.returnPooledObject(old);
+        machine.terrainBlocks[index] = tile;
     }
 
     static GameObject tileFor(string laneTable)

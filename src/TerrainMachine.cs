@@ -275,19 +275,6 @@ public class TerrainMachine : MonoBehaviour
 		oceanGridAssist.waterOverlay.SetActive(true);
 	}
 
-	// A special terrain's own tile takes block index's place (nothing when either is missing); the old block returns to
-	// the pool.
-	public void replaceTerrainBlock(int index, GameObject tile)
-	{
-		GameObject old = terrainBlocks[index];
-		if (tile == null || old == null) return;
-		tile.transform.parent = terrainRoot.transform;
-		tile.transform.localPosition = old.transform.localPosition;
-		tile.transform.localEulerAngles = old.transform.localEulerAngles;
-		ObjectFactory.instance.returnPooledObject(old);
-		terrainBlocks[index] = tile;
-	}
-
 	public void replaceTerrainBlock(int index)
 	{
 		//+++ decide what terrain should be used
