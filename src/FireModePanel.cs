@@ -20,7 +20,8 @@ public class FireModePanel : SingletonMono<FireModePanel>, IVariableDefaultSelec
 
 	public void showFireModeOptions()
 	{
-		GameController.instance.menuController.showFireModes();
+		// Opens the panel through the same menu call the difficulty panel uses.
+		GameController.instance.menuController.showDifficulties();
 	}
 
 	public void hideFireModeOptions()

@@ -2231,7 +2231,7 @@ public class GameController : MonoBehaviour
         
         MDebug.Log("DID SHOW AD, AND IT WAS GOOD? " + currencyEarned);
 
-        if (this.useRemoteSettingsRewardAmount && currencyEarned > 0)
+        if (this.useRemoteSettingsRewardAmount)
         {
             currencyEarned = AdNetworkController.instance.videoRewardAmount;
             // The flag is cleared after one use, so callers that pass their own completion keep

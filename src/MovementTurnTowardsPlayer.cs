@@ -5,7 +5,6 @@ public class MovementTurnTowardsPlayer : Movement
     public float waitTime = 2f;
     public float turnTime = 1f;
     private bool isTurning;
-    private float waitCountdown;
 
     private Transform thePlayer;
 
@@ -15,20 +14,13 @@ public class MovementTurnTowardsPlayer : Movement
     {
         // The player is looked up once here; a target replaced later is not picked up.
         thePlayer = GameController.instance.playerTarget;
-        waitCountdown = waitTime;
-    }
-
-    public override void restart()
-    {
-        base.restart();
-        isTurning = false;
-        waitCountdown = waitTime;
     }
 
     public override void updateWhileAlive()
     {
-        waitCountdown -= Time.deltaTime;
-        if (waitCountdown < 0f && isTurning == false)
+        // waitTime is used as the countdown, so the set value is spent and not reset.
+        waitTime -= Time.deltaTime;
+        if (waitTime < 0f && isTurning == false)
         {
             turn();
         }

@@ -20,7 +20,7 @@ public class SpecialCharacterController : MonoBehaviour
 
     private CharacterSelectionController charSelector;
 
-    public Dictionary<string, CharacterMeta> characterSettings = new Dictionary<string, CharacterMeta>(System.StringComparer.OrdinalIgnoreCase);
+    public Dictionary<string, CharacterMeta> characterSettings = new Dictionary<string, CharacterMeta>();
 
     public List<CharacterMeta> orderedCharacters = new List<CharacterMeta>();
     public List<string> orderedCharacterBlocks = new List<string>();
@@ -113,6 +113,8 @@ public class SpecialCharacterController : MonoBehaviour
 
 		orderedCharacters.Add(theMeta);
 
+		// The dictionary is keyed by the ID exactly as written, while lookups lowercase their
+		// input, so IDs must already be lowercase to be found.
 		characterSettings[theMeta.characterID] = theMeta;
 
         theMeta.level = EconomyController.playerIntForKey(theMeta.characterID + "_level", 0);
@@ -269,7 +271,8 @@ public class SpecialCharacterController : MonoBehaviour
     }
 
 	/// <summary>
-	/// Returns -1 when the item is unknown.
+	/// Returns -1 when the item is unknown. The lookup lowercases its key, but enableItem stores
+	/// IDs as written.
 	/// </summary>
 	public int costForItem(string itemID)
 	{
@@ -320,13 +323,13 @@ public class SpecialCharacterController : MonoBehaviour
 
         // A repeated enableItem command overwrites the prices, but the ID is added to enabledItems
         // again.
-        itemCosts[itemID.ToLower()] = theCommand.intForArg(2);
+        itemCosts[itemID] = theCommand.intForArg(2);
 
-        itemAds[itemID.ToLower()] = theCommand[3].parseBool();
+        itemAds[itemID] = theCommand[3].parseBool();
 
-        itemOffsets[itemID.ToLower()] = theCommand.intForArg(4);
+        itemOffsets[itemID] = theCommand.intForArg(4);
 
-        itemTicketCosts[itemID.ToLower()] = theCommand.intForArg(5);
+        itemTicketCosts[itemID] = theCommand.intForArg(5);
     }
 
     private void findSpecials()
