@@ -126,13 +126,9 @@ public class DailyMissionsPanel : SingletonMono<DailyMissionsPanel>, IVariableDe
 
         DateTime dateToShow = new DateTime(display.Year, display.Month, displayDay);
 
-        // Days that have no mission still show their cell, emptied of any mission it showed for
-        // another month.
-        if (!SingletonMono<DailyMissionController>.instance.dailyMissionsByDate.ContainsKey(dateToShow))
-        {
-          missionButtons[calendarIndex].setup(null, timeNow);
-        }
-        else
+        // Every cell is emptied first, so a day that has no mission keeps nothing from another month.
+        missionButtons[calendarIndex].setup(null, timeNow);
+        if (SingletonMono<DailyMissionController>.instance.dailyMissionsByDate.ContainsKey(dateToShow))
         {
           DailyMission missionDay = SingletonMono<DailyMissionController>.instance.dailyMissionsByDate[dateToShow];
           missionButtons[calendarIndex].setup(missionDay, timeNow);

@@ -167,14 +167,14 @@ public class DailyTests
     [Fact]
     public void PagingTheMonthsLeavesNoOtherMonthsMissionInAnEmptyDay()
     {
-        // January's missions fall on even days, February's on odd days: the cells swap between mission and none.
-        using (var day = new OnDay(Save(0, threePilots), new DateTime(2027, 2, 13)))
+        // March is the bundled missions' last month and April has none: April's cells keep nothing of March's.
+        using (var day = new OnDay(Save(0, threePilots), new DateTime(2027, 4, 13)))
         {
-            string february = day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick PrevMonthButton\nframes 10\nclick NextMonthButton\nframes 10\nscreen");
-            Assert.Contains("text: February\n  text: 1\n  text: locked\n  text: --\n  text: future\n  text: 3\n", february);
-            string grid = february.Substring(february.IndexOf("[DailyMissionsPanel]"));
+            string april = day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick PrevMonthButton\nframes 10\nclick NextMonthButton\nframes 10\nscreen");
+            Assert.Contains("text: April\n  text: --\n  text: future\n", april);
+            string grid = april.Substring(april.IndexOf("[DailyMissionsPanel]"));
             grid = grid.Substring(0, grid.IndexOf("\n[") + 1);
-            Assert.DoesNotContain("text: 2\n", grid);
+            Assert.DoesNotMatch(@"text: [0-9]", grid);
         }
     }
 
