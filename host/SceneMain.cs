@@ -157,7 +157,13 @@ namespace Host
             Kit.Make<BulletController>("BulletController", controllers);
             Kit.Make<EnemyInfoController>("EnemyInfoController", controllers);
             Kit.Make<FiringTargetController>("FiringTargetController", controllers);
-            Kit.Make<SlotItemController>("SlotItemController", controllers);
+            // The boost carousel: its camera, item root and input, which its bootstrap turns off.
+            var slotItems = Kit.Make<SlotItemController>("SlotItemController", controllers);
+            slotItems.itemSelectionCamera = Kit.Make<Camera>("ItemCamera", slotItems.transform);
+            slotItems.selectionRoot = Kit.Go("ItemSelectionRoot", slotItems.transform);
+            slotItems.inputControl = Kit.Make<CarouselInputHandler>("ItemInput", slotItems.transform);
+            slotItems.inputControl.carouselCamera = slotItems.itemSelectionCamera;
+            slotItems.inputControl.carouselSlotParent = slotItems.selectionRoot.transform;
             Kit.Make<LODController>("LODController", controllers);
             var playlist = Kit.Make<PlaylistController>("PlaylistController", controllers);
             var factory = Kit.Make<ObjectFactory>("ObjectFactory", controllers);

@@ -94,10 +94,12 @@ public class SlotItemController : VendingItemController
 	}
 
 	/// <summary>
-	/// An empty slot holds "item_single_gun" (FitoutPanelUpgradeSlot shows the slot's item): a first start saves it.
+	/// The base's setup (carousel off, its items found), then an empty slot holds "item_single_gun"
+	/// (FitoutPanelUpgradeSlot shows the slot's item): a first start saves it.
 	/// </summary>
 	public override void bootstrap()
 	{
+		base.bootstrap();
 		if (EconomyController.playerStringForKey(stateKey, null) == null)
 			EconomyController.setPlayerStringForKey(stateKey, UpgradeController.emptySlotItem);
 	}
