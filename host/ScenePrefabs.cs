@@ -249,8 +249,12 @@ namespace Host
             {
                 var tile = Kit.Make<TerrainTile>(id, prefabs);
                 Model(tile.transform, id + "_model");
-                // A ground tile holds one feature spot, which a building of its loot table fills as the tile is laid.
-                if (!id.Contains("_building_")) Kit.Make<TerrainFeatureSpawn>("FeatureSpot", tile.transform);
+                // A ground tile holds one feature spot, which a building of its loot table fills as the tile leaves the pool.
+                if (!id.Contains("_building_"))
+                {
+                    Kit.Make<TerrainFeatureSpawn>("FeatureSpot", tile.transform);
+                    tile.gameObject.AddComponent<FeatureSpotFill>();
+                }
                 factory.templates.Add(tile.gameObject);
             }
             factory.targetRetical = Kit.Go("targetRetical", prefabs);
@@ -331,6 +335,15 @@ namespace Host
                 id = id.Trim();
                 if (id.Length > 0 && id != "--" && !list.Contains(id)) list.Add(id);
             }
+        }
+    }
+
+    // A ground tile's hook: each time the pool hands the tile out, its feature spots (TerrainFeatureSpawn) fill afresh.
+    public class FeatureSpotFill : MonoBehaviourThatPools
+    {
+        public override void OnExitPool(MonoBehaviourObjectPool pool)
+        {
+            BroadcastMessage("randomizeTerrain", SendMessageOptions.DontRequireReceiver);
         }
     }
 }

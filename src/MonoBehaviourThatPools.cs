@@ -13,10 +13,8 @@ public class MonoBehaviourThatPools : MonoBehaviour
         return string.Empty;
     }
 
-    // A terrain block leaving the pool to be laid fills its feature spots (TerrainFeatureSpawn) afresh.
     public virtual void OnExitPool(MonoBehaviourObjectPool pool)
     {
-        if (this is TerrainTile) BroadcastMessage("randomizeTerrain", SendMessageOptions.DontRequireReceiver);
     }
 
     public virtual void OnEnterPool(MonoBehaviourObjectPool pool)
