@@ -28,6 +28,7 @@ namespace Host
             string dataPath = "userdata";
             bool desktop = false;
             BuildTimeConfig.flags.Clear();
+            var commandLine = new List<string> { Environment.GetCommandLineArgs()[0] };
             for (int i = 0; i < args.Length; i++)
             {
                 string a = args[i];
@@ -36,10 +37,14 @@ namespace Host
                 else if (a == "--desktop") desktop = true;
                 else if (a == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
                 else if (a == "--route") { string[] route = args[++i].Split('='); UnityEngine.Networking.UnityWebRequest.routes[route[0]] = route[1]; }
-                else if (a.StartsWith("-") && a.Contains('=')) continue;   // `-name=value`: the game reads its own command line
+                else if (a.StartsWith("-") && a.Contains('=')) commandLine.Add(a);   // `-name=value`: left to the game
                 else if (a.StartsWith("-") && i + 1 < args.Length) BuildTimeConfig.flags[a] = args[++i];
                 else scriptPath = a;
             }
+            // The game reads its own command line (Environment.GetCommandLineArgs): a player's holds the program and the
+            // `-name=value` arguments, none of the host's flags.
+            typeof(Environment).GetField("s_commandLineArgs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, commandLine.ToArray());
             Application.platform = desktop ? RuntimePlatform.LinuxPlayer : RuntimePlatform.Android;
             Application.isMobilePlatform = !desktop;
             if (desktop)

@@ -94,7 +94,8 @@ namespace Host
 
         static void Boot(GameController gc)
         {
-            P("PregameLoadScreen", "game title");
+            // The loading screen's title: the game's title from the config.
+            Kit.Label(P("PregameLoadScreen").transform, "Title").gameObject.AddComponent<ConfigText>();
             P("DevBuildPanel");
         }
 
@@ -167,7 +168,7 @@ namespace Host
             P("ObjectiveScorePanel");
             P("BossHealthBanner").gameObject.AddComponent<BossHealthBanner>();
             var intro = P("TutorialInputIntroPanel", "TUTORIAL_MOVE");
-            Kit.Localized(intro.transform, "Shoot", "TUTORIAL_SHOOT");
+            Kit.Localized(intro.transform, "Shoot", "TUTORIAL_SHOOT").substituteControllerFireIcon = true;   // the desktop text's <1>: the fire button's glyph
             B(intro, "dismiss button", gc.hideTutorialInputIntro, "CONTINUE");
             P("PinkBackdrop");
 
@@ -179,8 +180,9 @@ namespace Host
             Notifier(coins, "ContinueWithCoinsButton", "ContinueWithCoinsPressedNotification", "CONTINUE");
             menu.coinsToContinueButton = coins.GetComponentInChildren<Button>(true);
             menu.coinsToContinueLabel = Kit.Label(coins.transform, "CoinsLabel");
+            menu.coinsToContinueLabel.gameObject.AddComponent<LocalizedUIFont>();   // the code writes its text; it takes the language's font
             menu.coinsToContinueValue = Kit.Label(coins.transform, "CoinsValue");
-            Notifier(P("ContinueBannerAd"), "ContinueWithAdButton", "ContinueWithAdPressedNotification", "EARN_COINS");
+            Notifier(P("ContinueBannerAd"), "ContinueWithAdButton", "ContinueWithAdPressedNotification", "CONTINUE_FOR_FREE");
             Thermometer(P("ContinueBannerThermometer"), false);
             var mission = P("DailyMissionsContinueBanner", "CONTINUE");
             Notifier(mission, "dismiss button", "DailyMissionDoNotContinuePressedNotification", "NO_THANKS");
@@ -189,7 +191,7 @@ namespace Host
             menu.coinsToContinueDailyMissionsButton = missionCoins.GetComponentInChildren<Button>(true);
             menu.coinsToContinueDailyMissionsLabel = Kit.Label(missionCoins.transform, "CoinsLabel");
             menu.coinsToContinueDailyMissionsValue = Kit.Label(missionCoins.transform, "CoinsValue");
-            Notifier(P("ContinueBannerDailyMissionAd"), "ContinueWithAdButton", "DailyMissionContinueWithAdPressedNotification", "EARN_COINS");
+            Notifier(P("ContinueBannerDailyMissionAd"), "ContinueWithAdButton", "DailyMissionContinueWithAdPressedNotification", "CONTINUE_FOR_FREE");
             Thermometer(P("DailyMissionContinueBannerThermometer"), true);
         }
 
@@ -250,7 +252,7 @@ namespace Host
             OnOtherStores(B(other, "PlayOnSteamButton", () => menu.playOnSteamWasPressed())).steamPlayer = false;
             B(other, "dismiss button", menu.backFromOtherPlatformPanel, "NO_THANKS");
             var latest = P("LatestThingPanel");
-            B(latest, "LatestThingButton", () => menu.latestThingOfferWasPressed(), "YES");
+            B(latest, "LatestThingButton", () => menu.latestThingOfferWasPressed(true), "YES");   // the link, then the hangar
             B(latest, "dismiss button", menu.backFromLatestThingPanel, "NO_THANKS");
             var vote = P("VoteYes");
             B(vote, "RateUsButton", menu.rateUsOnAppStoreWasPressed, "RATE_US");

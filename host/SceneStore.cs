@@ -133,7 +133,13 @@ namespace Host
             var grey = B(boostPanel, "BoostAdButtonGrey", null, "EARN_COINS");
             grey.interactable = false;
             boost.adButtonGrey = grey.gameObject;
-            Offer<FreeGiftOffer>("FreeGiftOffer", "FreeGiftButton", "FREE_GIFT", menu.showFreeGift);
+            var gift = Offer<FreeGiftOffer>("FreeGiftOffer", "FreeGiftButton", "FREE_GIFT", menu.showFreeGift);
+            // While no gift is due the banner is the gift timer: the time to the next gift, and no button.
+            var giftTimer = gift.gameObject.AddComponent<FreeGiftTimer>();
+            giftTimer.giftButton = gift.transform.Find("FreeGiftButton").gameObject;
+            giftTimer.timer = Kit.Ui("GiftTimer", gift.transform);
+            Kit.Localized(giftTimer.timer.transform, "Title", "FREE_GIFT");
+            giftTimer.timeLabel = Kit.Label(giftTimer.timer.transform, "TimeToGift");
         }
 
         // Each banner an offer lays out (GameController.showPanelWithName with a slot), once built: its content moves to
@@ -163,6 +169,21 @@ namespace Host
             offers.Add(offer);
             if (button != null) B(p, button, () => { offer.offerButtonWasPressed(); if (action != null) action(); }, labelKey);
             return offer;
+        }
+    }
+
+    // The free gift banner as it moves in: a due gift shows the button that opens it; else the time to the next gift.
+    public class FreeGiftTimer : MonoBehaviour
+    {
+        public GameObject giftButton, timer;
+        public Text timeLabel;
+
+        void panelWillMoveIn()
+        {
+            bool due = EconomyController.freeGiftAvailable();
+            giftButton.SetActive(due);
+            timer.SetActive(!due);
+            timeLabel.text = EconomyController.timeToString(EconomyController.timeToNextFreeGift());
         }
     }
 

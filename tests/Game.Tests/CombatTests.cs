@@ -20,6 +20,7 @@ public class CombatTests
         game.Run("frames 120");
         string round = game.ShowScreen();
         Assert.Contains("button: dismiss button", Play.Panel(intro, "TutorialInputIntroPanel"));
+        Assert.Contains("text: Hold \uFB02 to fire\n", Play.Panel(intro, "TutorialInputIntroPanel"));   // the fire button's glyph (mouse)
         Assert.DoesNotContain("button: PauseButton", intro);
         Assert.Null(Play.Panel(round, "TutorialInputIntroPanel"));
         Assert.Contains("button: PauseButton", Play.Panel(round, "PauseButtonPanel"));

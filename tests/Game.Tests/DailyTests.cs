@@ -96,6 +96,7 @@ public class DailyTests
             string past = day.Run("click backbutton\nframes 30\nclick CellButton2\nframes 30\nscreen");
             Assert.Contains("text: Tuesday, November 3, 2026\n  text: Defeat enemies\n  text: Fast-charging missiles\n", past);
             Assert.Contains("button: UnlockMissionButton\n", past);
+            Assert.Contains("button: PrevDayButton\n  button: NextDayButton\n", past);   // the days around it have missions too
             string round = day.Run("click UnlockMissionButton\nframes 180\nscreen\npause\nprefs");
             Assert.Contains("[ObjectiveScorePanel]\n  text: Defeat enemies\n  text: Fast-charging missiles\n", round);
             Assert.True(DailyMissionController.instance.ModifierIsActive(GameModifier.MISSILES_FAST_CHARGE));   // a modifier the code acts on
@@ -165,16 +166,13 @@ public class DailyTests
     }
 
     [Fact]
-    public void PagingTheMonthsLeavesNoOtherMonthsMissionInAnEmptyDay()
+    public void PagingTheMonthsShowsEachPastDayWithItsMission()
     {
-        // January's missions fall on even days, February's on odd days: the cells swap between mission and none.
+        // The bundled missions cover every day: paged back to January and on to February again, its past days are missions.
         using (var day = new OnDay(Save(0, threePilots), new DateTime(2027, 2, 13)))
         {
             string february = day.Run("frames 600\nclick DailyMissionsButton\nframes 60\nclick InfoBackButton\nframes 30\nclick PrevMonthButton\nframes 10\nclick NextMonthButton\nframes 10\nscreen");
-            Assert.Contains("text: February\n  text: 1\n  text: locked\n  text: --\n  text: future\n  text: 3\n", february);
-            string grid = february.Substring(february.IndexOf("[DailyMissionsPanel]"));
-            grid = grid.Substring(0, grid.IndexOf("\n[") + 1);
-            Assert.DoesNotContain("text: 2\n", grid);
+            Assert.Contains("text: February\n  text: 1\n  text: locked\n  text: 2\n  text: locked\n  text: 3\n", february);
         }
     }
 
@@ -184,13 +182,15 @@ public class DailyTests
         string dir = Save(0);   // past the game-over tutorial banners, so the game over offers the gift
         string core = Path.Combine(dir, "core.dmp");
         File.WriteAllText(core, File.ReadAllText(core).Replace("}}", ",\"numberoftutorialpanelsseen\":\"2\"}}"));
-        string run = Play.Run(dir, "frames 600\nclick PlayButton\nwait 40\nclick FreeGiftButton\nframes 90\nscreen\nclick FreeGiftActivatorButton\nframes 300\nscreen\npause\nprefs");
+        string run = Play.Run(dir, "frames 600\nclick PlayButton\nwait 40\nclick FreeGiftButton\nframes 90\nscreen\nclick FreeGiftActivatorButton\nframes 300\nscreen\nclick ContinueButton\nframes 120\nscreen\npause\nprefs");
         Assert.Contains("[FreeGiftActivator]", run);
         Assert.Contains("[FreeGiftMoney]\n  text: 300\n", run);
         Assert.Contains("button: ContinueButton", run);
         Assert.Contains("\"playerwallet\":\"300\"", run);
         Assert.Contains("\"freegiftscollected\":\"1\"", run);
         Assert.Contains("\"last free gift time\":\"", run);
+        // Back at the offers, the banner is the gift timer: the time to the next gift and nothing to open.
+        Assert.Matches(@"^\[FreeGiftOffer\]\n  text: Free gift\n  text: (29|30)m\n$", Play.Panel(run.Split("[Player]")[2], "FreeGiftOffer"));
     }
 
     // Job 40: played to its goal (20 seconds of escort, the finger down), the objective completes the mission and pays.

@@ -153,7 +153,7 @@ public class RoundTests
         EconomyController.incrementWallet(1000);
         EconomyController.incrementCurrentScore(120);
         string offer = Until(game, "ContinueBanner", "ContinueBannerAd");
-        Assert.Contains("button: ContinueWithAdButton", Play.Panel(offer, "ContinueBannerAd"));
+        Assert.Contains("text: Continue for free\n  button: ContinueWithAdButton", Play.Panel(offer, "ContinueBannerAd"));
         game.Run("click ContinueWithAdButton");
         game.Run("wait 1");   // the ad stand-in plays the video over a few frames
         string countdown = game.ShowScreen();
