@@ -211,13 +211,11 @@ public class AchievementLanguageTests
         string run = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick LanguageButton\nframes 60\nclick Arabic\nframes 60\nscreen");
         string achievements = Play.Run(dir, "frames 600\nclick AchievementsButton\nframes 60\nscreen");
 
-        // "استعادة المشتريات" (restore purchases), as the plug-in lays it out left to right, wraps after its first word;
-        // the game then shows the wrapped lines last first.
-        string laidOut = ArabicSupport.ArabicFixer.Fix("استعادة المشتريات");
-        int wrap = laidOut.IndexOf(' ') + 1;
-        Assert.Contains("text: " + laidOut.Substring(wrap) + " / " + laidOut.Substring(0, wrap) + "\n", Play.Panel(run, "OptionsPanel"));
-        // No Arabic name: the English one, laid out as all Arabic text is.
-        Assert.Contains("text: " + ArabicSupport.ArabicFixer.Fix("The Big Score") + "\n", Play.Panel(achievements, "AchievementsPanel"));
+        // "استعادة المشتريات" (restore purchases), laid out left to right (its letters last first), wraps after its first
+        // word; the game then shows the wrapped lines last first.
+        Assert.Contains("text: ةداعتسا / تايرتشملا \n", Play.Panel(run, "OptionsPanel"));
+        // No Arabic name: the English one, laid out as all Arabic text is (its words last first).
+        Assert.Contains("text: Score Big The\n", Play.Panel(achievements, "AchievementsPanel"));
     }
 
     // Job 6.

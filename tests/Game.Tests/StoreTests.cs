@@ -147,8 +147,9 @@ public class StoreTests
                 Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
                 Assert.Null(Play.Panel(unpaid, "GameOverRemoveAds"));   // its button took the banner down
                 StandInStore.Pays = true;
-                GameController.instance.showPanelWithName("GameOverRemoveAds", 0f);   // the banner again, as a later game over brings it
-                string paid = Run(game, "click dismiss button\nframes 30\nclick RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
+                // The banner again at a later game over, two rounds on (the next one the due free gift takes alone).
+                string round = "\nclick Restart\nwait 3\nclick dismiss button\nwait 1\nclick PlayButton\nwait 40";
+                string paid = Run(game, "click dismiss button\nframes 30" + round + round + "\nclick RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
                 Assert.Contains("text: Ads removed", Play.Panel(paid, "AdRemovalConfirmPanel"));
                 Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", paid);
             }
