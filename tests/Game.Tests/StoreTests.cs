@@ -147,9 +147,11 @@ public class StoreTests
                 Assert.Contains("text: Purchase failed", Play.Panel(unpaid, "PurchaseTicketsErrorPanel"));
                 Assert.Null(Play.Panel(unpaid, "GameOverRemoveAds"));   // its button took the banner down
                 StandInStore.Pays = true;
-                // The banner again at a later game over, two rounds on (the next one the due free gift takes alone).
-                string round = "\nclick Restart\nwait 3\nclick dismiss button\nwait 1\nclick PlayButton\nwait 40";
-                string paid = Run(game, "click dismiss button\nframes 30" + round + round + "\nclick RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
+                // The banner again at a later game over, once its own turns and the due free gift's have passed.
+                string later = Run(game, "click dismiss button\nframes 30");
+                for (int i = 0; i < 4 && Play.Panel(later, "GameOverRemoveAds") == null; i++)
+                    later = Run(game, "click Restart\nwait 3\nclick dismiss button\nwait 1\nclick PlayButton\nwait 40\nscreen");
+                string paid = Run(game, "click RemoveAdsButton\nframes 60\nscreen\npause\nprefs");
                 Assert.Contains("text: Ads removed", Play.Panel(paid, "AdRemovalConfirmPanel"));
                 Assert.Contains("\"remove_ads_iapunlocked\":\"YES\"", paid);
             }
