@@ -110,6 +110,14 @@ namespace Host
                 Find(shop).GetComponentInChildren<BackButton>(true).gameObject.AddComponent<ExitButton>();
             }
 
+            // The daily reward: its one control, claim, focused (the code shows it with no back), then the coins' continue.
+            // More games: the back button first; the catalogue's entries, made as it loads, are the list's banners below it.
+            Nav("DailyRewardButtons", "ClaimButton", None, None, None);
+            Nav("BonusCoinContinueButtons", "ContinueButton", None, None, None);
+            var games = Nav("MoreGamesPanel", null, Back, Navigate, None);
+            games.defaultSelectable = Find("TopButtons/OptionsBackButtonToFitout/backbutton").GetComponent<Selectable>();
+            games.regenerateBannersUnderParent = Find("MoreGamesPanel/Games");
+
             // The game over and the pause menus: a row, play again or resume first; the other-platform popup after a round: a row.
             foreach (string[] menuPanel in new[] { new[] { "GameOverMenu", "Restart" }, new[] { "PausedGamePanel", "ResumeButton" }, new[] { "PlayOnOtherPlatformPanel", "dismiss button" } })
             {
@@ -118,22 +126,21 @@ namespace Host
             }
 
             // The popups over these menus: one button, focused and pressed by Return; two side by side, the second their
-            // own back button (the controller's cancel), so the menu's back button below is not theirs.
+            // own back button (the controller's cancel; Esc on the desktop), so the menu's back button below is not theirs.
             foreach (string popup in new[] { "WhatsNewPanel", "DifficultyInfoPanel", "AchievementsInfoPanel", "DailyMissionsInfoPanel", "RestoreSuccessPanel", "RestoreErrorPanel",
                 "PurchaseErrorPanel", "PurchaseTicketsErrorPanel", "RedeemSuccessPanel", "RedeemAlreadyClaimed", "RedeemErrorPanel", "SupportDataSentPanel",
                 "SupportDataErrorPanel", "SaveSpaceErrorPanel", "ShareErrorPanel", "ShareSpaceErrorPanel", "DailyMissionsOfflinePopup", "AdRemovalConfirmPanel" })
             {
-                var nav = Nav(popup, null, None, None, None);
-                if (nav != null) nav.isModalDialog = true;
+                Nav(popup, null, None, None, None).isModalDialog = true;
             }
             foreach (string[] popup in new[] { new[] { "QuitConfirmationPanel", "NoButton" }, new[] { "UnappliedVideoOptionsPanel", "PromptApplyButton" }, new[] { "ClearAdCacheConfirmationPanel", "NoButton" },
                 new[] { "NotEnoughCoinsPanel", "GetMoreButton" }, new[] { "NotEnoughTicketsPanel", "GetMoreButton" }, new[] { "LatestThingPanel", "LatestThingButton" },
                 new[] { "VoteYes", "RateUsButton" }, new[] { "REMOVE_ADS", "RemoveAdsButton" } })
             {
                 var buttons = Controls(popup[0]);
-                if (buttons.Length == 0) continue;
                 Link(buttons, true);
                 buttons[buttons.Length - 1].gameObject.AddComponent<BackButton>();
+                buttons[buttons.Length - 1].gameObject.AddComponent<ExitButton>();
                 Nav(popup[0], popup[1], Back, None, Navigate);
             }
             // The desktop's tutorial intro: Return (or the controller's submit) continues.
@@ -147,7 +154,7 @@ namespace Host
         {
             var all = new System.Collections.Generic.List<Selectable>();
             foreach (string panel in panels)
-                if (Find(panel) != null) all.AddRange(Find(panel).GetComponentsInChildren<Selectable>(true));
+                all.AddRange(Find(panel).GetComponentsInChildren<Selectable>(true));
             return all.ToArray();
         }
 
@@ -159,7 +166,6 @@ namespace Host
         static PanelUINavigation Nav(string panel, string first, ButtonGuideLabel back, ButtonGuideLabel yNav, ButtonGuideLabel xNav)
         {
             var p = Find(panel);
-            if (p == null) return null;
             var nav = p.gameObject.AddComponent<PanelUINavigation>();
             var controls = p.GetComponentsInChildren<Selectable>(true);
             nav.defaultSelectable = first != null ? p.Find(first).GetComponent<Selectable>() : p.GetComponent<IVariableDefaultSelectable>() == null && controls.Length > 0 ? controls[0] : null;

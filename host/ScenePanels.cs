@@ -54,6 +54,7 @@ namespace Host
             root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
             root.AddComponent<GraphicRaycaster>();
             var helper = root.AddComponent<PanelHelper>();
+            root.AddComponent<BackButtonHandler>();   // the controller's Menu button; it reads the PanelHelper beside it
             var menu = root.AddComponent<MenuController>();
             gc.menuController = menu;
             gc.interfacePanels = helper;
@@ -259,7 +260,7 @@ namespace Host
             var adFree = P("REMOVE_ADS");
             B(adFree, "RemoveAdsButton", menu.removeAdsWasPressed, "REMOVE_ADS");
             B(adFree, "dismiss button", menu.backFromAdFreePopup, "NO_THANKS");
-            B(P("KeyboardControls"), "backbutton", menu.backFromKeyboardControls, "BACK");
+            P("KeyboardControls");   // its back is the shared LanguageBackButton the code shows with it
             // The quit panel sits in the hangar's bottom buttons and shows with them (sticky, shown in the scene), so Esc in
             // the hangar asks to quit (FitoutPanelBottomButtons.Update).
             var quitPanel = Kit.Panel(P("FitoutBottomButtons").transform, "QuitPanel");

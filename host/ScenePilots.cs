@@ -1,6 +1,7 @@
 // The pilot screens: the carousel's slots, selector and buttons, the pilot detail and unlock pages, and the two
 // prize machines (coins and golden tickets) with their choice, buy and back buttons.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -79,7 +80,8 @@ namespace Host
             nav.gameObject.AddComponent<CarouselUIInputCapture>().myRect = (RectTransform)nav.transform;
             vending.carouselNavSelectable = nav.gameObject;
             // With keys or a controller the panel's navigation selects the carousel first.
-            buttons.gameObject.AddComponent<PanelUINavigation>().defaultSelectable = nav;
+            var panelNav = buttons.gameObject.AddComponent<PanelUINavigation>();
+            panelNav.defaultSelectable = nav;
             if (canvas.Find("TopButtons") == null) Kit.Ui("TopButtons", canvas);
             vending.playButton = B(buttons, "PlayButton", vending.playButtonWasPressed, "PLAY").gameObject;
             vending.buyButton = B(buttons, "BuyButton", vending.buyButtonWasPressed).gameObject;
@@ -95,6 +97,14 @@ namespace Host
             vending.shareButton = B(buttons, "ShareButton", vending.shareButtonWasPressed).gameObject;
             vending.creditsButton = B(buttons, "CreditsButton", () => gc.showPanelWithName("CharacterCreditsPanel", 0f)).gameObject;
             vending.creditsLabel = Kit.Label(P("CharacterCreditsPanel").transform, "Credits");
+            // By keys: a column down from the carousel through play (or buy, or locked: one is shown, they stand in for each
+            // other) and the other buttons; Return on the carousel presses the shown one of the three (RedirectSubmitEvent).
+            var play = new[] { vending.playButton, vending.buyButton, vending.lockButton }.Select(b => b.GetComponent<Selectable>()).ToArray();
+            GoldenTicketShop.SetNavigationSequence(new[] { nav.gameObject, vending.playButton, vending.coinButton, vending.ticketButton, vending.infoButton,
+                vending.linkButton, vending.shareButton, vending.creditsButton }.Select(b => b.GetComponent<Selectable>()), false);
+            play[1].navigation = play[2].navigation = play[0].navigation;
+            panelNav.manualToggleSets = new[] { new PanelUINavigation.ToggleSet { elements = play } };
+            nav.gameObject.AddComponent<RedirectSubmitEvent>().targetToggleSetMember = play[0];
             vending.selector = input.selector;
             vending.prizeArrow = Kit.Ui("PrizeArrow", buttons.transform, false);
             vending.duplicatePrizeBubble = Kit.MakeUi<Image>("DuplicateBubble", name.transform).gameObject;

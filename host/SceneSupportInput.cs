@@ -34,15 +34,18 @@ namespace Host
             camera.shareProgressLabel = Kit.Label(sharePanel, "Collection");
             sharePanel.gameObject.AddComponent<CareShareBanner>().sharePolaroid = Kit.MakeUi<RawImage>("Polaroid", sharePanel).gameObject.AddComponent<SharePolariod>();
 
-            // More games: the catalogue's list (an entry per game, copied from a hidden one) and its button in the options.
+            // More games: the catalogue's list (an entry per game, copied from a hidden one, which keys skip), below the back
+            // button, and its button in the options.
             Kit.Make<MoreGamesInterface>("MoreGamesInterface", canvas);
             var games = canvas.Find("MoreGamesPanel");
             var gamesPanel = games.gameObject.AddComponent<MoreGamesPanel>();
             gamesPanel.listParent = Kit.Ui("Games", games).transform;
+            ((RectTransform)gamesPanel.listParent).anchoredPosition = new Vector2(0f, -100f);
             gamesPanel.loadingText = Kit.Label(games, "Loading", "...").gameObject;
             gamesPanel.entryPrefab = Kit.Btn(games, "GameEntry", null);
             Kit.Label(gamesPanel.entryPrefab.transform, "Label");
             gamesPanel.entryPrefab.gameObject.SetActive(false);
+            gamesPanel.entryPrefab.gameObject.AddComponent<IgnoreInNavigation>();
             Kit.Btn(canvas.Find("OptionsPanel"), "MoreGamesButton", menu.showMoreGames);
 
             // Support data: restore, then post to the server the panel names.
@@ -75,8 +78,7 @@ namespace Host
                 if (!backPanel.name.Contains("BackButton") || backPanel.transform.parent != canvas || back == null) continue;
                 backPanel.transform.SetParent(top, false);
                 back.gameObject.AddComponent<BackButton>();
-                if (backPanel.name != "LanguageBackButton")   // it also serves KeyboardControls, where Esc cancels a rebind
-                    back.gameObject.AddComponent<ExitButton>();
+                back.gameObject.AddComponent<ExitButton>();
             }
             modes.modeNameLabel = Kit.Label(fire, "ModeName");
             modes.description = Kit.Label(fire, "Description");
@@ -130,7 +132,7 @@ namespace Host
             guide.rightStickIndicator = Kit.Ui("RightStick", guide.transform, false);
             guide.lightLabelColor = Color.white;
             guide.darkLabelColor = Color.black;
-            // No panel's list scrolls to follow the focus, nor has banners regenerated: those stay unset.
+            // No panel's list scrolls to follow the focus; only the more-games list has its banners regenerated: the rest stay unset.
             Kit.keepNull.Add("PanelUINavigation.autoScrollRect");
             Kit.keepNull.Add("PanelUINavigation.regenerateBannersUnderParent");
         }

@@ -14,7 +14,7 @@ public class ExitButton : MonoBehaviour
         if (!button)
             button = GetComponent<Button>();
         if (EnvironmentController.isPCversion() && Input.GetKeyDown(KeyCode.Escape) && PanelUINavigation.current &&
-            PanelUINavigation.current.selectables.Contains(button))
+            PanelUINavigation.current.selectables.Contains(button) && !PanelUINavigation.current.suppressBackNavigation)
         {
             button.onClick.Invoke();
         }

@@ -62,7 +62,7 @@ public class PlayerController : MonoBehaviour
     void LateUpdate()
     {
         ControllerSupportManager controls = ControllerSupportManager.instance;
-        if (controls == null || playerMovement == null || playerMovement.ignoreInput || GameController.instance.gameIsPaused) return;
+        if (playerMovement.ignoreInput || GameController.instance.gameIsPaused) return;
         if (controls.fireWasPressed) touchDown();
         else if (controls.fireWasReleased && !playerMovement.fingerDown) touchUp();
     }

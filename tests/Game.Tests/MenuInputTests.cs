@@ -78,23 +78,35 @@ public class MenuInputTests
         Assert.Contains("[FireModePanel]\n  text: Bullets\n", screens[1]);
         Assert.Contains("[OptionsPanel]", screens[2]);
         Assert.Contains("text: Up arrow\n  text: Down arrow\n  text: ??\n  text: Right arrow", screens[3]);
+
+        // On the carousel Return presses its shown play control: the pilot is taken, back to the hangar. The daily reward's
+        // claim is focused by the first key and pressed by Return.
+        string[] pressed = Play.Run(Play.PastTutorial(), "frames 600\nclick backbutton\nframes 30\nclick PilotButton\nframes 120\nkey DownArrow\n"
+            + "key Return\nframes 120\nscreen\nclick DailyRewardButton\nframes 60\nkey DownArrow\nkey Return\nframes 300\nscreen", "--desktop").Split("[Player]");
+        Assert.Contains("[FitoutBottomButtons]", pressed[0]);
+        Assert.Contains("[FreeGiftMoney]", pressed[1]);
     }
 
     // Jobs 60 and 26: the keys close the what's-new popup and go up from Play to the options; back from a panel by keys:
     // up from the first control reaches the top back button (LanguageBack), Return presses it; in the fire-mode panel,
-    // then in the options and in the coin shop (reached by Return on the not-enough-coins popup), Esc presses the back button (ExitButton).
+    // then in the options and in the coin shop (reached by Return on the not-enough-coins popup), Esc presses the back button (ExitButton);
+    // in the key controls Esc cancels a listening rebind, then goes back to the options; Esc closes the quit popup it opened.
     [Fact]
     public void OnTheDesktopBuildUpThenReturnOrEscGoesBackFromThePanel()
     {
         string[] screens = Play.Run(Play.PastTutorial(), "frames 600\nkey DownArrow\nkey Return\nframes 30\nkey UpArrow\nkey UpArrow\nkey Return\nframes 30\n"
             + "click KeyboardControlsButton\nframes 30\nkey UpArrow\nkey UpArrow\nkey Return\nframes 30\nscreen\nclick FireModeButton\nframes 30\n"
-            + "key Escape\nframes 30\nscreen\nkey Escape\nframes 30\nscreen", "--desktop").Split("[Player]");
+            + "key Escape\nframes 30\nscreen\nkey Escape\nframes 30\nscreen\nclick options\nframes 30\nclick KeyboardControlsButton\nframes 30\nkey DownArrow\n"
+            + "key Return\nkey Escape\nframes 30\nscreen\nkey Escape\nframes 30\nscreen\nclick backbutton\nframes 30\nkey Escape\nframes 30\nkey Escape\nframes 30\nscreen", "--desktop").Split("[Player]");
         Assert.Contains("[OptionsPanel]", screens[0]);
         Assert.DoesNotContain("[KeyboardControls]", screens[0]);
         Assert.Contains("[OptionsPanel]", screens[1]);
         Assert.DoesNotContain("[FireModePanel]", screens[1]);
         Assert.DoesNotContain("[OptionsPanel]", screens[2]);
         Assert.Contains("[FitoutTopButtons]", screens[2]);   // the hangar the options were opened from
+        Assert.Contains("[KeyboardControls]", screens[3]);
+        Assert.Contains("[OptionsPanel]", screens[4]);
+        Assert.DoesNotContain("[QuitConfirmationPanel]", screens[5]);
         string shop = Play.Run(Play.PastTutorial(), "frames 600\nclick CoinMachineButton\nframes 120\nclick BuyPrizeButton\nframes 30\nkey RightArrow\nkey Return\nframes 60\n"
             + "key Escape\nframes 60\nscreen", "--desktop");
         Assert.Contains("[PrizeButtons]", shop);   // Esc in the coin shop goes back to the prize machine it was opened from

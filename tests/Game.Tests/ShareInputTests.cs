@@ -211,7 +211,7 @@ public class ShareInputTests
     {
         byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
         using var server = new StandInServer((request, body) =>
-            request.Url.AbsolutePath == "/android.json"
+            request.Url.AbsolutePath is "/android.json" or "/linuxplayer.json"
                 ? "{\"games\":[{\"appID\":\"com.example.rocket\",\"title\":\"Rocket Race\",\"desc\":\"Race rockets\",\"logo\":\"rocket.png\",\"store\":\"http://127.0.0.1:9/rocket\",\"events\":[]},"
                   + "{\"appID\":\"com.example.hidden\",\"title\":\"Hidden\",\"hide\":true,\"events\":[]}]}"
                 : request.Url.AbsolutePath == "/img/rocket.png" ? Encoding.Latin1.GetString(png) : null);
@@ -227,6 +227,11 @@ public class ShareInputTests
         string again = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
         Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", again);
         Assert.Equal(served, server.Requests.Count);
+
+        // On the desktop the keys go down from the back button to the entry, and Return opens its store link.
+        var host = Play.Start(dir, "--desktop", "-moreGamesURL", server.Url.TrimEnd('/'));
+        foreach (string command in (commands + "\nkey DownArrow\nkey DownArrow\nkey Return").Split('\n')) host.Run(command);
+        Assert.Equal(new[] { "http://127.0.0.1:9/rocket" }, UnityEngine.Application.OpenedURLs);
     }
     [Fact]
     public void TheLastInputTypeFollowsKeysAndTouchesAndSwitchesMouseRaycasting()
