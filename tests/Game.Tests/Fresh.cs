@@ -23,11 +23,13 @@ public static class Fresh
     }
 
     // A start in this process stands for a new player process: the engine afresh, and the game controller's static
-    // "alive" flag, which a process sets once, cleared so the new scene's controller is found.
+    // "alive" flag, which a process sets once, cleared so the new scene's controller is found; so is the panel
+    // navigation's list of top back buttons, looked up once a process.
     public static void Restart()
     {
         EngineLoop.Reset();
         typeof(GameController).GetField("isAlive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        PanelUINavigation.backButtons = null;
     }
 
     public static void Frames(int n)
