@@ -206,7 +206,8 @@ namespace Host
             touch.gameObject.layer = LayerMask.NameToLayer("playerInput");   // the flight plane the finger's ray hits
             touch.playerInputMask = LayerMask.GetMask("playerInput");
             touch.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 0.01f, 200f);
-            touch.screenPointMax = Vector2.one;
+            // The finger's highest point sits below the top by the lead the direct mode gives the craft, so it stays on screen.
+            touch.screenPointMax = new Vector2(1f, 0.8f);
 
             // The carousel (pilot selection) with its own camera.
             var carousel = ScenePrefabs.Carousel(world, prefabs, specials);

@@ -19,9 +19,13 @@ public class FlyTests
         game.Run("drag 0.1 0.3");
         game.Run("frames 60");
         float left = craft.position.x;
+        game.Run("drag 0.5 1");   // dragged to the top, the craft stays on screen
+        game.Run("frames 120");
+        float top = Camera.main.WorldToViewportPoint(craft.position).y;
         game.Run("lift");
 
         Assert.True(right > before + 0.5f);
         Assert.True(left < right - 0.5f);
+        Assert.True(top < 1f, "above the top: " + top);
     }
 }
