@@ -162,7 +162,9 @@ namespace Host
             countdown.willMoveOutNotification = "UnpauseGameNotification";
             P("CoinsPanel");
             P("TicketsPanel");
-            P("ScorePanel");
+            // The round's score, in the label its Score component writes.
+            var score = P("ScorePanel").gameObject.AddComponent<Score>();
+            score.label = Kit.Label(score.transform, "Score");
             P("QuestProgressBanner");
             P("ObjectiveScorePanel");
             P("BossHealthBanner").gameObject.AddComponent<BossHealthBanner>();
