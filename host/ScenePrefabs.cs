@@ -18,9 +18,11 @@ namespace Host
             return swapper;
         }
 
-        public static Bullet Bullet(Transform prefabs, string name)
+        public static Bullet Bullet(Transform prefabs, string name) => Bullet<Bullet>(prefabs, name);
+
+        public static T Bullet<T>(Transform prefabs, string name) where T : Bullet
         {
-            var bullet = Kit.Make<Bullet>(name, prefabs);
+            var bullet = Kit.Make<T>(name, prefabs);
             bullet.bullet = Kit.Go("geometry", bullet.transform);
             bullet.gameObject.AddComponent<Movement>().direction = Vector3.forward;
             var box = bullet.gameObject.AddComponent<BoxCollider>();
@@ -80,6 +82,14 @@ namespace Host
             // Keyed by the boost that gives it, as pick-ups and the full-sequence upgrade name it too.
             battery.guns.Add(new WeaponPowerupGun { gunPrefab = doubleGun.gameObject, powerupKey = "item_double_guns" });
             battery.guns.Add(new WeaponPowerupGun { gunPrefab = sideGun.gameObject, powerupKey = "weapon_side_along" });
+            // The Missiles boost: a side gun whose missile carries a pulsing head and, where it bursts, knocks back and hurts the enemies around.
+            var tomCruze = Bullet<BulletTomCruze>(prefabs, "TomCruzeMissile");
+            tomCruze.headScalar = Kit.Make<BBPulsate>("Head", tomCruze.bullet.transform);
+            tomCruze.explosionPower = 4f;
+            tomCruze.explosionDamage = 2f;
+            var missileGun = Gun(prefabs, "weapon_tom_cruze_missile", tomCruze, false);
+            missileGun.bulletSpeed = 15f;
+            battery.guns.Add(new WeaponPowerupGun { gunPrefab = missileGun.gameObject, powerupKey = "item_tom_cruze_missile" });
             battery.gunLoops.Add(new GunLoopItem { gunType = PlayerGun.GunSoundType.machineGun, gunLoopClip = SoundEventType.none });
 
             var missiles = Kit.Make<SaturnMissiles>("SaturnMissiles", go.transform);
