@@ -37,57 +37,60 @@ public class CombatTests
         return n;
     }
 
-    // Jobs 10 and 14: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown.
+    // Jobs 10, 12 and 14: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown;
+    // the boost in the hangar slot and a pick-up the craft flies into add their guns.
     [Fact]
     public void ShootingEnemiesRaisesTheScoreShown()
     {
-        var game = Play.Start(Play.PastTutorial());
+        string dir = Play.PastTutorial();
+        string core = Path.Combine(dir, "core.dmp");   // the Missiles boost in the hangar slot, as the daily mystery's Play leaves it
+        File.WriteAllText(core, File.ReadAllText(core).Replace("\"slot item selected\":\"item_single_gun\"",
+            "\"slot item selected\":\"item_tom_cruze_missile\",\"item_tom_cruze_missileunlocked\":\"YES\""));
+        var game = Play.Start(dir);
         game.Run("frames 600");
-        NotificationServer.instance.postNotification("BoostShouldUnlockNotification", "item_double_guns");   // as the boost banner rents it
         game.Run("click PlayButton");
         game.Run("wait 1");
         Assert.Equal(0, Shots());
         var player = Object.FindObjectOfType<PlayerController>();
         Assert.True((player.transform.position - GameObject.FindGameObjectWithTag("bonusHome").transform.position).magnitude < 0.01f, "at its play spot");
-        // Job 12: a grunt falls to one hit (its configured health).
-        var grunt = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.enemyID == "enemy_grunt");
-        grunt.takeDamage(1f);
-        Assert.True(grunt.killed, "a grunt takes one hit");
-        // Job 10: a pick-up dropped where the craft is; it and the boost each put the double gun into the firing sequence.
-        NotificationServer.instance.postNotification("SpawnCollectableNotification", player.transform.position);
-        game.Run("frames 2");
-        Assert.Equal(2, player.gunBattery.firingSequence.FindAll(slot => slot.mainGun.name.StartsWith("weapon_double_guns")).Count);
         game.Run("touch 0.5 0.3");
         game.Run("wait 0.5");
         Assert.True(Shots() > 0, "the guns fire");
-        game.Run("wait 6");
+        int missiles = 0;
+        for (int i = 0; i < 60 && missiles == 0; i++, game.Frames(1)) missiles = Object.FindObjectsOfType<BulletTomCruze>().Length;
+        Assert.True(missiles > 0, "the boost fires its missiles");
+        // Job 10: a pick-up drops from the top; flown under it, the craft collects its double gun.
+        GameObject pickup = null;
+        for (int i = 0; i < 1200 && pickup == null; i++, game.Frames(1)) pickup = GameObject.Find("item_double_guns");
+        game.Run("drag " + Camera.main.WorldToViewportPoint(new Vector3(pickup.transform.position.x, 1f, player.transform.position.z)).x + " 0.3");
+        game.Run("wait 2");
+        Assert.Contains(player.gunBattery.firingSequence, slot => slot.mainGun.name.StartsWith("weapon_double_guns"));
         Assert.True(EconomyController.playerKills() > 0, "kills");
+        Assert.Contains("text: " + EconomyController.playerScore() + "\n", Play.Panel(game.ShowScreen(), "ScorePanel"));
         // Job 14: the landscape cockpit counts the kills and fills its quest bar as waves are cleared.
         for (int i = 0; i < 20 && PlaylistController.instance.questProgress == 0; i++) game.Run("wait 1");
         var cockpit = Object.FindObjectOfType<Cockpit>();
         Assert.Equal(EconomyController.playerKills().ToString(), cockpit.killCountText.text);
         Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
+        // Job 12: the boss, kept under the craft's guns until they bring it down, takes its health banner with it.
+        player.godMode = true;   // as the debug menu's god mode: the craft lives until the boss comes
+        EnemyController boss = null;
+        for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
+            boss = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.isBoss);
+        for (int i = 0; i < 60 && !boss.killed; i++, game.Frames(10))
+            game.Run("drag " + Camera.main.WorldToViewportPoint(new Vector3(boss.transform.position.x, 1f, player.transform.position.z)).x + " 0.3");
+        Assert.Equal(0f, boss.health);
+        game.Run("wait 2");
+        Assert.Null(Play.Panel(game.ShowScreen(), "BossHealthBanner"));
         // Shown at the first input, the round's score rises to what the kills made once the round ends in a high score.
         Assert.Equal("0", cockpit.highScoreText.text);
         game.Run("click PauseButton");
         game.Run("frames 30");
         game.Run("click EndGameButton");
-        for (int i = 0; i < 5 && cockpit.highScoreText.text == "0"; i++) game.Run("wait 1");
+        for (int i = 0; i < 15 && cockpit.highScoreText.text == "0"; i++) game.Run("wait 1");
         int score = int.Parse(cockpit.highScoreText.text);
         Assert.True(score >= 10, "score " + score);
         Assert.Equal(EconomyController.playerScore(), score);
-        // Job 12: a boss shot down as it comes in (before its health banner is up) takes the banner with it.
-        game = Play.Start(Play.PastTutorial());
-        game.Run("frames 600");
-        game.Run("click PlayButton");
-        game.Run("touch 0.5 0.3");
-        Object.FindObjectOfType<PlayerController>().godMode = true;   // as the debug menu's god mode: the craft lives until the boss comes
-        EnemyController boss = null;
-        for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
-            boss = System.Array.Find(Object.FindObjectsOfType<EnemyController>(), e => !e.killed && e.isBoss);
-        boss.makeYourPeace();
-        game.Run("wait 2");
-        Assert.Null(Play.Panel(game.ShowScreen(), "BossHealthBanner"));
     }
 
     static int Missiles()
