@@ -38,16 +38,18 @@ public class CombatTests
     }
 
     // Jobs 10, 12 and 14: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown;
-    // the boost in the hangar slot and a pick-up the craft flies into add their guns.
+    // the boost a daily reward gives and a pick-up the craft flies into add their guns.
     [Fact]
     public void ShootingEnemiesRaisesTheScoreShown()
     {
         string dir = Play.PastTutorial();
-        string core = Path.Combine(dir, "core.dmp");   // the Missiles boost in the hangar slot, as the daily mystery's Play leaves it
-        File.WriteAllText(core, File.ReadAllText(core).Replace("\"slot item selected\":\"item_single_gun\"",
-            "\"slot item selected\":\"item_tom_cruze_missile\",\"item_tom_cruze_missileunlocked\":\"YES\""));
-        var game = Play.Start(dir);
-        game.Run("frames 600");
+        string core = Path.Combine(dir, "core.dmp");   // the daily reward's seventh day, a mystery: on seed 3 it draws the Missiles boost
+        File.WriteAllText(core, File.ReadAllText(core).Replace("}}", ",\"dailyrewardsunlocked\":\"6\"}}"));
+        var game = Play.Start(dir, "--seed", "3");
+        foreach (string line in "frames 600\nclick DailyRewardButton\nframes 30\nclick ClaimButton\nframes 300".Split('\n')) game.Run(line);
+        Assert.Contains("text: Missiles\n", Play.Panel(game.ShowScreen(), "UnlockDisplayButtons"));
+        game.Run("click PlayButton");   // equips the boost and goes back to the hangar
+        game.Run("frames 120");
         game.Run("click PlayButton");
         game.Run("wait 1");
         Assert.Equal(0, Shots());
