@@ -174,10 +174,10 @@ public class ShareInputTests
     [Fact]
     public void TheDeathPolaroidAndThePilotPhotoGoToTheShareSheetAndTheOverlayComesDown()
     {
-        // The first start's tutorial round ends on the game-over menu.
+        // The first start's tutorial round, fired through for a while so that it scores, ends on the game-over menu.
         string dir = Fresh.Engine();
         var host = Play.Start(dir);
-        host.Run("frames 600");
+        foreach (string line in "frames 300\ntouch 0.5 0.3\nwait 8\nlift".Split('\n')) host.Run(line);
         for (int i = 0; i < 90 && !host.ShowScreen().Contains("[GameOverMenu]"); i++) host.Run("wait 1");
         host.Run("wait 1");
         string run = "";
@@ -190,7 +190,7 @@ public class ShareInputTests
         Assert.Contains("[darkDrop]", screens[1]);
         string shared = Path.Combine(dir, "shared");
         Assert.Single(Directory.GetFiles(shared, "*.jpg"));
-        Assert.Matches(@"^New top score: [0-9]+! $", File.ReadAllText(Path.Combine(shared, "shared.txt")));
+        Assert.Matches(@"^New top score: [1-9][0-9]*! $", File.ReadAllText(Path.Combine(shared, "shared.txt")));
         Assert.DoesNotContain("[darkDrop]", screens[2]);
         Assert.DoesNotContain("[DeathPolaroidBanner]", screens[2]);
 
