@@ -30,8 +30,8 @@ public class WhatsNewController : MonoBehaviour {
 
         if (newSinceLastTime) {
             SingletonMono<WhatsNewPanel>.instance.Update();
-            // The version is marked at once, so the fitout's second notification does not schedule
-            // the panel again; it is written to disk only when the delayed panel shows.
+            // The version is marked at once, so the fitout's second notification (0.8 s after the
+            // first) does not schedule the panel again.
             EconomyController.setPlayerStringForKey("lastWhatsNewVersion", currentVersionString);
             AnimationHelper.playAfterDelay(this, 1f, () => {
                 GameController.instance.showPanelWithName("WhatsNewPanel", 0.1f);
