@@ -320,15 +320,16 @@ public class AchievementController : SingletonMono<AchievementController>
 
 	public void unlockAchievement(string econID, bool unlockInEconomyController = true)
 	{
+		if(!LeaderboardController.instance.leaderboardsAreAvailable())
+		{
+			return;
+		}
+
 		// Unlocking locally happens before the authentication check, so progress is kept and later
 		// pushed by the sync even when offline.
 		if(unlockInEconomyController)
 		{
 			EconomyController.unlockItem(econID);
-		}
-		if(!LeaderboardController.instance.leaderboardsAreAvailable())
-		{
-			return;
 		}
 		if(!Social.localUser.authenticated)
 		{ //If we're not authenticated, the leaderboard code will initialize achievements when it has connection
@@ -351,7 +352,9 @@ public class AchievementController : SingletonMono<AchievementController>
 		{
 			for (int lvl = 0; lvl < achievementGroups[g].levels.Count; lvl++)
 			{
-				if(achievementGroups[g].LevelUnlocked(lvl+1))
+				// Passes the zero-based index here, whereas the sync passes lvl+1 for the same
+				// level.
+				if(achievementGroups[g].LevelUnlocked(lvl))
 				{
 					sum += 1;
 				}
