@@ -172,7 +172,7 @@ if (x.ContainsKey("errorMessage")) {
 
         float timeout = 30f;
 
-        while (timeout > 0 && (!www.isDone || DeepLinkController.fitoutHasLoaded == false)) {
+        while (timeout > 0 && !www.isDone) {
 
             yield return new WaitForSeconds(0.5f);
             timeout -= 0.5f;

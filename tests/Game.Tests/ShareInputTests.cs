@@ -25,21 +25,21 @@ public class ShareInputTests
         // The deep link's plug-in leaves the opened URL in PlayerPrefs "url"; the game reads it at boot.
         File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=GIFT42\n");
 
-        // At a cold start the redeem waits (up to its 30 s time-out) for the hangar before it shows the answer.
-        string first = Play.Run(dir, "wait 45\nscreen\nprefs", "-customerSupportURL", server.Url + "redeem");
+        // The redeem shows the server's answer once it has come.
+        string first = Play.Run(dir, "wait 10\nscreen\nprefs", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemSuccessPanel]", first);
         Assert.Contains("\"playerwallet\":\"500\"", first);
         Assert.Contains("\"goodguy_piggy_goldunlocked\":\"YES\"", first);
         Assert.Contains("\"legacyadremoval\":\"YES\"", first);
 
         // The desktop player takes the code from its command line (the first argument named so).
-        string again = Play.Run(dir, "wait 45\nscreen", "-customersupport=GIFT42", "-customerSupportURL", server.Url + "redeem");
+        string again = Play.Run(dir, "wait 10\nscreen", "-customersupport=GIFT42", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemAlreadyClaimed]", again);
         Assert.DoesNotContain("[RedeemSuccessPanel]", again);
 
-        // A code the server does not know is tried once more (each try waits out the cold start), then the error panel shows.
+        // A code the server does not know is tried once more a second later, then the error panel shows.
         File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tshootyskies://redeem?code=NOPE\n");
-        string unknown = Play.Run(dir, "wait 80\nscreen", "-customerSupportURL", server.Url + "redeem");
+        string unknown = Play.Run(dir, "wait 12\nscreen", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemErrorPanel]", unknown);
         Assert.Equal(2, server.Requests.Count(r => r.Contains("supportid=NOPE")));
     }
