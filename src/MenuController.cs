@@ -1581,6 +1581,7 @@ public class MenuController : MonoBehaviour {
 		hideDailyMissionContinue();
 		if(EnvironmentController.boolForKey("developmentBuild"))
 			DebugStatusController.pushConsoleLine("[PLAYER] Continue with coins");
+		GameController.instance.startContinue();
 		// false marks this as a coin continue; the ad completion passes true.
 		GameController.instance.startContinueDailyMission(false);
 		
