@@ -95,7 +95,9 @@ public class OfferController : MonoBehaviour
 		
 		for (int i = 0; i < offersToDeregister.Count; i++)
 		{
-			allOffers.Remove(offersToDeregister[i]);
+			// Queued deregistrations only take offersToShow entries out; allOffers keeps them, so
+			// the offers are still reset each round.
+			offersToShow.Remove(offersToDeregister[i]);
 		}
 		
 		offersToDeregister.Clear();

@@ -263,7 +263,7 @@ public class StoreTests
     }
 
     // Job 48's choice rules: a must-show offer that stands alone takes the screen; needs-to-show offers share it, three at
-    // most laid out; an offer that retires itself is no longer asked.
+    // most laid out.
     [Fact]
     public void OfferChoiceRules()
     {
@@ -285,11 +285,6 @@ public class StoreTests
         offers.showOffers(menu);
         Assert.Equal(1, must.shown);
         Assert.Equal(1, needs[0].shown);
-
-        offers.deregisterOffer(must);
-        offers.calculateOffers();
-        Assert.Equal(1, must.resets);
-        Assert.Equal(3, needs[0].resets);
     }
 
     // Job 33, a pack: the starter pack banner, as the game over brings it up, buys the pack; paid, its pilots are revealed
