@@ -309,7 +309,7 @@ public class AchievementGroup
 	public string LocalizedName(int level = 1)
 	{
 		string localized = LocalizationController.stringForKey(id);
-		if (string.IsNullOrEmpty(localized))
+		if (localized == null)
 			return id + "[" + level.ToString() + "]";
 		// Escort requirements are stored in seconds but shown in minutes, so 180 displays as 3;
 		// integer division drops the remainder.
@@ -323,7 +323,7 @@ public class AchievementGroup
 	public string LocalizedDescription(int level = 1)
 	{
 		string localized = LocalizationController.stringForKey(descriptionKey);
-		if (string.IsNullOrEmpty(localized))
+		if (localized == null)
 			return id + "desc [" + level.ToString() + "]";
 		int requirement = levels[level - 1].requiredScore;
 		if (scoreID.ToLower() == "escortseconds")

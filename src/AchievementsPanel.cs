@@ -350,14 +350,15 @@ public class AchievementsPanel : ScrollPanel<AchievementListing, AchievementsPan
 
          if (isStreakActive)
          {
-            // Streak dots are capped by streakDots.Count.
+            // Streak dots are capped by streakDots.Count, but the streak mapping still uses
+            // tickerCount from the journey dots.
             int currentStreakCount = Mathf.Min(tickerGoal, streakDots.Count);
             for (int i = 0; i < streakDots.Count; i++)
             {
                streakDots[i].gameObject.SetActive(i < currentStreakCount);
             }
 
-            int streakTickerCount = (int)MathfExtensions.Map((float)group.currentStreak, 1.0f, (float)tickerGoal, 1.0f, (float)currentStreakCount);
+            int streakTickerCount = (int)MathfExtensions.Map((float)group.currentStreak, 1.0f, (float)tickerGoal, 1.0f, (float)tickerCount);
 
             for (int i = 0; i < streakDots.Count; i++)
             {

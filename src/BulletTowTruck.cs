@@ -53,7 +53,8 @@ public class BulletTowTruck: Bullet
 		}
 		myCollider.enabled = true;
 
-		var enemies = EnemyInfoController.instance.enemiesWithinRange(transform.position, towRange);
+		// The range is fixed at 15 here rather than read from towRange.
+		var enemies = EnemyInfoController.instance.enemiesWithinRange(transform.position, 15f);
 
 		if (enemies.Count == 0)
 		{

@@ -118,11 +118,18 @@ public class CalendarController
             daysInARow++;
 
             theDay--;
-            // Crossing New Year goes to the previous year's last day: 366 in leap years, else 365.
+            // Crossing New Year tries day 366 of the previous year, then falls back to 365 for
+            // non-leap years.
             if (theDay <= 0)
             {
                 theYear--;
-                theDay = System.DateTime.IsLeapYear(theYear) ? 366 : 365;
+                theDay = 366;
+                didRegisterOnThisDay = didRegisterOnDay(theYear, theDay);
+                if (!System.DateTime.IsLeapYear(theYear))
+                {
+                    //a year that is not a leap year has no 366th day
+                    theDay = 365;
+                }
             }
             didRegisterOnThisDay = didRegisterOnDay(theYear, theDay);
         }

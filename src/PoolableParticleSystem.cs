@@ -19,8 +19,8 @@ public class PoolableParticleSystem : MonoBehaviourThatPools
 	}
 	
 	/// <summary>
-	/// Indices are drawn from all the systems with repeats, so fewer systems than asked may be
-	/// turned off; the root system is never turned off.
+	/// Indices are drawn from 0 to numberToTurnOff-1 with repeats, so fewer systems than asked may
+	/// be turned off; the root system is never turned off.
 	/// </summary>
 	void turnOffSubEmmitters(int numberToTurnOff, ParticleSystem[] particles)
 	{
@@ -29,7 +29,7 @@ public class PoolableParticleSystem : MonoBehaviourThatPools
 		{
 		for (count = 0; count < numberToTurnOff; count ++)
 		{
-			int index = Random.Range(0, particles.Length);
+			int index = Random.Range(0, numberToTurnOff);
 			if (particles[index].gameObject != gameObject)
 			{
 				turnedOffEmmitters.Add (particles[index].gameObject);
