@@ -15,12 +15,13 @@ public class DebugTests
 
         string output = Play.Run(dir, "frames 600\nclick options\nframes 60\nclick DebugOptionsButton\nframes 60\nclick CoinsButton\nframes 60\n" +
             "click Add1000CoinsButton\nframes 30\nclick backbutton\nframes 60\nclick TimeButton\nframes 60\nscreen\nclick ForwardOneDayButton\nframes 10\n" +
-            "screen\nclick backbutton\nframes 60\nclick GodModeButton\nframes 10\nscreen\npause\nprefs", Dev);
+            "screen\nclick backbutton\nframes 60\nclick GodModeButton\nframes 10\nscreen\nclick StatusButton\nframes 30\nscreen\npause\nprefs", Dev);
         Assert.Contains("\"playerwallet\":\"1000\"", output);
         string[] times = Array.FindAll(output.Split('\n'), l => l.Contains("December 2026") || l.Contains("January 2027"));
         Assert.Equal(2, times.Length);
         Assert.NotEqual(times[0], times[1]);
         Assert.Contains("text: God mode on", output);
+        Assert.Contains("[DebugStatusPanel]", output);   // the status button's debugStatus script shows it
 
         // Reset everything leaves no golden tickets for the next start.
         Play.Run(dir, "frames 600\nclick options\nframes 60\nclick DebugOptionsButton\nframes 60\nclick TicketsButton\nframes 60\n" +
