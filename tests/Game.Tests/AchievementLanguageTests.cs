@@ -225,8 +225,8 @@ public class AchievementLanguageTests
     public void WhatsNewShowsOnceForANewVersion()
     {
         string dir = Fresh.Engine();
-        Play.Run(dir, "frames 600");   // the tutorial
-        string first = Play.Run(dir, "frames 600\nscreen\nclick backbutton\nframes 300\nscreen");
+        // The tutorial's round, then Play again: the hangar loads (two fitout notifications, 0.8 s apart); closed, it stays closed.
+        string first = Play.Run(dir, "frames 1200\nclick Restart\nframes 110\nscreen\nclick backbutton\nframes 300\nscreen");
         var screens = first.Split("[Player]");
         Assert.Contains("text: New pilots and daily missions!\n", Play.Panel(screens[0], "WhatsNewPanel"));
         Assert.Null(Play.Panel(screens[1], "WhatsNewPanel"));
