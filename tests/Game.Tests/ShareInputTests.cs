@@ -11,7 +11,7 @@ public class ShareInputTests
     [Fact]
     public void ADeepLinkedSupportCodeIsCheckedByTheRedeemServerAndItsGrantApplied()
     {
-        var codes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "GIFT42" };
+        var codes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "GIFT42", "GIFT43" };
         var claimed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         using var server = new StandInServer((request, body) =>
         {
@@ -42,6 +42,15 @@ public class ShareInputTests
         string unknown = Play.Run(dir, "wait 12\nscreen", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemErrorPanel]", unknown);
         Assert.Equal(2, server.Requests.Count(r => r.Contains("supportid=NOPE")));
+
+        // A link opened while the game is away, after the hangar has loaded again (from the pilots): the answer shows on return.
+        var game = Play.Start(dir, "-customerSupportURL", server.Url + "redeem");
+        foreach (string line in "frames 600\nclick PilotButton\nframes 120\nclick backbutton\nframes 120\npause".Split('\n')) game.Run(line);
+        UnityEngine.PlayerPrefs.SetString("url", "shootyskies://redeem?code=GIFT43");   // what the link plug-in leaves
+        game.Run("resume");
+        for (int i = 0; i < 100 && server.Requests.Count(r => r.Contains("supportid=GIFT43")) == 0; i++) { game.Run("frames 10"); System.Threading.Thread.Sleep(10); }
+        game.Run("frames 120");
+        Assert.Contains("[RedeemSuccessPanel]", game.ShowScreen());
     }
     [Fact]
     public void SupportDataIsPostedAfterARestoreAndTheReferenceIdShows()
