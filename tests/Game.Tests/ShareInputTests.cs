@@ -11,7 +11,7 @@ public class ShareInputTests
     [Fact]
     public void ADeepLinkedSupportCodeIsCheckedByTheRedeemServerAndItsGrantApplied()
     {
-        var codes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "GIFT42" };
+        var codes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "GIFT42", "GIFT43" };
         var claimed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         using var server = new StandInServer((request, body) =>
         {
@@ -25,23 +25,32 @@ public class ShareInputTests
         // The deep link's plug-in leaves the opened URL in PlayerPrefs "url"; the game reads it at boot.
         File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tgame://redeem?code=GIFT42\n");
 
-        // At a cold start the redeem waits (up to its 30 s time-out) for the hangar before it shows the answer.
-        string first = Play.Run(dir, "wait 45\nscreen\nprefs", "-customerSupportURL", server.Url + "redeem");
+        // The redeem shows the server's answer once it has come.
+        string first = Play.Run(dir, "wait 10\nscreen\nprefs", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemSuccessPanel]", first);
         Assert.Contains("\"playerwallet\":\"500\"", first);
         Assert.Contains("\"goodguy_piggy_goldunlocked\":\"YES\"", first);
         Assert.Contains("\"legacyadremoval\":\"YES\"", first);
 
         // The desktop player takes the code from its command line, which holds none of the host's flags.
-        string again = Play.Run(dir, "wait 45\nscreen", "-customerSupportURL", server.Url + "redeem", "-customersupport=GIFT42");
+        string again = Play.Run(dir, "wait 10\nscreen", "-customerSupportURL", server.Url + "redeem", "-customersupport=GIFT42");
         Assert.Contains("[RedeemAlreadyClaimed]", again);
         Assert.DoesNotContain("[RedeemSuccessPanel]", again);
 
-        // A code the server does not know is tried once more (each try waits out the cold start), then the error panel shows.
+        // A code the server does not know is tried once more a second later, then the error panel shows.
         File.AppendAllText(Path.Combine(dir, "playerprefs.txt"), "s\turl\tgame://redeem?code=NOPE\n");
-        string unknown = Play.Run(dir, "wait 80\nscreen", "-customerSupportURL", server.Url + "redeem");
+        string unknown = Play.Run(dir, "wait 12\nscreen", "-customerSupportURL", server.Url + "redeem");
         Assert.Contains("[RedeemErrorPanel]", unknown);
         Assert.Equal(2, server.Requests.Count(r => r.Contains("supportid=NOPE")));
+
+        // A link opened while the game is away, after the hangar has loaded again (from the pilots): the answer shows on return.
+        var game = Play.Start(dir, "-customerSupportURL", server.Url + "redeem");
+        foreach (string line in "frames 600\nclick PilotButton\nframes 120\nclick backbutton\nframes 120\npause".Split('\n')) game.Run(line);
+        UnityEngine.PlayerPrefs.SetString("url", "game://redeem?code=GIFT43");   // what the link plug-in leaves
+        game.Run("resume");
+        for (int i = 0; i < 100 && server.Requests.Count(r => r.Contains("supportid=GIFT43")) == 0; i++) { game.Run("frames 10"); System.Threading.Thread.Sleep(10); }
+        game.Run("frames 120");
+        Assert.Contains("[RedeemSuccessPanel]", game.ShowScreen());
     }
     [Fact]
     public void SupportDataIsPostedAfterARestoreAndTheReferenceIdShows()
