@@ -188,6 +188,18 @@ namespace Host
             var treadmill = terrain.gameObject.AddComponent<MovementTreadmill>();
             treadmill.direction = Vector3.forward;
             treadmill.speed = 0f;
+            // The ocean's water overlay and the space backdrop, hidden under the main camera until their table is flown.
+            terrain.oceanTerrainTable = "ocean_terrain_table";
+            var ocean = terrain.gameObject.AddComponent<SpecialTerrainOcean>();
+            ocean.waterOverlay = Kit.Go("WaterOverlay", camera.transform, false);
+            ocean.oceanTableNames = new List<string> { "ocean_terrain_table" };
+            var space = terrain.gameObject.AddComponent<SpecialTerrainSpace>();
+            var spaceBackdrop = Kit.Make<MeshRenderer>("SpaceBackdrop", camera.transform);
+            spaceBackdrop.sharedMaterial = Kit.Art<Material>("SpaceBackdrop");
+            space.spaceBackground = spaceBackdrop.gameObject.AddComponent<BackgroundTileAnimator>();
+            space.spaceBackground.myCamera = camera;
+            spaceBackdrop.gameObject.SetActive(false);
+            space.spaceTableName = new List<string> { "space_terrain_table" };
 
             // The player's craft.
             var player = ScenePrefabs.Player(world, prefabs);

@@ -219,8 +219,12 @@ namespace Host
             var over = P("GameOverMenu", "GAME_OVER");
             B(over, "Restart", menu.restartGame, "RESTART");
             B(over, "options", menu.showOptions, "OPTIONS");
-            var share = B(over, "share", menu.shareButtonWasPressed, "SHARE");
-            share.gameObject.AddComponent<DisableInPaxMode>().nonSelfTarget = share.gameObject;   // no sharing at the kiosk
+            // The share sheet is the mobile players' (ShareController has no desktop branch); no sharing at the kiosk.
+            if (Application.isMobilePlatform)
+            {
+                var share = B(over, "share", menu.shareButtonWasPressed, "SHARE");
+                share.gameObject.AddComponent<DisableInPaxMode>().nonSelfTarget = share.gameObject;
+            }
             B(over, "scoresinactive", () => Leaderboards(menu.showInGameLeaderboardFromGameOver), "LEADERBOARD");
             P("HighScoreBanner", "HIGH_SCORE");
             P("GoodScoreBanner", "GOOD_SCORE");

@@ -17,7 +17,12 @@ namespace Host
                 var banner = polaroidPanel.gameObject.AddComponent<DeathPolaroidBanner>();
                 banner.image = Kit.MakeUi<RawImage>("Polaroid", polaroidPanel);
                 banner.sharePolaroid = banner.image.gameObject.AddComponent<SharePolariod>();
-                Kit.Btn(polaroidPanel, "share", () => menu.shareThisPolaroid(banner.sharePolaroid));
+                // Its share, as the game over's: on the mobile players, not at the kiosk.
+                if (Application.isMobilePlatform)
+                {
+                    var share = Kit.Btn(polaroidPanel, "share", () => menu.shareThisPolaroid(banner.sharePolaroid)).gameObject;
+                    share.AddComponent<DisableInPaxMode>().nonSelfTarget = share;
+                }
             }
             // The pilot photo: the carousel's share button, the share camera and its labels, the polaroid on the share panel.
             var shareButton = canvas.Find("CharacterSelectButtons/ShareButton");
@@ -43,6 +48,7 @@ namespace Host
             ((RectTransform)gamesPanel.listParent).anchoredPosition = new Vector2(0f, -100f);
             gamesPanel.loadingText = Kit.Label(games, "Loading", "...").gameObject;
             gamesPanel.entryPrefab = Kit.Btn(games, "GameEntry", null);
+            gamesPanel.listParent.gameObject.AddComponent<ListRows>().rowHeight = ((RectTransform)gamesPanel.entryPrefab.transform).sizeDelta.y;
             Kit.Label(gamesPanel.entryPrefab.transform, "Label");
             gamesPanel.entryPrefab.gameObject.SetActive(false);
             gamesPanel.entryPrefab.gameObject.AddComponent<IgnoreInNavigation>();
@@ -151,6 +157,18 @@ namespace Host
         static void Link(Selectable s, Selectable up, Selectable down, Selectable left, Selectable right)
         {
             s.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = up, selectOnDown = down, selectOnLeft = left, selectOnRight = right };
+        }
+    }
+
+    // A vertical list's layout: each entry one row below the one before, in the list's order.
+    public class ListRows : MonoBehaviour
+    {
+        public float rowHeight;
+
+        void OnTransformChildrenChanged()
+        {
+            for (int i = 0; i < transform.childCount; i++)
+                ((RectTransform)transform.GetChild(i)).anchoredPosition = new Vector2(0f, -rowHeight * i);
         }
     }
 }

@@ -19,8 +19,8 @@ public class SpecialTerrainSpace : MonoBehaviour
 	public float reverseSpeed = -0.1f;
 
 	/// <summary>
-	/// Nothing shown calls this; until it runs, no notifications arrive and parentCamera stays
-	/// null.
+	/// Sent by the game controller's bootstrap (its object is one of the bootstrap objects); until
+	/// it runs, no notifications arrive and parentCamera stays null.
 	/// </summary>
 	void bootstrap()
 	{

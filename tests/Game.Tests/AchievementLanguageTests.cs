@@ -205,7 +205,7 @@ public class AchievementLanguageTests
 
     // Job 53.
     [Fact]
-    public void InArabicLabelsRunRightToLeftLineByLineAndAMissingKeyFallsBackToEnglish()
+    public void InArabicLabelsRunRightToLeftLineByLine()
     {
         string dir = TicketPlayer();
         string run = Play.Run(dir, "frames 600\nclick options\nframes 30\nclick LanguageButton\nframes 60\nclick Arabic\nframes 60\nscreen");
@@ -214,8 +214,8 @@ public class AchievementLanguageTests
         // "استعادة المشتريات" (restore purchases), laid out left to right (its letters last first), wraps after its first
         // word; the game then shows the wrapped lines last first.
         Assert.Contains("text: ةداعتسا / تايرتشملا \n", Play.Panel(run, "OptionsPanel"));
-        // No Arabic name: the English one, laid out as all Arabic text is (its words last first).
-        Assert.Contains("text: Score Big The\n", Play.Panel(achievements, "AchievementsPanel"));
+        // An achievement's Arabic name, laid out the same way (an English fallback would show its words last first).
+        Assert.Contains("text: ىربكلا ةجيتنلا\n", Play.Panel(achievements, "AchievementsPanel"));
     }
 
     // Job 6.

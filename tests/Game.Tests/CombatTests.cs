@@ -127,14 +127,18 @@ public class CombatTests
     }
 
     // Job 13: during a round the ground scrolls towards the craft; blocks that pass behind it are removed and new ones
-    // are laid ahead, so the terrain never runs out.
+    // are laid ahead, so the terrain never runs out. The space dog's terrain shows the space backdrop.
     [Fact]
     public void TheGroundScrollsAndItsBlocksAreRecycledAhead()
     {
-        var game = Play.Start(Play.PastTutorial());
+        string dir = Play.PastTutorial(), core = System.IO.Path.Combine(dir, "core.dmp");
+        System.IO.File.WriteAllText(core, System.IO.File.ReadAllText(core).Replace("\"character selected\":\"goodguy_cat_shooty\"",
+            "\"character selected\":\"goodguy_space_dog\",\"goodguy_space_dogunlocked\":\"YES\""));
+        var game = Play.Start(dir);
         game.Run("frames 600");
         game.Run("click PlayButton");
         game.Run("wait 1");
+        Assert.True(Object.FindObjectOfType<SpecialTerrainSpace>().spaceBackground.gameObject.activeInHierarchy);
         var terrain = Object.FindObjectOfType<TerrainMachine>();
         Assert.NotEmpty(terrain.terrainBlocks);
         // Each row: a left, a centre and a right tile, each with a building on its feature spot.

@@ -35,6 +35,7 @@ public class KioskTests
         Assert.Contains("[DeathPolaroidBanner]", over);
         Assert.DoesNotContain("[ContinueBanner", over);                 // no continues
         Assert.DoesNotContain("text: Share", over);                     // the menu's share button is off
+        Assert.DoesNotContain("button: share", over);                   // and the polaroid's
         Assert.Contains("[MerchAdPanel]", merch);
         Assert.DoesNotContain("[DeathPolaroidBanner]", merch);
     }

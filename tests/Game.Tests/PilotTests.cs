@@ -28,11 +28,11 @@ public class PilotTests : System.IDisposable
         int second = shown.IndexOf("[CarouselEventDrop]", 1);
         Assert.True(second > 0);
         string before = shown.Substring(0, second), after = shown.Substring(second);
-        Assert.Contains("text: Shooty Cat", before);
+        Assert.Contains("text: Tabby Cat", before);
         Assert.Contains("text: 2/8", before);
         Assert.Contains("button: PlayButton", before);
         Assert.Contains("text: Starter Pack", after);
-        Assert.DoesNotContain("text: Shooty Cat", after);
+        Assert.DoesNotContain("text: Tabby Cat", after);
         Assert.Contains("text: 2/8", after);
     }
 
@@ -48,7 +48,7 @@ public class PilotTests : System.IDisposable
         // A locked gold pilot names the machine that wins it.
         Assert.Contains("text: Gold Prize Machine", gold);
         Assert.Contains("button: LockedButton", gold);
-        Assert.Contains("text: Shooty Cat", normal);
+        Assert.Contains("text: Tabby Cat", normal);
         Assert.Contains("button: PlayButton", normal);
     }
 
@@ -131,7 +131,7 @@ public class PilotTests : System.IDisposable
         game.Run("frames 60");
         string detail = game.ShowScreen();
         Assert.Contains("[CharacterDetailButtons]", detail);
-        Assert.Contains("text: Shooty Cat", detail);
+        Assert.Contains("text: Tabby Cat", detail);
         Assert.DoesNotContain("[CharacterSelectButtons]", detail);
     }
 

@@ -207,7 +207,7 @@ public class ShareInputTests
         Directory.Delete(shared, true);
         string carousel = Play.Run(dir, "frames 600\nclick PilotButton\nframes 60\nclick ShareButton\nframes 60\nscreen\npause\nresume\nframes 60\nscreen");
         screens = carousel.Split("[Player]");
-        Assert.Contains("[CarouselSharePanel]\n  text: Shooty Cat\n", screens[0]);
+        Assert.Contains("[CarouselSharePanel]\n  text: Tabby Cat\n", screens[0]);
         Assert.Contains("[darkDrop]", screens[0]);
         Assert.Single(Directory.GetFiles(shared, "*.jpg"));
         Assert.DoesNotContain("[darkDrop]", screens[1]);
@@ -222,22 +222,23 @@ public class ShareInputTests
         using var server = new StandInServer((request, body) =>
             request.Url.AbsolutePath is "/android.json" or "/linuxplayer.json"
                 ? "{\"games\":[{\"appID\":\"com.example.rocket\",\"title\":\"Rocket Race\",\"desc\":\"Race rockets\",\"logo\":\"rocket.png\",\"store\":\"http://127.0.0.1:9/rocket\",\"events\":[]},"
+                  + "{\"appID\":\"com.example.tank\",\"title\":\"Tank Trek\",\"desc\":\"Drive tanks\",\"store\":\"http://127.0.0.1:9/tank\",\"events\":[]},"
                   + "{\"appID\":\"com.example.hidden\",\"title\":\"Hidden\",\"hide\":true,\"events\":[]}]}"
                 : request.Url.AbsolutePath == "/img/rocket.png" ? Encoding.Latin1.GetString(png) : null);
         string dir = Play.PastTutorial();
         const string commands = "frames 600\nclick options\nframes 30\nclick MoreGamesButton\nframes 120\nscreen";
         string first = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
-        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", first);
+        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  text: Tank Trek: Drive tanks\n  button: com.example.rocket\n  button: com.example.tank\n", first);
         Assert.DoesNotContain("Hidden", first);
         Assert.True(File.Exists(Path.Combine(dir, "moregames", "rocket.png")));
         int served = server.Requests.Count;
         Assert.Equal(2, served);
 
         string again = Play.Run(dir, commands, "-moreGamesURL", server.Url.TrimEnd('/'));
-        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  button: com.example.rocket\n", again);
+        Assert.Contains("[MoreGamesPanel]\n  text: Rocket Race: Race rockets\n  text: Tank Trek: Drive tanks\n  button: com.example.rocket\n  button: com.example.tank\n", again);
         Assert.Equal(served, server.Requests.Count);
 
-        // On the desktop the keys go down from the back button to the entry, and Return opens its store link.
+        // On the desktop the keys go down from the back button to the list's first entry, and Return opens its store link.
         var host = Play.Start(dir, "--desktop", "-moreGamesURL", server.Url.TrimEnd('/'));
         foreach (string command in (commands + "\nkey DownArrow\nkey DownArrow\nkey Return").Split('\n')) host.Run(command);
         Assert.Equal(new[] { "http://127.0.0.1:9/rocket" }, UnityEngine.Application.OpenedURLs);

@@ -243,6 +243,8 @@ public class StoreTests
         Assert.Contains("text: " + LocalizationController.stringForKey(boost) + "\n", Play.Panel(video, "BoostBanner"));
         Assert.Contains("\"playerboostsactivated\":\"2\"", video);
         Assert.Contains("\"playerboostwithadcount\":\"1\"", video);
+        // The banner's draw (one boost, from its chunked table) can also offer Missiles.
+        Assert.Contains("item_tom_cruze_missile", System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 50), _ => LootDropTableController.instance.dropChunkedLoot("quest_gift_boost_item", 1)));
     }
 
     // An offer whose rule is fixed by the test; it counts its resets and showings.
