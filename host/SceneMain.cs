@@ -194,11 +194,10 @@ namespace Host
             ocean.waterOverlay = Kit.Go("WaterOverlay", camera.transform, false);
             ocean.oceanTableNames = new List<string> { "ocean_terrain_table" };
             var space = terrain.gameObject.AddComponent<SpecialTerrainSpace>();
-            var spaceBackdrop = Kit.Make<MeshRenderer>("SpaceBackdrop", camera.transform);
-            spaceBackdrop.sharedMaterial = Kit.Art<Material>("SpaceBackdrop");
-            space.spaceBackground = spaceBackdrop.gameObject.AddComponent<BackgroundTileAnimator>();
+            var spaceBackdrop = Kit.Go("SpaceBackdrop", camera.transform, false);
+            spaceBackdrop.AddComponent<MeshRenderer>().sharedMaterial = Kit.Art<Material>("SpaceBackdrop");
+            space.spaceBackground = spaceBackdrop.AddComponent<BackgroundTileAnimator>();
             space.spaceBackground.myCamera = camera;
-            spaceBackdrop.gameObject.SetActive(false);
             space.spaceTableName = new List<string> { "space_terrain_table" };
 
             // The player's craft.
