@@ -252,7 +252,7 @@ public class AdNetworkController
         float timeNow = Time.timeSinceLevelLoad;
         float diff = timeNow - lastAdTime;
         
-        if(diff < secondsBetweenAds)
+        if(checkTimeBetween && diff < secondsBetweenAds)
         {
             MDebug.LogRed("isVideoAvailable : Not enought Time between ads : diff " + diff + " : lastAdTime " + lastAdTime + " : secondsBetweenAds " + secondsBetweenAds);
             return false;
@@ -288,8 +288,8 @@ public class AdNetworkController
     public void showVideoAd(System.Action<int> completion, string adPlacement = ("DefaultRewardedVideo"))
     {
         SoundController.instance.turnDownVolumeForAd();
-        // The timer starts at the request, so a failed show still counts toward seconds between
-        // ads.
+        // The timer starts at the request; a failed show puts the previous time back.
+        float previousAdTime = lastAdTime;
         lastAdTime = Time.timeSinceLevelLoad;
         MDebug.Log ("try show ad");
         
@@ -297,6 +297,9 @@ public class AdNetworkController
 
         if (sentSomeAd == false)
         { 
+            lastAdTime = previousAdTime;
+            SoundController.instance.turnUpVolumeAfterAd();
+            if (completion != null) { completion(0); }
             showHouseAd(); 
         }
     }
