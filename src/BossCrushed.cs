@@ -352,9 +352,8 @@ public class AchievementController : SingletonMono<AchievementController>
 		{
 			for (int lvl = 0; lvl < achievementGroups[g].levels.Count; lvl++)
 			{
-				// Passes the zero-based index here, whereas the sync passes lvl+1 for the same
-				// level.
-				if(achievementGroups[g].LevelUnlocked(lvl))
+				// Passes lvl+1 here, as the sync does, since levels are one-based.
+				if(achievementGroups[g].LevelUnlocked(lvl+1))
 				{
 					sum += 1;
 				}
@@ -408,11 +407,8 @@ public class AchievementController : SingletonMono<AchievementController>
 			{
 				unlockAchievement(fanaticID, true);
 			}else{
-				int change = total - currentUnlockProgress;
-				// This one uses set-at-least, so passing the change rather than the total
-				// understates the percentage whenever more than one was unlocked since the last
-				// call.
-				ReportProgress(fanaticID, change, 30, false);
+				// This one uses set-at-least, so it receives the total rather than the change.
+				ReportProgress(fanaticID, total, 30, false);
 			}
 		}
 	}

@@ -41,6 +41,22 @@ public class AchievementLanguageTests
         Assert.Equal(100, (double)Saved(dir, "playgames.json")["achievements"]["CgkIvfn9y4MIEAIQEA"]);
     }
 
+    // Each pilot unlocked adds a step to the collector and sets the fanatic to the share of 30 now unlocked.
+    [Fact]
+    public void UnlockedPilotsAreReportedAsStepsAndAsAShareOfAll()
+    {
+        string dir = Play.PastTutorial();
+        var game = Play.Start(dir);
+        game.Run("frames 600");
+        EconomyController.unlockItem("goodguy_ghost");
+        game.Run("frames 2");
+        EconomyController.unlockItem("goodguy_maul_cop");
+        game.Run("frames 2");
+        var achievements = Saved(dir, "playgames.json")["achievements"];
+        Assert.Equal(4, (int)achievements["GPGS_ACHIEVEMENT_ID_COLLECTOR"]);
+        Assert.Equal(13, (int)achievements["GPGS_ACHIEVEMENT_ID_FANATIC"]);   // 4 of 30
+    }
+
     // Job 44.
     [Fact]
     public void TheAchievementsScreenListsTheLevelsAndPaysGoldenTicketsForAnUnclaimedLevel()
