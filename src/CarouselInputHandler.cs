@@ -132,6 +132,8 @@ public class CarouselInputHandler : MonoBehaviour {
 		// zeroed by hand to match.
 		StopAllCoroutines();
 		numCoroutines = 0;
+		carouselSlewRoutine = null;
+		terrainSlewRoutine = null;
 
 		// This folds any leftover parent offset into the children before the new drag starts
 		// measuring from the home position.
