@@ -43,6 +43,10 @@ public class CarouselSelector : MonoBehaviour
         {
             return;
         }
+        else
+        {
+            this.selectedGroup = null;
+        }
 
         if (this.selected != null)
         {
