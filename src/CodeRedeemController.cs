@@ -182,7 +182,7 @@ if (x.ContainsKey("errorMessage")) {
         }
 
         
-        if (!string.IsNullOrEmpty(www.error)) {
+        if (!www.isDone || !string.IsNullOrEmpty(www.error)) {
             onFailure.Invoke(www);
         } else {
             onSuccess.Invoke(www);
