@@ -587,7 +587,9 @@ public class ControllerSupportManager : SingletonMono<ControllerSupportManager> 
         // The graphic raycaster and the module's mouse input are on only while mouse is the latest
         // input. Selection is cleared once on the switch away from mouse.
         var allowMouse = newInputType == InputType.MouseOrTouch;
-        raycaster.enabled = allowMouse;
+        if(raycaster){
+          raycaster.enabled = allowMouse;
+        }
         if(!allowMouse && InputModule.allowMouseInput){
           InputModule.ClearSelectionPublic();
         }
