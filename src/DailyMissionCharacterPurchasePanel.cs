@@ -121,7 +121,11 @@ public class DailyMissionCharacterPurchasePanel : SingletonMono<DailyMissionChar
 		}
 
 		if (SingletonMono<DailyMissionController>.instance.currentDailyMission != null)
+		{
+			PanelMover myPanelMover = GetComponent<PanelMover>();
+			myPanelMover.cancelMoveIn();
 			return false;
+		}
 
 
 		var charMetasToOffer = csc.allCharactersToOffer();
