@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using Ellavex;
 
 /// <summary>
@@ -50,13 +51,13 @@ public class DifficultyController : MonoBehaviour
 		// overwrites nothing but can shadow the real Hard entry.
 		setting.difficultyLevel = getDifficultyFromString (theCommand [1]);
 		setting.difficultyName = theCommand [2];
-		// float.Parse uses the current culture, so a comma-decimal locale may reject "1.3"; a
+		// Floats are parsed with the invariant culture, so "1.3" reads the same on any locale; a
 		// malformed number throws and no entry is added.
-		setting.gameplaySpeed = float.Parse (theCommand [3]);
-		setting.shotDelay = float.Parse (theCommand [4]);
+		setting.gameplaySpeed = float.Parse (theCommand [3], CultureInfo.InvariantCulture);
+		setting.shotDelay = float.Parse (theCommand [4], CultureInfo.InvariantCulture);
 		setting.startQuest = int.Parse (theCommand [5]);
-		setting.experienceEarned = float.Parse (theCommand [6]);
-		setting.waveIncrement = float.Parse (theCommand [7]);
+		setting.experienceEarned = float.Parse (theCommand [6], CultureInfo.InvariantCulture);
+		setting.waveIncrement = float.Parse (theCommand [7], CultureInfo.InvariantCulture);
 		// Needs LODController present already, since its instance is dereferenced here.
 		setting.explosionDetail = LODController.instance.getLODFromString (theCommand [8]);
 		setting.bonusTickets = int.Parse (theCommand [9]);
