@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -29,10 +30,10 @@ public class DisableObjectsTillRelease : MonoBehaviour
 			releaseToCheckFor = EnvironmentController.stringForKey(featureToReleaseInKey);
 		}
 		
-		// Both versions are parsed as floats, so "2.10" compares lower than "2.9"; float.Parse
-		// also follows the current culture's decimal separator.
-		var currentVersionValue = float.Parse(currentVersion);
-		var releaseToCheckForValue = float.Parse(releaseToCheckFor);
+		// Both versions are parsed as floats, so "2.10" compares lower than "2.9"; the invariant
+		// culture reads the decimal point the same on any locale.
+		var currentVersionValue = float.Parse(currentVersion, CultureInfo.InvariantCulture);
+		var releaseToCheckForValue = float.Parse(releaseToCheckFor, CultureInfo.InvariantCulture);
 		
 		// Equal versions count as released.
 		if (currentVersionValue >= releaseToCheckForValue)
