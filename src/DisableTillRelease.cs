@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -66,8 +67,8 @@ public class DisableTillRelease : MonoBehaviour
 			releaseToCheckFor = EnvironmentController.stringForKey(featureToReleaseInKey);
 		}
 		
-		this.currentVersion = float.Parse(currentVersion);
-		releaseToCheck = float.Parse(releaseToCheckFor);
+		this.currentVersion = float.Parse(currentVersion, CultureInfo.InvariantCulture);
+		releaseToCheck = float.Parse(releaseToCheckFor, CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
@@ -77,8 +78,8 @@ public class DisableTillRelease : MonoBehaviour
 	public GameObject objectThatStaysActive()
 	{
 		var currentVersion = ConfigurationController.majorReleaseVersion();
-		var currentVersionInt = float.Parse(currentVersion);
-		var releaseToCheckForInt = float.Parse(releaseToCheckFor);
+		var currentVersionInt = float.Parse(currentVersion, CultureInfo.InvariantCulture);
+		var releaseToCheckForInt = float.Parse(releaseToCheckFor, CultureInfo.InvariantCulture);
 		
 		if(currentVersionInt >= releaseToCheckForInt)
 		{

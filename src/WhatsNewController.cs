@@ -1,3 +1,4 @@
+using System.Globalization;
 using Assets.Code.UI.Panels;
 using UnityEngine;
 
@@ -23,8 +24,8 @@ public class WhatsNewController : MonoBehaviour {
         // A stored value that fails to parse counts as 0, so the panel shows again.
         if (lastPlayerVersionString != null) {
             var previouslyReadVersionNumber = 0.0m;
-            var currentVersionNumber = decimal.Parse(currentVersionString);
-            decimal.TryParse(lastPlayerVersionString, out previouslyReadVersionNumber);
+            var currentVersionNumber = decimal.Parse(currentVersionString, CultureInfo.InvariantCulture);
+            decimal.TryParse(lastPlayerVersionString, NumberStyles.Number, CultureInfo.InvariantCulture, out previouslyReadVersionNumber);
             if (previouslyReadVersionNumber >= currentVersionNumber) newSinceLastTime = false;
         }
 
