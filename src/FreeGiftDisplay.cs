@@ -142,7 +142,7 @@ public class FreeGiftDisplay : MonoBehaviour {
 		// is handed the full amount instead.
 		explodeCoins(false);
 		int coinAmount = amount;
-		StartCoroutine(coinExplosionController.awardRemainder(coinAmount));
+		GameController.instance.StartCoroutine(coinExplosionController.awardRemainder(coinAmount));
 		GameController.instance.menuController.showFreeGiftMoneyBanner(amount);
 		AnimationHelper.playOnNextFrame(GameController.instance, () => {
 			//Do this on next frame to give coins time to position correctly when instantiated
