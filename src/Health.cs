@@ -77,10 +77,10 @@ public class Health : MonoBehaviour {
         while (shield < maxShield) {
             yield return null;
             // regenerate
+            var previousShield = shield;
             shield = Mathf.Min(maxShield, shield + Time.deltaTime * shieldRegenSpeed);
-            // Exact float equality rarely holds after fractional steps, so this reset may be
-            // skipped.
-            if (shield == 1) shieldGenerateAnim.reset();
+            // Reset the animation once, on the step where regeneration crosses a shield of 1.
+            if (previousShield < 1 && shield >= 1) shieldGenerateAnim.reset();
             UpdateShieldVisuals();
         }
 

@@ -12,6 +12,7 @@ public class RuleTests
         Fresh.Engine();
         var health = new GameObject("craft").AddComponent<Health>();
         health.maxShield = 2; health.shield = 2; health.maxHealth = 3; health.health = 3;
+        health.shieldGenerateAnim = new GameObject("pulse").AddComponent<BBPulsate>();
         Fresh.Frames(1);
 
         health.takeHit(1);
