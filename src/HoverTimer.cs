@@ -36,11 +36,10 @@ public class HoverTimer : MonoBehaviourThatPools {
 	
 	public void ScaleDown() {
 		AnimationHelper.lerpMe(this, 0.35f, myCurve, (float lerpValue) => {
-			// The end callback sets full scale back, so after scaling down the timer is visible
-			// again at full size.
+			// The end callback sets the scale to zero, so after scaling down the timer stays hidden.
 			transform.localScale = AnimationHelper.lerpNoClamp(Vector3.zero, scale, 1f - lerpValue);
 		}, () => { 
-			transform.localScale = scale;
+			transform.localScale = Vector3.zero;
 		});
 	}
 	
