@@ -12,8 +12,8 @@ public static class ItemIconCache
 
     public static Texture2D IconForItem(string itemID, bool isSlotItem, bool store = true, bool forceNew = false, int size = 128)
     {
-        // Found once and kept; throws if no HeadDisplayRenderer exists in the scene.
-        headRenderer = headRenderer ?? UnityEngine.Object.FindObjectOfType<HeadDisplayRenderer>();
+        // Found and kept until destroyed; throws if no HeadDisplayRenderer exists in the scene.
+        if (headRenderer == null) headRenderer = UnityEngine.Object.FindObjectOfType<HeadDisplayRenderer>();
 
         // forceNew re-renders and, when store is true, replaces the cached icon.
         if (forceNew || !icons.ContainsKey(itemID))
