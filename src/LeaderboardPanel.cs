@@ -176,7 +176,7 @@ public class LeaderboardPanel : ScrollPanel<LeaderboardListing, LeaderboardPanel
     /// </summary>
     void RequestEntries()
     {
-        HandleRequestFailure(false);
+        GameController.instance.hidePanelWithName("LeaderboardErrorPanel");
         waitOverlay.SetActive(true);
         var boardID = showingBallScores ? SingletonMono<SteamController>.instance.ballScoresBoardID : SingletonMono<SteamController>.instance.highScoresBoardID;
         SteamController.GetCurrentPlayerLeaderboardEntry(boardID, (playerEntry, success) =>
