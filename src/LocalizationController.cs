@@ -114,8 +114,8 @@ public class LocalizationController : MonoBehaviour
 
         Dictionary<string, object> testDictionary = new Dictionary<string, object>();
 
-        // loadLanguage also clears allKeys and posts the language-change notification even though
-        // only a scratch table is filled here.
+        // Only a scratch table is filled here; loadLanguage leaves allKeys and the language-change
+        // notification alone for it.
         loadLanguage(language, testDictionary);
         checkForPatchOnLanguage(language, testDictionary);
 
@@ -324,9 +324,13 @@ public class LocalizationController : MonoBehaviour
         }
 
         dictionary.Clear();
-        // allKeys is shared, so loading any table, even a scratch one, empties the list
+        // allKeys is shared, so only loading the current table empties the list
         // precacheFontGlyphs walks.
-        allKeys.Clear();
+        bool isCurrentTable = dictionary == currentLanguageDictionary;
+        if (isCurrentTable)
+        {
+            allKeys.Clear();
+        }
         string rawJson = rawJSONForLanguage(language);
 
         Dictionary<string, object> deserializedJSON = GenericsJSONParser.JsonDecode(rawJson) as Dictionary<string, object>;
@@ -340,7 +344,10 @@ public class LocalizationController : MonoBehaviour
             dictionary[allTheKeys[i].ToLower()] = deserializedJSON[allTheKeys[i]];
         }
 
-        NotificationServer.instance.postNotification("LanguageDidChange");
+        if (isCurrentTable)
+        {
+            NotificationServer.instance.postNotification("LanguageDidChange");
+        }
     }
 
     /// <summary>
