@@ -94,7 +94,7 @@ public class LocalizedUIText:MonoBehaviour
             AnimationHelper.playAfterDelay(this, 0.1f, 
             ()=>
                 {
-                    string original = myContent;
+                    string original = myText.text;
                     int startIndex = original.Length;
                     StringBuilder sb = new StringBuilder();
                     
