@@ -57,7 +57,7 @@ namespace Host
             movement.keyboardAcceleration = 40f;
             movement.keyboardMaxSpeed = 12f;
             movement.stickPowerCurve = Kit.Curve(0f, 1f);
-            // No shake below the charge that fires missiles (a shorter lift leaves the camera unreset), then a rising one.
+            // No shake below the charge that fires missiles, then a rising one.
             movement.cameraShakeOnFingerUp = AnimationCurve.Linear(movement.minimumUptimeToShoot, 0f, movement.minimumUptimeToShoot + 1f, 1f);
             // The play, hangar, continue and exit spots: the mover finds the scene's tagged anchors itself.
             foreach (string home in new[] { "playerHome", "fitoutHome", "bonusHome", "fitoutHomeExit" }) Kit.keepNull.Add("MovementTouchControl." + home);

@@ -382,6 +382,7 @@ public class MovementTouchControl : Movement
         if (fingerDown||ControllerSupportManager.instance.fireIsPressed) {
             if (thePlayer.chargeUpEnabled) {
                 // The next lift captures the camera rest position again before shaking.
+                if (!shakeNeedsPrep)                resetCamera();
                 shakeNeedsPrep = true;
                 if (fingerUptime > minimumUptimeToShoot)                {
                     shootFingerUpGun();
