@@ -5,6 +5,7 @@ public class MovementTurnTowardsPlayer : Movement
     public float waitTime = 2f;
     public float turnTime = 1f;
     private bool isTurning;
+    private float waitCountdown;
 
     private Transform thePlayer;
 
@@ -16,11 +17,18 @@ public class MovementTurnTowardsPlayer : Movement
         thePlayer = GameController.instance.playerTarget;
     }
 
+    public override void restart()
+    {
+        base.restart();
+        waitCountdown = waitTime;
+        isTurning = false;
+    }
+
     public override void updateWhileAlive()
     {
-        // waitTime is used as the countdown, so the set value is spent and not reset.
-        waitTime -= Time.deltaTime;
-        if (waitTime < 0f && isTurning == false)
+        // waitCountdown starts from waitTime each time the mover is restarted.
+        waitCountdown -= Time.deltaTime;
+        if (waitCountdown < 0f && isTurning == false)
         {
             turn();
         }
