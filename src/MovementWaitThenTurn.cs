@@ -59,9 +59,9 @@ public class MovementWaitThenTurn : Movement
         Quaternion startRotation = transform.localRotation;
         Quaternion endRotation = Quaternion.AngleAxis(turnDegrees, Vector3.up) * startRotation;
 
-        // The lerp has no owner, so StopAllCoroutines in restart does not stop a turn already
+        // The lerp is owned by this mover, so StopAllCoroutines in restart stops a turn already
         // under way.
-        AnimationHelper.lerpMe(null, turnTime, lerpValue =>
+        AnimationHelper.lerpMe(this, turnTime, lerpValue =>
         {
             this.transform.localRotation = Quaternion.Slerp(startRotation, endRotation, lerpValue);
         });
