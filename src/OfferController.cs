@@ -95,8 +95,9 @@ public class OfferController : MonoBehaviour
 		
 		for (int i = 0; i < offersToDeregister.Count; i++)
 		{
-			// Queued deregistrations only take offersToShow entries out; allOffers keeps them, so
-			// the offers are still reset each round.
+			// Queued deregistrations take the offers out of allOffers and offersToShow, so they
+			// are no longer reset or picked.
+			allOffers.Remove(offersToDeregister[i]);
 			offersToShow.Remove(offersToDeregister[i]);
 		}
 		
