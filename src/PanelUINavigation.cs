@@ -621,8 +621,9 @@ public class PanelUINavigation : MonoBehaviour {
 		else {
 			while (probe.Next != null && (probe.Next != first && panel.index < probe.Value.panel.index)) probe = probe.Next;
 			// AddBefore the probe puts the panel ahead of the first lower-index node. If the walk
-			// reaches the tail, it still goes before the last node, never after it.
-			panelStack.AddBefore(probe, this);
+			// reaches the tail and the panel is still lower, it goes after the last node.
+			if (panel.index < probe.Value.panel.index) panelStack.AddAfter(probe, this);
+			else panelStack.AddBefore(probe, this);
 		}
 		InControlInputModule.externalNavigation = true;
 	}
@@ -783,7 +784,7 @@ public class PanelUINavigation : MonoBehaviour {
 			for (int i = 0; i < _bannerButtons.Count; i++) {
 				if (!selectables.Contains(_bannerButtons[i])) selectables.Add(_bannerButtons[i]);
 			}
-			if (!defaultSelectable) {
+			if (!defaultSelectable && _bannerButtons.Count > 0) {
 				// When no default is set, the first banner becomes the default. It is flagged so
 				// that moving out clears it again.
 				defaultSelectable = _bannerButtons[0];
