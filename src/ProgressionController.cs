@@ -42,16 +42,17 @@ public class ProgressionController : MonoBehaviour
 	
 	public static int getXPToNextLevel(string characterID)
 	{
-		// This returns the same total XP as getXP.
-		return EconomyController.playerIntForKey("xp"+characterID);
+		// XP still needed to reach the end of the current level.
+		int currentXP = getXP(characterID);
+		return instance.xpAtLevel(instance.levelForXP(currentXP)) - currentXP;
 	}
 	
 	public static float getProgressToNextLevel(string characterID)
 	{
 		int currentXP = getXP(characterID);
 		int currentLevel = instance.levelForXP(currentXP);
-		int currentLevelStartXP = instance.xpAtLevel(currentLevel);
-		int nextLevelXP = instance.xpAtLevel(currentLevel+1);
+		int currentLevelStartXP = instance.xpAtLevel(currentLevel-1);
+		int nextLevelXP = instance.xpAtLevel(currentLevel);
 		int xpBeyondCurrentLevel = currentXP - currentLevelStartXP;
 		int xpRequiredForNextLevel = nextLevelXP - currentLevelStartXP;
 		// Fraction through the current level: with steps 100,200 and 150 XP, level 2 starts at 100
@@ -70,9 +71,9 @@ public class ProgressionController : MonoBehaviour
 	{
 		for (int i = 0; i < levelXP.Count; i ++)
 		{
-			// The first step not below the XP decides the level; XP past every step caps at the
-			// level count.
-			if (characterXP <= levelXP[i])
+			// The first cumulative total not below the XP decides the level; XP past every total
+			// caps at the level count.
+			if (characterXP <= xpAtLevel(i+1))
 			{
 				return i+1;
 			}
