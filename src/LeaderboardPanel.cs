@@ -368,6 +368,10 @@ public class LeaderboardPanel : ScrollPanel<LeaderboardListing, LeaderboardPanel
     /// </summary>
     protected override float TargetScrollPosForEntry(int entry)
     {
+        if (totalBannerSpaceHeight == 0f)
+        {
+            return 1.0f;
+        }
         float result = 1.0f - entry / totalBannerSpaceHeight;
         if (sectionSpacer.gameObject.activeSelf && entry >= spacerIndex)
         {

@@ -41,7 +41,7 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
     {
         get
         {
-            // With one listing this is 0, and the position maths divides by it.
+            // With one listing this is 0, which TargetScrollPosForEntry checks before dividing.
             return activeListings.Count - 1;
         }
     }
@@ -100,6 +100,10 @@ public abstract class ScrollPanel<TListingBanner, TPanel> : SingletonMono<TPanel
     protected virtual float TargetScrollPosForEntry(int entry)
     {
         // For example, with 5 listings entry 0 maps to 1.0 (top) and entry 2 to 0.5.
+        if (totalBannerSpaceHeight == 0f)
+        {
+            return 1.0f;
+        }
         return 1.0f - entry / totalBannerSpaceHeight;
     }
 
