@@ -132,6 +132,7 @@ public class ShareController : MonoBehaviour {
     System.Collections.IEnumerator DoShareMessage(string shareMessage, Texture2D shareImage)
     {
         // turn off all the ui and other stuff
+        sharingPanelIsShowing = true;
         GameController.instance.menuController.showPanelWithName("darkdrop", 0.0f);
 
         if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXPlayer) {
