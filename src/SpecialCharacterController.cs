@@ -623,10 +623,10 @@ public class SpecialCharacterController : MonoBehaviour
 
     public bool unlockedAllGoldPrizeMachineCharacters()
 	{
-		for (int i = 0; i < orderedCharacters.Count; i++)
+		for (int i = 0; i < goldPrizeMachinePilots.Count; i++)
 		{
 			// doesn't contain the key, return false
-			if (!EconomyController.itemIsUnlocked(orderedCharacters[i].characterID + goldVariantSuffix))
+			if (!EconomyController.itemIsUnlocked(goldPrizeMachinePilots[i] + goldVariantSuffix))
 			{
 				return false;
 			}
