@@ -32,8 +32,8 @@ public class TerrainFeatureSpawn : MonoBehaviour
 		//+++ spawn out the terrain
 		terrainObject = ObjectFactory.instance.pooledObject(terrainKey);
 		terrainObject.transform.parent = transform;
-		// Copies this spot's scale so the spawned piece matches the placeholder.
-		terrainObject.transform.localScale = transform.localScale;
+		// Inherits this spot's scale so the spawned piece matches the placeholder.
+		terrainObject.transform.localScale = Vector3.one;
 		terrainObject.transform.localPosition = Vector3.zero;
 	}
 
