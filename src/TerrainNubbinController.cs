@@ -24,7 +24,7 @@ public class TerrainNubbinController : MonoBehaviour
 				// An ID of "v" plus two digits marks a minimum version: "v12" means 1.2 and is
 				// hidden while decimalVersion is below 1.15. Such IDs need at least three
 				// characters.
-				if(nub.characterPackID.StartsWith("v") && int.TryParse(nub.characterPackID.Substring(1,2),out parsed))
+				if(nub != null && nub.characterPackID.StartsWith("v") && int.TryParse(nub.characterPackID.Substring(1,2),out parsed))
 				{
 					if(((decimal)parsed / (decimal)10)  > ConfigurationController.decimalVersion() + (decimal)0.05)
 					{
