@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -53,11 +54,11 @@ public class VendingButtonControllerCharacter : VendingButtonController
         theVendor.uniquePrizeBubble = uniquePrizeBubble;
 
         string version = EnvironmentController.stringForKey("VerticalProgression");
-        // Both parses throw on text that is not a number, and with the current culture's decimal
-        // separator this can include text like "1.5".
-        float versionF = float.Parse(version);
+        // Both parses throw on text that is not a number; the invariant culture reads text like
+        // "1.5" the same on any locale.
+        float versionF = float.Parse(version, CultureInfo.InvariantCulture);
         string otherVersion = ConfigurationController.majorReleaseVersion();
-        float otherF = float.Parse(otherVersion);
+        float otherF = float.Parse(otherVersion, CultureInfo.InvariantCulture);
     }
 
     // Method that allows to update the name of the character if the user as bought it.
