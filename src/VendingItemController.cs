@@ -763,10 +763,11 @@ public class VendingItemController : MonoBehaviour {
 
 	public virtual void unlockItem(PilotVariant variant = PilotVariant.Normal, bool unique = false) {
 		string unlockKey = string.Empty;
-		// prepickedUnlockKey is never cleared here, so every later unlockItem reuses the same key
-		// until prepickUnlockForPrizeMachine runs again.
+		// prepickedUnlockKey is used once and then cleared, so later unlockItem calls pick at
+		// random until prepickUnlockForPrizeMachine runs again.
 		if (prepickedUnlockKey != null) {
 			unlockKey = prepickedUnlockKey;
+			prepickedUnlockKey = null;
 			MDebug.Log("UNLOCKING PREPICKED ITEM: " + unlockKey);
 		}		else {
 			int unlockedCount = 0;
