@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Code.UI.Panels;
 using UnityEngine;
 
@@ -66,9 +67,9 @@ public class VerticalProgressionController : SingletonMono<VerticalProgressionCo
     /// </summary>
     public static bool showVerticalProgressionThisRelease() {
         var verticalProgressionReleaseNumber = EnvironmentController.floatForKey(releaseKey);
-        // float.Parse throws if the major release string is not a number in the current culture's
+        // float.Parse throws if the major release string is not a number in the invariant culture's
         // format.
-        var currentRelease = float.Parse(ConfigurationController.majorReleaseVersion());
+        var currentRelease = float.Parse(ConfigurationController.majorReleaseVersion(), CultureInfo.InvariantCulture);
 
         if (currentRelease >= verticalProgressionReleaseNumber) return true;
 
