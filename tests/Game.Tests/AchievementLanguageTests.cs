@@ -4,8 +4,8 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Jobs 43-47 (achievements, their screen and tickets, the platform's achievements, leaderboards, pilot XP) and 51-53, 6
-// (the language at start, changing it, localized text, What's New), through the host's scenes.
+// Achievements, their screen and tickets, the platform's achievements, leaderboards, pilot XP, and the language at start,
+// changing it, localized text, What's New, through the host's scenes.
 public class AchievementLanguageTests
 {
     // A returning player (one start done) whose save says the golden ticket machine is unlocked, as it is once
@@ -25,7 +25,6 @@ public class AchievementLanguageTests
 
     static JsonNode Saved(string dir, string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file)));
 
-    // Job 43.
     [Fact]
     public void AnAchievementEarnedShowsItsBannerIsKeptAndIsReportedToGameServices()
     {
@@ -57,7 +56,6 @@ public class AchievementLanguageTests
         Assert.Equal(13, (int)achievements["GPGS_ACHIEVEMENT_ID_FANATIC"]);   // 4 of 30
     }
 
-    // Job 44.
     [Fact]
     public void TheAchievementsScreenListsTheLevelsAndPaysGoldenTicketsForAnUnclaimedLevel()
     {
@@ -77,7 +75,7 @@ public class AchievementLanguageTests
         Assert.EndsWith(":5", (string)Saved(dir, "core.dmp")["state"]["playergoldenticketmightycurrency"]);
     }
 
-    // Jobs 45 and 44 (the blinking button).
+    // The platform's achievements, and the achievements button blinking.
     [Fact]
     public void ThePlatformScreenOpensSignedInAndAnUnlockMissingThereIsPushedWhenAchievementsAreShown()
     {
@@ -91,7 +89,7 @@ public class AchievementLanguageTests
         try
         {
             game.Run("frames 600");
-            // Job 44: with a level's tickets unclaimed the hangar's achievements button blinks.
+            // With a level's tickets unclaimed the hangar's achievements button blinks.
             var blinking = Object.FindObjectOfType<AchievementsButtonBlinker>().theButtonImage;
             Sprite shown = blinking.sprite;
             game.Run("wait 0.4");
@@ -106,7 +104,7 @@ public class AchievementLanguageTests
         finally { Application.logMessageReceived -= log; }
     }
 
-    // Job 46: the in-game board (Steam's; Google Play shows its own) has a back-end (SteamController, a stub in the first commit) that always fails.
+    // The in-game board (Steam's; Google Play shows its own) has a back-end (SteamController, a stub in the first commit) that always fails.
     [Fact]
     public void SavedBestScoresAreReportedAndTheInGameBoardShowsTheBackEndsFailure()
     {
@@ -122,7 +120,7 @@ public class AchievementLanguageTests
         Assert.Contains("text: Error\n", Play.Panel(run, "LeaderboardErrorPanel"));
     }
 
-    // Job 43, the counting rules: a single game's points fill the current level, what is over carries into the next one, an
+    // The counting rules: a single game's points fill the current level, what is over carries into the next one, an
     // unlock on the platform's level is reported, and a group bound to a difficulty counts nothing on another.
     [Fact]
     public void PointsFillTheCurrentLevelCarryIntoTheNextAndCountOnlyOnTheRequiredDifficulty()
@@ -150,7 +148,7 @@ public class AchievementLanguageTests
         Assert.True((bool)saved["unlocked1"]);
     }
 
-    // Job 47: pilot XP is a feature behind the progression controller's switch (off in the shipped scene); turned on, a boss
+    // Pilot XP is a feature behind the progression controller's switch (off in the shipped scene); turned on, a boss
     // killed adds XP to the pilot in play, the level bar shows it, and reaching the first requirement levels up.
     [Fact]
     public void WithProgressionOnABossKilledAddsPilotXPShownOnTheLevelBarAndLevelsUp()
@@ -183,7 +181,6 @@ public class AchievementLanguageTests
         Assert.Matches(@"\[EndOfGame LevelUpPanel\][\s\S]*\[GameOverMenu\]", over);
     }
 
-    // Job 51.
     [Fact]
     public void TheLanguageAtStartIsTheSavedChoiceElseTheDeviceLanguageElseTheFirstSupported()
     {
@@ -198,7 +195,6 @@ public class AchievementLanguageTests
         Assert.Contains("MIGHTY_PLAYER_LANGUAGE\tEnglish", File.ReadAllText(Path.Combine(german, "playerprefs.txt")));
     }
 
-    // Job 52.
     [Fact]
     public void TheLanguagesPanelListsEachLanguageInItsOwnNameAndAClickChangesTheLabelsAndIsSaved()
     {
@@ -219,7 +215,6 @@ public class AchievementLanguageTests
         Assert.Contains("text: Jouer\n", Play.Run(dir, "frames 600\nscreen"));
     }
 
-    // Job 53.
     [Fact]
     public void InArabicLabelsRunRightToLeftLineByLine()
     {
@@ -234,7 +229,6 @@ public class AchievementLanguageTests
         Assert.Contains("text: ىربكلا ةجيتنلا\n", Play.Panel(achievements, "AchievementsPanel"));
     }
 
-    // Job 6.
     [Fact]
     public void WhatsNewShowsOnceForANewVersion()
     {
@@ -252,7 +246,7 @@ public class AchievementLanguageTests
         Assert.NotNull(Play.Panel(Play.Run(dir, "frames 600\nscreen"), "WhatsNewPanel"));
     }
 
-    // Jobs 51, 53: the languagePatch script's row, in the player's language column, overlays the table at start; gold tags colour.
+    // The languagePatch script's row, in the player's language column, overlays the table at start; gold tags colour.
     [Fact]
     public void ALanguagePatchRowOverlaysTheTableAtStartAndItsGoldTagsAreColoured()
     {
@@ -271,7 +265,7 @@ public class AchievementLanguageTests
         finally { Resources.RootPath = resources; }
     }
 
-    // Job 53: a long date in the player's language, the fire-button glyph by the last input (mouse, then keys), config-text labels.
+    // A long date in the player's language, the fire-button glyph by the last input (mouse, then keys), config-text labels.
     [Fact]
     public void DatesFollowTheLanguageTheFireGlyphFollowsTheInputAndConfigTextShowsTheConfigValue()
     {

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Jobs 1 and 2: the splash loads the main scene, which boots to the tutorial on a first start and to the hangar after.
+// The splash loads the main scene, which boots to the tutorial on a first start and to the hangar after.
 public class BootTests
 {
     [Fact]

@@ -3,12 +3,12 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7 (desktop), 10-12, 14, 16, 18, 21: the desktop tutorial intro, shooting, missiles, enemy waves, camera shake,
+// The desktop tutorial intro, shooting, missiles, enemy waves, camera shake,
 // ball mode, continuing with coins and the hangar screen.
 public class CombatTests
 {
 
-    // Job 7 on the desktop build: the tutorial first shows the input intro; its button (pressed by Return) starts the tutorial round, where
+    // On the desktop build the tutorial first shows the input intro; its button (pressed by Return) starts the tutorial round, where
     // the Fire key fires the main gun; in the pause menu Return presses Resume.
     [Fact]
     public void OnTheDesktopTheTutorialInputIntroButtonStartsTheTutorialRound()
@@ -38,7 +38,7 @@ public class CombatTests
         return n;
     }
 
-    // Jobs 10, 12 and 14: with the finger down the guns fire, bullets kill enemies and the kills raise the score shown;
+    // With the finger down the guns fire, bullets kill enemies and the kills raise the score shown;
     // the boost a daily reward gives and a pick-up the craft flies into add their guns.
     [Fact]
     public void ShootingEnemiesRaisesTheScoreShown()
@@ -62,7 +62,7 @@ public class CombatTests
         int missiles = 0;
         for (int i = 0; i < 60 && missiles == 0; i++, game.Frames(1)) missiles = Object.FindObjectsOfType<BulletTomCruze>().Length;
         Assert.True(missiles > 0, "the boost fires its missiles");
-        // Job 10: a pick-up drops from the top; flown under it, the craft collects its double gun.
+        // A pick-up drops from the top; flown under it, the craft collects its double gun.
         GameObject pickup = null;
         for (int i = 0; i < 1200 && pickup == null; i++, game.Frames(1)) pickup = GameObject.Find("item_double_guns");
         game.Run("drag " + Camera.main.WorldToViewportPoint(new Vector3(pickup.transform.position.x, 1f, player.transform.position.z)).x + " 0.3");
@@ -70,12 +70,12 @@ public class CombatTests
         Assert.Contains(player.gunBattery.firingSequence, slot => slot.mainGun.name.StartsWith("weapon_double_guns"));
         Assert.True(EconomyController.playerKills() > 0, "kills");
         Assert.Contains("text: " + EconomyController.playerScore() + "\n", Play.Panel(game.ShowScreen(), "ScorePanel"));
-        // Job 14: the landscape cockpit counts the kills and fills its quest bar as waves are cleared.
+        // The landscape cockpit counts the kills and fills its quest bar as waves are cleared.
         for (int i = 0; i < 20 && PlaylistController.instance.questProgress == 0; i++) game.Run("wait 1");
         var cockpit = Object.FindObjectOfType<Cockpit>();
         Assert.Equal(EconomyController.playerKills().ToString(), cockpit.killCountText.text);
         Assert.True(cockpit.questProgressThermometer.fillAmount > 0f, "quest bar");
-        // Job 12: the boss, kept under the craft's guns until they bring it down, takes its health banner with it.
+        // The boss, kept under the craft's guns until they bring it down, takes its health banner with it.
         player.godMode = true;   // as the debug menu's god mode: the craft lives until the boss comes
         EnemyController boss = null;
         for (int i = 0; i < 3600 && boss == null; i++, game.Frames(1))
@@ -103,7 +103,7 @@ public class CombatTests
         return n;
     }
 
-    // Job 11: a lifted finger charges the missile gun; the next press fires the fan, sized by the charge.
+    // A lifted finger charges the missile gun; the next press fires the fan, sized by the charge.
     [Fact]
     public void LiftingTheFingerChargesMissilesThatTheNextPressFires()
     {
@@ -126,7 +126,7 @@ public class CombatTests
         Assert.True(Missiles() >= 4, "missiles " + Missiles());
     }
 
-    // Job 13: during a round the ground scrolls towards the craft; blocks that pass behind it are removed and new ones
+    // During a round the ground scrolls towards the craft; blocks that pass behind it are removed and new ones
     // are laid ahead, so the terrain never runs out. The space dog's terrain shows the space backdrop.
     [Fact]
     public void TheGroundScrollsAndItsBlocksAreRecycledAhead()
@@ -156,7 +156,7 @@ public class CombatTests
             "ground ahead: " + terrain.mostForwardTransform().position.z);
     }
 
-    // Job 12: enemy waves spawn and fly in, fire at the idle craft, wear down its shield and health and kill it.
+    // Enemy waves spawn and fly in, fire at the idle craft, wear down its shield and health and kill it.
     [Fact]
     public void EnemyWavesFireOnTheCraftUntilItDies()
     {
@@ -187,7 +187,7 @@ public class CombatTests
         Assert.True(health.health <= 0f, "health " + health.health);
     }
 
-    // Job 14: a hit on the craft (finger held, so no missile-charge shake) shakes the camera.
+    // A hit on the craft (finger held, so no missile-charge shake) shakes the camera.
     [Fact]
     public void AHitOnTheCraftShakesTheCamera()
     {
@@ -217,7 +217,7 @@ public class CombatTests
         Assert.True(shake > 0.05f, "shake " + shake);
     }
 
-    // Job 16: ball mode is off at first (no ball panels in a round); the options' toggle switches it on, and the
+    // Ball mode is off at first (no ball panels in a round); the options' toggle switches it on, and the
     // next round shows the ball and its score panels.
     [Fact]
     public void TheBallModeToggleSwitchesTheBallPanelsOn()
@@ -237,7 +237,7 @@ public class CombatTests
         Assert.Contains("BallMode\t1", screens[2]);
     }
 
-    // Job 18: a round ended from the pause menu offers the continue; continuing with coins takes score x 0.5 coins and
+    // A round ended from the pause menu offers the continue; continuing with coins takes score x 0.5 coins and
     // play resumes, unpaused, the craft invulnerable for a while.
     [Fact]
     public void ContinuingWithCoinsTakesThePriceAndResumesPlayInvulnerable()
@@ -274,7 +274,7 @@ public class CombatTests
         Assert.False(player.unbreakable);
     }
 
-    // Job 21: the hangar shows the pilot and its buttons; the pilot button opens the pilot carousel and the prize
+    // The hangar shows the pilot and its buttons; the pilot button opens the pilot carousel and the prize
     // machine button the prize machine.
     [Fact]
     public void TheHangarShowsThePilotAndItsButtons()

@@ -4,7 +4,7 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
-// Jobs 38-42: the daily missions calendar, a day's mission and its end, the daily reward, the free gift.
+// The daily missions calendar, a day's mission and its end, the daily reward, the free gift.
 public class DailyTests
 {
     // A saved player past the tutorial, with these pilots and coins.
@@ -196,7 +196,7 @@ public class DailyTests
         Assert.Matches(@"^\[FreeGiftOffer\]\n  text: Free gift\n  text: (29|30)m\n$", Play.Panel(run.Split("[Player]")[2], "FreeGiftOffer"));
     }
 
-    // Job 40: played to its goal (20 seconds of escort, the finger down), the objective completes the mission and pays.
+    // Played to its goal (20 seconds of escort, the finger down), the objective completes the mission and pays.
     [Fact]
     public void PlayingTodaysMissionToItsGoalCompletesItAndPaysTheTickets()
     {
@@ -211,7 +211,7 @@ public class DailyTests
         }
     }
 
-    // Job 40: a points objective (no score object) counts the round's score toward its goal.
+    // A points objective (no score object) counts the round's score toward its goal.
     [Fact]
     public void APointsMissionCountsTheRoundsScore()
     {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Jobs 66-68: the development build's debug menu, the autoplayer, the big screenshot.
+// The development build's debug menu, the autoplayer, the big screenshot.
 public class DebugTests
 {
     static readonly string[] Dev = { "-developmentBuild", "YES", "-showQAPanel", "YES" };
@@ -54,7 +54,7 @@ public class DebugTests
         Assert.Equal(720, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
     }
 
-    // Job 68: in the development build a logged exception shows the error panel with its message.
+    // In the development build a logged exception shows the error panel with its message.
     [Fact]
     public void ALoggedExceptionShowsTheErrorPanelOnlyInTheDevelopmentBuild()
     {

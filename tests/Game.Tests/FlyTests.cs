@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 9: a finger on the touch panel flies the craft.
+// A finger on the touch panel flies the craft.
 public class FlyTests
 {
     [Fact]

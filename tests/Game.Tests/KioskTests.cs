@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 63-65: attract mode and the kiosk build (-ispaxdemo YES), the demo build (-isappstoredemo YES).
+// Attract mode and the kiosk build (-ispaxdemo YES), the demo build (-isappstoredemo YES).
 public class KioskTests
 {
     [Fact]

@@ -37,7 +37,7 @@ public class MenuInputTests
         Assert.Equal(0, prevClicks);
     }
 
-    // Job 60: on the desktop build the arrows move the focus down the keyboard-controls column; the highlight frame
+    // On the desktop build the arrows move the focus down the keyboard-controls column; the highlight frame
     // comes on over the focused control and follows it, goes off on a touch; the button guide names the panel's keys;
     // arrows across a panel and Return or Space press the focused control.
     [Fact]
@@ -87,7 +87,7 @@ public class MenuInputTests
         Assert.Contains("[FreeGiftMoney]", pressed[1]);
     }
 
-    // Jobs 60 and 26: the keys close the what's-new popup and go up from Play to the options; back from a panel by keys:
+    // The keys close the what's-new popup and go up from Play to the options; back from a panel by keys:
     // up from the first control reaches the top back button (LanguageBack), Return presses it; in the fire-mode panel,
     // then in the options and in the coin shop (reached by Return on the not-enough-coins popup), Esc presses the back button (ExitButton);
     // in the key controls Esc cancels a listening rebind, then goes back to the options; Esc closes the quit popup it opened.
@@ -112,7 +112,7 @@ public class MenuInputTests
         Assert.Contains("[PrizeButtons]", shop);   // Esc in the coin shop goes back to the prize machine it was opened from
     }
 
-    // Job 60: on the in-game leaderboard (a marketplace that uses it) the focused list switch flips global/friends by left/right.
+    // On the in-game leaderboard (a marketplace that uses it) the focused list switch flips global/friends by left/right.
     [Fact]
     public void OnTheDesktopBuildRightOnTheLeaderboardsSwitchShowsTheFriendsBoard()
     {
@@ -120,7 +120,7 @@ public class MenuInputTests
         Assert.Contains("button: GlobalButton\n  button: FriendsButton (off)\n", Play.Panel(run, "LeaderboardPanel"));
     }
 
-    // Jobs 60 and 25: on the difficulty detail page the arrow greyed at the end hands the focus to the other one
+    // On the difficulty detail page the arrow greyed at the end hands the focus to the other one
     // (InactiveNavRedirect): Return on next reaches the last level, Return again goes back one.
     [Fact]
     public void OnTheDesktopBuildAGreyedDifficultyArrowHandsTheFocusToTheOther()

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Jobs 23 and 26: the options panel, credits and quitting, played from the hangar.
+// The options panel, credits and quitting, played from the hangar.
 public class OptionsTests
 {
     [Fact]
@@ -57,7 +57,7 @@ public class OptionsTests
         Assert.True(game.Finished);
     }
 
-    // Job 26: on the desktop build, Esc in the hangar (its quit panel showing) asks to quit; yes quits.
+    // On the desktop build, Esc in the hangar (its quit panel showing) asks to quit; yes quits.
     [Fact]
     public void EscInTheDesktopHangarAsksToQuit()
     {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 27-32: the pilot carousel, picking and trying a pilot, the prize machines, the pilot detail and link, the secret pilot.
+// The pilot carousel, picking and trying a pilot, the prize machines, the pilot detail and link, the secret pilot.
 public class PilotTests : System.IDisposable
 {
     // The desktop flag, build flags and the carousel's panel navigation leave statics behind an in-process run.
@@ -36,7 +36,7 @@ public class PilotTests : System.IDisposable
         Assert.Contains("text: 2/8", after);
     }
 
-    // Job 27: the flip (Tab, the Special action) turns the selected pilot's group to its gold pilot and back.
+    // The flip (Tab, the Special action) turns the selected pilot's group to its gold pilot and back.
     [Fact]
     public void AFlipShowsTheGoldPilotAndFlippingBackTheNormalOne()
     {
@@ -187,7 +187,7 @@ public class PilotTests : System.IDisposable
         Assert.Contains("\"goodguy_ghostunlocked\":\"YES\"", game.Prefs());
     }
 
-    // Job 29: the try-out banner's button flies its locked pilot for the counted rounds, then the chosen one returns.
+    // The try-out banner's button flies its locked pilot for the counted rounds, then the chosen one returns.
     [Fact]
     public void ATriedPilotFliesForTheCountedRoundsWithTheBuyTheTryBannerThenReverts()
     {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Jobs 3-5: progress kept and merged with the cloud copy, leaving and coming back, analytics and attribution calls.
+// Progress kept and merged with the cloud copy, leaving and coming back, analytics and attribution calls.
 public class ProgressTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 8, 15, 17, 18, 19, 20: a round started from the hangar, paused and resumed, lost (with a continue offer), scored,
+// A round started from the hangar, paused and resumed, lost (with a continue offer), scored,
 // and back to the hangar; then the continue price and high-score rules, and the video continue.
 public class RoundTests
 {
@@ -140,7 +140,7 @@ public class RoundTests
         Assert.NotNull(Play.Panel(Until(game, "GameOverMenu"), "MysteryBoxBanner"));
     }
 
-    // Job 18: with the network up, a death with a score offers a video continue; the ad stand-in plays it, the round
+    // With the network up, a death with a score offers a video continue; the ad stand-in plays it, the round
     // resumes after the countdown with the craft alive and shielded, and no coins are taken.
     [Fact]
     public void TheVideoContinuePlaysTheAdAndResumesTheRoundForNoCoins()

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Xunit;
 
-// Jobs 54-62: sharing, links, support codes, support data, more games; input devices, keyboard menus, rebinding, fire mode.
+// Sharing, links, support codes, support data, more games; input devices, keyboard menus, rebinding, fire mode.
 public class ShareInputTests
 {
     [Fact]

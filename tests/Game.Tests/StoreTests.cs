@@ -2,7 +2,7 @@ using System;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Jobs 33-37 and 48-50: the store (unpaid unless the test's own call makes it pay), the shops, the game-over offers,
+// The store (unpaid unless the test's own call makes it pay), the shops, the game-over offers,
 // videos for coins and boosts, through the host's scenes.
 public class StoreTests
 {
@@ -31,7 +31,7 @@ public class StoreTests
     }
 
 
-    // Job 37: Restore in the options: unpaid the error panel (closed by its button), paid the success panel.
+    // Restore in the options: unpaid the error panel (closed by its button), paid the success panel.
     [Fact]
     public void RestoreShowsTheErrorPanelUnpaidAndTheSuccessPanelWhenTheStorePays()
     {
@@ -51,7 +51,7 @@ public class StoreTests
         Assert.Null(Play.Panel(paid, "RestoreErrorPanel"));
     }
 
-    // Job 36: Remove ads in the options: unpaid the error panel and no unlock; paid the confirmation, the button gone
+    // Remove ads in the options: unpaid the error panel and no unlock; paid the confirmation, the button gone
     // (the biller's boot notification and the unlock both refresh it) and the unlock kept across a restart.
     [Fact]
     public void RemoveAdsFailsUnpaidAndWhenPaidHidesTheButtonAndSavesTheUnlock()
@@ -88,7 +88,6 @@ public class StoreTests
         return new[] { unpaid, paid };
     }
 
-    // Job 34.
     [Fact]
     public void TheCoinShopListsItsPacksAndOnlyAPaidPurchaseFillsTheWallet()
     {
@@ -101,7 +100,6 @@ public class StoreTests
         Assert.Contains("\"playerwallet\":\"5000\"", runs[1]);
     }
 
-    // Job 35.
     [Fact]
     public void TheTicketShopListsItsPacksAndOnlyAPaidPurchaseAddsTickets()
     {
@@ -122,7 +120,7 @@ public class StoreTests
         return Run(game, "click PlayButton\nwait 40\nscreen\nclick Restart\nwait 3\nclick dismiss button\nwait 1\nclick PlayButton\nwait 40\nscreen");
     }
 
-    // Job 48: a video is there only 30 s into play, so the remove-ads banner (whose rule wants a video) first shows at the
+    // A video is there only 30 s into play, so the remove-ads banner (whose rule wants a video) first shows at the
     // second game over, with its price; its button buys through the store.
     [Fact]
     public void AfterARoundTheGameOverShowsTheOffersThatApplyAndTheRemoveAdsBannerBuysThroughTheStore()
@@ -162,7 +160,7 @@ public class StoreTests
         }
     }
 
-    // Job 49: a video is there 30 s into play, so after a wait in the hangar the first game over's tutorial banner offers
+    // A video is there 30 s into play, so after a wait in the hangar the first game over's tutorial banner offers
     // one for coins; the ad stand-in plays it, the overlay comes down, the reward bursts into the wallet and the banner
     // tells it (the tutorial step counted once).
     [Fact]
@@ -184,7 +182,7 @@ public class StoreTests
         }
     }
 
-    // Job 33: after a round flown with a tried pilot the game over offers to buy it and opens the carousel on it; unpaid
+    // After a round flown with a tried pilot the game over offers to buy it and opens the carousel on it; unpaid
     // the error panel shows and nothing unlocks; paid, the carousel's buy button makes the pilot the player's.
     [Fact]
     public void BuyingTheTriedPilotFailsUnpaidAndUnlocksItWhenPaid()
@@ -208,7 +206,7 @@ public class StoreTests
         Assert.Contains("\"goodguy_maul_copunlocked\":\"YES\"", paid);
     }
 
-    // Job 50: the boost banner, as the game-over bag brings it up: the first boost is free for the coin button; the next
+    // The boost banner, as the game-over bag brings it up: the first boost is free for the coin button; the next
     // one, with an empty wallet, is offered for a video. Each is equipped for the next round.
     [Fact]
     public void TheBoostBannerGivesTheFirstBoostFreeAndTheNextForAVideo()
@@ -267,7 +265,7 @@ public class StoreTests
         return offer;
     }
 
-    // Job 48's choice rules: a must-show offer that stands alone takes the screen; needs-to-show offers share it, three at
+    // The game-over offers' choice rules: a must-show offer that stands alone takes the screen; needs-to-show offers share it, three at
     // most laid out.
     [Fact]
     public void OfferChoiceRules()
@@ -292,7 +290,7 @@ public class StoreTests
         Assert.Equal(1, needs[0].shown);
     }
 
-    // Job 33, a pack: the starter pack banner, as the game over brings it up, buys the pack; paid, its pilots are revealed
+    // A pack: the starter pack banner, as the game over brings it up, buys the pack; paid, its pilots are revealed
     // one after the other on the carousel and both are the player's.
     [Fact]
     public void APaidStarterPackRevealsItsPilotsOneByOneAndUnlocksThem()
@@ -312,7 +310,7 @@ public class StoreTests
         Assert.Contains("\"goodguy_ace_v2unlocked\":\"YES\"", paid);
     }
 
-    // Job 33 on the coin-price build (config useCoinsForIAPs, off in the bundled config): the store is never asked; a
+    // On the coin-price build (config useCoinsForIAPs, off in the bundled config): the store is never asked; a
     // short wallet ends in the error panel, a wallet of the pack's 4000 coins buys it.
     [Fact]
     public void WithCoinPricesAPackIsBoughtWithTheWalletAndNotTheStore()

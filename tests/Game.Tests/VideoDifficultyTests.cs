@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 24 and 25: the desktop build's video and view options, and choosing the difficulty, played from the hangar.
+// The desktop build's video and view options, and choosing the difficulty, played from the hangar.
 public class VideoDifficultyTests
 {
     const string OpenVideo = "frames 600\nclick options\nframes 30\nclick VideoOptionsButton\nframes 60\n";
