@@ -141,8 +141,7 @@ public class FreeGiftDisplay : MonoBehaviour {
 		// Passes false so the exploding coins themselves don't add to the wallet; awardRemainder
 		// is handed the full amount instead.
 		explodeCoins(false);
-		int coinAmount = amount;
-		GameController.instance.StartCoroutine(coinExplosionController.awardRemainder(coinAmount));
+		GameController.instance.StartCoroutine(coinExplosionController.awardRemainder(amount));
 		GameController.instance.menuController.showFreeGiftMoneyBanner(amount);
 		AnimationHelper.playOnNextFrame(GameController.instance, () => {
 			//Do this on next frame to give coins time to position correctly when instantiated
@@ -176,14 +175,13 @@ public class FreeGiftDisplay : MonoBehaviour {
 
 		SoundController.playSoundEvent(freeGiftExplodeEvent);
 		explodeCoins(false);
-		int coinAmount = amount;
 		GameController.instance.menuController.showFreeGiftMoneyBanner(valueToGive);
 		AnimationHelper.playAfterDelay(GameController.instance, 2f, () => {
 			GameController.instance.hidePanelWithName("FreeGiftMoney");
 		});
 		// Runs on GameController, so the payout coroutine isn't cut off by StopAllCoroutines in
 		// show or by this object being disabled.
-		GameController.instance.StartCoroutine(coinExplosionController.awardRemainder(coinAmount));
+		GameController.instance.StartCoroutine(coinExplosionController.awardRemainder(amount));
 
 		StartCoroutine(hideAfterTime(4f));
 	}
