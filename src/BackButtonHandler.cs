@@ -70,11 +70,15 @@ public class BackButtonHandler : MonoBehaviour
                 MDebug.Log("PanelUINavigation present; ignoring escape key back functionality");
                 return false;
             }
+            // Submits the topmost button (last in hierarchy order) whose panel is moving in or in.
+            if(backButtons[i].buttonAvailable)
+            {
+                ExecuteEvents.Execute(backButtons[i].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+                return true;
+            }
         }
 
-        // Submits the first button found in hierarchy order.
-        ExecuteEvents.Execute(backButtons[0].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
-        return true;
+        return false;
     }
 
     public bool backFromFitout()

@@ -20,8 +20,7 @@ public class FireModePanel : SingletonMono<FireModePanel>, IVariableDefaultSelec
 
 	public void showFireModeOptions()
 	{
-		// Opens the panel through the same menu call the difficulty panel uses.
-		GameController.instance.menuController.showDifficulties();
+		GameController.instance.menuController.showFireModes();
 	}
 
 	public void hideFireModeOptions()

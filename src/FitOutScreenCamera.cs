@@ -22,13 +22,11 @@ public class FitOutScreenCamera : MonoBehaviour
 	}
 	
 	public void slewToFitOutPosition(){
-		// Stops before the state check, so a call made in the current state still halts a glide
-		// that is running.
-		StopAllCoroutines();
-		
 		if(inFitoutPosition){
 			return;
 		}
+		
+		StopAllCoroutines();
 		
 		GetComponent<Camera>().enabled = true;
 		
@@ -45,11 +43,11 @@ public class FitOutScreenCamera : MonoBehaviour
 	}
 	
 	public void slewToPlayPosition(){
-		StopAllCoroutines();
-		
 		if(!inFitoutPosition){
 			return;
 		}
+		
+		StopAllCoroutines();
 		
 		inFitoutPosition = false;
 		

@@ -12,8 +12,8 @@ public class HarderDifficultyOffer : OfferPanel
 	public override void reset()
 	{
 		currentState = OfferPanelShowState.doNotShow;
-		// The countdown is decremented before the check, so after offerWasShown sets it to zero
-		// the very next reset is already eligible.
+		// The countdown is decremented before the check, so after offerWasShown sets it to three
+		// the next two resets are skipped.
 		offerShowCountdown--;
 		
 		if (offerShowCountdown > 0)
@@ -66,7 +66,7 @@ public class HarderDifficultyOffer : OfferPanel
 
 	public override void offerWasShown()
 	{
-		offerShowCountdown = 0;
+		offerShowCountdown = 3;
 		killedBossPreviously = false;
 	}
 }

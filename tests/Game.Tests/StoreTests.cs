@@ -290,6 +290,26 @@ public class StoreTests
         Assert.Equal(1, needs[0].shown);
     }
 
+    // The harder-difficulty offer on Hard wants two boss kills in a round; once shown, it rests for the next two
+    // game overs however many bosses fall, as the controller resets it at each.
+    [Fact]
+    public void TheHarderDifficultyOfferRestsTwoGameOversAfterItShows()
+    {
+        var game = Play.Start(Play.PastTutorial());
+        game.Run("frames 600");
+        DifficultyController.instance.changeDifficulty(DifficultyLevel.Hard);
+        EconomyController.instance.bossesKilledThisRound = 2;
+        var offer = GameController.instance.interfacePanels.panelWithName("HarderDifficultyOffer").GetComponent<HarderDifficultyOffer>();
+        var states = new System.Collections.Generic.List<OfferPanelShowState>();
+        for (int i = 0; i < 4; i++)
+        {
+            offer.reset();
+            states.Add(offer.panelShowState());
+            if (offer.panelShowState() == OfferPanelShowState.needsToShow) offer.offerWasShown();
+        }
+        Assert.Equal(new[] { OfferPanelShowState.needsToShow, OfferPanelShowState.doNotShow, OfferPanelShowState.doNotShow, OfferPanelShowState.needsToShow }, states);
+    }
+
     // A pack: the starter pack banner, as the game over brings it up, buys the pack; paid, its pilots are revealed
     // one after the other on the carousel and both are the player's.
     [Fact]
